@@ -1,0 +1,160 @@
+using UnityEngine;
+
+public class CinematicScript_Final3c : CinematicScript
+{
+	public GameObject yami;
+
+	public GameObject yamiLeapLocation;
+
+	public GameObject aragamiLeapLocation;
+
+	public GameObject yamiko;
+
+	public GameObject sora;
+
+	public GameObject raven;
+
+	public GameObject ryoSword;
+
+	public GameObject aragamiSword;
+
+	public GameObject bow;
+
+	public GameObject[] talismans;
+
+	public GameObject blackHole;
+
+	public GameObject lightSeal;
+
+	public CinematicScript_Final3b cinematicScript_Final3b;
+
+	public GameObject ryoSwordPrefab;
+
+	public override void Start()
+	{
+		base.Start();
+		// The old sword is read at Start, because SetBossFight later points pController.sword at
+		// ryoSword.
+		aragamiSword = pController.sword.gameObject;
+	}
+
+	public override void ExecuteScript()
+	{
+		if (!executed)
+		{
+			executed = true;
+			AddCinematicStep(Step0);
+			AddCinematicStep(Step1);
+			AddCinematicStep(Step2);
+			AddCinematicStep(Step3);
+			Step();
+		}
+	}
+
+	private void Step0()
+	{
+		if (!skipping)
+		{
+			TransformCharacter(yami, new Vector3(0.04300835f, 0f, 5.445861f), Quaternion.Euler(0f, 180f, 0f));
+			TransformCharacter(player, new Vector3(0.1643886f, 0f, -1.106932f), Quaternion.Euler(0f, 0f, 0f));
+		}
+	}
+
+	private void Step1()
+	{
+		// Only the master, or a single-player game, drives Yami's leap.
+		if (!skipping && !gm.MultiAndNonMaster())
+		{
+			yami.GetComponent<YamiController>().Leap(yamiLeapLocation.transform.position);
+		}
+	}
+
+	private void Step2()
+	{
+		if (!skipping)
+		{
+			player.GetComponent<ShadowSystemsController>().LeapCinematic(aragamiLeapLocation.transform.position, aragamiLeapLocation.transform.rotation.eulerAngles, 0.8f);
+		}
+	}
+
+	private void Step3()
+	{
+		// Step3 is not guarded by skipping, so even a skipped cutscene ends in the boss fight
+		// setup.
+		SetBossFight();
+	}
+
+	/// <summary>
+	/// Sets every position and state to fixed values, so the result does not depend on which
+	/// earlier steps actually ran.
+	/// </summary>
+	public void SetBossFight()
+	{
+		// Stops every DOTween tween in the game, including the clone dissolves, before those
+		// objects are moved or destroyed.
+		DG.Tweening.DOTween.KillAll();
+		LevelState.instance.ResetTemporaryFolder();
+		TransformCharacter(yami, yamiLeapLocation.transform.position, yamiLeapLocation.transform.rotation);
+		yami.transform.FindChild("Model").gameObject.SetActive(value: true);
+		yami.transform.FindChild("Effects").gameObject.SetActive(value: true);
+		TransformCharacter(sora, new Vector3(1.389f, 0f, 1.574f), Quaternion.Euler(0f, 92.8614f, 0f));
+		sora.GetComponent<Animator>().SetTrigger("SetBossFight");
+		sora.GetComponent<SoraFX>().SetShine(0f);
+		yamiko.SetActive(value: false);
+		raven.SetActive(value: false);
+		Object.Destroy(blackHole);
+		Object.Destroy(lightSeal);
+		GameObject[] array = talismans;
+		foreach (GameObject original in array)
+		{
+			Object.Destroy(original);
+		}
+		cinematicScript_Final3b.DestroyClones();
+		// yamiTitle may be unassigned or already destroyed.
+		if ((bool)cinematicScript_Final3b.yamiTitle)
+		{
+			cinematicScript_Final3b.yamiTitle.SetActive(value: false);
+		}
+		// The bow and the old sword are unparented and left at fixed world spots in the arena.
+		bow.transform.parent = null;
+		bow.transform.position = new Vector3(-7.83f, 0.02f, 4.45f);
+		bow.transform.rotation = Quaternion.Euler(359.9036f, 101.3414f, 179.9807f);
+		aragamiSword.transform.parent = null;
+		aragamiSword.transform.position = new Vector3(6.29f, 0.05f, -0.72f);
+		aragamiSword.transform.rotation = Quaternion.Euler(359.9228f, 231.7217f, 0.06097879f);
+		ryoSword.SetActive(value: true);
+		RyoSwordController component = ryoSword.GetComponent<RyoSwordController>();
+		component.DeactivateAura();
+		PlayerController component2 = MonoSingleton<GameManager>.instance.GetPlayer().GetComponent<PlayerController>();
+		// Each stored local value is written to the transform as well, so both hold the same
+		// numbers.
+		component2.sword = ryoSword.transform;
+		component2.sword.SetParent(component2.boneSheathe);
+		component2.swordLocalRotation = Quaternion.Euler(0f, 2.664436f, 0f);
+		component2.sword.transform.localRotation = Quaternion.Euler(0f, 2.664436f, 0f);
+		component2.swordLocalPosition = new Vector3(-0.0006f, 0f, -0.0318f);
+		component2.sword.transform.localPosition = new Vector3(-0.0006f, 0f, -0.0318f);
+		component2.swordLocalScale = Vector3.one * 0.8332338f;
+		component2.sword.transform.localScale = Vector3.one * 0.8332338f;
+		// The Contains checks keep the sword and cloth materials from being added twice if
+		// SetBossFight runs more than once.
+		foreach (Material material in component.swordRenderer.materials)
+		{
+			if (!component2.extraMaterials.Contains(material))
+			{
+				component2.extraMaterials.Add(material);
+			}
+		}
+		foreach (Material material2 in component.clothRenderer.materials)
+		{
+			if (!component2.extraMaterials.Contains(material2))
+			{
+				component2.extraMaterials.Add(material2);
+			}
+		}
+		// resetScene is false, so the staging above is kept through the respawn.
+		LevelState.instance.RespawnAtCheckpoint(1, resetScene: false);
+		YamiBossFight.instance.StartBossFight();
+		gm.GetChapterTitleUI().TriggerTitle(LevelState.instance.currentSceneData.GetTranslatedTitle());
+	}
+}

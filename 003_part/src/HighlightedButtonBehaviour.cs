@@ -1,0 +1,33 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// <summary>
+/// In the highlighted state with keyboard and mouse, this drops the UI selection from the button
+/// once the mouse is outside its rect.
+/// </summary>
+public class HighlightedButtonBehaviour : StateMachineBehaviour
+{
+    Rect buttonRect;
+    EventSystem eventSystem;
+
+    public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    {
+        eventSystem = GameManager.instance.GetEventSystemRaw();
+        // The rect is captured once, on state entry.
+        buttonRect = animator.GetComponent<RectTransform>().rect;
+    }
+
+    public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    {
+        if (GameManager.instance.controllerType == ControllerType.KEYBOARD_MOUSE)
+        {
+            // This deselects only when this button is the selected object, leaving any other
+            // selection untouched.
+            if (!buttonRect.Contains(new Vector2(Input.mousePosition.x, Input.mousePosition.y)) &&
+                eventSystem.currentSelectedGameObject == animator.gameObject)
+                eventSystem.SetSelectedGameObject(null);
+        }
+    }
+}

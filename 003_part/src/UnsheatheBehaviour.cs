@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// No callbacks are overridden, so attaching it to a state changes nothing.
+/// </summary>
+public class UnsheatheBehaviour : StateMachineBehaviour {
+}

@@ -1,0 +1,736 @@
+// Stand-in for the Unity engine (UnityEngine), written for this game's calls.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum AnimatorControllerParameterType
+    {
+        Float = 1,
+        Int = 3,
+        Bool = 4,
+        Trigger = 9
+    }
+
+    public enum AnimatorUpdateMode
+    {
+        Normal = 0,
+        AnimatePhysics = 1,
+        UnscaledTime = 2
+    }
+
+    public enum AnimatorCullingMode
+    {
+        AlwaysAnimate = 0,
+        CullUpdateTransforms = 1,
+        CullCompletely = 2
+    }
+
+    public enum AvatarIKGoal
+    {
+        LeftFoot = 0,
+        RightFoot = 1,
+        LeftHand = 2,
+        RightHand = 3
+    }
+
+    public enum AvatarIKHint
+    {
+        LeftKnee = 0,
+        RightKnee = 1,
+        LeftElbow = 2,
+        RightElbow = 3
+    }
+
+    // A value holder: keeps parameters, layer weights and the state last played; nothing is animated.
+    public class Animator : Behaviour
+    {
+        class Layer
+        {
+            public float weight;
+            public int stateHash;
+            public int stateFullHash;
+            public float stateEnter;
+            public int nextHash;
+            public int nextFullHash;
+            public float transitionStart;
+            public float transitionEnd = -1f;
+        }
+
+        static readonly Dictionary<int, string> hashNames = new Dictionary<int, string>();
+        static uint[] crcTable;
+
+        readonly Dictionary<int, float> floats = new Dictionary<int, float>();
+        readonly Dictionary<int, int> ints = new Dictionary<int, int>();
+        readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
+        readonly List<Layer> layers = new List<Layer>();
+        readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
+        readonly Dictionary<int, Vector3> ikPositions = new Dictionary<int, Vector3>();
+        readonly Dictionary<int, Quaternion> ikRotations = new Dictionary<int, Quaternion>();
+        readonly Dictionary<int, float> ikWeights = new Dictionary<int, float>();
+
+        public Animator()
+        {
+            layers.Add(new Layer { weight = 1f });
+        }
+
+        internal static void ResetHashes()
+        {
+        }
+
+        public static int StringToHash(string name)
+        {
+            if (crcTable == null)
+            {
+                uint[] table = new uint[256];
+                for (uint i = 0; i < 256; i++)
+                {
+                    uint c = i;
+                    for (int k = 0; k < 8; k++)
+                    {
+                        c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
+                    }
+                    table[i] = c;
+                }
+                crcTable = table;
+            }
+            uint crc = 0xFFFFFFFFu;
+            foreach (byte b in System.Text.Encoding.UTF8.GetBytes(name ?? ""))
+            {
+                crc = crcTable[(crc ^ b) & 0xFF] ^ (crc >> 8);
+            }
+            int hash = (int)(crc ^ 0xFFFFFFFFu);
+            lock (hashNames)
+            {
+                hashNames[hash] = name;
+            }
+            return hash;
+        }
+
+        // ---- settings ----
+
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+
+        public Avatar avatar { get; set; }
+
+        public float speed { get; set; } = 1f;
+
+        public bool applyRootMotion { get; set; }
+
+        public AnimatorUpdateMode updateMode { get; set; }
+
+        public AnimatorCullingMode cullingMode { get; set; }
+
+        public bool isHuman
+        {
+            get { return avatar != null; }
+        }
+
+        public bool isInitialized
+        {
+            get { return true; }
+        }
+
+        public bool hasBoundPlayables
+        {
+            get { return runtimeAnimatorController != null; }
+        }
+
+        public Vector3 rootPosition
+        {
+            get { return transform.position; }
+            set { transform.position = value; }
+        }
+
+        public Quaternion rootRotation
+        {
+            get { return transform.rotation; }
+            set { transform.rotation = value; }
+        }
+
+        public Vector3 deltaPosition
+        {
+            get { return Vector3.zero; }
+        }
+
+        public Quaternion deltaRotation
+        {
+            get { return Quaternion.identity; }
+        }
+
+        public Vector3 velocity
+        {
+            get { return Vector3.zero; }
+        }
+
+        // ---- parameters ----
+
+        public void SetTrigger(string name)
+        {
+            bools[StringToHash(name)] = true;
+        }
+
+        public void SetTrigger(int id)
+        {
+            bools[id] = true;
+        }
+
+        public void ResetTrigger(string name)
+        {
+            bools[StringToHash(name)] = false;
+        }
+
+        public void ResetTrigger(int id)
+        {
+            bools[id] = false;
+        }
+
+        public void SetBool(string name, bool value)
+        {
+            bools[StringToHash(name)] = value;
+        }
+
+        public void SetBool(int id, bool value)
+        {
+            bools[id] = value;
+        }
+
+        public bool GetBool(string name)
+        {
+            return GetBool(StringToHash(name));
+        }
+
+        public bool GetBool(int id)
+        {
+            bool v;
+            return bools.TryGetValue(id, out v) && v;
+        }
+
+        public void SetInteger(string name, int value)
+        {
+            ints[StringToHash(name)] = value;
+        }
+
+        public void SetInteger(int id, int value)
+        {
+            ints[id] = value;
+        }
+
+        public int GetInteger(string name)
+        {
+            return GetInteger(StringToHash(name));
+        }
+
+        public int GetInteger(int id)
+        {
+            int v;
+            return ints.TryGetValue(id, out v) ? v : 0;
+        }
+
+        public void SetFloat(string name, float value)
+        {
+            floats[StringToHash(name)] = value;
+        }
+
+        public void SetFloat(int id, float value)
+        {
+            floats[id] = value;
+        }
+
+        public void SetFloat(string name, float value, float dampTime, float deltaTime)
+        {
+            SetFloat(StringToHash(name), value, dampTime, deltaTime);
+        }
+
+        public void SetFloat(int id, float value, float dampTime, float deltaTime)
+        {
+            if (dampTime <= 0f)
+            {
+                floats[id] = value;
+                return;
+            }
+            float current = GetFloat(id);
+            float k = 1f - (float)Math.Exp(-deltaTime / dampTime);
+            floats[id] = current + (value - current) * k;
+        }
+
+        public float GetFloat(string name)
+        {
+            return GetFloat(StringToHash(name));
+        }
+
+        public float GetFloat(int id)
+        {
+            float v;
+            return floats.TryGetValue(id, out v) ? v : 0f;
+        }
+
+        // ---- layers ----
+
+        Layer GetLayer(int index)
+        {
+            while (layers.Count <= index)
+            {
+                layers.Add(new Layer());
+            }
+            return layers[index];
+        }
+
+        public int layerCount
+        {
+            get { return layers.Count; }
+        }
+
+        public void SetLayerWeight(int layerIndex, float weight)
+        {
+            GetLayer(layerIndex).weight = weight;
+        }
+
+        public float GetLayerWeight(int layerIndex)
+        {
+            return layerIndex < layers.Count ? layers[layerIndex].weight : 0f;
+        }
+
+        // ---- states ----
+
+        void Settle(Layer l)
+        {
+            if (l.transitionEnd >= 0f && Time.time >= l.transitionEnd)
+            {
+                l.stateHash = l.nextHash;
+                l.stateFullHash = l.nextFullHash;
+                l.stateEnter = l.transitionEnd;
+                l.nextHash = 0;
+                l.nextFullHash = 0;
+                l.transitionEnd = -1f;
+            }
+        }
+
+        static void Hashes(string stateName, int layer, out int shortHash, out int fullHash)
+        {
+            int dot = stateName.LastIndexOf('.');
+            if (dot >= 0)
+            {
+                shortHash = StringToHash(stateName.Substring(dot + 1));
+                fullHash = StringToHash(stateName);
+            }
+            else
+            {
+                shortHash = StringToHash(stateName);
+                fullHash = StringToHash((layer <= 0 ? "Base Layer" : "Layer" + layer) + "." + stateName);
+            }
+        }
+
+        public void Play(string stateName)
+        {
+            Play(stateName, -1, float.NegativeInfinity);
+        }
+
+        public void Play(string stateName, int layer)
+        {
+            Play(stateName, layer, float.NegativeInfinity);
+        }
+
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            int s, f;
+            Hashes(stateName, layer, out s, out f);
+            Enter(layer, s, f, normalizedTime);
+        }
+
+        public void Play(int stateNameHash)
+        {
+            Play(stateNameHash, -1, float.NegativeInfinity);
+        }
+
+        public void Play(int stateNameHash, int layer)
+        {
+            Play(stateNameHash, layer, float.NegativeInfinity);
+        }
+
+        public void Play(int stateNameHash, int layer, float normalizedTime)
+        {
+            Enter(layer, stateNameHash, stateNameHash, normalizedTime);
+        }
+
+        void Enter(int layer, int shortHash, int fullHash, float normalizedTime)
+        {
+            Layer l = GetLayer(Math.Max(0, layer));
+            l.stateHash = shortHash;
+            l.stateFullHash = fullHash;
+            l.stateEnter = Time.time - (float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime);
+            l.transitionEnd = -1f;
+            l.nextHash = 0;
+            l.nextFullHash = 0;
+        }
+
+        public void CrossFade(string stateName, float transitionDuration)
+        {
+            CrossFade(stateName, transitionDuration, -1, 0f);
+        }
+
+        public void CrossFade(string stateName, float transitionDuration, int layer)
+        {
+            CrossFade(stateName, transitionDuration, layer, 0f);
+        }
+
+        public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime)
+        {
+            int s, f;
+            Hashes(stateName, layer, out s, out f);
+            Fade(layer, s, f, transitionDuration);
+        }
+
+        public void CrossFade(int stateNameHash, float transitionDuration)
+        {
+            CrossFade(stateNameHash, transitionDuration, -1, 0f);
+        }
+
+        public void CrossFade(int stateNameHash, float transitionDuration, int layer, float normalizedTime)
+        {
+            Fade(layer, stateNameHash, stateNameHash, transitionDuration);
+        }
+
+        public void CrossFadeInFixedTime(string stateName, float transitionDuration)
+        {
+            CrossFade(stateName, transitionDuration, -1, 0f);
+        }
+
+        void Fade(int layer, int shortHash, int fullHash, float duration)
+        {
+            if (duration <= 0f)
+            {
+                Enter(layer, shortHash, fullHash, 0f);
+                return;
+            }
+            Layer l = GetLayer(Math.Max(0, layer));
+            Settle(l);
+            l.nextHash = shortHash;
+            l.nextFullHash = fullHash;
+            l.transitionStart = Time.time;
+            l.transitionEnd = Time.time + duration;
+        }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            Layer l = GetLayer(layerIndex);
+            Settle(l);
+            return new AnimatorStateInfo(l.stateHash, l.stateFullHash, (Time.time - l.stateEnter) * speed, speed);
+        }
+
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
+        {
+            Layer l = GetLayer(layerIndex);
+            Settle(l);
+            if (l.transitionEnd < 0f)
+            {
+                return new AnimatorStateInfo(0, 0, 0f, speed);
+            }
+            return new AnimatorStateInfo(l.nextHash, l.nextFullHash, (Time.time - l.transitionStart) * speed, speed);
+        }
+
+        public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex)
+        {
+            Layer l = GetLayer(layerIndex);
+            Settle(l);
+            if (l.transitionEnd < 0f)
+            {
+                return new AnimatorTransitionInfo();
+            }
+            float duration = l.transitionEnd - l.transitionStart;
+            float t = duration <= 0f ? 1f : (Time.time - l.transitionStart) / duration;
+            return new AnimatorTransitionInfo(l.stateFullHash ^ l.nextFullHash, t, duration);
+        }
+
+        public bool IsInTransition(int layerIndex)
+        {
+            Layer l = GetLayer(layerIndex);
+            Settle(l);
+            return l.transitionEnd >= 0f;
+        }
+
+        public void Rebind()
+        {
+            floats.Clear();
+            ints.Clear();
+            bools.Clear();
+            foreach (Layer l in layers)
+            {
+                l.stateHash = 0;
+                l.stateFullHash = 0;
+                l.transitionEnd = -1f;
+            }
+        }
+
+        public void Update(float deltaTime)
+        {
+        }
+
+        public void StopPlayback()
+        {
+        }
+
+        // ---- state machine behaviours ----
+
+        // Not Unity API: puts a behaviour on the animator, as the controller asset would.
+        public void AddBehaviour(StateMachineBehaviour behaviour)
+        {
+            behaviours.Add(behaviour);
+        }
+
+        public T GetBehaviour<T>() where T : StateMachineBehaviour
+        {
+            foreach (StateMachineBehaviour b in behaviours)
+            {
+                if (b is T)
+                {
+                    return (T)b;
+                }
+            }
+            return null;
+        }
+
+        public T[] GetBehaviours<T>() where T : StateMachineBehaviour
+        {
+            List<T> list = new List<T>();
+            foreach (StateMachineBehaviour b in behaviours)
+            {
+                if (b is T)
+                {
+                    list.Add((T)b);
+                }
+            }
+            return list.ToArray();
+        }
+
+        // ---- bones and IK ----
+
+        public Transform GetBoneTransform(HumanBodyBones humanBoneId)
+        {
+            string bone = humanBoneId.ToString();
+            Transform exact = FindBone(transform, bone, true);
+            return exact is null ? FindBone(transform, bone, false) : exact;
+        }
+
+        static Transform FindBone(Transform t, string bone, bool exact)
+        {
+            foreach (Transform c in t.children)
+            {
+                string n = c.name;
+                if (exact ? string.Equals(n, bone, StringComparison.OrdinalIgnoreCase) : n.EndsWith(bone, StringComparison.OrdinalIgnoreCase))
+                {
+                    return c;
+                }
+                Transform found = FindBone(c, bone, exact);
+                if (!(found is null))
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition)
+        {
+            ikPositions[(int)goal] = goalPosition;
+        }
+
+        public Vector3 GetIKPosition(AvatarIKGoal goal)
+        {
+            Vector3 v;
+            return ikPositions.TryGetValue((int)goal, out v) ? v : Vector3.zero;
+        }
+
+        public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation)
+        {
+            ikRotations[(int)goal] = goalRotation;
+        }
+
+        public void SetIKPositionWeight(AvatarIKGoal goal, float value)
+        {
+            ikWeights[(int)goal] = value;
+        }
+
+        public float GetIKPositionWeight(AvatarIKGoal goal)
+        {
+            float v;
+            return ikWeights.TryGetValue((int)goal, out v) ? v : 0f;
+        }
+
+        public void SetIKRotationWeight(AvatarIKGoal goal, float value)
+        {
+            ikWeights[10 + (int)goal] = value;
+        }
+
+        public void SetIKHintPosition(AvatarIKHint hint, Vector3 hintPosition)
+        {
+            ikPositions[20 + (int)hint] = hintPosition;
+        }
+
+        public void SetIKHintPositionWeight(AvatarIKHint hint, float value)
+        {
+            ikWeights[20 + (int)hint] = value;
+        }
+
+        public float lookAtWeight { get; private set; }
+
+        public Vector3 lookAtPosition { get; private set; }
+
+        public void SetLookAtWeight(float weight)
+        {
+            lookAtWeight = weight;
+        }
+
+        public void SetLookAtWeight(float weight, float bodyWeight)
+        {
+            lookAtWeight = weight;
+        }
+
+        public void SetLookAtWeight(float weight, float bodyWeight, float headWeight)
+        {
+            lookAtWeight = weight;
+        }
+
+        public void SetLookAtWeight(float weight, float bodyWeight, float headWeight, float eyesWeight)
+        {
+            lookAtWeight = weight;
+        }
+
+        public void SetLookAtWeight(float weight, float bodyWeight, float headWeight, float eyesWeight, float clampWeight)
+        {
+            lookAtWeight = weight;
+        }
+
+        public void SetLookAtPosition(Vector3 lookAtPosition)
+        {
+            this.lookAtPosition = lookAtPosition;
+        }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        readonly int shortHash;
+        readonly int fullHash;
+        readonly float time;
+        readonly float stateSpeed;
+
+        internal AnimatorStateInfo(int shortHash, int fullHash, float time, float speed)
+        {
+            this.shortHash = shortHash;
+            this.fullHash = fullHash;
+            this.time = time;
+            stateSpeed = speed;
+        }
+
+        public int fullPathHash
+        {
+            get { return fullHash; }
+        }
+
+        public int shortNameHash
+        {
+            get { return shortHash; }
+        }
+
+        public int nameHash
+        {
+            get { return fullHash; }
+        }
+
+        public int tagHash
+        {
+            get { return 0; }
+        }
+
+        // States have no clips here: each counts as one second long.
+        public float length
+        {
+            get { return 1f; }
+        }
+
+        public float normalizedTime
+        {
+            get { return time; }
+        }
+
+        public float speed
+        {
+            get { return stateSpeed; }
+        }
+
+        public float speedMultiplier
+        {
+            get { return 1f; }
+        }
+
+        public bool loop
+        {
+            get { return false; }
+        }
+
+        public bool IsName(string name)
+        {
+            int h = Animator.StringToHash(name);
+            return h == shortHash || h == fullHash;
+        }
+
+        public bool IsTag(string tag)
+        {
+            return false;
+        }
+    }
+
+    public struct AnimatorTransitionInfo
+    {
+        readonly int hash;
+        readonly float time;
+        readonly float length;
+
+        internal AnimatorTransitionInfo(int hash, float time, float length)
+        {
+            this.hash = hash;
+            this.time = time;
+            this.length = length;
+        }
+
+        public int fullPathHash
+        {
+            get { return hash; }
+        }
+
+        public int nameHash
+        {
+            get { return hash; }
+        }
+
+        public int userNameHash
+        {
+            get { return 0; }
+        }
+
+        public float normalizedTime
+        {
+            get { return time; }
+        }
+
+        public float duration
+        {
+            get { return length; }
+        }
+
+        public bool anyState
+        {
+            get { return false; }
+        }
+
+        public bool IsName(string name)
+        {
+            return Animator.StringToHash(name) == hash;
+        }
+
+        public bool IsUserName(string name)
+        {
+            return false;
+        }
+    }
+}

@@ -1,0 +1,40 @@
+// Stand-in for the Unity engine (UnityEngine), written for this game's calls.
+namespace UnityEngine
+{
+    /// <summary>A movie texture. Play/Pause/Stop set the play state; nothing is decoded, so no frame
+    /// advances by itself and the state changes only through these calls.</summary>
+    public sealed class MovieTexture : Texture
+    {
+        private bool playing;
+
+        public MovieTexture()
+        {
+            name = string.Empty;
+        }
+
+        public bool isPlaying
+        {
+            get { return playing; }
+        }
+
+        /// <summary>Length in seconds as set by whoever built the movie (0 when unknown).</summary>
+        public float duration { get; set; }
+
+        public AudioClip audioClip { get; set; }
+
+        public void Play()
+        {
+            playing = true;
+        }
+
+        public void Pause()
+        {
+            playing = false;
+        }
+
+        public void Stop()
+        {
+            playing = false;
+        }
+    }
+}

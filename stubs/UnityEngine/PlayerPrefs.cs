@@ -1,0 +1,147 @@
+// Stand-in for the Unity engine (UnityEngine), written for this game's calls.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine
+{
+    // Kept in a file "PlayerPrefs.txt" in the persistent data folder: one "type<TAB>key<TAB>value" line per key.
+    public static class PlayerPrefs
+    {
+        static Dictionary<string, object> values;
+
+        static string FilePath
+        {
+            get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); }
+        }
+
+        internal static void Reload()
+        {
+            values = null;
+        }
+
+        static Dictionary<string, object> Values
+        {
+            get
+            {
+                if (values == null)
+                {
+                    values = new Dictionary<string, object>();
+                    if (File.Exists(FilePath))
+                    {
+                        foreach (string line in File.ReadAllLines(FilePath))
+                        {
+                            string[] parts = line.Split('\t');
+                            if (parts.Length != 3)
+                            {
+                                continue;
+                            }
+                            string key = Unescape(parts[1]);
+                            string raw = Unescape(parts[2]);
+                            if (parts[0] == "i")
+                            {
+                                values[key] = int.Parse(raw, CultureInfo.InvariantCulture);
+                            }
+                            else if (parts[0] == "f")
+                            {
+                                values[key] = float.Parse(raw, CultureInfo.InvariantCulture);
+                            }
+                            else
+                            {
+                                values[key] = raw;
+                            }
+                        }
+                    }
+                }
+                return values;
+            }
+        }
+
+        static string Escape(string s)
+        {
+            return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
+        }
+
+        static string Unescape(string s)
+        {
+            StringBuilder sb = new StringBuilder();
+            for (int i = 0; i < s.Length; i++)
+            {
+                if (s[i] == '\\' && i + 1 < s.Length)
+                {
+                    i++;
+                    sb.Append(s[i] == 't' ? '\t' : s[i] == 'n' ? '\n' : s[i] == 'r' ? '\r' : s[i]);
+                }
+                else
+                {
+                    sb.Append(s[i]);
+                }
+            }
+            return sb.ToString();
+        }
+
+        public static void SetInt(string key, int value)
+        {
+            Values[key] = value;
+        }
+
+        public static void SetFloat(string key, float value)
+        {
+            Values[key] = value;
+        }
+
+        public static void SetString(string key, string value)
+        {
+            Values[key] = value ?? "";
+        }
+
+        public static int GetInt(string key, int defaultValue = 0)
+        {
+            object v;
+            return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
+        }
+
+        public static float GetFloat(string key, float defaultValue = 0f)
+        {
+            object v;
+            return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
+        }
+
+        public static string GetString(string key, string defaultValue = "")
+        {
+            object v;
+            return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue;
+        }
+
+        public static bool HasKey(string key)
+        {
+            return Values.ContainsKey(key);
+        }
+
+        public static void DeleteKey(string key)
+        {
+            Values.Remove(key);
+        }
+
+        public static void DeleteAll()
+        {
+            Values.Clear();
+        }
+
+        public static void Save()
+        {
+            List<string> lines = new List<string>();
+            foreach (KeyValuePair<string, object> pair in Values)
+            {
+                string type = pair.Value is int ? "i" : pair.Value is float ? "f" : "s";
+                string raw = pair.Value is float ? ((float)pair.Value).ToString("R", CultureInfo.InvariantCulture)
+                    : Convert.ToString(pair.Value, CultureInfo.InvariantCulture);
+                lines.Add(type + "\t" + Escape(pair.Key) + "\t" + Escape(raw));
+            }
+            Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+            File.WriteAllLines(FilePath, lines);
+        }
+    }
+}

@@ -1,0 +1,80 @@
+// Stand-in for the Unity engine (UnityEngine.SceneManagement), written for this game's calls.
+namespace UnityEngine.SceneManagement
+{
+    public struct Scene
+    {
+        internal int handle;
+
+        internal Scene(int handle)
+        {
+            this.handle = handle;
+        }
+
+        public string name
+        {
+            get
+            {
+                SceneManager.SceneInfo info = SceneManager.Info(handle);
+                return info == null ? null : info.name;
+            }
+        }
+
+        public string path
+        {
+            get { return name == null ? "" : "Assets/Scenes/" + name + ".unity"; }
+        }
+
+        public int buildIndex
+        {
+            get
+            {
+                SceneManager.SceneInfo info = SceneManager.Info(handle);
+                return info == null ? -1 : info.buildIndex;
+            }
+        }
+
+        public bool isLoaded
+        {
+            get
+            {
+                SceneManager.SceneInfo info = SceneManager.Info(handle);
+                return info != null && info.loaded;
+            }
+        }
+
+        public int rootCount
+        {
+            get { return SceneManager.Roots(handle).Count; }
+        }
+
+        public bool IsValid()
+        {
+            return SceneManager.Info(handle) != null;
+        }
+
+        public GameObject[] GetRootGameObjects()
+        {
+            return SceneManager.Roots(handle).ToArray();
+        }
+
+        public static bool operator ==(Scene a, Scene b)
+        {
+            return a.handle == b.handle;
+        }
+
+        public static bool operator !=(Scene a, Scene b)
+        {
+            return a.handle != b.handle;
+        }
+
+        public override bool Equals(object other)
+        {
+            return other is Scene && ((Scene)other).handle == handle;
+        }
+
+        public override int GetHashCode()
+        {
+            return handle;
+        }
+    }
+}

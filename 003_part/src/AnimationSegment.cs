@@ -188,8 +188,8 @@ public class AnimationSegment : CinematicSegment
 		{
 			// Any mark on an enemy actor is cleared for the cutscene, and EndActorCinematic
 			// doesn't restore it.
-			enemyController.MarkEnemy(value: false);
-			enemyController.EnableMarked(value: false, changeMaterial: false);
+			enemyController.MarkEnemy(mark: false);
+			enemyController.EnableMarked(false);
 		}
 	}
 

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 
 
-using Constants;
+using static Constants;
 using DG.Tweening;
 using Path = System.IO.Path;
 
@@ -828,8 +828,8 @@ public class AssassinationSystemsController : MonoBehaviour {
 
     public Transform GetYamikoInDistance(Vector3 position, float radialDistance) {
 
-        // An INVALID state gives nothing to look at.
-        if(GameManager.instance.GetYamiko().GetComponent<Yamiko>().GetState() == YamikoState.INVALID) {
+        // An INVISIBLE state gives nothing to look at.
+        if(GameManager.instance.GetYamiko().GetComponent<Yamiko>().GetState() == Yamiko.YAMIKO_STATE.INVISIBLE) {
             return null;
         }
 

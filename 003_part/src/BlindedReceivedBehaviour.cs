@@ -37,7 +37,7 @@ public class BlindedReceivedBehaviour : StateMachineBehaviour {
             if (eds.IsWarrior() && !eds.w_unsheathed)
                 eds.SetTrigger("Unsheathe");
         }
-        else if (eds.attentionDegree == EnemyDataScript.AttentionDegrees.UNAWARE)
+        else if (eds.attentionDegree == EnemyDataScript.AttentionDegrees.NORMAL)
             animator.SetInteger("BlindedEnd", 1);
         else
             animator.SetInteger("BlindedEnd", 2);

@@ -53,7 +53,7 @@ public class CinematicDialogUI : MonoBehaviour {
             return;
         }
 
-		if( gm.controllerType == GameManager.CONTROLLER_TYPE.PC )
+		if( gm.controllerType == GameManager.CONTROLLER_TYPE.KEYBOARD )
         {
             prompt.sprite = sprPC;
         }

@@ -152,8 +152,8 @@ public class CinematicScript_Final3c : CinematicScript
 				component2.extraMaterials.Add(material2);
 			}
 		}
-		// resetScene is false, so the staging above is kept through the respawn.
-		LevelState.instance.RespawnAtCheckpoint(1, resetScene: false);
+		// RespawnAtCheckpoint does not reset the scene, so the staging above is kept through the respawn.
+		LevelState.instance.RespawnAtCheckpoint(1);
 		YamiBossFight.instance.StartBossFight();
 		gm.GetChapterTitleUI().TriggerTitle(LevelState.instance.currentSceneData.GetTranslatedTitle());
 	}

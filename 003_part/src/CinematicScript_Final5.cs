@@ -59,16 +59,16 @@ public class CinematicScript_Final5 : CinematicScript
 	private void Step3()
 	{
 		MonoSingleton<AudioManager>.instance.AddPreset("Cinematic");
-		gm.CameraFadeToBlack(0f, 0f, _keepFadeOut: false, Ease.InCubic);
+		gm.CameraFadeToBlack(0f, 0f, ignoreTimeScale: false, Ease.InCubic);
 		// The time scale falls to 0.05 within 0.001 s. Realtime keeps the slowdown from stretching
 		// its own tween.
-		MonoSingleton<GameManager>.instance.AnimateTimeScale(Time.timeScale, 0.05f, 0.001f, Ease.OutCubic, realtime: true);
+		MonoSingleton<GameManager>.instance.AnimateTimeScale(Time.timeScale, 0.05f, 0.001f, Ease.OutCubic, ignoreTimeScale: true);
 	}
 
 	private void Step4()
 	{
-		gm.CameraFadeToWhite(0f, 0f, _keepFadeOut: false, Ease.InCubic);
-		MonoSingleton<GameManager>.instance.AnimateTimeScale(Time.timeScale, 1f, 0.001f, Ease.OutCubic, realtime: true);
+		gm.CameraFadeToWhite(0f, 0f, ignoreTimeScale: false, Ease.InCubic);
+		MonoSingleton<GameManager>.instance.AnimateTimeScale(Time.timeScale, 1f, 0.001f, Ease.OutCubic, ignoreTimeScale: true);
 	}
 
 	private void Step5()

@@ -77,12 +77,12 @@ public class CinematicScript_Final6 : CinematicScript
 
 	private void Step3()
 	{
-		gm.CameraFadeToBlack(0f, 1f, _keepFadeOut: false, Ease.InCubic);
+		gm.CameraFadeToBlack(0f, 1f, ignoreTimeScale: false, Ease.InCubic);
 	}
 
 	private void Step4()
 	{
-		gm.CameraFadeToWhite(0f, 1f, _keepFadeOut: false, Ease.InCubic);
+		gm.CameraFadeToWhite(0f, 1f, ignoreTimeScale: false, Ease.InCubic);
 	}
 
 	private void Step5()

@@ -878,7 +878,7 @@ public class EnemyController : MonoBehaviour
     {
         if (animator.runtimeAnimatorController != defaultRunTimeAnimator)
             return;
-        if (eds.attentionDegree == EnemyDataScript.AttentionDegrees.SUSPICIOUS)
+        if (eds.attentionDegree == EnemyDataScript.AttentionDegrees.NORMAL)
         {
             animator.SetFloat("Speed", currentSpeed / walkSpeed);
         }
@@ -897,7 +897,7 @@ public class EnemyController : MonoBehaviour
         if (animator.runtimeAnimatorController != defaultRunTimeAnimator)
             return;
         float desiredAnimSpeed = 0f;
-        if (eds.attentionDegree == EnemyDataScript.AttentionDegrees.SUSPICIOUS)
+        if (eds.attentionDegree == EnemyDataScript.AttentionDegrees.NORMAL)
         {
             desiredAnimSpeed = currentSpeed / walkSpeed;
             if (eds.permanentCaution)
@@ -1631,7 +1631,7 @@ public class EnemyController : MonoBehaviour
     {
         // The enemy must be within 1 of its conversation spot, suspicious and alive, with a
         // partner assigned and a conversation still allowed.
-        return convT != null && convPartner != null && convState != 1 && !eds.isDead && eds.attentionDegree == EnemyDataScript.AttentionDegrees.SUSPICIOUS && eds.AI.WorkingMemory.GetItem<bool>("hasToConverse") && GARRINO.CloserThanDistance(transform.position, convT.position, 1f);
+        return convT != null && convPartner != null && convState != 1 && !eds.isDead && eds.attentionDegree == EnemyDataScript.AttentionDegrees.NORMAL && eds.AI.WorkingMemory.GetItem<bool>("hasToConverse") && GARRINO.CloserThanDistance(transform.position, convT.position, 1f);
     }
 
     public bool IsConversating()

@@ -70,7 +70,7 @@ public class GKLookAtArcher : RAINAction
         {
             return ActionResult.RUNNING;
         }
-        else if (status == ArcherController.AIM_STATUS.IDLE)
+        else if (status == ArcherController.AIM_STATUS.READY)
         {
             return ActionResult.SUCCESS;
         }

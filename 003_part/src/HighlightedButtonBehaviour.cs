@@ -21,7 +21,7 @@ public class HighlightedButtonBehaviour : StateMachineBehaviour
 
     public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
-        if (GameManager.instance.controllerType == ControllerType.KEYBOARD_MOUSE)
+        if (GameManager.instance.controllerType == GameManager.CONTROLLER_TYPE.KEYBOARD)
         {
             // This deselects only when this button is the selected object, leaving any other
             // selection untouched.

@@ -81,7 +81,7 @@ public class LightArrowAim : RAINAction
             return ActionResult.RUNNING;
         }
 
-        if (status == ArcherController.AIM_STATUS.IDLE)
+        if (status == ArcherController.AIM_STATUS.READY)
         {
             stopAimingTimer = stopAimingTime;
 

@@ -389,7 +389,7 @@ public class MusicManager : MonoSingleton<MusicManager>
     /// Ignored for bosses, for a repeat of the current state, and for a dead player. ALERT posts
     /// the alert theme only once until a reset, then zeroes calm and alert and cancels any pending
     /// return to normal. CAUTION sets both to 1 and stops combat music after 10 to 20 seconds.
-    /// INDETERMINATE resets everything. Other states are only recorded.
+    /// NORMAL resets everything.
     /// </summary>
     void SetMusicAlertState(LevelState.PlaygroundInfo.ALERT_STATE state)
     {
@@ -442,7 +442,7 @@ public class MusicManager : MonoSingleton<MusicManager>
 
             combatNormal = StartCoroutine(DelayToNormal(combatTimer));
         }
-        else if (state == LevelState.PlaygroundInfo.ALERT_STATE.INDETERMINATE)
+        else if (state == LevelState.PlaygroundInfo.ALERT_STATE.NORMAL)
         {
             StopCombatMusicOnly();
             MonoSingleton<AudioManager>.instance.PostEvent("Music/Themes/Alert", AudioManager.EventAction.Stop, gameObject);

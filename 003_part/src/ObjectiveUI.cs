@@ -87,7 +87,7 @@ public class ObjectiveUI : MonoBehaviour
 			this.SetVisibility(false, true);
 			return;
 		}
-		if (this.camSettings == null || this.camSettings.cameraType != MonoCamera.CameraType.PLAYER)
+		if (this.camSettings == null || this.camSettings.cameraType != CameraSettings.CAMERA_TYPE.GAME)
 		{
 			this.SetVisibility(false, true);
 			return;

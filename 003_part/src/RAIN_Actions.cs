@@ -53,9 +53,9 @@ public class AimToPoint : RAINAction
 		}
 		switch (aimStatus)
 		{
-		case ArcherController.AIM_STATUS.ON_TARGET:
+		case ArcherController.AIM_STATUS.READY:
 			return ActionResult.SUCCESS;
-		// Any status other than ON_TARGET or OUT_OF_SCOPE keeps the node running.
+		// Any status other than READY or OUT_OF_SCOPE keeps the node running.
 		default:
 			if (aimStatus == ArcherController.AIM_STATUS.OUT_OF_SCOPE)
 			{
@@ -1057,7 +1057,7 @@ public class FinishAnimatorBlinded : RAINAction
 
 	public override ActionResult Execute(AI ai)
 	{
-		// value mirrors the BlindedEnd integer: ALERT gives 3, NEUTRAL gives 1, and any other
+		// value mirrors the BlindedEnd integer: ALERT gives 3, NORMAL gives 1, and any other
 		// degree gives 2 and also requests a look around.
 		int value = 2;
 		if (eds.attentionDegree == EnemyDataScript.AttentionDegrees.ALERT)
@@ -1065,7 +1065,7 @@ public class FinishAnimatorBlinded : RAINAction
 			value = 3;
 			eds.animator.SetInteger("BlindedEnd", 3);
 		}
-		else if (eds.attentionDegree == EnemyDataScript.AttentionDegrees.NEUTRAL)
+		else if (eds.attentionDegree == EnemyDataScript.AttentionDegrees.NORMAL)
 		{
 			value = 1;
 			eds.animator.SetInteger("BlindedEnd", 1);

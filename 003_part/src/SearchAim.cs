@@ -33,8 +33,8 @@ public class SearchAim : RAINAction
         
         var result = ac.AimPointUpdate_3(eds.searchPoints[eds.CurrentSearchPointId]);
         
-        // ERROR succeeds without advancing, so the same point is aimed at again on the next run.
-        if (result == ArcherController.AIM_STATUS.ERROR)
+        // OUT_OF_SCOPE succeeds without advancing, so the same point is aimed at again on the next run.
+        if (result == ArcherController.AIM_STATUS.OUT_OF_SCOPE)
         {
             return ActionResult.SUCCESS;
         }

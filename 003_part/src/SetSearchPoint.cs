@@ -55,7 +55,7 @@ public class SetSearchPoint : RAINAction
         // away. The node runs until that request is ready.
         if (cachedNT == null || !GARRINO.CloserThanDistance(cachedNT.testPoint, currentSP, 0.25f))
         {
-            cachedNT = eds.IsReachableRequest(currentSP);
+            cachedNT = eds.IsReachableRequest(currentSP, false);
             return ActionResult.RUNNING;
         }
 

@@ -85,7 +85,7 @@ public class SniperLaser_Mesh : MonoBehaviour
                 {
                     // The player counts as hit unless the enemy has no attention and the player is
                     // invisible at the same time.
-                    if (eds.attentionDegree != EnemyDataScript.AttentionStates.NONE || hitObj.GetComponent<ShadowSystemsController>().hiddenStatus != ShadowSystemsController.HiddenStatus.INVISIBLE)
+                    if (eds.attentionDegree != EnemyDataScript.AttentionDegrees.NORMAL || hitObj.GetComponent<ShadowSystemsController>().hiddenStatus != ShadowSystemsController.HiddenStatus.INVISIBLE)
                     {
                         raycollided = true;
                         // The visible beam stops 0.75 short of a player it locks onto and 1 short

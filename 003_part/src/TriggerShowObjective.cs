@@ -25,6 +25,6 @@ public class TriggerShowObjective : SafeTrigger
         }
         hasTriggered = true;
         ReseteableTriggered();
-        ObjectiveManager.instance.ShowObjective();
+        ObjectiveManager.instance.ShowObjective(0.0f, false);
     }
 }

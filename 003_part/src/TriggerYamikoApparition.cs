@@ -10,13 +10,13 @@ public class TriggerYamikoApparition : SafeTrigger
     private Yamiko yamiko;
 
     public Yamiko.YAMIKO_STATE state = Yamiko.YAMIKO_STATE.BODY;
-    public Yamiko.YAMIKO_POSE pose = Yamiko.YAMIKO_POSE.HPBAR;
+    public Yamiko.YAMIKO_POSE pose = Yamiko.YAMIKO_POSE.Idle;
 
     public float duration = 5f;
     private bool hasTriggerEnter = false;
     public bool disableWhenConversationFinishes = true;
 
-    public BlendShapesScript.EMOTION emotion = BlendShapesScript.EMOTION.DEFAULT;
+    public BlendShapesScript.EMOTION emotion = BlendShapesScript.EMOTION.Normal;
     public bool disappearOnExit = false;
     public Transform appearTransform;
 

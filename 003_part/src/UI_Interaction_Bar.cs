@@ -489,7 +489,7 @@ public class UI_Interaction_Bar : MonoBehaviour
     /// <summary>
     /// True only when the key holds a prompt of exactly this action type.
     /// </summary>
-    public bool ActionActive(string keyString, INTERACTIVE_ACTION actionType, bool holdable)
+    public bool ActionActive(string keyString, INTERACTIVE_ACTION actionType, bool holdable = false)
     {
         if (holdable)
         {

@@ -3,7 +3,7 @@ using RAIN.Action;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Constants;
+using static Constants;
 using DG.Tweening;
 
 /// <summary>

@@ -2,7 +2,7 @@ using RAIN.Core;
 using RAIN.Action;
 using UnityEngine;
 using DG.Tweening;
-using Constants;
+using static Constants;
 /// <summary>
 /// RUNNING until the move into cover finishes, then succeeds.
 /// </summary>

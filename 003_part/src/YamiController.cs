@@ -1,4 +1,4 @@
-using Constants;
+using static Constants;
 using DG.Tweening;
 using System;
 using System.Collections;
@@ -761,11 +761,11 @@ public class YamiController : EnemyController
     {
         yield return new WaitForSeconds(delay);
         if (numOfHit == 1)
-            MonoSingleton<GameManager>.instance.LaunchDialog("F/22", SubtitleScript.subPriority.YAMIKO_COMMENT, persist: true);
+            MonoSingleton<GameManager>.instance.LaunchDialog("F/22", SubtitleScript.subPriority.YAMIKO_COMMENT);
         else if (numOfHit == 2)
-            MonoSingleton<GameManager>.instance.LaunchDialog("F/23", SubtitleScript.subPriority.YAMIKO_COMMENT, persist: true);
+            MonoSingleton<GameManager>.instance.LaunchDialog("F/23", SubtitleScript.subPriority.YAMIKO_COMMENT);
         else
-            MonoSingleton<GameManager>.instance.LaunchDialog("F/24", SubtitleScript.subPriority.YAMIKO_COMMENT, persist: true);
+            MonoSingleton<GameManager>.instance.LaunchDialog("F/24", SubtitleScript.subPriority.YAMIKO_COMMENT);
     }
 
     [PunRPC]

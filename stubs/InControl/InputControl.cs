@@ -3,8 +3,7 @@ namespace InControl
 {
     /// <summary>
     /// One control of a device. A host or test gives it a value with UpdateWithValue; the value
-    /// becomes current at the next input tick (once per frame), so pressed/released edges last
-    /// exactly one tick.
+    /// becomes current at the next input tick (once per frame).
     /// </summary>
     public class InputControl
     {
@@ -36,28 +35,9 @@ namespace InControl
             }
         }
 
-        public float LastValue
-        {
-            get
-            {
-                InputManager.UpdateIfNeeded();
-                return lastValue;
-            }
-        }
-
         public bool IsPressed
         {
             get { return Value != 0f; }
-        }
-
-        public bool WasPressed
-        {
-            get { return Value != 0f && lastValue == 0f; }
-        }
-
-        public bool WasReleased
-        {
-            get { return Value == 0f && lastValue != 0f; }
         }
 
         /// <summary>Sets the control's raw value (0..1 for buttons and stick directions).</summary>

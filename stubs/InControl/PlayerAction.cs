@@ -98,15 +98,6 @@ namespace InControl
             }
         }
 
-        public float LastValue
-        {
-            get
-            {
-                InputManager.UpdateIfNeeded();
-                return lastValue;
-            }
-        }
-
         public bool IsPressed
         {
             get { return Value != 0f; }
@@ -120,11 +111,6 @@ namespace InControl
         public bool WasReleased
         {
             get { return Value == 0f && lastValue != 0f; }
-        }
-
-        public bool HasChanged
-        {
-            get { return Value != lastValue; }
         }
 
         /// <summary>The kind of binding that last gave this action its value.</summary>

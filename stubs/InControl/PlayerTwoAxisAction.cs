@@ -52,11 +52,6 @@ namespace InControl
             get { return Value; }
         }
 
-        public bool IsPressed
-        {
-            get { return X != 0f || Y != 0f; }
-        }
-
         /// <summary>Runs after the four actions have been updated in the same tick.</summary>
         internal void Update()
         {

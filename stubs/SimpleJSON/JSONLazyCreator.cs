@@ -131,11 +131,6 @@ namespace SimpleJSON
             get { return (object)m_Created != null ? m_Created.AsArray : MakeArray(); }
         }
 
-        public override JSONClass AsObject
-        {
-            get { return (object)m_Created != null ? m_Created.AsObject : MakeObject(); }
-        }
-
         internal override void Write(StringBuilder sb, string prefix, int depth)
         {
             if ((object)m_Created != null)

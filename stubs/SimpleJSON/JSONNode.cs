@@ -79,16 +79,6 @@ namespace SimpleJSON
             set { SetNumber(float.IsFinite(value) ? value.ToString("R", CultureInfo.InvariantCulture) : null, value.ToString(CultureInfo.InvariantCulture)); }
         }
 
-        public virtual double AsDouble
-        {
-            get
-            {
-                double d;
-                return double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? d : 0.0;
-            }
-            set { SetNumber(double.IsFinite(value) ? value.ToString("R", CultureInfo.InvariantCulture) : null, value.ToString(CultureInfo.InvariantCulture)); }
-        }
-
         public virtual bool AsBool
         {
             get
@@ -107,11 +97,6 @@ namespace SimpleJSON
         public virtual JSONArray AsArray
         {
             get { return this as JSONArray; }
-        }
-
-        public virtual JSONClass AsObject
-        {
-            get { return this as JSONClass; }
         }
 
         // Number setters: a value node takes the number in place, a placeholder creates one.
@@ -226,11 +211,6 @@ namespace SimpleJSON
                 }
             }
             sb.Append('"');
-        }
-
-        public static JSONNode Parse(string aJSON)
-        {
-            return JSONParser.Parse(aJSON);
         }
     }
 

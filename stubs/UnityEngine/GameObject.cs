@@ -13,6 +13,7 @@ namespace UnityEngine
         internal bool dontDestroyOnLoad;
         internal int sceneHandle;
         internal bool constructing;
+        internal bool isPrefabAsset;
         string tagValue = "Untagged";
 
         public GameObject() : this("New Game Object")
@@ -116,7 +117,7 @@ namespace UnityEngine
                 }
                 for (Transform t = transformRef; !(t is null); t = t.parentRef)
                 {
-                    if (!t.owner.activeFlag)
+                    if (!t.owner.activeFlag || t.owner.isPrefabAsset)
                     {
                         return false;
                     }
@@ -177,6 +178,17 @@ namespace UnityEngine
                     transformRef = rt;
                 }
                 return transformRef;
+            }
+            foreach (object attr in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                RequireComponent req = (RequireComponent)attr;
+                foreach (Type needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                {
+                    if (needed != null && needed != componentType && GetComponent(needed) is null)
+                    {
+                        AddComponent(needed);
+                    }
+                }
             }
             Component c = (Component)Activator.CreateInstance(componentType, true);
             c.owner = this;

@@ -11,7 +11,7 @@ namespace UnityEngine
         private static readonly int MainTexId = Shader.PropertyToID("_MainTex");
 
         private readonly PropertySheet sheet = new PropertySheet();
-        private readonly HashSet<string> keywords = new HashSet<string>();
+        private readonly List<string> keywords = new List<string>();
         private int queue = -1;
 
         /// <summary>The renderer this material was instanced for by Renderer.material(s) (not Unity API).</summary>
@@ -30,7 +30,7 @@ namespace UnityEngine
                 shader = source.shader;
                 name = source.name;
                 sheet.CopyFrom(source.sheet);
-                keywords.UnionWith(source.keywords);
+                keywords.AddRange(source.keywords);
                 queue = source.queue;
             }
         }
@@ -57,7 +57,10 @@ namespace UnityEngine
 
         public void EnableKeyword(string keyword)
         {
-            keywords.Add(keyword);
+            if (!keywords.Contains(keyword))
+            {
+                keywords.Add(keyword);
+            }
         }
 
         public void DisableKeyword(string keyword)

@@ -1,4 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine), written for this game's calls.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -89,7 +90,9 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Property values by id, shared by Material and MaterialPropertyBlock (not Unity API).</summary>
+    /// <summary>Property values by id, shared by Material and MaterialPropertyBlock (not Unity API).
+    /// Serializable so that Instantiate copies it instead of sharing it.</summary>
+    [Serializable]
     internal sealed class PropertySheet
     {
         private readonly Dictionary<int, object> values = new Dictionary<int, object>();

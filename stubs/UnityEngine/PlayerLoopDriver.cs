@@ -48,6 +48,23 @@ namespace UnityEngine
             PlayerPrefs.Reload();
         }
 
+        // A prefab asset: a GameObject outside the scene (no messages, not found by Find or FindObjectsOfType,
+        // kept across scene loads) to give to Instantiate. Children parented under it are part of the asset.
+        public static GameObject CreatePrefab(string name, params Type[] components)
+        {
+            GameObject go = new GameObject(name, false, true);
+            go.isPrefabAsset = true;
+            go.constructing = false;
+            if (components != null)
+            {
+                foreach (Type t in components)
+                {
+                    go.AddComponent(t);
+                }
+            }
+            return go;
+        }
+
         public static void SetBuildScenes(params string[] sceneNames)
         {
             SceneManager.SetBuildScenes(sceneNames);
@@ -97,6 +114,7 @@ namespace UnityEngine
                         Messages.Send(mb, "OnApplicationQuit");
                     }
                 }
+                PlayerPrefs.SaveIfChanged();
                 HasQuit = true;
             }
         }
@@ -126,6 +144,8 @@ namespace UnityEngine
             Input.ResetState();
             SceneManager.ResetState();
             Resources.ResetState();
+            Screen.ResetState();
+            PlayerPrefs.Reload();
             Animator.ResetHashes();
         }
 
@@ -726,7 +746,7 @@ namespace UnityEngine
         {
             foreach (GameObject go in gameObjects.ToArray())
             {
-                if (!go.destroyed && go.transform.parentRef is null && (!keepDontDestroy || !go.dontDestroyOnLoad)
+                if (!go.destroyed && go.transform.parentRef is null && !go.isPrefabAsset && (!keepDontDestroy || !go.dontDestroyOnLoad)
                     && (handle < 0 || go.sceneHandle == handle))
                 {
                     DestroyNow(go);
@@ -739,17 +759,6 @@ namespace UnityEngine
             if (BuildScene != null)
             {
                 BuildScene(scene);
-            }
-        }
-
-        internal static void SendToAll(string message, object arg)
-        {
-            foreach (MonoBehaviour mb in behaviours.ToArray())
-            {
-                if (!mb.destroyed && mb.isActiveAndEnabled && Messages.Has(mb, message))
-                {
-                    Messages.Invoke(mb, message, new object[] { arg }, false);
-                }
             }
         }
     }

@@ -11,6 +11,7 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static Dictionary<string, object> values;
+        static bool changed;
 
         static string FilePath
         {
@@ -20,6 +21,16 @@ namespace UnityEngine
         internal static void Reload()
         {
             values = null;
+            changed = false;
+        }
+
+        // The engine saves the preferences when the application quits.
+        internal static void SaveIfChanged()
+        {
+            if (changed)
+            {
+                Save();
+            }
         }
 
         static Dictionary<string, object> Values
@@ -85,16 +96,19 @@ namespace UnityEngine
         public static void SetInt(string key, int value)
         {
             Values[key] = value;
+            changed = true;
         }
 
         public static void SetFloat(string key, float value)
         {
             Values[key] = value;
+            changed = true;
         }
 
         public static void SetString(string key, string value)
         {
             Values[key] = value ?? "";
+            changed = true;
         }
 
         public static int GetInt(string key, int defaultValue = 0)
@@ -123,11 +137,13 @@ namespace UnityEngine
         public static void DeleteKey(string key)
         {
             Values.Remove(key);
+            changed = true;
         }
 
         public static void DeleteAll()
         {
             Values.Clear();
+            changed = true;
         }
 
         public static void Save()
@@ -142,6 +158,7 @@ namespace UnityEngine
             }
             Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
             File.WriteAllLines(FilePath, lines);
+            changed = false;
         }
     }
 }

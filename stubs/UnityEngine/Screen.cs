@@ -21,6 +21,15 @@ namespace UnityEngine
         static int screenWidth = 1920;
         static int screenHeight = 1080;
 
+        internal static void ResetState()
+        {
+            screenWidth = 1920;
+            screenHeight = 1080;
+            fullScreen = true;
+            Cursor.visible = true;
+            Cursor.lockState = CursorLockMode.None;
+        }
+
         public static int width
         {
             get { return screenWidth; }

@@ -34,7 +34,6 @@ namespace UnityEngine.EventSystems
         }
 
         [System.Serializable]
-
         public class Entry
         {
             public EventTriggerType eventID = EventTriggerType.PointerClick;

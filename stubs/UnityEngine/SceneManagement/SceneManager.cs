@@ -61,7 +61,11 @@ namespace UnityEngine.SceneManagement
             sceneLoaded = null;
             sceneUnloaded = null;
             activeSceneChanged = null;
-            SceneInfo first = NewScene(buildScenes.Count > 0 ? buildScenes[0] : "Main", 0);
+            if (buildScenes.Count == 0)
+            {
+                buildScenes.Add("Main");
+            }
+            SceneInfo first = NewScene(buildScenes[0], 0);
             first.loaded = true;
             loadedOrder.Add(first);
             activeHandle = first.handle;
@@ -294,10 +298,6 @@ namespace UnityEngine.SceneManagement
             {
                 sceneLoaded(scene, r.mode);
             }
-            if (r.mode == LoadSceneMode.Single)
-            {
-                PlayerLoopDriver.SendToAll("OnLevelWasLoaded", r.buildIndex);
-            }
         }
 
         internal static List<GameObject> Roots(int handle)
@@ -305,7 +305,7 @@ namespace UnityEngine.SceneManagement
             List<GameObject> roots = new List<GameObject>();
             foreach (GameObject go in PlayerLoopDriver.LiveGameObjects())
             {
-                if (go.transform.parentRef is null && go.scene.handle == handle)
+                if (go.transform.parentRef is null && !go.isPrefabAsset && go.scene.handle == handle)
                 {
                     roots.Add(go);
                 }

@@ -1,1 +1,10 @@
-// claimed by o7core
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+
+[Serializable]
+public class SkillTree
+{
+    [Serializable]
+    public class SC_Data { }
+}

@@ -4,27 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum AnimatorControllerParameterType
-    {
-        Float = 1,
-        Int = 3,
-        Bool = 4,
-        Trigger = 9
-    }
-
-    public enum AnimatorUpdateMode
-    {
-        Normal = 0,
-        AnimatePhysics = 1,
-        UnscaledTime = 2
-    }
-
-    public enum AnimatorCullingMode
-    {
-        AlwaysAnimate = 0,
-        CullUpdateTransforms = 1,
-        CullCompletely = 2
-    }
 
     public enum AvatarIKGoal
     {
@@ -32,14 +11,6 @@ namespace UnityEngine
         RightFoot = 1,
         LeftHand = 2,
         RightHand = 3
-    }
-
-    public enum AvatarIKHint
-    {
-        LeftKnee = 0,
-        RightKnee = 1,
-        LeftElbow = 2,
-        RightElbow = 3
     }
 
     // A value holder: keeps parameters, layer weights and the state last played; nothing is animated.
@@ -57,7 +28,6 @@ namespace UnityEngine
             public float transitionEnd = -1f;
         }
 
-        static readonly Dictionary<int, string> hashNames = new Dictionary<int, string>();
         static uint[] crcTable;
 
         readonly Dictionary<int, float> floats = new Dictionary<int, float>();
@@ -72,10 +42,6 @@ namespace UnityEngine
         public Animator()
         {
             layers.Add(new Layer { weight = 1f });
-        }
-
-        internal static void ResetHashes()
-        {
         }
 
         public static int StringToHash(string name)
@@ -99,69 +65,14 @@ namespace UnityEngine
             {
                 crc = crcTable[(crc ^ b) & 0xFF] ^ (crc >> 8);
             }
-            int hash = (int)(crc ^ 0xFFFFFFFFu);
-            lock (hashNames)
-            {
-                hashNames[hash] = name;
-            }
-            return hash;
+            return (int)(crc ^ 0xFFFFFFFFu);
         }
 
         // ---- settings ----
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
-        public Avatar avatar { get; set; }
-
         public float speed { get; set; } = 1f;
-
-        public bool applyRootMotion { get; set; }
-
-        public AnimatorUpdateMode updateMode { get; set; }
-
-        public AnimatorCullingMode cullingMode { get; set; }
-
-        public bool isHuman
-        {
-            get { return avatar != null; }
-        }
-
-        public bool isInitialized
-        {
-            get { return true; }
-        }
-
-        public bool hasBoundPlayables
-        {
-            get { return runtimeAnimatorController != null; }
-        }
-
-        public Vector3 rootPosition
-        {
-            get { return transform.position; }
-            set { transform.position = value; }
-        }
-
-        public Quaternion rootRotation
-        {
-            get { return transform.rotation; }
-            set { transform.rotation = value; }
-        }
-
-        public Vector3 deltaPosition
-        {
-            get { return Vector3.zero; }
-        }
-
-        public Quaternion deltaRotation
-        {
-            get { return Quaternion.identity; }
-        }
-
-        public Vector3 velocity
-        {
-            get { return Vector3.zero; }
-        }
 
         // ---- parameters ----
 
@@ -326,31 +237,11 @@ namespace UnityEngine
             Play(stateName, -1, float.NegativeInfinity);
         }
 
-        public void Play(string stateName, int layer)
-        {
-            Play(stateName, layer, float.NegativeInfinity);
-        }
-
         public void Play(string stateName, int layer, float normalizedTime)
         {
             int s, f;
             Hashes(stateName, layer, out s, out f);
             Enter(layer, s, f, normalizedTime);
-        }
-
-        public void Play(int stateNameHash)
-        {
-            Play(stateNameHash, -1, float.NegativeInfinity);
-        }
-
-        public void Play(int stateNameHash, int layer)
-        {
-            Play(stateNameHash, layer, float.NegativeInfinity);
-        }
-
-        public void Play(int stateNameHash, int layer, float normalizedTime)
-        {
-            Enter(layer, stateNameHash, stateNameHash, normalizedTime);
         }
 
         void Enter(int layer, int shortHash, int fullHash, float normalizedTime)
@@ -369,31 +260,11 @@ namespace UnityEngine
             CrossFade(stateName, transitionDuration, -1, 0f);
         }
 
-        public void CrossFade(string stateName, float transitionDuration, int layer)
-        {
-            CrossFade(stateName, transitionDuration, layer, 0f);
-        }
-
         public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime)
         {
             int s, f;
             Hashes(stateName, layer, out s, out f);
             Fade(layer, s, f, transitionDuration);
-        }
-
-        public void CrossFade(int stateNameHash, float transitionDuration)
-        {
-            CrossFade(stateNameHash, transitionDuration, -1, 0f);
-        }
-
-        public void CrossFade(int stateNameHash, float transitionDuration, int layer, float normalizedTime)
-        {
-            Fade(layer, stateNameHash, stateNameHash, transitionDuration);
-        }
-
-        public void CrossFadeInFixedTime(string stateName, float transitionDuration)
-        {
-            CrossFade(stateName, transitionDuration, -1, 0f);
         }
 
         void Fade(int layer, int shortHash, int fullHash, float duration)
@@ -460,14 +331,6 @@ namespace UnityEngine
                 l.stateFullHash = 0;
                 l.transitionEnd = -1f;
             }
-        }
-
-        public void Update(float deltaTime)
-        {
-        }
-
-        public void StopPlayback()
-        {
         }
 
         // ---- state machine behaviours ----
@@ -562,41 +425,10 @@ namespace UnityEngine
             ikWeights[10 + (int)goal] = value;
         }
 
-        public void SetIKHintPosition(AvatarIKHint hint, Vector3 hintPosition)
-        {
-            ikPositions[20 + (int)hint] = hintPosition;
-        }
-
-        public void SetIKHintPositionWeight(AvatarIKHint hint, float value)
-        {
-            ikWeights[20 + (int)hint] = value;
-        }
-
-        public float lookAtWeight { get; private set; }
-
-        public Vector3 lookAtPosition { get; private set; }
+        float lookAtWeight;
+        Vector3 lookAtPosition;
 
         public void SetLookAtWeight(float weight)
-        {
-            lookAtWeight = weight;
-        }
-
-        public void SetLookAtWeight(float weight, float bodyWeight)
-        {
-            lookAtWeight = weight;
-        }
-
-        public void SetLookAtWeight(float weight, float bodyWeight, float headWeight)
-        {
-            lookAtWeight = weight;
-        }
-
-        public void SetLookAtWeight(float weight, float bodyWeight, float headWeight, float eyesWeight)
-        {
-            lookAtWeight = weight;
-        }
-
-        public void SetLookAtWeight(float weight, float bodyWeight, float headWeight, float eyesWeight, float clampWeight)
         {
             lookAtWeight = weight;
         }
@@ -637,11 +469,6 @@ namespace UnityEngine
             get { return fullHash; }
         }
 
-        public int tagHash
-        {
-            get { return 0; }
-        }
-
         // States have no clips here: each counts as one second long.
         public float length
         {
@@ -658,25 +485,10 @@ namespace UnityEngine
             get { return stateSpeed; }
         }
 
-        public float speedMultiplier
-        {
-            get { return 1f; }
-        }
-
-        public bool loop
-        {
-            get { return false; }
-        }
-
         public bool IsName(string name)
         {
             int h = Animator.StringToHash(name);
             return h == shortHash || h == fullHash;
-        }
-
-        public bool IsTag(string tag)
-        {
-            return false;
         }
     }
 
@@ -703,11 +515,6 @@ namespace UnityEngine
             get { return hash; }
         }
 
-        public int userNameHash
-        {
-            get { return 0; }
-        }
-
         public float normalizedTime
         {
             get { return time; }
@@ -718,19 +525,9 @@ namespace UnityEngine
             get { return length; }
         }
 
-        public bool anyState
-        {
-            get { return false; }
-        }
-
         public bool IsName(string name)
         {
             return Animator.StringToHash(name) == hash;
-        }
-
-        public bool IsUserName(string name)
-        {
-            return false;
         }
     }
 }

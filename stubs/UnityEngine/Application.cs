@@ -6,27 +6,11 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
         OSXPlayer = 1,
         WindowsPlayer = 2,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11,
         LinuxPlayer = 13,
-        LinuxEditor = 16,
-        WebGLPlayer = 17,
         PS4 = 25,
-        XboxOne = 27,
-        Switch = 32
-    }
-
-    public enum SystemLanguage
-    {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
-        Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean,
-        Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian,
-        Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown,
-        Hungarian = Hugarian
+        XboxOne = 27
     }
 
     public static class Application
@@ -35,25 +19,10 @@ namespace UnityEngine
         internal static string persistentDataPathValue;
         internal static bool quitRequested;
 
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
-
-        public static event LogCallback logMessageReceived;
-
-        internal static void RaiseLog(string message, LogType type)
-        {
-            LogCallback handler = logMessageReceived;
-            if (handler != null)
-            {
-                handler(message, "", type);
-            }
-        }
-
         internal static void ResetState()
         {
             quitRequested = false;
             targetFrameRate = -1;
-            runInBackground = false;
-            logMessageReceived = null;
         }
 
         static string DefaultRoot
@@ -61,14 +30,21 @@ namespace UnityEngine
             get { return Path.Combine(Path.GetTempPath(), "unity-standin"); }
         }
 
+        // The folders exist, as the engine's do.
+        static string Existing(string path)
+        {
+            Directory.CreateDirectory(path);
+            return path;
+        }
+
         public static string dataPath
         {
-            get { return dataPathValue ?? Path.Combine(DefaultRoot, "Data"); }
+            get { return Existing(dataPathValue ?? Path.Combine(DefaultRoot, "Data")); }
         }
 
         public static string persistentDataPath
         {
-            get { return persistentDataPathValue ?? Path.Combine(DefaultRoot, "Persistent"); }
+            get { return Existing(persistentDataPathValue ?? Path.Combine(DefaultRoot, "Persistent")); }
         }
 
         public static string streamingAssetsPath
@@ -119,13 +95,6 @@ namespace UnityEngine
         }
 
         public static int targetFrameRate { get; set; } = -1;
-
-        public static bool runInBackground { get; set; }
-
-        public static SystemLanguage systemLanguage
-        {
-            get { return SystemLanguage.English; }
-        }
 
         public static void Quit()
         {

@@ -153,24 +153,6 @@ namespace UnityEngine
 
         public bool allowSceneActivation { get; set; } = true;
 
-        public int priority { get; set; }
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (finished)
-                {
-                    value(this);
-                }
-                else
-                {
-                    completedHandlers += value;
-                }
-            }
-            remove { completedHandlers -= value; }
-        }
-
         internal void Complete()
         {
             if (finished)

@@ -23,17 +23,11 @@ namespace UnityEngine
             {
                 Console.Out.WriteLine(prefix + message);
             }
-            Application.RaiseLog(message, type);
         }
 
         static string Text(object message)
         {
             return message == null ? "Null" : message.ToString();
-        }
-
-        public static bool isDebugBuild
-        {
-            get { return false; }
         }
 
         public static void Log(object message)
@@ -61,11 +55,6 @@ namespace UnityEngine
             Write(LogType.Warning, Text(message));
         }
 
-        public static void LogWarningFormat(string format, params object[] args)
-        {
-            Write(LogType.Warning, string.Format(format, args));
-        }
-
         public static void LogError(object message)
         {
             Write(LogType.Error, Text(message));
@@ -74,11 +63,6 @@ namespace UnityEngine
         public static void LogError(object message, Object context)
         {
             Write(LogType.Error, Text(message));
-        }
-
-        public static void LogErrorFormat(string format, params object[] args)
-        {
-            Write(LogType.Error, string.Format(format, args));
         }
 
         public static void LogException(Exception exception)

@@ -16,10 +16,6 @@ namespace UnityEngine
         {
         }
 
-        public static void DrawRay(Ray r)
-        {
-        }
-
         public static void DrawSphere(Vector3 center, float radius)
         {
         }

@@ -54,12 +54,6 @@ namespace UnityEngine
             fedAxes[axisName] = value;
         }
 
-        // Characters typed since the last frame; they show in inputString for one frame.
-        public static void AddInputString(string typed)
-        {
-            fedInputString += typed;
-        }
-
         public static Vector3 mousePosition { get; set; }
 
         internal static void BeginFrame()
@@ -171,11 +165,6 @@ namespace UnityEngine
                 }
                 return false;
             }
-        }
-
-        public static string inputString
-        {
-            get { return frameInputString; }
         }
 
         public static string[] GetJoystickNames()

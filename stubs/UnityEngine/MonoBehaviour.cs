@@ -6,19 +6,17 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool awoken;
-        internal bool started;
-        internal bool enableCalled;
-
-        public bool useGUILayout { get; set; } = true;
-
-        internal override void OnEnabledChanged()
-        {
-            PlayerLoopDriver.BehaviourEnabledChanged(this);
-        }
 
         public static void print(object message)
         {
             Debug.Log(message);
+        }
+        internal bool started;
+        internal bool enableCalled;
+
+        internal override void OnEnabledChanged()
+        {
+            PlayerLoopDriver.BehaviourEnabledChanged(this);
         }
 
         // ---- coroutines ----

@@ -87,7 +87,11 @@ namespace UnityEngine
             Input.BeginFrame();
             RunStarts();
 
-            // fixed steps for the time that passed
+            // fixed steps for the time that passed (at most a third of a second's worth, as the engine caps it)
+            if (Time.timeValue - Time.fixedTimeValue > 1f / 3f)
+            {
+                Time.fixedTimeValue = Time.timeValue - 1f / 3f;
+            }
             while (Time.fixedTimeValue + Time.fixedDeltaTime <= Time.timeValue + 1e-5f)
             {
                 Time.fixedTimeValue += Time.fixedDeltaTime;
@@ -146,7 +150,6 @@ namespace UnityEngine
             Resources.ResetState();
             Screen.ResetState();
             PlayerPrefs.Reload();
-            Animator.ResetHashes();
         }
 
         // ---- registry ----

@@ -25,11 +25,6 @@ namespace UnityEngine
             assets.Clear();
         }
 
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(Object));
-        }
-
         public static Object Load(string path, Type systemTypeInstance)
         {
             List<Object> list;
@@ -49,65 +44,6 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object
         {
             return (T)Load(path, typeof(T));
-        }
-
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            List<T> found = new List<T>();
-            string prefix = string.IsNullOrEmpty(path) ? "" : path.TrimEnd('/') + "/";
-            foreach (KeyValuePair<string, List<Object>> pair in assets)
-            {
-                if (pair.Key == path || pair.Key.StartsWith(prefix))
-                {
-                    foreach (Object o in pair.Value)
-                    {
-                        if (o && o is T)
-                        {
-                            found.Add((T)o);
-                        }
-                    }
-                }
-            }
-            return found.ToArray();
-        }
-
-        public static ResourceRequest LoadAsync(string path)
-        {
-            return LoadAsync(path, typeof(Object));
-        }
-
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object
-        {
-            return LoadAsync(path, typeof(T));
-        }
-
-        public static ResourceRequest LoadAsync(string path, Type type)
-        {
-            ResourceRequest r = new ResourceRequest();
-            r.assetValue = Load(path, type);
-            r.Complete();
-            return r;
-        }
-
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            AsyncOperation op = new AsyncOperation();
-            op.Complete();
-            return op;
-        }
-
-        public static void UnloadAsset(Object assetToUnload)
-        {
-        }
-    }
-
-    public class ResourceRequest : AsyncOperation
-    {
-        internal Object assetValue;
-
-        public Object asset
-        {
-            get { return assetValue; }
         }
     }
 }

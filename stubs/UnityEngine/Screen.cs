@@ -7,11 +7,9 @@ namespace UnityEngine
 
         public int height { get; set; }
 
-        public int refreshRate { get; set; }
-
         public override string ToString()
         {
-            return width + " x " + height + " @ " + refreshRate + "Hz";
+            return width + " x " + height;
         }
     }
 
@@ -42,16 +40,6 @@ namespace UnityEngine
 
         public static bool fullScreen { get; set; } = true;
 
-        public static float dpi
-        {
-            get { return 96f; }
-        }
-
-        public static Resolution currentResolution
-        {
-            get { return new Resolution { width = screenWidth, height = screenHeight, refreshRate = 60 }; }
-        }
-
         public static Resolution[] resolutions
         {
             get
@@ -60,7 +48,7 @@ namespace UnityEngine
                 Resolution[] list = new Resolution[sizes.GetLength(0)];
                 for (int i = 0; i < list.Length; i++)
                 {
-                    list[i] = new Resolution { width = sizes[i, 0], height = sizes[i, 1], refreshRate = 60 };
+                    list[i] = new Resolution { width = sizes[i, 0], height = sizes[i, 1] };
                 }
                 return list;
             }
@@ -71,11 +59,6 @@ namespace UnityEngine
             screenWidth = width;
             screenHeight = height;
             fullScreen = fullscreen;
-        }
-
-        public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
-        {
-            SetResolution(width, height, fullscreen);
         }
     }
 

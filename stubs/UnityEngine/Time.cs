@@ -63,11 +63,6 @@ namespace UnityEngine
             get { return unscaledDelta; }
         }
 
-        public static float smoothDeltaTime
-        {
-            get { return delta; }
-        }
-
         public static float timeScale
         {
             get { return scale; }

@@ -315,11 +315,6 @@ namespace UnityEngine
             return parentRef is null ? inParent : parentRef.TransformPoint(inParent);
         }
 
-        public Vector3 TransformPoint(float x, float y, float z)
-        {
-            return TransformPoint(new Vector3(x, y, z));
-        }
-
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 inParent = parentRef is null ? p : parentRef.InverseTransformPoint(p);
@@ -327,19 +322,9 @@ namespace UnityEngine
             return new Vector3(Div(v.x, localScaleValue.x), Div(v.y, localScaleValue.y), Div(v.z, localScaleValue.z));
         }
 
-        public Vector3 InverseTransformPoint(float x, float y, float z)
-        {
-            return InverseTransformPoint(new Vector3(x, y, z));
-        }
-
         public Vector3 TransformDirection(Vector3 d)
         {
             return rotation * d;
-        }
-
-        public Vector3 TransformDirection(float x, float y, float z)
-        {
-            return TransformDirection(new Vector3(x, y, z));
         }
 
         public Vector3 InverseTransformDirection(Vector3 d)
@@ -347,22 +332,10 @@ namespace UnityEngine
             return Quaternion.Inverse(rotation) * d;
         }
 
-        public Vector3 InverseTransformDirection(float x, float y, float z)
-        {
-            return InverseTransformDirection(new Vector3(x, y, z));
-        }
-
         public Vector3 TransformVector(Vector3 v)
         {
             Vector3 inParent = localRotationValue * Vector3.Scale(localScaleValue, v);
             return parentRef is null ? inParent : parentRef.TransformVector(inParent);
-        }
-
-        public Vector3 InverseTransformVector(Vector3 v)
-        {
-            Vector3 inParent = parentRef is null ? v : parentRef.InverseTransformVector(v);
-            Vector3 r = Quaternion.Inverse(localRotationValue) * inParent;
-            return new Vector3(Div(r.x, localScaleValue.x), Div(r.y, localScaleValue.y), Div(r.z, localScaleValue.z));
         }
 
         // ---- movement ----
@@ -380,16 +353,6 @@ namespace UnityEngine
         public void Translate(float x, float y, float z)
         {
             Translate(new Vector3(x, y, z), Space.Self);
-        }
-
-        public void Translate(float x, float y, float z, Space relativeTo)
-        {
-            Translate(new Vector3(x, y, z), relativeTo);
-        }
-
-        public void Translate(Vector3 translation, Transform relativeTo)
-        {
-            position += relativeTo is null ? translation : relativeTo.TransformDirection(translation);
         }
 
         public void Rotate(Vector3 eulers)
@@ -413,11 +376,6 @@ namespace UnityEngine
         public void Rotate(float xAngle, float yAngle, float zAngle)
         {
             Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
-        }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo)
-        {
-            Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
         }
 
         public void Rotate(Vector3 axis, float angle)
@@ -467,13 +425,5 @@ namespace UnityEngine
                 rotation = Quaternion.LookRotation(dir, worldUp);
             }
         }
-
-        public void SetPositionAndRotation(Vector3 p, Quaternion r)
-        {
-            position = p;
-            rotation = r;
-        }
-
-        public bool hasChanged { get; set; }
     }
 }

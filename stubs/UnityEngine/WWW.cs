@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 namespace UnityEngine
 {
     // A real HTTP request made in the background; a coroutine yielding it waits until it is done.
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
@@ -18,28 +18,15 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
             Begin(() => new HttpRequestMessage(HttpMethod.Get, url));
         }
 
         public WWW(string url, WWWForm form)
         {
-            this.url = url;
             Begin(() =>
             {
                 HttpRequestMessage m = new HttpRequestMessage(HttpMethod.Post, url);
                 m.Content = form.BuildContent();
-                return m;
-            });
-        }
-
-        public WWW(string url, byte[] postData)
-        {
-            this.url = url;
-            Begin(() =>
-            {
-                HttpRequestMessage m = new HttpRequestMessage(HttpMethod.Post, url);
-                m.Content = new ByteArrayContent(postData ?? new byte[0]);
                 return m;
             });
         }
@@ -72,8 +59,6 @@ namespace UnityEngine
             });
         }
 
-        public string url { get; private set; }
-
         public bool isDone
         {
             get { return done; }
@@ -98,15 +83,6 @@ namespace UnityEngine
         {
             get { return done ? Encoding.UTF8.GetString(data) : ""; }
         }
-
-        public float progress
-        {
-            get { return done ? 1f : 0f; }
-        }
-
-        public void Dispose()
-        {
-        }
     }
 
     public class WWWForm
@@ -117,21 +93,6 @@ namespace UnityEngine
         public void AddField(string fieldName, string value)
         {
             fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
-        }
-
-        public void AddField(string fieldName, int i)
-        {
-            AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture));
-        }
-
-        public void AddBinaryData(string fieldName, byte[] contents)
-        {
-            AddBinaryData(fieldName, contents, null, null);
-        }
-
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName)
-        {
-            AddBinaryData(fieldName, contents, fileName, null);
         }
 
         public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)

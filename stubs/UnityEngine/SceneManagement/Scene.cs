@@ -19,11 +19,6 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        public string path
-        {
-            get { return name == null ? "" : "Assets/Scenes/" + name + ".unity"; }
-        }
-
         public int buildIndex
         {
             get
@@ -31,30 +26,6 @@ namespace UnityEngine.SceneManagement
                 SceneManager.SceneInfo info = SceneManager.Info(handle);
                 return info == null ? -1 : info.buildIndex;
             }
-        }
-
-        public bool isLoaded
-        {
-            get
-            {
-                SceneManager.SceneInfo info = SceneManager.Info(handle);
-                return info != null && info.loaded;
-            }
-        }
-
-        public int rootCount
-        {
-            get { return SceneManager.Roots(handle).Count; }
-        }
-
-        public bool IsValid()
-        {
-            return SceneManager.Info(handle) != null;
-        }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            return SceneManager.Roots(handle).ToArray();
         }
 
         public static bool operator ==(Scene a, Scene b)

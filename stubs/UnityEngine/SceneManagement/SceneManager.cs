@@ -41,10 +41,6 @@ namespace UnityEngine.SceneManagement
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
-        public static event UnityAction<Scene> sceneUnloaded;
-
-        public static event UnityAction<Scene, Scene> activeSceneChanged;
-
         static SceneManager()
         {
             ResetState();
@@ -59,8 +55,6 @@ namespace UnityEngine.SceneManagement
             nextHandle = 1;
             loadingHandle = 0;
             sceneLoaded = null;
-            sceneUnloaded = null;
-            activeSceneChanged = null;
             if (buildScenes.Count == 0)
             {
                 buildScenes.Add("Main");
@@ -122,51 +116,9 @@ namespace UnityEngine.SceneManagement
             return buildIndex >= 0 && buildIndex < buildScenes.Count ? buildScenes[buildIndex] : "Scene" + buildIndex;
         }
 
-        public static int sceneCount
-        {
-            get { return loadedOrder.Count; }
-        }
-
-        public static int sceneCountInBuildSettings
-        {
-            get { return buildScenes.Count; }
-        }
-
         public static Scene GetActiveScene()
         {
             return new Scene(activeHandle);
-        }
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded)
-            {
-                return false;
-            }
-            Scene old = GetActiveScene();
-            activeHandle = scene.handle;
-            if (activeSceneChanged != null)
-            {
-                activeSceneChanged(old, scene);
-            }
-            return true;
-        }
-
-        public static Scene GetSceneAt(int index)
-        {
-            return new Scene(loadedOrder[index].handle);
-        }
-
-        public static Scene GetSceneByName(string name)
-        {
-            foreach (SceneInfo info in loadedOrder)
-            {
-                if (info.name == name)
-                {
-                    return new Scene(info.handle);
-                }
-            }
-            return new Scene(0);
         }
 
         public static void LoadScene(string sceneName)
@@ -212,27 +164,11 @@ namespace UnityEngine.SceneManagement
             return LoadSceneAsync(NameOf(sceneBuildIndex), mode);
         }
 
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            AsyncOperation op = new AsyncOperation();
-            Scene s = GetSceneByName(sceneName);
-            if (s.IsValid())
-            {
-                Unload(Info(s.handle));
-            }
-            op.Complete();
-            return op;
-        }
-
         static void Unload(SceneInfo info)
         {
             PlayerLoopDriver.UnloadSceneObjects(info.handle, true);
             info.loaded = false;
             loadedOrder.Remove(info);
-            if (sceneUnloaded != null)
-            {
-                sceneUnloaded(new Scene(info.handle));
-            }
         }
 
         // Async loads whose frame has come join the end-of-frame loads (when activation is allowed).
@@ -273,13 +209,8 @@ namespace UnityEngine.SceneManagement
             Scene scene = new Scene(info.handle);
             if (r.mode == LoadSceneMode.Single)
             {
-                Scene old = GetActiveScene();
                 activeHandle = info.handle;
                 Time.MarkLevelLoad();
-                if (activeSceneChanged != null)
-                {
-                    activeSceneChanged(old, scene);
-                }
             }
             loadingHandle = info.handle;
             try
@@ -298,19 +229,6 @@ namespace UnityEngine.SceneManagement
             {
                 sceneLoaded(scene, r.mode);
             }
-        }
-
-        internal static List<GameObject> Roots(int handle)
-        {
-            List<GameObject> roots = new List<GameObject>();
-            foreach (GameObject go in PlayerLoopDriver.LiveGameObjects())
-            {
-                if (go.transform.parentRef is null && !go.isPrefabAsset && go.scene.handle == handle)
-                {
-                    roots.Add(go);
-                }
-            }
-            return roots;
         }
     }
 }

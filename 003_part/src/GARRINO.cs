@@ -163,9 +163,9 @@ public static class GARRINO
     /// pos is inside the camera's view and a sphere cast from the camera reaches it unblocked.
     /// maxDistance 0 means no distance limit.
     /// </summary>
-    public static bool IsPosInsideFrustrumSpherecast(Vector3 pos, Camera cam, float radius, int layerMask, float maxDistance)
+    public static bool IsPosInsideFrustrumSpherecast(Vector3 pos, GameObject cam, float radius, int layerMask, float maxDistance)
     {
-        Vector3 viewport = cam.WorldToViewportPoint(pos);
+        Vector3 viewport = cam.GetComponent<Camera>().WorldToViewportPoint(pos);
         if (viewport.z <= 0f || viewport.x < 0f || viewport.x > 1f || viewport.y < 0f || viewport.y > 1f)
         {
             return false;
@@ -326,7 +326,7 @@ public static class GARRINO
     /// onSuccess runs once the button has been held for seconds, onFail when it is released or
     /// the condition fails before that.
     /// </summary>
-    public static IEnumerator HoldingButton(PlayerAction action, Func<bool> condition, Action onSuccess, Action onFail, Action<float> onUpdate, float seconds)
+    public static IEnumerator HoldingButton(PlayerAction action, Func<bool> condition, Action onSuccess, Action onFail, Action<float> onUpdate, float seconds = 0.5f)
     {
         float held = 0f;
         while (action.IsPressed && condition())

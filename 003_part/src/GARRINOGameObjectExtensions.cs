@@ -55,10 +55,21 @@ public static class GARRINOGameObjectExtensions
 
     #region PARTICLES
 
-    public static void EnableEmission(this ParticleSystem particleSystem, bool enabled)
+    /// <summary>
+    /// withChildren also sets the child systems, as ParticleSystem.Play and Stop do.
+    /// </summary>
+    public static void EnableEmission(this ParticleSystem particleSystem, bool enabled, bool withChildren = true)
     {
-        ParticleSystem.EmissionModule emission = particleSystem.emission;
-        emission.enabled = enabled;
+        foreach (ParticleSystem system in withChildren ? particleSystem.GetComponentsInChildren<ParticleSystem>(true) : new[] { particleSystem })
+        {
+            ParticleSystem.EmissionModule emission = system.emission;
+            emission.enabled = enabled;
+        }
+    }
+
+    public static bool IsEmissionEnabled(this ParticleSystem particleSystem)
+    {
+        return particleSystem.emission.enabled;
     }
 
     public static float GetEmissionRate(this ParticleSystem particleSystem)

@@ -76,10 +76,10 @@ public class GARRINOSceneManager : MonoSingleton<GARRINOSceneManager>
     /// <summary>
     /// Loads sceneName. nextScene loads the game scene after sceneName instead (after the last
     /// played game scene when sceneName is null). fadeTime is the fade to black before the load,
-    /// additive keeps the current scenes, and keepNetworkObjects keeps the network objects of
+    /// additive keeps the current scenes, and dontDestroyOthers keeps the network objects of
     /// the current scene alive through a single load.
     /// </summary>
-    public void LoadScene(string sceneName, bool nextScene = false, bool useLoadingScreen = false, float fadeTime = 0.5f, bool additive = false, bool keepNetworkObjects = false)
+    public void LoadScene(string sceneName, bool nextScene = false, bool useLoadingScreen = false, float fadeTime = 0.5f, bool additive = false, bool dontDestroyOthers = false)
     {
         // The loading screen asks for the scene it was opened for: load it in the background.
         if (isLoading && asyncLoad == null && currentSceneName == loadingSceneName && sceneName == sceneToLoad)
@@ -102,7 +102,7 @@ public class GARRINOSceneManager : MonoSingleton<GARRINOSceneManager>
         isLoading = true;
         loadingComplete = false;
         loadingProgress = 0f;
-        StartCoroutine(LoadRoutine(sceneName, useLoadingScreen, fadeTime, additive, keepNetworkObjects));
+        StartCoroutine(LoadRoutine(sceneName, useLoadingScreen, fadeTime, additive, dontDestroyOthers));
     }
 
     /// <summary>
@@ -153,7 +153,7 @@ public class GARRINOSceneManager : MonoSingleton<GARRINOSceneManager>
 
     #region LOADING
 
-    private IEnumerator LoadRoutine(string sceneName, bool useLoadingScreen, float fadeTime, bool additive, bool keepNetworkObjects)
+    private IEnumerator LoadRoutine(string sceneName, bool useLoadingScreen, float fadeTime, bool additive, bool dontDestroyOthers)
     {
         if (fadeTime > 0f)
         {
@@ -161,7 +161,7 @@ public class GARRINOSceneManager : MonoSingleton<GARRINOSceneManager>
             yield return GARRINO.WaitForRealSeconds(fadeTime);
         }
 
-        if (!additive && keepNetworkObjects)
+        if (!additive && dontDestroyOthers)
         {
             foreach (PhotonView view in FindObjectsOfType<PhotonView>())
             {
@@ -182,13 +182,14 @@ public class GARRINOSceneManager : MonoSingleton<GARRINOSceneManager>
 
     private IEnumerator LoadInBackground(string sceneName)
     {
-        asyncLoad = SceneManager.LoadSceneAsync(sceneName);
-        asyncLoad.allowSceneActivation = false;
-        while (!asyncLoad.isDone)
+        AsyncOperation operation = SceneManager.LoadSceneAsync(sceneName);
+        operation.allowSceneActivation = false;
+        asyncLoad = operation;
+        while (!operation.isDone)
         {
-            loadingProgress = asyncLoad.progress;
+            loadingProgress = operation.progress;
             // The engine stops at 0.9 until the scene may be activated.
-            loadingComplete = asyncLoad.progress >= 0.9f;
+            loadingComplete = operation.progress >= 0.9f;
             yield return null;
         }
     }

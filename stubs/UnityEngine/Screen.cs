@@ -60,6 +60,11 @@ namespace UnityEngine
             screenHeight = height;
             fullScreen = fullscreen;
         }
+
+        public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
+        {
+            SetResolution(width, height, fullscreen);
+        }
     }
 
     public enum CursorLockMode

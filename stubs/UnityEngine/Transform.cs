@@ -315,6 +315,11 @@ namespace UnityEngine
             return parentRef is null ? inParent : parentRef.TransformPoint(inParent);
         }
 
+        public Vector3 TransformPoint(float x, float y, float z)
+        {
+            return TransformPoint(new Vector3(x, y, z));
+        }
+
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 inParent = parentRef is null ? p : parentRef.InverseTransformPoint(p);

@@ -186,6 +186,10 @@ namespace UnityEngine
             }
             Component c = (Component)Activator.CreateInstance(componentType, true);
             c.owner = this;
+            if (c is MonoBehaviour)
+            {
+                Serialization.FillDefaults(c);
+            }
             components.Add(c);
             MonoBehaviour mb = c as MonoBehaviour;
             if (mb != null)

@@ -14,6 +14,7 @@ namespace UnityEngine
         {
             ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
             so.name = "";
+            Serialization.FillDefaults(so);
             Messages.Invoke(so, "Awake", Messages.NoArgs, false);
             Messages.Invoke(so, "OnEnable", Messages.NoArgs, false);
             return so;

@@ -1,0 +1,48 @@
+// Stand-in for the Unity engine (UnityEngine), written for this game's calls.
+using System;
+using System.Collections;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// Unity's serializer gives a new script's serialized fields their defaults: arrays and lists are
+    /// empty, never null, and fields of [Serializable] classes hold a new instance. Internal to the stand-in.
+    /// </summary>
+    internal static class Serialization
+    {
+        internal static void FillDefaults(object target, int depth = 0)
+        {
+            if (depth > 7)
+            {
+                return;
+            }
+            for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t != typeof(object); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetValue(target) != null)
+                    {
+                        continue;
+                    }
+                    Type ft = f.FieldType;
+                    if (ft.IsArray && ft.GetArrayRank() == 1)
+                    {
+                        f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+                    }
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
+                    {
+                        f.SetValue(target, Activator.CreateInstance(ft));
+                    }
+                    else if (ft.IsClass && !ft.IsAbstract && ft != typeof(string) && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
+                        && ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null && ft != target.GetType())
+                    {
+                        object value = Activator.CreateInstance(ft);
+                        f.SetValue(target, value);
+                        FillDefaults(value, depth + 1);
+                    }
+                }
+            }
+        }
+    }
+}

@@ -106,22 +106,6 @@ public class VRTrigger : MonoBehaviour
     }
 
     /// <summary>
-    /// True when an action of this type is linked to this trigger; with a skill given, only an action
-    /// giving that skill counts.
-    /// </summary>
-    public bool ActionAdded(VRAction.ACTION_TYPE type, SkillData.SkillID? skill = null)
-    {
-        foreach (VRAction action in vrActions)
-        {
-            if (action.CompareActionType(type) && (skill == null || action.GetSkillId() == (int)skill.Value))
-            {
-                return true;
-            }
-        }
-        return false;
-    }
-
-    /// <summary>
     /// Areas are saved with their id, position and scale, because they are rebuilt on load rather
     /// than placed from the item list. id is 0 for anything else.
     /// </summary>

@@ -436,7 +436,7 @@ public class VR_RelationsManager : MonoBehaviour, IReseteable
                     if (trigger != null)
                     {
                         VRAction currentAction = currentRMAction.action;
-                        if (!trigger.CheckAction(currentAction))
+                        if (!trigger.ActionAdded(currentAction))
                         {
                             trigger.AddAction(currentRMAction.action);
                             trigger.Init();

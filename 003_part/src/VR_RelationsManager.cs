@@ -371,12 +371,12 @@ public class VR_RelationsManager : MonoBehaviour, IReseteable
             return;
         }
 
-        if (otherRelationManager.action.GetActionType_Enum() == VRAction.ACTION_TYPE.SPAWN_OBJECT)
+        if (otherRelationManager.action.GetActionType() == VRAction.ACTION_TYPE.SPAWN_OBJECT)
         {
             return;
         }
 
-        if (otherRelationManager.action.GetActionType_Enum() == VRAction.ACTION_TYPE.SUBTITLE)
+        if (otherRelationManager.action.GetActionType() == VRAction.ACTION_TYPE.SUBTITLE)
         {
             return;
         }
@@ -590,7 +590,7 @@ public class VR_RelationsManager : MonoBehaviour, IReseteable
         {
             if (checkIsSpawnObject)
             {
-                if (rm.action.GetActionType_Enum() == VRAction.ACTION_TYPE.SPAWN_OBJECT)
+                if (rm.action.GetActionType() == VRAction.ACTION_TYPE.SPAWN_OBJECT)
                 {
                     this.DeleteAction(rm.action);
                 }
@@ -616,7 +616,7 @@ public class VR_RelationsManager : MonoBehaviour, IReseteable
                         var trg = rm.action.vrTriggers[i];
 
                         VRAction vrAction = null;
-                        switch (rm.action.GetActionType_Enum())
+                        switch (rm.action.GetActionType())
                         {
                             case VRAction.ACTION_TYPE.NONE:
 

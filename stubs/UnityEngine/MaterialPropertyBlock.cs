@@ -24,11 +24,6 @@ namespace UnityEngine
             return sheet.Get<float>(Shader.PropertyToID(name));
         }
 
-        public float GetFloat(int nameID)
-        {
-            return sheet.Get<float>(nameID);
-        }
-
         public void SetColor(string name, Color value)
         {
             sheet.Set(Shader.PropertyToID(name), value);
@@ -39,54 +34,9 @@ namespace UnityEngine
             sheet.Set(nameID, value);
         }
 
-        public Color GetColor(string name)
-        {
-            return sheet.Get<Color>(Shader.PropertyToID(name));
-        }
-
-        public Color GetColor(int nameID)
-        {
-            return sheet.Get<Color>(nameID);
-        }
-
-        public void SetVector(string name, Vector4 value)
-        {
-            sheet.Set(Shader.PropertyToID(name), value);
-        }
-
-        public void SetVector(int nameID, Vector4 value)
-        {
-            sheet.Set(nameID, value);
-        }
-
-        public Vector4 GetVector(string name)
-        {
-            return sheet.Get<Vector4>(Shader.PropertyToID(name));
-        }
-
-        public Vector4 GetVector(int nameID)
-        {
-            return sheet.Get<Vector4>(nameID);
-        }
-
-        public void SetTexture(string name, Texture value)
-        {
-            sheet.Set(Shader.PropertyToID(name), value);
-        }
-
         public void SetTexture(int nameID, Texture value)
         {
             sheet.Set(nameID, value);
-        }
-
-        public Texture GetTexture(string name)
-        {
-            return sheet.Get<Texture>(Shader.PropertyToID(name));
-        }
-
-        public Texture GetTexture(int nameID)
-        {
-            return sheet.Get<Texture>(nameID);
         }
     }
 

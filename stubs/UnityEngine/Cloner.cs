@@ -20,7 +20,7 @@ namespace UnityEngine
                 || t == typeof(Transform) || t == typeof(object);
         }
 
-        static List<FieldInfo> CopiedFields(Type type)
+        internal static List<FieldInfo> CopiedFields(Type type)
         {
             List<FieldInfo> list;
             if (fieldCache.TryGetValue(type, out list))

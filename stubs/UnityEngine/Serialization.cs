@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine), written for this game's calls.
 using System;
-using System.Collections;
 using System.Reflection;
 
 namespace UnityEngine
@@ -17,30 +16,27 @@ namespace UnityEngine
             {
                 return;
             }
-            for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t != typeof(object); t = t.BaseType)
+            foreach (FieldInfo f in Cloner.CopiedFields(target.GetType()))
             {
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetValue(target) != null)
                 {
-                    if (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetValue(target) != null)
-                    {
-                        continue;
-                    }
-                    Type ft = f.FieldType;
-                    if (ft.IsArray && ft.GetArrayRank() == 1)
-                    {
-                        f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
-                    }
-                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
-                    {
-                        f.SetValue(target, Activator.CreateInstance(ft));
-                    }
-                    else if (ft.IsClass && !ft.IsAbstract && ft != typeof(string) && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
-                        && ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null && ft != target.GetType())
-                    {
-                        object value = Activator.CreateInstance(ft);
-                        f.SetValue(target, value);
-                        FillDefaults(value, depth + 1);
-                    }
+                    continue;
+                }
+                Type ft = f.FieldType;
+                if (ft.IsArray && ft.GetArrayRank() == 1)
+                {
+                    f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+                }
+                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
+                {
+                    f.SetValue(target, Activator.CreateInstance(ft));
+                }
+                else if (ft.IsClass && !ft.IsAbstract && ft != typeof(string) && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
+                    && ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null && ft != target.GetType())
+                {
+                    object value = Activator.CreateInstance(ft);
+                    f.SetValue(target, value);
+                    FillDefaults(value, depth + 1);
                 }
             }
         }

@@ -13,7 +13,7 @@ public class StartTests
     [Fact]
     public void HostBootsGameManagerAndQuitsAtTheSteamCheck()
     {
-        PlayerLoopDriver.Reset();
+        GameProcess.New();
         string folder = Path.Combine(Path.GetTempPath(), "game-start-test");
         Directory.CreateDirectory(folder);
         PlayerLoopDriver.SetDataFolders(folder, folder);

@@ -104,6 +104,7 @@ public class AudioMixerManager : MonoBehaviour
 
     public void ClearVolume(string parameterName)
     {
+        m_mixer.ClearFloat(parameterName);
     }  
 
     public void SetMasterVol( float volume)

@@ -106,12 +106,12 @@ public class CinematicEventManager : MonoBehaviour
 
 	public void LaunchCinematicComment(string id)
 	{
-		MonoSingleton<GameManager>.instance.LaunchDialog(MonoSingleton<GameManager>.instance.conversationsDatabase.GetConversationData(id), SubtitleScript.subPriority.CINEMATIC_COMMENT);
+		MonoSingleton<GameManager>.instance.LaunchDialog(MonoSingleton<GameManager>.instance.conversationsDatabase.GetConversationData(id), SubtitleScript.subPriority.CINEMATIC_COMMENT, false, true);
 	}
 
 	public void LauncSingleLine(string id)
 	{
-		MonoSingleton<GameManager>.instance.LaunchDialogLine(id, SubtitleScript.subPriority.CINEMATIC_COMMENT);
+		MonoSingleton<GameManager>.instance.LaunchDialogLine(id, SubtitleScript.subPriority.CINEMATIC_COMMENT, false, true);
 	}
 
 	public void BeginFlashbackEffect()

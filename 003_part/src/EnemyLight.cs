@@ -561,7 +561,7 @@ public class EnemyLight : MonoBehaviour, IReseteable
     public void TriggerStart()
     {
         ReseteableTriggered();
-        ExplodeCoroutine(0.1f);
+        StartCoroutine(ExplodeCoroutine(0.1f));
     }
 
     public void Disable(bool force = false)

@@ -696,7 +696,7 @@ public class GARRINOConsoleCommands : MonoBehaviour {
         {
             GameManager.instance.data.local.game_reflex = OnOff(args[0]) == 1;
         }
-        return "Blood Toggled.";
+        return "Reflex Toggled.";
     }
 
     static string Ui(params string[] args)

@@ -1562,15 +1562,23 @@ public class GameManager : MonoSingleton<GameManager> {
 	/// </summary>
 	public void InputVibration(float left, float right, float duration, float startTime = 0.0f)
 	{
-		StartCoroutine(InputVibrate(left, right, duration, startTime));
+		// Kept so StopVibration can stop the running vibration; a request during one is dropped.
+		if (!playerInput.isVibrating)
+		{
+			vibrateRoutine = StartCoroutine(InputVibrate(left, right, duration, startTime));
+		}
 	}
+	private Coroutine vibrateRoutine;
 	
 	/// <summary>
 	/// Clears isVibrating so the next InputVibration can start.
 	/// </summary>
 	public void StopVibration()
 	{
-		StopCoroutine("InputVibrate");
+		if (vibrateRoutine != null)
+		{
+			StopCoroutine(vibrateRoutine);
+		}
 		InputManager.ActiveDevice.Vibrate(0.0f);
         playerInput.GetDevice().Vibrate(0.0f, 0.0f);
 		playerInput.isVibrating = false;
@@ -2982,7 +2990,7 @@ public class GameManager : MonoSingleton<GameManager> {
 			return;
 		}
 
-		subtitles.AddLine(lineData, priority);
+		subtitles.AddLine(lineData, priority, forceSingle, overwrite);
 	}
 
 	public void LaunchDialogLine(string dataID, SubtitleScript.subPriority priority, bool forceSingle = false, bool overwrite = false) 
@@ -3229,6 +3237,14 @@ public class GameManager : MonoSingleton<GameManager> {
                 achievementsTriggered[i] = false;
             }
         }
+        string name = Enum.GetName(typeof(ACHIEVEMENTS), achievement);
+        ACHIEVEMENTS maxAchievement = (ACHIEVEMENTS)enumValues.GetValue(enumValues.Length - 1);
+        if (string.IsNullOrEmpty(name) || ((int)achievement) < 0 || ((int)achievement) > ((int)maxAchievement))
+        {
+            Debug.LogError("Unknown achievement id " + achievement + " converted to string " + name);
+            return;
+        }
+
         if (achievementsTriggered[(int)achievement])
         {
             Debug.Log("Logro ya desbloqueado anteriormente desde el arranque de la aplicación: " + (int)achievement);
@@ -3237,14 +3253,6 @@ public class GameManager : MonoSingleton<GameManager> {
         else
         {
             achievementsTriggered[(int)achievement] = true;
-        }
-        
-        string name = Enum.GetName(typeof(ACHIEVEMENTS), achievement);
-        ACHIEVEMENTS maxAchievement = (ACHIEVEMENTS)enumValues.GetValue(enumValues.Length - 1);
-        if (string.IsNullOrEmpty(name) || ((int)achievement) < 0 || ((int)achievement) > ((int)maxAchievement))
-        {
-            Debug.LogError("Unknown achievement id " + achievement + " converted to string " + name);
-            return;
         }
 
         if (GARRINO.IsDebug())

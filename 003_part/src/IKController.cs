@@ -141,7 +141,7 @@ public class IKController : MonoBehaviour
 
                     if (lookAtWeight > 1)
                     {
-                        lookAtWeight = 1 / ikDelay;
+                        lookAtWeight = 1;
                         desiredWeight = 1;
                         fadeIn = false;
                     }

@@ -102,7 +102,7 @@ public class LightGenerator : SafeTrigger
                 StartCoroutine(GARRINO.HoldingButton(gm.playerInput.Interact,
                     () => 
                     lastCollider.GetComponent<PlayerController>().CanInteract()&&
-                        gm.GetInteractionBar().ActionActive(gm.playerInput.Interact.Name, UI_Interaction_Bar.INTERACTIVE_ACTION.BREAK), 
+                        gm.GetInteractionBar().ActionActive(gm.playerInput.Interact.Name, UI_Interaction_Bar.INTERACTIVE_ACTION.BREAK, true), 
                     Break, 
                     HoldFail, 
                     UpdateHolding));

@@ -108,7 +108,7 @@ public class LightOrb : LightHazard
             StartCoroutine(GARRINO.HoldingButton(gm.playerInput.Interact,
                 () =>
                 c.GetComponent<PlayerController>().CanInteract()&&
-                    gm.GetInteractionBar().ActionActive(gm.playerInput.Interact.Name, UI_Interaction_Bar.INTERACTIVE_ACTION.BREAK),
+                    gm.GetInteractionBar().ActionActive(gm.playerInput.Interact.Name, UI_Interaction_Bar.INTERACTIVE_ACTION.BREAK, true),
                 Break,
                 HoldFail,
                 UpdateHolding));

@@ -578,6 +578,7 @@ public class PlayerController : MonoBehaviour
         }
         animator.SetBool("Dead", true);
         animator.SetTrigger("Die");
+        MonoSingleton<aiBlackboard>.instance.PlayerWasKilled(transform.position, killer != null ? killer.transform : null);
         if (isMine && cameraController != null)
         {
             cameraController.DisableReflexMode();

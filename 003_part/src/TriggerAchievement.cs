@@ -11,7 +11,7 @@ public class TriggerAchievement : SafeTrigger
     }
 
     /// <summary>
-    /// This only marks the zone as fired and does not register it for reset.
+    /// Marks the zone as fired and unlocks its achievement; the zone is not registered for reset.
     /// </summary>
     protected override void DoTriggerEnter(Collider c)
     {
@@ -20,6 +20,7 @@ public class TriggerAchievement : SafeTrigger
             return;
 
         hasTriggered = true;
+        MonoSingleton<GameManager>.instance.TriggerAchievement(achievement);
     }
 
 }

@@ -18,7 +18,7 @@ public class UIPanelSkills : MonoBehaviour
 			return false;
 		}
 
-		if (!gm.data.gameSkillTree.UnlockSkill(skillData.skillID, false, true))
+		if (!gm.data.gameSkillTree.UnlockSkill(skillData.skillID, true, true))
 		{
 			return false;
 		}

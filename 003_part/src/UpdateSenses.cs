@@ -556,7 +556,7 @@ public class UpdateSenses : RAINAction
 		ai.WorkingMemory.SetItem<Vector3>("lastPointSensed", eds.lastPointSensed);
 		ai.WorkingMemory.SetItem<Vector3>("lastPlayerPos", eds.lastPointSensed);
 
-		if (MonoSingleton<LevelState>.instance.CheckAlertState (eds.playgroundId, LevelState.PlaygroundInfo.ALERT_STATE.ALERT)) {
+		if (!MonoSingleton<LevelState>.instance.CheckAlertState (eds.playgroundId, LevelState.PlaygroundInfo.ALERT_STATE.ALERT)) {
 			MonoSingleton<LevelState>.instance.SetPlaygroundAlertState(eds, LevelState.PlaygroundInfo.ALERT_STATE.ALERT);
 		}
 
@@ -593,7 +593,7 @@ public class UpdateSenses : RAINAction
 		ai.WorkingMemory.SetItem<Vector3>("lastPointSensed", eds.lastPointSensed);
 		ai.WorkingMemory.SetItem<Vector3>("lastPlayerPos", eds.lastPointSensed);
 		
-		if (MonoSingleton<LevelState>.instance.CheckAlertState (eds.playgroundId, LevelState.PlaygroundInfo.ALERT_STATE.ALERT)) {
+		if (!MonoSingleton<LevelState>.instance.CheckAlertState (eds.playgroundId, LevelState.PlaygroundInfo.ALERT_STATE.ALERT)) {
 			MonoSingleton<LevelState>.instance.SetPlaygroundAlertState(eds, LevelState.PlaygroundInfo.ALERT_STATE.ALERT);
 		}
 		

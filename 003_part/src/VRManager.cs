@@ -3346,8 +3346,9 @@ public partial class VRManager : MonoSingleton<VRManager> {
         deleted = false;
         //if next y is < Size Y && next.Gobject != null
         while (!deleted) {
-            next = cube_matrix[x, current.y + 1, z];
-            if ((y + 1) < SIZE_Y && next.gObject != null) {
+            // Above the top row there is nothing: an empty tile stands in for it.
+            next = (current.y + 1) < SIZE_Y ? cube_matrix[x, current.y + 1, z] : new TILE_INFO(x, current.y + 1, z);
+            if (next.gObject != null) {
                 if (next.vrItem.id == itemSelected.id) {
                     current = cube_matrix[x, current.y + 1, z];
                 } else {

@@ -70,6 +70,7 @@ public class VR_TriggerEndLevel : VR_Trigger {
 	{	
 		// When the level is played on its own, the game moves to nextScene. When it was opened
 		// from the editor, it goes back to the editor instead.
+		finished = true;
 		if (GetVR().isOnlyPlayable)
 		{
 			MonoSingleton<GARRINOSceneManager>.instance.LoadScene(GARRINO.SceneToString(nextScene));

@@ -221,48 +221,6 @@ public class aiBlackboard : MonoSingleton<aiBlackboard>
     }
 
     /// <summary>
-    /// The player moves; each enemy judges from the player's speed and distance if it hears it.
-    /// </summary>
-    public void PlayerMoving()
-    {
-        if (OnPlayerMoving != null)
-        {
-            OnPlayerMoving();
-        }
-    }
-
-    public void PlayerLanding(Vector3 pos)
-    {
-        landingHeardPos = pos;
-
-        if (OnPlayerLanding != null)
-        {
-            OnPlayerLanding();
-        }
-    }
-
-    public void PlayerKilling(Vector3 pos)
-    {
-        killHeardPos = pos;
-
-        if (OnPlayerKilling != null)
-        {
-            OnPlayerKilling();
-        }
-    }
-
-    /// <summary>
-    /// A Sakkaku was used: the enemies that see one of the interesting vision targets look at it.
-    /// </summary>
-    public void SakkakuUsed()
-    {
-        if (OnSakkakuUsed != null)
-        {
-            OnSakkakuUsed();
-        }
-    }
-
-    /// <summary>
     /// A Shinen blast at pos.
     /// </summary>
     public void BlackHole(Vector3 pos)

@@ -1,0 +1,534 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using I2.Loc;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Builds a game level's scene the way its scene file holds it (camera, canvases with the objective,
+/// message, subtitle, skip and dialogue UI, the objective manager) and loads it behind the first
+/// scene's GameManager, which spawns the player there.
+/// </summary>
+static class StoryScene
+{
+    public const string Level = "Level_1-1";
+    public const string ScoreScreen = "ScoreScreen";
+
+    static Action<Scene> build;
+
+    static StoryScene()
+    {
+        PlayerLoopDriver.BuildScene += s => { if (build != null) build(s); };
+    }
+
+    public static string NewFolder()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "story-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        return dir;
+    }
+
+    /// <summary>
+    /// A fresh run: the first scene is built and its first frame runs.
+    /// </summary>
+    public static GameManager FreshRun(string dir)
+    {
+        GameProcess.New();
+        build = null;
+        PlayerLoopDriver.SetDataFolders(dir, dir);
+        LocalizationManager.CurrentLanguage = "English";
+        Program.BuildFirstScene();
+        PlayerLoopDriver.Frame();
+        return MonoSingleton<GameManager>.instance;
+    }
+
+    /// <summary>
+    /// Loads the level as a chapter does; extra builds the level's own objects (triggers, cinematics).
+    /// </summary>
+    public static GameObject LoadLevel(Action extra = null)
+    {
+        GameManager gm = MonoSingleton<GameManager>.instance;
+        PlayerLoopDriver.SetBuildScenes(Program.FirstScene, "LoadingScreen", Level, ScoreScreen);
+        SceneDatabase db = MonoSingleton<GARRINOSceneManager>.instance.sceneDatabase;
+        db.scenes.Add(new MySceneData { id = 2, sceneName = Level, isGameScene = true, name = "1-1" });
+        db.scenes.Add(new MySceneData { id = 3, sceneName = ScoreScreen, isGameScene = false, name = "Score" });
+
+        GameObject aragami = PlayerLoopDriver.CreatePrefab("Aragami", typeof(Animator), typeof(CharacterController),
+            typeof(CapsuleCollider), typeof(ShadowSystemsController), typeof(AssassinationSystemsController), typeof(PlayerController),
+            typeof(IKControllerEdu));
+        aragami.tag = "Player";
+        new GameObject("Eyes").transform.SetParent(aragami.transform, false);
+        new GameObject("Effects").transform.SetParent(aragami.transform, false);
+        GameObject shadows = new GameObject("Shadows", typeof(ParticleSystem));
+        shadows.transform.SetParent(aragami.transform, false);
+        aragami.GetComponent<ShadowSystemsController>().particlesShadows = shadows.GetComponent<ParticleSystem>();
+        gm.prefabAragami = aragami;
+
+        build = s =>
+        {
+            BuildCommon();
+            if (s.name != Level)
+            {
+                return;
+            }
+            BuildLevel();
+            if (extra != null)
+            {
+                extra();
+            }
+        };
+        MonoSingleton<GARRINOSceneManager>.instance.LoadScene(Level, false, false, 0f);
+        PlayerLoopDriver.Frame();
+        PlayerLoopDriver.Frame();
+        return gm.GetPlayer();
+    }
+
+    static GameObject Child(GameObject parent, string name, params Type[] types)
+    {
+        GameObject go = new GameObject(name, types);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    static TextMeshProUGUI Text(GameObject parent, string name)
+    {
+        return Child(parent, name, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+    }
+
+    /// <summary>What every scene holds: the camera, the canvases and the event system.</summary>
+    static void BuildCommon()
+    {
+        GameObject camera = new GameObject("Main Camera", typeof(Camera), typeof(UnityStandardAssets.ImageEffects.BlurOptimized),
+            typeof(UnityStandardAssets.CinematicEffects.LensAberrations), typeof(UnityStandardAssets.CinematicEffects.DepthOfField),
+            typeof(CameraSettings), typeof(CameraController), typeof(CinematicEventManager));
+        camera.GetComponent<CameraSettings>().helperTransform = Child(camera, "Helper").transform;
+        camera.tag = "MainCamera";
+
+        GameObject canvasGlobal = new GameObject("CanvasGlobal", typeof(Canvas));
+        Child(canvasGlobal, "Fade", typeof(Image));
+        Child(canvasGlobal, "BlackBars", typeof(CanvasGroup), typeof(CanvasGroupTools));
+        Child(canvasGlobal, "MovieManager", typeof(CanvasGroup), typeof(AudioSource), typeof(MovieManager));
+        GameObject canvasGame = new GameObject("CanvasGame", typeof(Canvas), typeof(CanvasGroup), typeof(CanvasGroupTools));
+        foreach (string canvas in new[] { "Canvas3D", "CanvasCamera", "CanvasInteractive" })
+        {
+            new GameObject(canvas, typeof(Canvas), typeof(CanvasGroup), typeof(CanvasGroupTools));
+        }
+        new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem), typeof(InControl.InControlInputModule));
+    }
+
+    static void BuildLevel()
+    {
+        GameObject canvasGame = GameObject.Find("CanvasGame");
+        new GameObject("Yamiko");
+        new GameObject("Raven");
+        Child(canvasGame, "UI_Objectives", typeof(RectTransform));
+        new GameObject("NetworkManager", typeof(PhotonView), typeof(NetworkManager)).tag = "NetworkManager";
+
+        GameObject messages = Child(canvasGame, "UI_EventMessage");
+        messages.SetActive(false);
+        UIEventMessage em = messages.AddComponent<UIEventMessage>();
+        em.messageTexts = new[] { Text(messages, "TL"), Text(messages, "TR"), Text(messages, "BL"), Text(messages, "BR") };
+        em.scoreText = Text(messages, "Score");
+        em.scoreReasonText = Text(messages, "Reason");
+        messages.SetActive(true);
+
+        GameObject subs = Child(canvasGame, "Subtitles", typeof(CanvasGroup), typeof(CanvasGroupTools));
+        subs.AddComponent<SubtitleScript>().subtitleText = Text(subs, "Text");
+
+        GameObject skip = Child(canvasGame, "UI_Skip", typeof(CanvasGroup), typeof(CanvasGroupTools));
+        skip.AddComponent<UI_Skip>().imgHold = Child(skip, "Hold", typeof(Image)).GetComponent<Image>();
+
+        GameObject dialog = Child(canvasGame, "CinematicDialog", typeof(CanvasGroup), typeof(CanvasGroupTools));
+        CinematicDialogUI dui = dialog.AddComponent<CinematicDialogUI>();
+        dui.subtitleText = Text(dialog, "Text");
+        dui.prompt = Child(dialog, "Prompt", typeof(Image)).GetComponent<Image>();
+
+        GameObject marker = PlayerLoopDriver.CreatePrefab("UI_Objective", typeof(RectTransform), typeof(CanvasGroup), typeof(CanvasGroupTools), typeof(ObjectiveUI));
+        GameObject distance = new GameObject("Distance", typeof(Text));
+        distance.transform.SetParent(marker.transform, false);
+        marker.GetComponent<ObjectiveUI>().distanceText = distance.GetComponent<Text>();
+
+        ObjectiveDatabase od = ScriptableObject.CreateInstance<ObjectiveDatabase>();
+        od.Data.Add(new ObjectiveDatabase.ObjectiveData { id = ObjectiveDatabase.ObjectiveID.DEFAULT, textID = "OBJECTIVES/DEFAULT" });
+        od.Data.Add(new ObjectiveDatabase.ObjectiveData { id = ObjectiveDatabase.ObjectiveID.DEFEAT_YAMI, textID = "OBJECTIVES/DEFEAT_YAMI", text = "Defeat her" });
+        GameObject objectives = new GameObject("ObjectiveManager");
+        objectives.SetActive(false);
+        ObjectiveManager om = objectives.AddComponent<ObjectiveManager>();
+        om.objectiveDatabase = od;
+        om.uiobjectivePrefab = marker;
+        objectives.SetActive(true);
+    }
+
+    /// <summary>
+    /// Adds (or replaces) a term of the global language source, one text per language in the
+    /// source's order.
+    /// </summary>
+    public static void Term(string term, params string[] texts)
+    {
+        LanguageSourceData source = LocalizationManager.Sources[0];
+        TermData data = source.AddTerm(term);
+        for (int i = 0; i < texts.Length && i < data.Languages.Length; i++)
+        {
+            data.Languages[i] = texts[i];
+        }
+    }
+
+    /// <summary>The physics message the engine would send (the stand-in sends none).</summary>
+    public static void Send(Component target, string message, Collider other)
+    {
+        MethodInfo m = target.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy);
+        for (Type t = target.GetType(); m == null && t != null; t = t.BaseType)
+        {
+            m = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+        }
+        m.Invoke(target, new object[] { other });
+    }
+
+    public static void Frames(int n, float dt = 1f / 60f)
+    {
+        for (int i = 0; i < n; i++)
+        {
+            PlayerLoopDriver.Frame(dt);
+        }
+    }
+}
+
+/// <summary>
+/// Job 11: objectives and level triggers (ObjectiveManager, ObjectiveUI, the SafeTrigger family,
+/// TriggerEndLevel to the score screen).
+/// </summary>
+public class StoryObjectiveTests
+{
+    [Fact]
+    public void WalkingThroughObjectiveTriggerShowsMarkerAndEndTriggerLoadsScoreScreen()
+    {
+        GameManager gm = StoryScene.FreshRun(StoryScene.NewFolder());
+        StoryScene.Term("OBJECTIVES/DEFEAT_YAMI", "Defeat Yami");
+        Transform gate = null;
+        TriggerSetObjective setObjective = null;
+        TriggerEndLevel endLevel = null;
+        GameObject player = StoryScene.LoadLevel(() =>
+        {
+            gate = new GameObject("Gate").transform;
+            gate.position = new Vector3(0f, 0f, 20f);
+            GameObject zone = new GameObject("Obj_FindTheGate");
+            GameObject trigger = new GameObject("TriggerSetObjective", typeof(BoxCollider));
+            trigger.transform.SetParent(zone.transform);
+            setObjective = trigger.AddComponent<TriggerSetObjective>();
+            setObjective.objectiveID = ObjectiveDatabase.ObjectiveID.DEFEAT_YAMI;
+            setObjective.targets.Add(gate);
+            setObjective.isShownOnTrigger = true;
+            endLevel = new GameObject("TriggerEndLevel", typeof(BoxCollider)).AddComponent<TriggerEndLevel>();
+        });
+        Assert.NotNull(player);
+        Collider body = player.GetComponent<Collider>();
+
+        StoryScene.Send(setObjective, "OnTriggerEnter", body);
+        StoryScene.Send(setObjective, "OnTriggerStay", body);
+        StoryScene.Frames(5);
+
+        ObjectiveManager om = MonoSingleton<ObjectiveManager>.instance;
+        Assert.Equal("Obj_FindTheGate", om.currentObjective);
+        Assert.Equal(ObjectiveDatabase.ObjectiveID.DEFEAT_YAMI, om.objectiveData.id);
+        GameObject marker = Assert.Single(om.objectiveUIs);
+        ObjectiveUI ui = marker.GetComponent<ObjectiveUI>();
+        Assert.Same(gate, ui.target);
+        Assert.Equal("Defeat Yami", gm.GetEventMessageUI().messageTexts[0].text);
+        Assert.True(ui.visible);
+        Assert.Equal("20 m", ui.distanceText.text);
+
+        StoryScene.Send(endLevel, "OnTriggerEnter", body);
+        StoryScene.Frames(40);
+
+        Assert.True(endLevel == null);
+        Assert.Equal(StoryScene.ScoreScreen, SceneManager.GetActiveScene().name);
+        Assert.Equal(StoryScene.ScoreScreen, gm.levelState.currentSceneData.sceneName);
+    }
+}
+
+/// <summary>
+/// Job 12: dialogue, subtitles and language (SubtitleScript, ConversationsDatabase, ConversationSet
+/// export/import, CinematicDialogUI and its segment, I2 translations, the language setting).
+/// </summary>
+public class StoryDialogueTests
+{
+    internal static ConversationsDatabase Database()
+    {
+        ConversationsDatabase db = ScriptableObject.CreateInstance<ConversationsDatabase>();
+        ConversationSet set = db.AddNewItem(ConversationSet.Conversation_Category.Level11);
+        set.name = "11";
+        ConversationData conv = set.AddNewItem();
+        conv.name = "03";
+        conv.lines.Add(new ConversationData.D_Line
+        {
+            lineId = "DIALOG/11_03_01", audioAuthor = AudioVODatabase.DIALOG_AUDIO_AUTHOR.YAMIKO,
+            audioSpecific = "VO/Dialog/YAMIKO/FollowMe", duration = 2f, textDuration = 2f,
+        });
+        conv.lines.Add(new ConversationData.D_Line { lineId = "DIALOG/11_03_02", audioAuthor = AudioVODatabase.DIALOG_AUDIO_AUTHOR.ARAGAMI });
+        return db;
+    }
+
+    [Fact]
+    public void SubtitleTriggerShowsTheLinesInTheSavedLanguage()
+    {
+        LocalizationManager.Sources[0].AddLanguage("Spanish", "es");
+        StoryScene.Term("DIALOG/11_03_01", "Follow me.", "Sígueme.");
+        StoryScene.Term("DIALOG/11_03_02", "Who are you?", "¿Quién eres?");
+        string dir = StoryScene.NewFolder();
+        GameManager first = StoryScene.FreshRun(dir);
+        first.data.local.game_language = "Spanish";
+        first.data.SaveLocalSettings();
+
+        GameManager gm = StoryScene.FreshRun(dir);
+        try
+        {
+            Assert.Equal("Spanish", LocalizationManager.CurrentLanguage);
+            gm.conversationsDatabase = Database();
+            TriggerSubtitles trigger = null;
+            GameObject player = StoryScene.LoadLevel(() =>
+            {
+                trigger = new GameObject("TriggerSubtitles", typeof(BoxCollider)).AddComponent<TriggerSubtitles>();
+                trigger.subtitleID = "11/03";
+            });
+
+            StoryScene.Send(trigger, "OnTriggerEnter", player.GetComponent<Collider>());
+            StoryScene.Frames(4);
+
+            SubtitleScript subs = gm.GetSubtitleScript();
+            Assert.Equal("Sígueme.", subs.subtitleText.text);
+            Assert.Equal(ConversationData.D_Line.GetAuthorColor(AudioVODatabase.DIALOG_AUDIO_AUTHOR.YAMIKO), subs.subtitleText.color);
+            Assert.Contains(Fabric.EventManager.Instance.PostedEvents, e => e.eventName == "VO/Dialog/YAMIKO/FollowMe");
+
+            StoryScene.Frames(130);
+            Assert.Equal("¿Quién eres?", subs.subtitleText.text);
+            Assert.True(subs.IsConversationActive());
+        }
+        finally
+        {
+            LocalizationManager.CurrentLanguage = "English";
+        }
+    }
+
+    [Fact]
+    public void ConversationSetExportIsReadBackByImport()
+    {
+        string dir = StoryScene.NewFolder();
+        StoryScene.FreshRun(dir);
+        Directory.CreateDirectory(Path.Combine(dir, "Saves"));
+        ConversationSet set = Database().Data[0];
+        set.conversations[0].lines[0].yamikoPose = (Yamiko.YAMIKO_POSE)1;
+        set.conversations[0].lines[1].speaker = 1;
+        set.conversations[0].lines[1].audioLength = AudioVODatabase.DIALOG_AUDIO_LENGTH.BOTH;
+
+        set.Export();
+        SimpleJSON.JSONNode json = SimpleJSON.JSON.Parse(File.ReadAllText(Path.Combine(dir, "Saves", "Conversations.json")));
+        Assert.Equal("03", json["data"][0]["name"].Value);
+        Assert.Equal(2, json["data"][0]["lines"].Count);
+
+        ConversationSet read = new ConversationSet();
+        read.Import();
+        ConversationData conv = Assert.Single(read.conversations);
+        Assert.Equal("03", conv.name);
+        Assert.Equal(2, conv.lines.Count);
+        Assert.Equal(AudioVODatabase.DIALOG_AUDIO_AUTHOR.YAMIKO, conv.lines[0].audioAuthor);
+        Assert.Equal("VO/Dialog/YAMIKO/FollowMe", conv.lines[0].audioSpecific);
+        Assert.Equal((Yamiko.YAMIKO_POSE)1, conv.lines[0].yamikoPose);
+        Assert.Equal(1, conv.lines[1].speaker);
+        Assert.Equal(AudioVODatabase.DIALOG_AUDIO_LENGTH.BOTH, conv.lines[1].audioLength);
+    }
+
+    [Fact]
+    public void CinematicDialogSegmentTypesEachLineAndAPressCompletesThenAdvances()
+    {
+        const string first = "Follow me, the shadows will hide us from the guards.";
+        StoryScene.Term("DIALOG/11_03_01", first);
+        StoryScene.Term("DIALOG/11_03_02", "Who are you?");
+        GameManager gm = StoryScene.FreshRun(StoryScene.NewFolder());
+        gm.conversationsDatabase = Database();
+        GameObject player;
+        GARRINO_Cinematic2 cine = StoryCinematicTests.LoadLevelWithCinematic(out player);
+        GameObject dialog = new GameObject("Dialog");
+        dialog.transform.SetParent(cine.transform);
+        CinematicDialogSegment segment = dialog.AddComponent<CinematicDialogSegment>();
+        segment.dialogID = "11/03";
+        GameObject yamiko = GameObject.Find("Yamiko");
+        yamiko.AddComponent<Animator>();
+        Transform frame0 = new GameObject("Frame0").transform;
+        frame0.position = new Vector3(1f, 2f, 3f);
+        Transform frame1 = new GameObject("Frame1").transform;
+        frame1.position = new Vector3(-1f, 2f, 3f);
+        segment.actorProperties = new[]
+        {
+            new CinematicDialogSegment.Actor_Properties { gameObject = yamiko, cameraFrame = frame0 },
+            new CinematicDialogSegment.Actor_Properties { isAragami = true, cameraFrame = frame1 },
+        };
+        cine.segments = new CinematicSegment[] { segment };
+        gm.conversationsDatabase.Data[0].conversations[0].lines[1].speaker = 1;
+        StoryScene.Frames(1);
+
+        StoryScene.Send(cine, "OnTriggerStay", player.GetComponent<Collider>());
+        StoryScene.Frames(4);
+        CinematicDialogUI ui = gm.GetCinematicDialogUI();
+        Assert.True(gm.gameDialog);
+        Assert.True(Vector3.Distance(frame0.position, Camera.main.transform.position) < 0.5f);
+        Assert.True(ui.lineAnimation);
+        Assert.StartsWith("F", ui.subtitleText.text);
+
+        // After the first second a press completes the line being typed, and the next one moves on.
+        StoryScene.Frames(60);
+        Assert.True(ui.lineAnimation);
+        Assert.NotEqual(first, ui.subtitleText.text);
+        Input.SetKey(KeyCode.F, true);
+        StoryScene.Frames(1);
+        Input.SetKey(KeyCode.F, false);
+        StoryScene.Frames(2);
+        Assert.Equal(first, ui.subtitleText.text);
+        Assert.False(ui.lineAnimation);
+
+        Input.SetKey(KeyCode.F, true);
+        StoryScene.Frames(1);
+        Input.SetKey(KeyCode.F, false);
+        StoryScene.Frames(40);
+        Assert.Equal("Who are you?", ui.subtitleText.text);
+        Assert.True(Vector3.Distance(frame1.position, Camera.main.transform.position) < 0.5f);
+
+        Input.SetKey(KeyCode.F, true);
+        StoryScene.Frames(1);
+        Input.SetKey(KeyCode.F, false);
+        StoryScene.Frames(2);
+        Assert.False(gm.gameDialog);
+        Assert.False(cine.isPlaying);
+        Assert.Contains(Fabric.EventManager.Instance.PostedEvents, e => e.eventName == "UI/CinematicDialog/Forward");
+    }
+
+    [Fact]
+    public void CameraEventShowsACinematicCommentDuringTheCinematic()
+    {
+        StoryScene.Term("DIALOG/11_03_01", "Follow me.");
+        GameManager gm = StoryScene.FreshRun(StoryScene.NewFolder());
+        gm.conversationsDatabase = Database();
+        GameObject player;
+        GARRINO_Cinematic2 cine = StoryCinematicTests.LoadLevelWithCinematic(out player, typeof(CinematicScript_Empty));
+        StoryScene.Send(cine, "OnTriggerStay", player.GetComponent<Collider>());
+        StoryScene.Frames(2);
+        Assert.True(gm.gameCinematic);
+
+        Camera.main.GetComponent<CinematicEventManager>().LaunchCinematicComment("11/03");
+        StoryScene.Frames(2);
+
+        Assert.Equal("Follow me.", gm.GetSubtitleScript().subtitleText.text);
+    }
+}
+
+/// <summary>
+/// Job 13: cinematics (GARRINO_Cinematic2, CinematicSegment and the CinematicScript_* steps,
+/// CinematicEventManager, skipping, the next level).
+/// </summary>
+public class StoryCinematicTests
+{
+    /// <summary>A level holding a cinematic trigger with one segment object per script.</summary>
+    internal static GARRINO_Cinematic2 LoadLevelWithCinematic(out GameObject player, params Type[] scripts)
+    {
+        GARRINO_Cinematic2 cine = null;
+        player = StoryScene.LoadLevel(() =>
+        {
+            GameObject root = new GameObject("TriggerCinematic122", typeof(BoxCollider));
+            cine = root.AddComponent<GARRINO_Cinematic2>();
+            List<CinematicSegment> segments = new List<CinematicSegment>();
+            foreach (Type script in scripts)
+            {
+                GameObject s = new GameObject("Segment" + segments.Count);
+                s.transform.SetParent(root.transform);
+                CinematicScript cs = (CinematicScript)s.AddComponent(script);
+                if (cs is CinematicScript_122)
+                {
+                    ((CinematicScript_122)cs).raven = GameObject.Find("Raven");
+                }
+                if (cs is CinematicScript_421c)
+                {
+                    ((CinematicScript_421c)cs).emblem = new GameObject("Emblem");
+                }
+                segments.Add(s.AddComponent<CinematicSegment>());
+            }
+            cine.segments = segments.ToArray();
+        });
+        StoryScene.Frames(1);
+        return cine;
+    }
+
+    [Fact]
+    public void CinematicTriggerPlaysItsSegmentsAndTheLastStepLoadsScoreScreen()
+    {
+        GameManager gm = StoryScene.FreshRun(StoryScene.NewFolder());
+        GameObject player;
+        GARRINO_Cinematic2 cine = LoadLevelWithCinematic(out player, typeof(CinematicScript_122), typeof(CinematicScript_421c));
+
+        StoryScene.Send(cine, "OnTriggerStay", player.GetComponent<Collider>());
+        StoryScene.Frames(2);
+
+        Assert.True(gm.gameCinematic);
+        Assert.Same(cine.segments[0], cine.currentSegment);
+        Assert.True(player.GetComponent<PlayerController>().cinematic);
+        Assert.Equal(new Vector3(4.877f, -5.430f, 143.564f), player.transform.position);
+        Assert.Equal(new Vector3(2.6747f, -4.4419f, 143.6057f), GameObject.Find("Raven").transform.position);
+        Assert.Equal(CameraSettings.CAMERA_TYPE.STATIC, Camera.main.GetComponent<CameraSettings>().cameraType);
+        Assert.Contains("Cinematic", Fabric.EventManager.Instance.ActivePresets);
+
+        // Each segment's animation ends with an event on the camera.
+        CinematicEventManager events = Camera.main.GetComponent<CinematicEventManager>();
+        events.EndSegment();
+        Assert.Same(cine.segments[1], cine.currentSegment);
+        events.EndSegment();
+        StoryScene.Frames(40);
+
+        Assert.True(cine.triggered);
+        Assert.False(cine.isPlaying);
+        Assert.False(gm.gameCinematic);
+        Assert.False(player.GetComponent<PlayerController>().cinematic);
+        Assert.Equal(CameraSettings.CAMERA_TYPE.GAME, Camera.main.GetComponent<CameraSettings>().cameraType);
+        Assert.DoesNotContain("Cinematic", Fabric.EventManager.Instance.ActivePresets);
+        Assert.Equal(StoryScene.Level, SceneManager.GetActiveScene().name);
+
+        StoryScene.Frames(40);
+        Assert.Equal(StoryScene.ScoreScreen, SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void OnlyAHeldCancelSkipsTheCinematicAndItsRemainingSteps()
+    {
+        GameManager gm = StoryScene.FreshRun(StoryScene.NewFolder());
+        GameObject player;
+        GARRINO_Cinematic2 cine = LoadLevelWithCinematic(out player, typeof(CinematicScript_Empty), typeof(CinematicScript_122));
+        StoryScene.Send(cine, "OnTriggerStay", player.GetComponent<Collider>());
+        StoryScene.Frames(2);
+        UI_Skip skipUI = gm.GetSkipUI();
+
+        // A tap shows the prompt but does not skip.
+        Input.SetKey(KeyCode.Space, true);
+        StoryScene.Frames(5);
+        Input.SetKey(KeyCode.Space, false);
+        StoryScene.Frames(2);
+        Assert.True(cine.isPlaying);
+        Assert.True(skipUI.timeToLive > 0f);
+        Assert.Equal(0f, skipUI.imgHold.fillAmount);
+
+        Input.SetKey(KeyCode.Space, true);
+        StoryScene.Frames(45);
+        Input.SetKey(KeyCode.Space, false);
+        StoryScene.Frames(2);
+
+        Assert.False(cine.isPlaying);
+        Assert.False(gm.gameCinematic);
+        Assert.False(player.GetComponent<PlayerController>().cinematic);
+        Assert.Equal(0f, skipUI.timeToLive);
+        Assert.True(cine.segments[1].cinematicScript.finished);
+        Assert.Equal(new Vector3(4.877f, -5.430f, 143.564f), player.transform.position);
+        bool[] achievements = (bool[])typeof(GameManager).GetField("achievementsTriggered", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(gm);
+        Assert.True(achievements[(int)GameManager.ACHIEVEMENTS.SKIP]);
+    }
+}

@@ -1,0 +1,408 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Shared scene for the world tests: the host's first scene, with a game scene's data, booted one frame.</summary>
+static class WorldScene
+{
+    public static GameManager gm;
+
+    public static GameManager Boot(bool gameScene = true)
+    {
+        GameProcess.New();
+        string folder = Path.Combine(Path.GetTempPath(), "world-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        PlayerLoopDriver.SetDataFolders(folder, folder);
+        Program.BuildFirstScene();
+        gm = MonoSingleton<GameManager>.instance;
+        PlayerLoopDriver.Frame();
+        if (gameScene)
+        {
+            gm.levelState.currentSceneData = new MySceneData { id = 5, sceneName = "Level_1-1", isGameScene = true, name = "Level" };
+        }
+        return gm;
+    }
+
+    public static PlayerController Player(Vector3 pos)
+    {
+        GameObject p = new GameObject("Aragami");
+        p.SetActive(false);
+        p.tag = "Player";
+        p.transform.position = pos;
+        p.AddComponent<CharacterController>();
+        p.AddComponent<Animator>();
+        PlayerController pc = p.AddComponent<PlayerController>();
+        p.AddComponent<ShadowSystemsController>();
+        p.AddComponent<AssassinationSystemsController>().enabled = false;
+        p.SetActive(true);
+        gm.players[0] = p;
+        return pc;
+    }
+
+    /// <summary>The HUD's interaction bar with its slot prefab.</summary>
+    public static UI_Interaction_Bar InteractionBar()
+    {
+        gm.inputIconDB = ScriptableObject.CreateInstance<InputDatabase>();
+        GameObject slot = PlayerLoopDriver.CreatePrefab("Slot", typeof(RectTransform));
+        UI_Interaction ui = slot.AddComponent<UI_Interaction>();
+        ui.imgKey = Child<Image>(slot, "Key");
+        ui.imgAction = Child<Image>(slot, "Action");
+        ui.imgHoldBg = Child<Image>(slot, "HoldBg");
+        ui.imgHold = Child<Image>(slot, "Hold");
+        ui.txtKey = Child<Text>(slot, "KeyText");
+        ui.txtHold = Child<Text>(slot, "HoldText");
+        GameObject bar = new GameObject("UI_Interaction_Bar", typeof(RectTransform), typeof(CanvasGroup), typeof(CanvasGroupTools));
+        UI_Interaction_Bar b = bar.AddComponent<UI_Interaction_Bar>();
+        b.interactionSlotPrefab = slot;
+        return b;
+    }
+
+    public static T Child<T>(GameObject parent, string name) where T : Component
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return Painted(go.AddComponent<T>());
+    }
+
+    /// <summary>A renderer gets the material its asset would hold.</summary>
+    public static T Painted<T>(T c) where T : Component
+    {
+        Renderer r = c as Renderer;
+        if (r != null)
+        {
+            r.sharedMaterial = new Material(Shader.Find("Standard"));
+        }
+        return c;
+    }
+
+    public static void Raise(Component target, string message, params object[] args)
+    {
+        MethodInfo m = null;
+        for (Type t = target.GetType(); m == null && t != null; t = t.BaseType)
+        {
+            m = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+        }
+        m.Invoke(target, args);
+    }
+
+    public static string[] Posted()
+    {
+        return Fabric.EventManager.Instance.PostedEvents.Select(e => e.eventName + (e.action == Fabric.EventAction.PlaySound ? "" : ":" + e.action)).ToArray();
+    }
+
+    public static string Capture(Action action)
+    {
+        TextWriter old = Console.Out;
+        StringWriter writer = new StringWriter();
+        Console.SetOut(writer);
+        try { action(); } finally { Console.SetOut(old); }
+        return writer.ToString();
+    }
+
+    public static void Frames(int n, float dt = 1f / 60f)
+    {
+        for (int i = 0; i < n; i++)
+        {
+            PlayerLoopDriver.Frame(dt);
+        }
+    }
+}
+
+/// <summary>Job 16: light puzzles and hazards (generators, orbs, runes, barriers, the light destroyer, falling platforms, enemy lights).</summary>
+public class LightPuzzleTests
+{
+    static RuneScript Rune(Transform parent)
+    {
+        GameObject go = new GameObject("Rune", typeof(ParticleSystem));
+        go.transform.SetParent(parent, false);
+        WorldScene.Painted(go.AddComponent<MeshRenderer>());
+        return go.AddComponent<RuneScript>();
+    }
+
+    static LightBarrier Barrier()
+    {
+        GameObject go = new GameObject("Barrier", typeof(BoxCollider));
+        WorldScene.Painted(go.AddComponent<MeshRenderer>());
+        GameObject light = new GameObject("BarrierLight", typeof(Light));
+        light.transform.SetParent(go.transform, false);
+        light.AddComponent<PointLightScript>();
+        LightBarrier barrier = go.AddComponent<LightBarrier>();
+        barrier.runes.Add(Rune(go.transform));
+        return barrier;
+    }
+
+    static LightGenerator Generator(params LightHazard[] hazards)
+    {
+        Transform room = new GameObject("Room").transform;
+        Transform group = new GameObject("Generators").transform;
+        group.SetParent(room, false);
+        GameObject go = new GameObject("Generator", typeof(BoxCollider));
+        go.GetComponent<BoxCollider>().isTrigger = true;
+        go.transform.SetParent(group, false);
+        LightGenerator gen = go.AddComponent<LightGenerator>();
+        gen.orbMeshRenderer = WorldScene.Child<MeshRenderer>(go, "Orb");
+        gen.columnMeshRenderer = WorldScene.Child<MeshRenderer>(go, "Column");
+        gen.decorativeLight = WorldScene.Child<Light>(go, "Light");
+        gen.runeParticles = Rune(go.transform);
+        gen.hazards.AddRange(hazards);
+        return gen;
+    }
+
+    [Fact]
+    public void HoldingInteractAtAGeneratorBreaksItAndTheBarrierGoesDown()
+    {
+        WorldScene.Boot();
+        LightGenerator.FreeMemory();
+        WorldScene.InteractionBar();
+        PlayerController player = WorldScene.Player(Vector3.zero);
+        LightBarrier barrier = Barrier();
+        LightGenerator gen = Generator(barrier);
+        PlayerLoopDriver.Frame();
+        Assert.True(barrier.isActive);
+        Assert.True(barrier.GetComponent<BoxCollider>().enabled);
+
+        // The player walks into the generator's zone (the BREAK prompt shows) and holds Interact.
+        WorldScene.Raise(gen, "OnTriggerEnter", player.GetComponent<Collider>());
+        WorldScene.Frames(2);
+        Input.SetKey(KeyCode.F, true);
+        WorldScene.Frames(70);
+
+        Assert.False(gen.IsActive);
+        Assert.False(barrier.isActive);
+        Assert.False(barrier.GetComponent<BoxCollider>().enabled);
+        Assert.False(barrier.runes[0].isActive);
+        string[] posted = WorldScene.Posted();
+        Assert.Contains("ActionEvent/LightGenerator/Destroy", posted);
+        Assert.Contains("ActionEvent/LightBarrier/Close", posted);
+        Assert.Equal(gen.transform.position, MonoSingleton<aiBlackboard>.instance.decoyPos);
+    }
+
+    [Fact]
+    public void AnEnemyLightStartedFromTheSaveExplodesAndGoesOff()
+    {
+        WorldScene.Boot();
+        GameObject go = new GameObject("EnemyLight", typeof(Light));
+        go.SetActive(false);
+        GameObject fx = new GameObject("Fx");
+        fx.transform.SetParent(go.transform, false);
+        go.AddComponent<PointLightScript>();
+        EnemyLight light = go.AddComponent<EnemyLight>();
+        light.particlesLight = WorldScene.Child<ParticleSystem>(go, "Light");
+        light.particlesPulse = WorldScene.Child<ParticleSystem>(go, "Pulse");
+        light.colliderExplosion = go.AddComponent<SphereCollider>();
+        light.particlesLightExplosionPrefab = PlayerLoopDriver.CreatePrefab("Explosion");
+        go.SetActive(true);
+        PlayerLoopDriver.Frame();
+        Assert.Equal(EnemyLight.ENEMY_LIGHT_STATE.GATEKEEP, light.currentState);
+
+        // LevelState's continue starts every enemy light the save lists as triggered.
+        light.TriggerStart();
+        WorldScene.Frames(12);
+
+        Assert.True(light.hasExploded);
+        Assert.Equal(EnemyLight.ENEMY_LIGHT_STATE.OFF, light.currentState);
+        Assert.False(light.colliderExplosion.enabled);
+        Assert.Contains("Enemies/Warrior/Attacks/EnemyLight/Explosion/Explode", WorldScene.Posted());
+    }
+}
+
+/// <summary>Job 17: audio and music (AudioManager on Fabric, MusicManager's alert layers, AudioMixerManager volumes and snapshots).</summary>
+public class AudioMusicTests
+{
+    [Fact]
+    public void APlaygroundAlertPlaysTheAlertThemeAndCalmEndsIt()
+    {
+        GameManager gm = WorldScene.Boot();
+        PlayerController player = WorldScene.Player(Vector3.zero);
+        MusicManager music = MonoSingleton<MusicManager>.instance;
+        PlayerLoopDriver.Frame();
+
+        player.currentPlayground.SetAlertState(LevelState.PlaygroundInfo.ALERT_STATE.ALERT);
+        PlayerLoopDriver.Frame();
+
+        Assert.Contains("Music/Themes/Alert", WorldScene.Posted());
+        Assert.Contains("InCombat", Fabric.EventManager.Instance.ActivePresets);
+        Assert.Equal("Music/Themes/Alert", music.m_currentPlayingCombatMusic);
+        float alert;
+        Assert.True(Fabric.EventManager.Instance.TryGetParameter("Music/System/Alert", "alert", music.gameObject, out alert));
+        Assert.Equal(0f, alert);
+
+        player.currentPlayground.SetAlertState(LevelState.PlaygroundInfo.ALERT_STATE.NORMAL);
+        PlayerLoopDriver.Frame();
+
+        Assert.Contains("Music/Themes/Alert:StopSound", WorldScene.Posted());
+        Assert.DoesNotContain("InCombat", Fabric.EventManager.Instance.ActivePresets);
+        Assert.Equal(string.Empty, music.m_currentPlayingCombatMusic);
+    }
+
+    [Fact]
+    public void SavedAudioSettingsPinAndFreeTheMixerAndPauseSwapsSnapshots()
+    {
+        GameManager gm = WorldScene.Boot();
+        UnityEngine.Audio.AudioMixer mixer = gm.audioMixerManager.m_mixer;
+        float value;
+
+        gm.data.local.audio_musicVolume = -12f;
+        gm.data.local.audio_enableAlertMusic = false;
+        gm.data.local.ApplyLocalAudioSettings();
+        Assert.True(mixer.GetFloat("musicPlayerVol", out value));
+        Assert.Equal(-12f, value);
+        Assert.True(mixer.GetFloat("combatMusicPlayerVol", out value));
+        Assert.Equal(-80f, value);
+        Assert.True(MonoSingleton<MusicManager>.instance.m_alertMusicOff);
+
+        // Turning the alert music back on hands its volume back to the mixer's snapshot.
+        gm.data.local.audio_enableAlertMusic = true;
+        gm.data.local.ApplyLocalAudioSettings();
+        Assert.False(mixer.GetFloat("combatMusicPlayerVol", out value));
+        Assert.False(MonoSingleton<MusicManager>.instance.m_alertMusicOff);
+
+        // The pause menu's audio state: pause effect while paused, back to Kage if Kage was on.
+        gm.audioMixerManager.SetKageEffect(true);
+        gm.gamePaused = true;
+        gm.audioManager.AudioGameStates(1);
+        Assert.Equal("PauseEffect", mixer.currentSnapshot.name);
+        gm.gamePaused = false;
+        gm.audioManager.AudioGameStates(1);
+        Assert.Equal("KageEffect", mixer.currentSnapshot.name);
+        gm.audioMixerManager.SetKageEffect(false);
+        gm.audioManager.AudioGameStates(1);
+        Assert.Equal("Default", mixer.currentSnapshot.name);
+    }
+}
+
+/// <summary>Job 24: camera and photo mode (CameraSettings camera types, photo mode, shakes).</summary>
+public class CameraPhotoModeTests
+{
+    [Fact]
+    public void ThePhotoModeKeyFreezesTheGameInAFreeCameraAndRestoresIt()
+    {
+        GameManager gm = WorldScene.Boot();
+        WorldScene.Player(Vector3.zero);
+        GameObject cam = GameObject.FindGameObjectWithTag("MainCamera");
+        GameObject helper = new GameObject("Helper");
+        helper.transform.SetParent(cam.transform, false);
+        CameraSettings settings = cam.AddComponent<CameraSettings>();
+        settings.helperTransform = helper.transform;
+        new GameObject("UI_PowerWheel", typeof(CanvasGroup), typeof(CanvasGroupTools), typeof(UI_PowerWheel));
+        gm.data.global.enableFreeCamera = true;
+        gm.data.global.enableUI = true;
+        PlayerLoopDriver.Frame();
+        Assert.Equal(CameraSettings.CAMERA_TYPE.GAME, settings.cameraType);
+
+        string log = WorldScene.Capture(() =>
+        {
+            Input.SetKey(KeyCode.T, true);
+            PlayerLoopDriver.Frame();
+        });
+
+        Assert.Contains("Photo mode triggered.", log);
+        Assert.True(settings.isPhotoMode);
+        Assert.Equal(CameraSettings.CAMERA_TYPE.FREE, settings.cameraType);
+        Assert.True(cam.GetComponent<ExtendedFlyCam>().enabled);
+        Assert.False(cam.GetComponent<CameraController>().enabled);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.False(gm.data.global.enableUI);
+
+        Input.SetKey(KeyCode.T, false);
+        PlayerLoopDriver.Frame();
+        Input.SetKey(KeyCode.T, true);
+        PlayerLoopDriver.Frame();
+
+        Assert.False(settings.isPhotoMode);
+        Assert.Equal(CameraSettings.CAMERA_TYPE.GAME, settings.cameraType);
+        Assert.True(cam.GetComponent<CameraController>().enabled);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(gm.data.global.enableUI);
+    }
+}
+
+/// <summary>Job 25: companion and character visuals (Yamiko, the blend-shape scripts, IK controllers).</summary>
+public class CompanionVisualsTests
+{
+    [Fact]
+    public void YamikoAppearsWhereACinematicAsksAndHidesWhenHerTimeIsUp()
+    {
+        GameManager gm = WorldScene.Boot();
+        WorldScene.Player(new Vector3(50f, 0f, 0f));
+        GameObject go = new GameObject("Yamiko", typeof(CharacterController), typeof(Animator));
+        go.SetActive(false);
+        Yamiko yamiko = go.AddComponent<Yamiko>();
+        YamikoBlendShapesScript face = go.AddComponent<YamikoBlendShapesScript>();
+        face.headRenderer = WorldScene.Child<SkinnedMeshRenderer>(go, "Head");
+        face.headRenderer.sharedMesh = new Mesh();
+        yamiko.body = new GameObject("Body", typeof(Animator));
+        yamiko.body.transform.SetParent(go.transform, false);
+        yamiko.body.AddComponent<IKControllerEdu>();
+        new GameObject("Eyes").transform.SetParent(yamiko.body.transform, false);
+        SkinnedMeshRenderer skin = WorldScene.Child<SkinnedMeshRenderer>(yamiko.body, "Skin");
+        yamiko.model = skin.transform;
+        yamiko.skeleton = WorldScene.Child<Transform>(yamiko.body, "Skeleton");
+        yamiko.spirit = new GameObject("Spirit", typeof(ParticleSystem));
+        yamiko.spirit.transform.SetParent(go.transform, false);
+        WorldScene.Child<ParticleSystem>(yamiko.spirit, "Trail");
+        yamiko.particlesBody = WorldScene.Child<ParticleSystem>(go, "BodyParticles");
+        yamiko.yamikoLight = WorldScene.Child<Light>(go, "Light").gameObject;
+        yamiko.yamikoLight.GetComponent<Light>().intensity = 0.5f;
+        yamiko.particlesSmoke = PlayerLoopDriver.CreatePrefab("Smoke");
+        yamiko.yamikoCollider = go.AddComponent<SphereCollider>();
+        yamiko.clothCamera = WorldScene.Child<Camera>(go, "ClothCamera");
+        yamiko.state = Yamiko.YAMIKO_STATE.INVISIBLE;
+        go.SetActive(true);
+        PlayerLoopDriver.Frame();
+        Assert.False(yamiko.yamikoCollider.enabled);
+
+        Vector3 spot = new Vector3(3f, 0f, 4f);
+        yamiko.AppearAt(spot, Quaternion.identity, Yamiko.YAMIKO_STATE.BODY, Yamiko.YAMIKO_POSE.Idle2, 2f, BlendShapesScript.EMOTION.Smiling);
+        WorldScene.Frames(70);
+
+        Assert.Equal(Yamiko.YAMIKO_STATE.BODY, yamiko.GetState());
+        Assert.Equal(spot, go.transform.position);
+        Assert.True(yamiko.yamikoCollider.enabled);
+        Assert.True(yamiko.body.GetComponent<Animator>().GetBool("Idle2"));
+        Assert.Equal(1, go.GetComponent<Animator>().GetInteger("BlendShape"));
+        Assert.Equal(0f, skin.material.GetFloat("_SliceAmount"));
+        Assert.Equal(0.5f, yamiko.yamikoLight.GetComponent<Light>().intensity, 3);
+
+        WorldScene.Frames(120);
+
+        Assert.Equal(Yamiko.YAMIKO_STATE.INVISIBLE, yamiko.GetState());
+        Assert.False(yamiko.yamikoCollider.enabled);
+        Assert.Equal(1f, skin.material.GetFloat("_SliceAmount"));
+        Assert.False(yamiko.model.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ACinematicHeadLookFadesInToFullWeightAndOutInItsTime()
+    {
+        WorldScene.Boot();
+        GameObject actor = new GameObject("Warrior", typeof(Animator));
+        new GameObject("Eyes").transform.SetParent(actor.transform, false);
+        IKController ik = actor.AddComponent<IKController>();
+        ik.StartManually();
+        ik.ikActive = true;
+
+        // An animation segment starts with the head look on: a half-second fade in.
+        ik.FadeInIKLookAt(0.5f);
+        ik.headIKActive = true;
+        for (int i = 0; i < 40; i++)
+        {
+            PlayerLoopDriver.Frame(0.02f);
+            WorldScene.Raise(ik, "OnAnimatorIK");
+        }
+        Assert.Equal(1f, ik.lookAtWeight);
+
+        // Switching the look off fades out over the default half second.
+        ik.headIKActive = false;
+        for (int i = 0; i < 27; i++)
+        {
+            PlayerLoopDriver.Frame(0.02f);
+            WorldScene.Raise(ik, "OnAnimatorIK");
+        }
+        Assert.Equal(0f, ik.lookAtWeight);
+    }
+}

@@ -32,6 +32,8 @@ public class TriggerEndLevel : SafeTrigger
 
         if (!loadCalled)
         {
+            // The level's final stats (seals, score, rank) for the score screen and the save.
+            MonoSingleton<LevelState>.instance.SaveEndLevel();
             if (gm.GetIsMultiplayer())
             {
                 MonoSingleton<AudioManager>.instance.AudioGameStates(2);

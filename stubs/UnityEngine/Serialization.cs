@@ -5,8 +5,8 @@ using System.Reflection;
 namespace UnityEngine
 {
     /// <summary>
-    /// Unity's serializer gives a new script's serialized fields their defaults: arrays and lists are
-    /// empty, never null, and fields of [Serializable] classes hold a new instance. Internal to the stand-in.
+    /// Unity's serializer gives a new script's serialized fields their defaults: strings, arrays and lists
+    /// are empty, never null, and fields of [Serializable] classes hold a new instance. Internal to the stand-in.
     /// </summary>
     internal static class Serialization
     {
@@ -23,7 +23,11 @@ namespace UnityEngine
                     continue;
                 }
                 Type ft = f.FieldType;
-                if (ft.IsArray && ft.GetArrayRank() == 1)
+                if (ft == typeof(string))
+                {
+                    f.SetValue(target, string.Empty);
+                }
+                else if (ft.IsArray && ft.GetArrayRank() == 1)
                 {
                     f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
                 }

@@ -227,7 +227,18 @@ namespace UnityEngine.SceneManagement
             }
             if (sceneLoaded != null)
             {
-                sceneLoaded(scene, r.mode);
+                // As in the engine, a handler's exception is logged and the other handlers still run.
+                foreach (UnityAction<Scene, LoadSceneMode> handler in sceneLoaded.GetInvocationList())
+                {
+                    try
+                    {
+                        handler(scene, r.mode);
+                    }
+                    catch (System.Exception e)
+                    {
+                        Debug.LogException(e);
+                    }
+                }
             }
         }
     }

@@ -179,6 +179,63 @@ static class PowersScene
     }
 
     /// <summary>
+    /// The HUD's interaction bar with its slot prefab, in a game scene (the bar hides elsewhere);
+    /// made after the level's enemies, whose first one starts the level state.
+    /// </summary>
+    public static UI_Interaction_Bar InteractionBar()
+    {
+        GameManager gm = MonoSingleton<GameManager>.instance;
+        gm.levelState.currentSceneData = new MySceneData { id = 5, sceneName = "Level_1-1", isGameScene = true };
+        gm.inputIconDB = ScriptableObject.CreateInstance<InputDatabase>();
+        GameObject slot = PlayerLoopDriver.CreatePrefab("Slot", typeof(RectTransform));
+        UI_Interaction ui = slot.AddComponent<UI_Interaction>();
+        ui.imgKey = SlotPart<Image>(slot, "Key");
+        ui.imgAction = SlotPart<Image>(slot, "Action");
+        ui.imgHoldBg = SlotPart<Image>(slot, "HoldBg");
+        ui.imgHold = SlotPart<Image>(slot, "Hold");
+        ui.txtKey = SlotPart<Text>(slot, "KeyText");
+        ui.txtHold = SlotPart<Text>(slot, "HoldText");
+        GameObject bar = new GameObject("UI_Interaction_Bar", typeof(RectTransform), typeof(CanvasGroup), typeof(CanvasGroupTools));
+        UI_Interaction_Bar b = bar.AddComponent<UI_Interaction_Bar>();
+        b.interactionSlotPrefab = slot;
+        return b;
+    }
+
+    static T SlotPart<T>(GameObject parent, string name) where T : Component
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go.AddComponent<T>();
+    }
+
+    /// <summary>
+    /// Whether the run has sent the achievement (each one is sent once a run).
+    /// </summary>
+    public static bool Achieved(GameManager.ACHIEVEMENTS a)
+    {
+        bool[] done = (bool[])typeof(GameManager).GetField("achievementsTriggered", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(MonoSingleton<GameManager>.instance);
+        return done != null && done[(int)a];
+    }
+
+    /// <summary>
+    /// What the physics engine would send while other stays in, or leaves, the trigger.
+    /// </summary>
+    public static void Stay(MonoBehaviour trigger, Collider other)
+    {
+        Send(trigger, "OnTriggerStay", other);
+    }
+
+    public static void Exit(MonoBehaviour trigger, Collider other)
+    {
+        Send(trigger, "OnTriggerExit", other);
+    }
+
+    static void Send(MonoBehaviour trigger, string message, Collider other)
+    {
+        trigger.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(trigger, new object[] { other });
+    }
+
+    /// <summary>
     /// What the physics engine would send when other enters the trigger.
     /// </summary>
     public static void Enter(MonoBehaviour trigger, Collider other)
@@ -194,7 +251,7 @@ static class PowersScene
 }
 
 /// <summary>
-/// Job 10: shadow powers and skills (unlock trigger, skill tree, power wheel, skill screen icons, shadow orbs).
+/// Job 10: shadow powers and skills (unlock trigger, skill tree, power wheel, skill screen icons, shadow orbs, skill scrolls, Shinen).
 /// </summary>
 public class ShadowPowersTests
 {
@@ -316,14 +373,169 @@ public class ShadowPowersTests
         Assert.DoesNotContain(orbObject, gm.shadowOrbsCreatedList);
         Assert.Equal(1f - 3 * 0.0175f, shadows.energy, 0.0001f);
     }
+    /// <summary>
+    /// The level's HUD parts a scroll reaches: the objective markers' canvas and prefab, and the
+    /// event messages.
+    /// </summary>
+    internal static ObjectiveManager ScrollHud()
+    {
+        new GameObject("UI_Objectives", typeof(RectTransform)).transform.SetParent(GameObject.Find("CanvasGame").transform);
+        UIEventMessage messages = new GameObject("UIEventMessage").AddComponent<UIEventMessage>();
+        messages.messageTexts = new TMPro.TextMeshProUGUI[4];
+        for (int i = 0; i < 4; i++)
+        {
+            messages.messageTexts[i] = new GameObject("Message" + i, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>();
+        }
+        GameObject marker = PlayerLoopDriver.CreatePrefab("UI_Scroll", typeof(RectTransform), typeof(CanvasGroup), typeof(CanvasGroupTools), typeof(ObjectiveUI));
+        ObjectiveDatabase od = ScriptableObject.CreateInstance<ObjectiveDatabase>();
+        od.Data.Add(new ObjectiveDatabase.ObjectiveData { id = ObjectiveDatabase.ObjectiveID.DEFAULT, textID = "OBJECTIVES/DEFAULT" });
+        GameObject objectives = new GameObject("ObjectiveManager");
+        objectives.SetActive(false);
+        ObjectiveManager om = objectives.AddComponent<ObjectiveManager>();
+        om.objectiveDatabase = od;
+        om.uiscrollPrefab = marker;
+        objectives.SetActive(true);
+        return om;
+    }
+
+    static SkillScroll Scroll(int id)
+    {
+        GameObject go = new GameObject("SkillScroll" + id, typeof(BoxCollider), typeof(MeshRenderer));
+        go.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+        go.SetActive(false);
+        SkillScroll scroll = go.AddComponent<SkillScroll>();
+        scroll.scrollID = id;
+        scroll.particlesAshes = new GameObject("Ashes", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        scroll.particlesAshes.transform.SetParent(go.transform);
+        go.SetActive(true);
+        return scroll;
+    }
+
+    [Fact]
+    public void ScrollHeldHalfASecondGivesAPointOnceAndIsGoneOnTheNextRun()
+    {
+        PowersScene.FreshRun("scroll");
+        GameData data = PowersScene.LoadSkills();
+        GameManager gm = MonoSingleton<GameManager>.instance;
+        I2.Loc.LocalizationManager.Sources[0].AddTerm("UI/SKILL_POINTS_AVAILABLE").Languages[0] = "Skill points: $";
+        GameObject player = PowersScene.Player(typeof(IKControllerEdu), typeof(AudioAragami), typeof(AssassinationSystemsController));
+        ObjectiveManager om = ScrollHud();
+        UI_Interaction_Bar bar = PowersScene.InteractionBar();
+        SkillScroll scroll = Scroll(7);
+        PlayerLoopDriver.Frame();
+        Assert.False(scroll.IsTriggered());
+        Assert.Single(om.scrollUIs);
+
+        // Inside, the hold prompt is offered; a press let go at once does not take the scroll.
+        PowersScene.Enter(scroll, player.GetComponent<CharacterController>());
+        PlayerLoopDriver.Frame(0.1f);
+        PlayerLoopDriver.Frame(0.1f);
+        Assert.True(bar.ActionActive(gm.playerInput.Interact.Name, UI_Interaction_Bar.INTERACTIVE_ACTION.INTERACT, true));
+        Input.SetKey(KeyCode.F, true);
+        PlayerLoopDriver.Frame(0.1f);
+        Input.SetKey(KeyCode.F, false);
+        for (int i = 0; i < 8; i++)
+        {
+            PlayerLoopDriver.Frame(0.1f);
+        }
+        Assert.False(scroll.IsTriggered());
+        Assert.Equal(0, data.gameSkillTree.scrollsAvailable);
+
+        // Held for half a second: one point, the message with the count, the marker gone, saved.
+        Input.SetKey(KeyCode.F, true);
+        for (int i = 0; i < 8; i++)
+        {
+            PlayerLoopDriver.Frame(0.1f);
+        }
+        Input.SetKey(KeyCode.F, false);
+        PlayerLoopDriver.Frame(0.1f);
+        Assert.True(scroll.IsTriggered());
+        Assert.Equal(1, data.gameSkillTree.scrollsAvailable);
+        Assert.Equal("Skill points: 1", gm.GetEventMessageUI().messageTexts[(int)UIEventMessage.EVENT_POSITION.TOP_RIGHT].text);
+        Assert.Empty(om.scrollUIs);
+        Assert.False(bar.ActionActive(gm.playerInput.Interact.Name, UI_Interaction_Bar.INTERACTIVE_ACTION.INTERACT, true));
+        Assert.Contains(Fabric.EventManager.Instance.PostedEvents, e => e.eventName == "ActionEvent/SkillScroll/Get");
+
+        // Pressing again inside gives nothing more.
+        Input.SetKey(KeyCode.F, true);
+        for (int i = 0; i < 8; i++)
+        {
+            PlayerLoopDriver.Frame(0.1f);
+        }
+        Input.SetKey(KeyCode.F, false);
+        Assert.Equal(1, data.gameSkillTree.scrollsObtained);
+
+        // The next run reads the save: the same scroll starts taken and dissolved, with no marker.
+        data.LoadSavedData();
+        SkillScroll again = Scroll(7);
+        PlayerLoopDriver.Frame();
+        Assert.True(again.IsTriggered());
+        Assert.Equal(1f, again.GetComponent<MeshRenderer>().material.GetFloat("_SliceAmount"));
+        Assert.Empty(om.scrollUIs);
+        Assert.Equal(1, data.gameSkillTree.scrollsAvailable);
+    }
+
+    [Fact]
+    public void ShinenGathersEnemiesOnlyWhileSelectedAndExplodesOnThrow()
+    {
+        PowersScene.FreshRun("shinen");
+        PowersScene.LoadSkills();
+        ShadowSystemsController shadows = PowersScene.Player().GetComponent<ShadowSystemsController>();
+        EnemyController a = PowersScene.Enemy<WarriorController>("WarriorA", new Vector3(-20f, 0f, 0f)).enemyController;
+        EnemyController b = PowersScene.Enemy<WarriorController>("WarriorB", new Vector3(-25f, 0f, 0f)).enemyController;
+        EnemyController c = PowersScene.Enemy<WarriorController>("WarriorC", new Vector3(-30f, 0f, 0f)).enemyController;
+        PlayerLoopDriver.Frame();
+        GameObject floor = new GameObject("Floor", typeof(BoxCollider));
+        floor.transform.position = new Vector3(10f, -0.1f, 10f);
+        floor.transform.localScale = new Vector3(10f, 0.2f, 10f);
+        GameObject explosion = PlayerLoopDriver.CreatePrefab("ShinenExplosion");
+        ShinenTrigger shinen = new GameObject("ShinenTrigger", typeof(SphereCollider)).AddComponent<ShinenTrigger>();
+        shinen.transform.position = new Vector3(10f, 0.5f, 10f);
+        shinen.explosionPrefab = explosion;
+        Assert.Equal(4f, shinen.GetComponent<SphereCollider>().radius);
+
+        // Thrown before the power handed it its owner, it does nothing.
+        shinen.ThrowShinen();
+        Assert.False(shinen.triggered);
+
+        shinen.SetOwner(shadows);
+        shadows.SelectTechnique(shadows.powerWheel[(int)SkillData.WheelPosition.NorthEast]);
+        PowersScene.Stay(shinen, a.GetComponent<CharacterController>());
+        Assert.Empty(shinen.enemies);
+        shadows.SelectTechnique(shadows.powerWheel[(int)SkillData.WheelPosition.East]);
+        PowersScene.Stay(shinen, a.GetComponent<CharacterController>());
+        PowersScene.Stay(shinen, a.GetComponent<CharacterController>());
+        PowersScene.Stay(shinen, b.GetComponent<CharacterController>());
+        PowersScene.Stay(shinen, shadows.GetComponent<CharacterController>());
+        Assert.Equal(new[] { a, b }, shinen.enemies);
+        PowersScene.Exit(shinen, b.GetComponent<CharacterController>());
+        Assert.Equal(new[] { a }, shinen.enemies);
+
+        // Three victims: the explosion stands 2 above the ground under it, the black hole 1.3
+        // above the trigger, and the achievement is sent.
+        shadows.techniqueVictims.AddRange(new[] { a, b, c });
+        shinen.ThrowShinen();
+        PlayerLoopDriver.Frame(0.1f);
+        GameObject boom = GameObject.Find("ShinenExplosion(Clone)");
+        Assert.NotNull(boom);
+        Assert.Equal(new Vector3(10f, 2f, 10f), boom.transform.position);
+        Assert.Equal(new Vector3(10f, 1.8f, 10f), MonoSingleton<aiBlackboard>.instance.blackHolePos);
+        Assert.True(PowersScene.Achieved(GameManager.ACHIEVEMENTS.GOD_EATER));
+        Assert.Empty(shadows.techniqueVictims);
+        Assert.Empty(shinen.enemies);
+
+        // Once thrown it gathers no more.
+        PowersScene.Stay(shinen, b.GetComponent<CharacterController>());
+        Assert.Empty(shinen.enemies);
+    }
 }
 
 /// <summary>
-/// Job 9: stealth kills (AssassinationSystemsController, StealthKillDatabase, CheckSilentKillBehaviour) count in score and stats.
+/// Job 9: stealth kills (AssassinationSystemsController, StealthKillDatabase, CheckSilentKillBehaviour, SilentKillBehaviour) count in score and stats.
 /// </summary>
 public class StealthKillTests
 {
-    static AssassinationSystemsController KillReadyPlayer(Vector3 position)
+    internal static AssassinationSystemsController KillReadyPlayer(Vector3 position)
     {
         GameManager gm = MonoSingleton<GameManager>.instance;
         gm.GetMainCamera().AddComponent<CameraController>();
@@ -379,10 +591,134 @@ public class StealthKillTests
         Assert.Equal(1, data.save.gameStats.globalStats.total_kills);
         Assert.Equal("Stealth Kill", UnityEngine.Object.FindObjectOfType<UIEventMessage>().scoreReasonText.text);
     }
+    static void Kill(StealthKillDatabase kills, string name, Constants.KillTypes type, int id)
+    {
+        StealthKillData k = kills.AddNewItem();
+        k.name = name;
+        k.animationName = name;
+        k.killType = type;
+        k.enemyType = Constants.EnemyTypes.Base;
+        k.animationId = id;
+        k.enabled = true;
+        k.killTranform.position = new Vector3(0f, 0f, -1f);
+        k.killTranform.rotation = Quaternion.identity;
+    }
+
+    [Fact]
+    public void HoldingAssassinateMakesAShadowKillAndATapAGroundKill()
+    {
+        foreach (bool hold in new[] { true, false })
+        {
+            PowersScene.FreshRun("shadowkill");
+            GameData data = PowersScene.LoadSkills();
+            data.gameSkillTree.UnlockSkill(SkillData.SkillID.SHADOW_KILL);
+            GameManager gm = MonoSingleton<GameManager>.instance;
+            EnemyDataScript enemy = PowersScene.Enemy<WarriorController>("Warrior", Vector3.zero);
+            UI_Interaction_Bar bar = PowersScene.InteractionBar();
+            AssassinationSystemsController assassination = KillReadyPlayer(new Vector3(0f, 0f, -1.2f));
+            Kill(assassination.stealthKillDatabase, "ShadowKill", Constants.KillTypes.Shadow, 7);
+            ShadowSystemsController shadows = assassination.GetComponent<ShadowSystemsController>();
+            PlayerLoopDriver.Frame();
+            PlayerLoopDriver.Frame();
+            PlayerLoopDriver.Frame();
+
+            // Behind a common enemy the bar offers the ground kill and, with the skill, the held shadow kill.
+            Assert.Same(enemy.gameObject, assassination.targetEnemies[1].victim);
+            Assert.True(bar.ActionActive(gm.playerInput.Assassinate.Name, UI_Interaction_Bar.INTERACTIVE_ACTION.KILL_GROUND));
+            Assert.True(bar.ActionActive(gm.playerInput.Assassinate.Name, UI_Interaction_Bar.INTERACTIVE_ACTION.KILL_SHADOW, true));
+            ShadowSystemsController.ShadowTechnique shinen = shadows.powerWheel[(int)SkillData.WheelPosition.East];
+            shinen.uses = 0;
+
+            Input.SetKey(KeyCode.Space, true);
+            PlayerLoopDriver.Frame(0.1f);
+            Animator animator = assassination.GetComponent<Animator>();
+            new CheckSilentKillBehaviour().OnStateUpdate(animator, new AnimatorStateInfo(), 0);
+            Assert.False(enemy.isDead);
+            if (!hold)
+            {
+                Input.SetKey(KeyCode.Space, false);
+            }
+            for (int i = 0; i < 12; i++)
+            {
+                PlayerLoopDriver.Frame(0.1f);
+            }
+
+            Assert.True(enemy.isDead);
+            if (hold)
+            {
+                Assert.Equal((int)Constants.KillTypes.Shadow, animator.GetInteger("TypeKill"));
+                Assert.Equal(125, gm.levelState.currentLevelStats.tempScore);
+                Assert.Equal("Shadow Kill", UnityEngine.Object.FindObjectOfType<UIEventMessage>().scoreReasonText.text);
+                Assert.True(PowersScene.Achieved(GameManager.ACHIEVEMENTS.THE_DARKNESS));
+                Assert.Equal(1, shinen.uses);
+            }
+            else
+            {
+                Assert.Equal((int)Constants.KillTypes.Base, animator.GetInteger("TypeKill"));
+                Assert.Equal(3, animator.GetInteger("KillSelector"));
+                Assert.Equal(100, gm.levelState.currentLevelStats.tempScore);
+                Assert.False(PowersScene.Achieved(GameManager.ACHIEVEMENTS.THE_DARKNESS));
+                Assert.Equal(0, shinen.uses);
+            }
+            Input.SetKey(KeyCode.Space, false);
+        }
+    }
+
+    [Fact]
+    public void ChainedKillMarksTheNextVictimThenKillsItOnceOnAssassinate()
+    {
+        PowersScene.FreshRun("multikill");
+        PowersScene.LoadSkills();
+        GameManager gm = MonoSingleton<GameManager>.instance;
+        EnemyDataScript first = PowersScene.Enemy<WarriorController>("Warrior", Vector3.zero);
+        EnemyDataScript second = PowersScene.Enemy<WarriorController>("Warrior2", new Vector3(2.5f, 0f, 0f));
+        AssassinationSystemsController assassination = KillReadyPlayer(new Vector3(0f, 0f, -1.2f));
+        PlayerLoopDriver.Frame();
+        PlayerLoopDriver.Frame();
+        Input.SetKey(KeyCode.Space, true);
+        PlayerLoopDriver.Frame();
+        Animator animator = assassination.GetComponent<Animator>();
+        new CheckSilentKillBehaviour().OnStateUpdate(animator, new AnimatorStateInfo(), 0);
+        Assert.True(first.isDead);
+        Input.SetKey(KeyCode.Space, false);
+        PlayerLoopDriver.Frame();
+
+        // The kill animation's state: entering clears MultiKill; while clear nothing happens.
+        SilentKillBehaviour state = new SilentKillBehaviour();
+        state.OnStateEnter(animator, new AnimatorStateInfo(), 0);
+        state.OnStateUpdate(animator, new AnimatorStateInfo(), 0);
+        Assert.False(state.reflexMode);
+        Assert.False(second.isDead);
+
+        // The animation raises MultiKill: the next victim in reach is marked, time slows.
+        animator.SetBool("MultiKill", true);
+        state.OnStateUpdate(animator, new AnimatorStateInfo(), 0);
+        Assert.True(state.reflexMode);
+        Assert.Same(second.gameObject, assassination.targetEnemies[1].victim);
+        Assert.Equal(0.2f, Time.timeScale, 3);
+        state.OnStateUpdate(animator, new AnimatorStateInfo(), 0);
+        Assert.False(second.isDead);
+
+        // Assassinate kills it once as a Base kill; time is back to normal.
+        Input.SetKey(KeyCode.Space, true);
+        PlayerLoopDriver.Frame();
+        state.OnStateUpdate(animator, new AnimatorStateInfo(), 0);
+        Assert.True(state.multiKill);
+        Assert.True(second.isDead);
+        Assert.Equal(200, gm.levelState.currentLevelStats.tempScore);
+        Assert.True(PowersScene.Achieved(GameManager.ACHIEVEMENTS.WOMBO_COMBO));
+        Assert.Equal(1f, Time.timeScale, 3);
+
+        // Leaving the state resets it for the next entry.
+        state.OnStateExit(animator, new AnimatorStateInfo(), 0);
+        Assert.False(state.multiKill);
+        Assert.False(state.reflexMode);
+        Assert.False(animator.GetBool("MultiKill"));
+    }
 }
 
 /// <summary>
-/// Job 15: boss fights; Hikaru's fight moves on a phase per hit taken.
+/// Job 15: boss fights; Hikaru's fight moves on a phase per hit taken, Yami's counts hits by technique.
 /// </summary>
 public class BossFightTests
 {
@@ -426,5 +762,142 @@ public class BossFightTests
         }
         hikaru.numOfCurrentLightSpheres = 0;
         Assert.True(hikaru.CheckNumOfCurrentLightSpheres());
+    }
+    /// <summary>
+    /// The final arena as its scene holds it: the boss manager with its three last-hit anchors and
+    /// the last cinematic, eight ground nav points 12 units around the centre, the dialogue lines
+    /// the fight speaks, and Yami with her prefab's parts.
+    /// </summary>
+    static YamiBossFight YamiArena()
+    {
+        GameManager gm = MonoSingleton<GameManager>.instance;
+        ConversationsDatabase db = ScriptableObject.CreateInstance<ConversationsDatabase>();
+        ConversationSet final = db.AddNewItem(ConversationSet.Conversation_Category.Level11);
+        final.name = "F";
+        foreach (string n in new[] { "21", "22", "23", "24" })
+        {
+            ConversationData c = final.AddNewItem();
+            c.name = n;
+            c.lines.Add(new ConversationData.D_Line { lineId = "DIALOG/F_" + n });
+        }
+        ConversationSet enemies = db.AddNewItem(ConversationSet.Conversation_Category.Enemies);
+        for (int i = 0; i <= (int)Constants.SuspectTriggerTypes.YAMI_ST_AGAIN; i++)
+        {
+            enemies.AddNewItem().lines.Add(new ConversationData.D_Line { lineId = "DIALOG/ENEMY_" + i });
+        }
+        gm.conversationsDatabase = db;
+        GameObject subtitles = new GameObject("Subtitles", typeof(CanvasGroup), typeof(CanvasGroupTools));
+        subtitles.AddComponent<SubtitleScript>().subtitleText = new GameObject("Text", typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>();
+        ShadowPowersTests.ScrollHud();
+
+        EnemyDataScript eds = PowersScene.Enemy<YamiController>("Yami", Vector3.zero, y =>
+        {
+            y.feetShadowOrb = new GameObject("FeetOrb").AddComponent<Light>();
+            y.feetShadowOrb.transform.SetParent(y.transform);
+            y.eyesStand = new GameObject("EyesStand").transform;
+            y.eyesStand.SetParent(y.transform);
+            y.eyesCrouched = new GameObject("EyesCrouched").transform;
+            y.eyesCrouched.SetParent(y.transform);
+            GameObject shield = new GameObject("ShieldInstantiator");
+            shield.SetActive(false);
+            shield.transform.SetParent(y.transform);
+            y.shieldInstantiator = shield.AddComponent<InstantiatorScript>();
+            y.shieldInstantiator.prefab = PlayerLoopDriver.CreatePrefab("AreaAttack", typeof(YamiAreaAttackController));
+            shield.SetActive(true);
+            y.shadowLeapFxGO = PlayerLoopDriver.CreatePrefab("ShadowLeapFx", typeof(ShadowLeapController_particles));
+            y.particlesNoisePrefab = PlayerLoopDriver.CreatePrefab("ParticlesNoiseSpeech");
+        });
+
+        GameObject arena = new GameObject("Arena");
+        arena.SetActive(false);
+        GameObject manager = new GameObject("YamiBossFight");
+        manager.transform.SetParent(arena.transform);
+        YamiBossFight fight = manager.AddComponent<YamiBossFight>();
+        fight.YamiGO = eds.gameObject;
+        fight.YamiNavPointsGO = new GameObject("YamiNavPoints");
+        fight.YamiNavPointsGO.transform.SetParent(arena.transform);
+        for (int i = 0; i < 8; i++)
+        {
+            GameObject point = new GameObject("NavPoint" + i);
+            point.transform.SetParent(fight.YamiNavPointsGO.transform);
+            point.transform.position = Quaternion.Euler(0f, i * 45f, 0f) * new Vector3(0f, 0f, 12f);
+            YamiNavPoint np = point.AddComponent<YamiNavPoint>();
+            np.type = YamiNavPoint.YamiNavPointType.HIGH_DOWN;
+            np.YamiRot = new GameObject("YamiRot").transform;
+            np.YamiRot.SetParent(point.transform, false);
+        }
+        fight.lastHitPosHighGO = new GameObject("LastHitHigh");
+        fight.lastHitPosHighGO.transform.position = new Vector3(0f, 9f, 0f);
+        fight.lastHitPosMidGO = new GameObject("LastHitMid");
+        fight.lastHitPosMidGO.transform.position = new Vector3(0f, 6f, 0f);
+        fight.lastHitPosLowGO = new GameObject("LastHitLow");
+        fight.lastHitPosLowGO.transform.position = new Vector3(2f, 3f, 1f);
+        GameObject cine = new GameObject("TriggerCinematicFinal4");
+        cine.SetActive(false);
+        fight.cine4 = cine.AddComponent<GARRINO_Cinematic2>();
+        arena.SetActive(true);
+        return fight;
+    }
+
+    [Fact]
+    public void YamiCountsHitsByTechniqueAndOpensTheLastHitAfterThree()
+    {
+        PowersScene.FreshRun("yami");
+        PowersScene.LoadSkills();
+        PowersScene.Player(typeof(IKControllerEdu), typeof(AudioAragami), typeof(AssassinationSystemsController));
+        YamiBossFight fight = YamiArena();
+        PlayerLoopDriver.Frame();
+        YamiController yami = fight.yamiController;
+        RAIN.Memory.RAINMemory memory = yami.eds.AI.WorkingMemory;
+        Assert.Equal(8, fight.yamiNavPoints.Count);
+        Assert.False(fight.IsBossFightStarted());
+        Assert.False(yami.eds.BTEnabled);
+        Assert.False(fight.cine4.enabled);
+
+        // The opening cinematic starts the fight: her tree runs and she has somewhere to go.
+        fight.StartBossFight();
+        Assert.True(fight.IsBossFightStarted());
+        Assert.True(yami.eds.BTEnabled);
+        Assert.NotNull(yami.wanderNavTarget);
+
+        // The tree's flee step picks one of the six nav points furthest from the player as the leap.
+        GameObject.FindWithTag("Player").transform.position = new Vector3(0f, 0f, -30f);
+        yami.eds.lastPointSensed = new Vector3(0f, 0f, -30f);
+        Y_SetFleePoint flee = new Y_SetFleePoint();
+        flee.Start(yami.eds.AI);
+        Assert.Equal(RAIN.Action.RAINAction.ActionResult.SUCCESS, flee.Execute(yami.eds.AI));
+        Assert.NotEqual("NavPoint4", yami.currentNavPoint.name);
+        Assert.Equal(yami.currentNavPoint.transform.position, memory.GetItem<Vector3>("leapPos"));
+
+        // Shinen hits once and sends her fleeing; again, unblinded, it only makes her flee.
+        yami.ShadowTechniqueReceived(Constants.ShadowTechniques.SHINEN);
+        Assert.Equal(1, yami.numOfHits);
+        Assert.True(memory.GetItem<bool>("flee"));
+        memory.SetItem<bool>("flee", false);
+        yami.ShadowTechniqueReceived(Constants.ShadowTechniques.SHINEN);
+        Assert.Equal(1, yami.numOfHits);
+        Assert.True(memory.GetItem<bool>("flee"));
+
+        // Kurosuna only blinds her, once; blinded, Shinen counts again, then the kunai.
+        yami.ShadowTechniqueReceived(Constants.ShadowTechniques.KUROSUNA);
+        Assert.True(memory.GetItem<bool>("blinded"));
+        Assert.Equal(1, yami.numOfHits);
+        yami.ShadowTechniqueReceived(Constants.ShadowTechniques.SHINEN);
+        Assert.Equal(2, yami.numOfHits);
+        memory.SetItem<bool>("flee", false);
+        yami.ShadowTechniqueReceived(Constants.ShadowTechniques.KUNAI);
+        Assert.Equal(3, yami.numOfHits);
+        Assert.False(memory.GetItem<bool>("flee"));
+        Assert.Equal(new Vector3(2f, 0f, 1f), memory.GetItem<Vector3>("leapPos"));
+
+        // From now on techniques do nothing.
+        yami.ShadowTechniqueReceived(Constants.ShadowTechniques.KUNAI);
+        Assert.Equal(3, yami.numOfHits);
+
+        // The last hit stops her tree; the last cinematic is switched on.
+        fight.OnLastHitExecuted();
+        Assert.False(yami.eds.BTEnabled);
+        fight.StartLastCinematic();
+        Assert.True(fight.cine4.enabled);
     }
 }

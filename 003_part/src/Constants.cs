@@ -44,7 +44,8 @@ public static class Constants
         Aerial = 4,
         Orbit = 5,
         Corpse = 6,
-        Ground = 7,
+        // The ground kill is the Base kill: slot 1 holds Base, and the interaction bar reads it as Ground.
+        Ground = Base,
         Wall = 8,
         Shinen = 9,
         Kunai = 10,

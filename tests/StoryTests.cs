@@ -189,6 +189,46 @@ static class StoryScene
         m.Invoke(target, new object[] { other });
     }
 
+    /// <summary>Gives the level's "Yamiko" object the companion its prefab holds (body, spirit, light, collider).</summary>
+    public static Yamiko Companion()
+    {
+        GameObject go = GameObject.Find("Yamiko");
+        go.SetActive(false);
+        go.AddComponent<CharacterController>();
+        go.AddComponent<Animator>();
+        Yamiko yamiko = go.AddComponent<Yamiko>();
+        YamikoBlendShapesScript face = go.AddComponent<YamikoBlendShapesScript>();
+        face.headRenderer = Child(go, "Head", typeof(SkinnedMeshRenderer)).GetComponent<SkinnedMeshRenderer>();
+        face.headRenderer.sharedMesh = new Mesh();
+        yamiko.body = Child(go, "Body", typeof(Animator), typeof(IKControllerEdu));
+        yamiko.yamikoAnimator = yamiko.body.GetComponent<Animator>();
+        Child(yamiko.body, "Eyes");
+        SkinnedMeshRenderer skin = Child(yamiko.body, "Skin", typeof(SkinnedMeshRenderer)).GetComponent<SkinnedMeshRenderer>();
+        skin.sharedMaterial = new Material(Shader.Find("Standard"));
+        yamiko.model = skin.transform;
+        yamiko.skeleton = Child(yamiko.body, "Skeleton").transform;
+        yamiko.spirit = Child(go, "Spirit", typeof(ParticleSystem));
+        Child(yamiko.spirit, "Trail", typeof(ParticleSystem));
+        yamiko.particlesBody = Child(go, "BodyParticles", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        yamiko.yamikoLight = Child(go, "Light", typeof(Light));
+        yamiko.particlesSmoke = PlayerLoopDriver.CreatePrefab("Smoke");
+        yamiko.yamikoCollider = go.AddComponent<SphereCollider>();
+        yamiko.clothCamera = Child(go, "ClothCamera", typeof(Camera)).GetComponent<Camera>();
+        yamiko.state = Yamiko.YAMIKO_STATE.INVISIBLE;
+        go.SetActive(true);
+        return yamiko;
+    }
+
+    /// <summary>Runs the action and returns what it logged.</summary>
+    public static string Capture(Action action)
+    {
+        TextWriter old = Console.Out;
+        StringWriter writer = new StringWriter();
+        Console.SetOut(writer);
+        try { action(); } finally { Console.SetOut(old); }
+        return writer.ToString();
+    }
+
     public static void Frames(int n, float dt = 1f / 60f)
     {
         for (int i = 0; i < n; i++)
@@ -248,6 +288,113 @@ public class StoryObjectiveTests
         Assert.True(endLevel == null);
         Assert.Equal(StoryScene.ScoreScreen, SceneManager.GetActiveScene().name);
         Assert.Equal(StoryScene.ScoreScreen, gm.levelState.currentSceneData.sceneName);
+    }
+    static LightGenerator Generator(string name, Vector3 pos)
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        go.transform.position = pos;
+        return go.AddComponent<LightGenerator>();
+    }
+
+    [Fact]
+    public void MarkersGoToAnActiveBarriersGeneratorsAndBreakingTheLastClearsTheObjective()
+    {
+        GameManager gm = StoryScene.FreshRun(StoryScene.NewFolder());
+        StoryScene.Term("OBJECTIVES/DEFEAT_YAMI", "Defeat Yami");
+        LightHazard barrier = null;
+        LightHazard dark = null;
+        Transform gate = null;
+        LightGenerator near = null;
+        LightGenerator far = null;
+        StoryScene.LoadLevel(() =>
+        {
+            near = Generator("NearGenerator", new Vector3(0f, 0f, 10f));
+            far = Generator("FarGenerator", new Vector3(0f, 0f, 30f));
+            barrier = new GameObject("Barrier", typeof(BoxCollider)).AddComponent<LightHazard>();
+            barrier.isActive = true;
+            barrier.generators.AddRange(new[] { near, far });
+            dark = new GameObject("DarkBarrier", typeof(BoxCollider)).AddComponent<LightHazard>();
+            dark.generators.Add(near);
+            gate = new GameObject("Gate").transform;
+            gate.position = new Vector3(0f, 0f, 50f);
+        });
+        ObjectiveManager om = MonoSingleton<ObjectiveManager>.instance;
+
+        om.SetObjective(ObjectiveDatabase.ObjectiveID.DEFEAT_YAMI, new List<Transform> { barrier.transform, dark.transform, gate }, true, false, false);
+        StoryScene.Frames(3);
+
+        Assert.Equal(new Transform[] { near.transform, far.transform, gate }, om.objectiveUIs.ConvertAll(m => m.GetComponent<ObjectiveUI>().target));
+        ObjectiveUI closest = om.GetClosestObjective();
+        Assert.Same(near.transform, closest.target);
+        Assert.Equal(1f, closest.GetComponent<CanvasGroupTools>().desiredAlpha);
+        Assert.Equal(0.5f, om.objectiveUIs[1].GetComponent<CanvasGroupTools>().desiredAlpha);
+        Assert.Equal("Defeat Yami", gm.GetEventMessageUI().messageTexts[0].text);
+
+        // Hidden during a cinematic.
+        gm.gameCinematic = true;
+        StoryScene.Frames(1);
+        Assert.All(om.objectiveUIs, m => Assert.False(m.GetComponent<ObjectiveUI>().visible));
+        gm.gameCinematic = false;
+
+        // Breaking one generator drops its marker; breaking the last one ends the objective.
+        barrier.DisconnectGenerator(near);
+        Assert.Equal(2, om.objectiveUIs.Count);
+        Assert.Equal(ObjectiveDatabase.ObjectiveID.DEFEAT_YAMI, om.objectiveData.id);
+        barrier.DisconnectGenerator(far);
+        StoryScene.Frames(1);
+        Assert.Empty(om.objectiveUIs);
+        Assert.Equal(ObjectiveDatabase.ObjectiveID.DEFAULT, om.objectiveData.id);
+        Assert.Equal(string.Empty, gm.GetEventMessageUI().messageTexts[0].text);
+        Assert.Empty(GameObject.FindObjectsOfType<ObjectiveUI>());
+    }
+
+    [Fact]
+    public void ATriggerThatWaitsForNoObjectiveFiresOnlyOnceTheCurrentOneIsCleared()
+    {
+        StoryScene.FreshRun(StoryScene.NewFolder());
+        TriggerSetObjective first = null;
+        TriggerSetObjective waiting = null;
+        TriggerClearObjective clear = null;
+        GameObject player = StoryScene.LoadLevel(() =>
+        {
+            first = Objective("Obj_Yami");
+            waiting = Objective("Obj_Explore");
+            waiting.onlyTriggerIfNoObjectiveActive = true;
+            clear = new GameObject("TriggerClearObjective", typeof(BoxCollider)).AddComponent<TriggerClearObjective>();
+        });
+        Collider body = player.GetComponent<Collider>();
+        ObjectiveManager om = MonoSingleton<ObjectiveManager>.instance;
+
+        StoryScene.Send(first, "OnTriggerEnter", body);
+        StoryScene.Send(first, "OnTriggerStay", body);
+        StoryScene.Frames(2);
+        Assert.Equal("Obj_Yami", om.currentObjective);
+
+        StoryScene.Send(waiting, "OnTriggerEnter", body);
+        StoryScene.Send(waiting, "OnTriggerStay", body);
+        StoryScene.Frames(2);
+        Assert.False(waiting.hasTriggered);
+        Assert.Equal("Obj_Yami", om.currentObjective);
+
+        StoryScene.Send(clear, "OnTriggerEnter", body);
+        StoryScene.Frames(1);
+        Assert.Equal(string.Empty, om.currentObjective);
+        StoryScene.Send(waiting, "OnTriggerStay", body);
+        StoryScene.Frames(2);
+
+        Assert.True(waiting.hasTriggered);
+        Assert.Equal("Obj_Explore", om.currentObjective);
+        Assert.Same(waiting, om.lastObjectiveTrigger);
+    }
+
+    static TriggerSetObjective Objective(string zone)
+    {
+        GameObject trigger = new GameObject("TriggerSetObjective", typeof(BoxCollider));
+        trigger.transform.SetParent(new GameObject(zone).transform);
+        TriggerSetObjective t = trigger.AddComponent<TriggerSetObjective>();
+        t.objectiveID = ObjectiveDatabase.ObjectiveID.DEFEAT_YAMI;
+        return t;
     }
 }
 
@@ -427,16 +574,26 @@ public class StoryDialogueTests
 
 /// <summary>
 /// Job 13: cinematics (GARRINO_Cinematic2, CinematicSegment and the CinematicScript_* steps,
-/// CinematicEventManager, skipping, the next level).
+/// CinematicEventManager, CinematicManager, skipping, the next level, movies, credits).
 /// </summary>
 public class StoryCinematicTests
 {
     /// <summary>A level holding a cinematic trigger with one segment object per script.</summary>
     internal static GARRINO_Cinematic2 LoadLevelWithCinematic(out GameObject player, params Type[] scripts)
     {
+        return LoadLevelWithCinematic(out player, null, scripts);
+    }
+
+    /// <summary>As above; extra builds more of the level first (what the scripts' Start looks up).</summary>
+    internal static GARRINO_Cinematic2 LoadLevelWithCinematic(out GameObject player, Action extra, params Type[] scripts)
+    {
         GARRINO_Cinematic2 cine = null;
         player = StoryScene.LoadLevel(() =>
         {
+            if (extra != null)
+            {
+                extra();
+            }
             GameObject root = new GameObject("TriggerCinematic122", typeof(BoxCollider));
             cine = root.AddComponent<GARRINO_Cinematic2>();
             List<CinematicSegment> segments = new List<CinematicSegment>();
@@ -496,6 +653,8 @@ public class StoryCinematicTests
 
         StoryScene.Frames(40);
         Assert.Equal(StoryScene.ScoreScreen, SceneManager.GetActiveScene().name);
+        // The level ended on the cinematic: its final stats are kept for the score screen and the save.
+        Assert.True(gm.levelState.lastGameSceneData.levelStats.completed);
     }
 
     [Fact]
@@ -530,5 +689,258 @@ public class StoryCinematicTests
         Assert.Equal(new Vector3(4.877f, -5.430f, 143.564f), player.transform.position);
         bool[] achievements = (bool[])typeof(GameManager).GetField("achievementsTriggered", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(gm);
         Assert.True(achievements[(int)GameManager.ACHIEVEMENTS.SKIP]);
+    }
+
+    [Fact]
+    public void TheBellsCinematicRunsItsStepsAcrossSegmentsAndSavesTheBells()
+    {
+        GameManager gm = StoryScene.FreshRun(StoryScene.NewFolder());
+        GameObject player;
+        Yamiko yamiko = null;
+        GARRINO_Cinematic2 next = null;
+        GARRINO_Cinematic2 cine = LoadLevelWithCinematic(out player, () =>
+        {
+            yamiko = StoryScene.Companion();
+            next = new GameObject("Cinematic132", typeof(BoxCollider)).AddComponent<GARRINO_Cinematic2>();
+            next.segments = new CinematicSegment[0];
+            next.enabled = false;
+        }, typeof(CinematicScript_131a), typeof(CinematicScript_131b), typeof(CinematicScript_131c));
+        PlayerController pc = player.GetComponent<PlayerController>();
+        pc.boneWeapon = new GameObject("Weapon").transform;
+        pc.boneWeapon.SetParent(player.transform, false);
+        pc.bells = new GameObject("Bells");
+        pc.bells.transform.SetParent(player.transform, false);
+        GameObject bells = new GameObject("SceneBells");
+        ((CinematicScript_131a)cine.segments[0].cinematicScript).bells = bells;
+        CinematicScript_131c last = (CinematicScript_131c)cine.segments[2].cinematicScript;
+        last.bells = bells;
+        last.cinematic132 = next;
+        Assert.Equal(Yamiko.YAMIKO_STATE.INVISIBLE, yamiko.GetState());
+
+        StoryScene.Send(cine, "OnTriggerStay", player.GetComponent<Collider>());
+        StoryScene.Frames(2);
+        Assert.Equal(new Vector3(86.24f, -12.61f, -76.82f), player.transform.position);
+        Assert.False(player.GetComponent<CharacterController>().enabled);
+        Assert.False(pc.bells.activeSelf);
+
+        // The camera's animation raises a step, then the segment's end; the next segment only queues its steps.
+        CinematicEventManager events = Camera.main.GetComponent<CinematicEventManager>();
+        events.Step();
+        Assert.Same(pc.boneWeapon, bells.transform.parent);
+        events.EndSegment();
+        Assert.Same(cine.segments[1], cine.currentSegment);
+        Assert.Equal(Yamiko.YAMIKO_STATE.INVISIBLE, yamiko.GetState());
+        events.Step();
+        Assert.Equal(Yamiko.YAMIKO_STATE.BODY, yamiko.GetState());
+        Assert.Equal(new Vector3(88.48f, -12.56f, -77.194f), yamiko.transform.position);
+
+        // Ending a segment runs the steps its animation did not reach.
+        events.EndSegment();
+        Assert.Equal(new Vector3(87f, -12.61f, -77.194f), player.transform.position);
+        Assert.False(gm.data.save.bellsObtained);
+        events.EndSegment();
+        StoryScene.Frames(2);
+
+        Assert.True(bells == null);
+        Assert.True(gm.data.save.bellsObtained);
+        Assert.True(pc.bells.activeSelf);
+        Assert.True(player.GetComponent<CharacterController>().enabled);
+        Assert.True(next.enabled);
+        Assert.Equal(Yamiko.YAMIKO_STATE.INVISIBLE, yamiko.GetState());
+        Assert.False(cine.isPlaying);
+        Assert.False(gm.gameCinematic);
+    }
+
+    [Fact]
+    public void CinematicManagerIndexesTheCinematicsAndTurnsAllButTwoBackOn()
+    {
+        StoryScene.FreshRun(StoryScene.NewFolder());
+        GameObject player;
+        LoadLevelWithCinematic(out player, () =>
+        {
+            foreach (string name in new[] { "TriggerCinematic334", "TriggerCinematic335" })
+            {
+                GameObject root = new GameObject(name, typeof(BoxCollider));
+                GameObject s = new GameObject("Segment");
+                s.transform.SetParent(root.transform);
+                s.AddComponent<CinematicScript_Empty>();
+                root.AddComponent<GARRINO_Cinematic2>().segments = new[] { s.AddComponent<CinematicSegment>() };
+            }
+        }, typeof(CinematicScript_Empty));
+        CinematicManager cm = new GameObject("CinematicManager").AddComponent<CinematicManager>();
+
+        cm.Init();
+
+        Assert.True(cm.Initialized());
+        Assert.Equal(3, cm.cinematics.Length);
+        for (int i = 0; i < 3; i++)
+        {
+            Assert.Equal(i, cm.GetCinematic(i).GetIndex());
+        }
+        Assert.Same(cm.cinematics[2].segments[0], cm.GetSegment(2, 0));
+        string log = StoryScene.Capture(() => Assert.Null(cm.GetCinematic(3)));
+        Assert.Contains("No Cinematic with index: 3", log);
+
+        cm.TurnCinematics(false);
+        Assert.All(cm.cinematics, c => Assert.False(c.enabled));
+        cm.TurnCinematics(true);
+        Assert.All(cm.cinematics, c => Assert.Equal(c.name == "TriggerCinematic122", c.enabled));
+    }
+
+    [Fact]
+    public void AMovieSegmentPlaysItsMovieFadesBeforeItsEndAndHandsOnToTheNextSegment()
+    {
+        GameManager gm = StoryScene.FreshRun(StoryScene.NewFolder());
+        MovieTexture movie = new MovieTexture();
+        GameObject player;
+        GARRINO_Cinematic2 cine = LoadLevelWithCinematic(out player, typeof(CinematicScript_Empty));
+        GameObject seg = new GameObject("MovieSegment");
+        seg.transform.SetParent(cine.transform);
+        MovieSegment movieSegment = seg.AddComponent<MovieSegment>();
+        movieSegment.movie = movie;
+        movieSegment.movieDuration = 3f;
+        movieSegment.fadeOnEnd = true;
+        cine.segments = new CinematicSegment[] { movieSegment, cine.segments[0] };
+        MovieManager mm = Player(gm);
+        StoryScene.Frames(1);
+
+        StoryScene.Send(cine, "OnTriggerStay", player.GetComponent<Collider>());
+        StoryScene.Frames(2);
+        Assert.True(mm.isPlaying);
+        Assert.Same(movie, mm.movieImage.texture);
+        StoryScene.Frames(60);
+        Assert.True(movie.isPlaying);
+        Assert.False(DG.Tweening.DOTween.IsTweening("FadeToBlack"));
+
+        // One second before its end the screen starts to fade to black.
+        StoryScene.Frames(80);
+        Assert.True(DG.Tweening.DOTween.IsTweening("FadeToBlack"));
+        Assert.Same(movieSegment, cine.currentSegment);
+        StoryScene.Frames(45);
+
+        Assert.False(mm.isPlaying);
+        Assert.False(movie.isPlaying);
+        Assert.Same(cine.segments[1], cine.currentSegment);
+        Assert.True(cine.isPlaying);
+    }
+
+    /// <summary>The level's movie player under CanvasGlobal, with the image and sound its scene sets.</summary>
+    static MovieManager Player(GameManager gm)
+    {
+        MovieManager mm = gm.GetMovieManager();
+        GameObject image = new GameObject("Image", typeof(RawImage));
+        image.transform.SetParent(mm.transform, false);
+        mm.movieImage = image.GetComponent<RawImage>();
+        mm.audioSource = mm.GetComponent<AudioSource>();
+        return mm;
+    }
+
+    [Fact]
+    public void AMovieTriggerPlaysOnceFromBlackAndGivesTheGameBackWhenItEnds()
+    {
+        GameManager gm = StoryScene.FreshRun(StoryScene.NewFolder());
+        TriggerMovie trigger = null;
+        GameObject player = StoryScene.LoadLevel(() =>
+        {
+            trigger = new GameObject("TriggerMovie", typeof(BoxCollider)).AddComponent<TriggerMovie>();
+            trigger.movie = new MovieTexture();
+            trigger.movieAudioClip = AudioClip.Create("Flashback", 44100 * 10, 1, 44100, false);
+            trigger.movieDuration = 3f;
+            trigger.delay = 0.5f;
+            trigger.fromBlack = true;
+        });
+        MovieManager mm = Player(gm);
+        CanvasGroup screen = mm.GetComponent<CanvasGroup>();
+        Collider body = player.GetComponent<Collider>();
+        StoryScene.Frames(120);
+
+        // Not while the game runs slowed.
+        Time.timeScale = 0.5f;
+        StoryScene.Send(trigger, "OnTriggerStay", body);
+        Assert.False(trigger.triggered);
+        Time.timeScale = 1f;
+
+        StoryScene.Send(trigger, "OnTriggerStay", body);
+        StoryScene.Frames(20);
+        Assert.True(mm.isPlaying);
+        Assert.Equal(1f, gm.GetFadeUI().color.a);
+        Assert.False(mm.audioSource.isPlaying);
+
+        StoryScene.Frames(60);
+        Assert.Equal(1f, screen.alpha);
+        Assert.True(((MovieTexture)trigger.movie).isPlaying);
+        Assert.True(mm.audioSource.isPlaying);
+        Assert.Same(trigger.movieAudioClip, mm.audioSource.clip);
+
+        StoryScene.Frames(140);
+        Assert.False(mm.isPlaying);
+        Assert.False(trigger.isPlaying);
+        Assert.False(((MovieTexture)trigger.movie).isPlaying);
+        Assert.False(mm.audioSource.isPlaying);
+        Assert.Equal(0f, screen.alpha);
+        Assert.Equal(0f, gm.GetFadeUI().color.a);
+
+        // It does not play a second time.
+        StoryScene.Send(trigger, "OnTriggerStay", body);
+        Assert.False(mm.isPlaying);
+    }
+
+    [Fact]
+    public void TheCreditsTriggerShowsEachNameInTurnNeverTwiceInTheSameCorner()
+    {
+        GameManager gm = StoryScene.FreshRun(StoryScene.NewFolder());
+        TriggerCredits credits = null;
+        GameObject player = StoryScene.LoadLevel(() =>
+        {
+            credits = new GameObject("TriggerCredits", typeof(BoxCollider)).AddComponent<TriggerCredits>();
+            credits.credits = new List<string> { "Director", "Artist", "Composer" };
+        });
+        TMP_Text[] corners = gm.GetEventMessageUI().messageTexts;
+
+        StoryScene.Send(credits, "OnTriggerEnter", player.GetComponent<Collider>());
+        StoryScene.Frames(140, 1f / 60f);
+        Assert.True(credits.hasTriggered);
+        Assert.DoesNotContain(corners, t => t.text == "Director");
+
+        StoryScene.Frames(20);
+        int first = Array.FindIndex(corners, t => t.text == "Director");
+        Assert.True(first >= 0);
+        StoryScene.Frames(80, 0.1f);
+        int second = Array.FindIndex(corners, t => t.text == "Artist");
+        Assert.True(second >= 0);
+        Assert.NotEqual(first, second);
+        StoryScene.Frames(75, 0.1f);
+        int third = Array.FindIndex(corners, t => t.text == "Composer");
+        Assert.True(third >= 0);
+        Assert.NotEqual(second, third);
+    }
+
+    [Fact]
+    public void TheCreditsScreenThanksFirstThenFadesTheCreditsInAndScrollsThem()
+    {
+        StoryScene.FreshRun(StoryScene.NewFolder());
+        GameObject screen = new GameObject("UI_Credits", typeof(RectTransform));
+        screen.SetActive(false);
+        UI_Credits ui = screen.AddComponent<UI_Credits>();
+        ui.credits = new GameObject("Credits", typeof(RectTransform), typeof(CanvasGroup)).GetComponent<RectTransform>();
+        ui.credits.SetParent(screen.transform, false);
+        ui.canvasGroupCredits = ui.credits.GetComponent<CanvasGroup>();
+        ui.canvasGroupThankyou = new GameObject("ThankYou", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+        ui.speed = 50f;
+        screen.SetActive(true);
+
+        StoryScene.Frames(30, 0.1f);
+        Assert.Equal(1f, ui.canvasGroupThankyou.alpha);
+        Assert.Equal(0f, ui.canvasGroupCredits.alpha);
+        Assert.False(ui.moving);
+        Assert.Equal(0f, ui.credits.position.y);
+
+        StoryScene.Frames(90, 0.1f);
+        Assert.Equal(0f, ui.canvasGroupThankyou.alpha);
+        Assert.Equal(1f, ui.canvasGroupCredits.alpha);
+        Assert.True(ui.moving);
+        float y = ui.credits.position.y;
+        StoryScene.Frames(10, 0.1f);
+        Assert.Equal(y + 50f, ui.credits.position.y, 2);
     }
 }

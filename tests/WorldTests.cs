@@ -208,6 +208,157 @@ public class LightPuzzleTests
         Assert.False(light.colliderExplosion.enabled);
         Assert.Contains("Enemies/Warrior/Attacks/EnemyLight/Explosion/Explode", WorldScene.Posted());
     }
+
+    [Fact]
+    public void AFallingPlatformShakesThenDropsItsPiecesAndAResetPutsThemBack()
+    {
+        WorldScene.Boot();
+        PlayerController player = WorldScene.Player(Vector3.zero);
+        CameraSettings camera = CameraPhotoModeTests.Settings();
+        GameObject go = new GameObject("FallingPlatform", typeof(BoxCollider));
+        go.SetActive(false);
+        FallingPlatform platform = go.AddComponent<FallingPlatform>();
+        platform.fabricPlatformMaterialName = FallingPlatform.ThisPlatformMaterial.Wood;
+        platform.resetteable = true;
+        platform.shakeTime = 2f;
+        platform.fallTime = 2f;
+        platform.targetGO = new GameObject("Blocks");
+        platform.targetGO.transform.SetParent(go.transform, false);
+        for (int i = 0; i < 2; i++)
+        {
+            Rigidbody piece = WorldScene.Child<Rigidbody>(platform.targetGO, "Piece" + i);
+            piece.isKinematic = true;
+            piece.transform.localPosition = new Vector3(i, 0f, 0f);
+        }
+        platform.colliderLeap = new GameObject("LeapCollider");
+        platform.colliderLeap.transform.SetParent(go.transform, false);
+        go.SetActive(true);
+        PlayerLoopDriver.Frame();
+
+        WorldScene.Raise(platform, "OnTriggerEnter", player.GetComponent<Collider>());
+        WorldScene.Frames(30);
+        Assert.True(platform.isFalling);
+        Assert.NotEqual(Vector3.zero, camera.helperTransform.localPosition);
+        Assert.Contains("ActionEvent/FallingBlocks/Wood/Loop", WorldScene.Posted());
+
+        // Stepping off stops the camera shake, not the fall.
+        WorldScene.Raise(platform, "OnTriggerExit", player.GetComponent<Collider>());
+        WorldScene.Frames(100);
+        Assert.True(platform.hasFallen);
+        Assert.All(platform.pieces, p => Assert.False(p.GetComponent<Rigidbody>().isKinematic));
+        Assert.False(platform.colliderLeap.activeSelf);
+        Assert.False(DG.Tweening.DOTween.IsTweening("CameraShake"));
+        Assert.Contains("ActionEvent/FallingBlocks/Wood/Loop:StopSound", WorldScene.Posted());
+        Assert.Contains("ActionEvent/FallingBlocks/Wood/Fall", WorldScene.Posted());
+
+        // The level's reset (from a checkpoint) puts it back together.
+        platform.pieces[1].localPosition = new Vector3(1f, -20f, 0f);
+        platform.TriggerReset();
+        Assert.False(platform.hasFallen);
+        Assert.False(platform.isFalling);
+        Assert.Equal(new Vector3(1f, 0f, 0f), platform.pieces[1].localPosition);
+        Assert.All(platform.pieces, p => Assert.True(p.GetComponent<Rigidbody>().isKinematic));
+        Assert.True(platform.colliderLeap.activeSelf);
+    }
+
+    [Fact]
+    public void TheLightDestroyerStepsAlongItsPositionsAsTheColumnFillsAndResetsToItsStart()
+    {
+        WorldScene.Boot();
+        GameObject go = new GameObject("LightDestroyer");
+        go.SetActive(false);
+        LightDestroyer destroyer = go.AddComponent<LightDestroyer>();
+        destroyer.lightDestroyer = WorldScene.Child<MeshRenderer>(go, "Light").transform;
+        destroyer.lightDestroyer.position = new Vector3(0f, 5f, 0f);
+        for (int i = 0; i < 7; i++)
+        {
+            Transform p = new GameObject("Position" + i).transform;
+            p.position = new Vector3(10f * i, 0f, 0f);
+            destroyer.positions.Add(p);
+        }
+        destroyer.meshRendererColumn = WorldScene.Child<MeshRenderer>(go, "Column");
+        Material column = new Material(Shader.Find("Standard"));
+        destroyer.meshRendererColumn.sharedMaterials = new[] { column, column, column, column };
+        destroyer.moveDuration = 1f;
+        destroyer.timeBetweenSteps = 2f;
+        go.SetActive(true);
+        PlayerLoopDriver.Frame();
+        Assert.False(destroyer.lightDestroyer.gameObject.activeSelf);
+
+        // A level trigger starts it.
+        destroyer.TriggerStart();
+        WorldScene.Frames(70);
+        Assert.True(destroyer.lightDestroyer.gameObject.activeSelf);
+        Assert.Equal(1, destroyer.currentPosition);
+        Assert.Equal(new Vector3(10f, 0f, 0f), destroyer.lightDestroyer.position);
+        Assert.Equal(1f, destroyer.lightDestroyer.GetComponent<MeshRenderer>().material.color.a, 3);
+        WorldScene.Frames(130);
+        Assert.Equal(2, destroyer.currentPosition);
+        Assert.Equal(new Vector3(20f, 0f, 0f), destroyer.lightDestroyer.position);
+        Material m = destroyer.meshRendererColumn.materials[3];
+        Assert.Equal(destroyer.timeElapsed / 8f, m.GetFloat("_ValueEmissive"), 3);
+        Assert.True(m.GetFloat("_ValueEmissive") > 0.3f);
+
+        destroyer.FinishDestroyer();
+        WorldScene.Frames(130);
+        Assert.Equal(2, destroyer.currentPosition);
+        Assert.Equal(new Vector3(60f, 0f, 0f), destroyer.lightDestroyer.position);
+
+        destroyer.TriggerReset();
+        Assert.False(destroyer.lightDestroyer.gameObject.activeSelf);
+        Assert.Equal(new Vector3(0f, 5f, 0f), destroyer.lightDestroyer.position);
+        Assert.Equal(0f, destroyer.meshRendererColumn.materials[3].GetFloat("_ValueEmissive"));
+        Assert.Equal(0, destroyer.currentPosition);
+    }
+
+    [Fact]
+    public void ABarrierStaysUpWhileAnyOfItsRunesIsLitAndAForcedOffOneIgnoresItsGenerators()
+    {
+        WorldScene.Boot();
+        LightGenerator.FreeMemory();
+        WorldScene.InteractionBar();
+        WorldScene.Player(new Vector3(50f, 0f, 0f));
+        LightBarrier barrier = Barrier();
+        barrier.runes.Add(Rune(barrier.transform));
+        LightBarrier off = Barrier();
+        off.startOn = false;
+        LightRune rune = LightRune();
+        LightGenerator first = Generator(barrier, off, rune);
+        LightGenerator second = Generator(barrier, rune);
+        PlayerLoopDriver.Frame();
+
+        Assert.Equal(new[] { first.runeId, second.runeId }, barrier.runes.ConvertAll(r => r.runeId));
+        Assert.True(barrier.runes.TrueForAll(r => r.isActive));
+        Assert.False(off.isActive);
+        Assert.False(off.GetComponent<BoxCollider>().enabled);
+        Assert.True(rune.isActive);
+
+        first.SimpleBreak();
+        WorldScene.Frames(40);
+        Assert.True(barrier.isActive);
+        Assert.True(barrier.GetComponent<BoxCollider>().enabled);
+        Assert.False(barrier.runes[0].isActive);
+        Assert.True(barrier.runes[1].isActive);
+        Assert.False(rune.isActive);
+        Assert.Contains("ActionEvent/LightRune/Big/Loop:StopSound", WorldScene.Posted());
+
+        second.SimpleBreak();
+        WorldScene.Frames(40);
+        Assert.False(barrier.isActive);
+        Assert.False(barrier.GetComponent<BoxCollider>().enabled);
+
+        // A checkpoint reset lights a resettable rune again without its generators.
+        rune.resetteable = true;
+        rune.TriggerReset();
+        Assert.True(rune.isActive);
+    }
+
+    static LightRune LightRune()
+    {
+        GameObject go = new GameObject("LightRune", typeof(BoxCollider));
+        WorldScene.Painted(go.AddComponent<MeshRenderer>());
+        return go.AddComponent<LightRune>();
+    }
 }
 
 /// <summary>Job 17: audio and music (AudioManager on Fabric, MusicManager's alert layers, AudioMixerManager volumes and snapshots).</summary>
@@ -275,7 +426,7 @@ public class AudioMusicTests
     }
 }
 
-/// <summary>Job 24: camera and photo mode (CameraSettings camera types, photo mode, shakes).</summary>
+/// <summary>Job 24: camera and photo mode (CameraSettings camera types, photo mode, shakes, steadicam and effects).</summary>
 public class CameraPhotoModeTests
 {
     [Fact]
@@ -318,6 +469,111 @@ public class CameraPhotoModeTests
         Assert.True(cam.GetComponent<CameraController>().enabled);
         Assert.Equal(1f, Time.timeScale);
         Assert.True(gm.data.global.enableUI);
+    }
+
+    /// <summary>The main camera with the effects its scene holds and CameraSettings, started.</summary>
+    internal static CameraSettings Settings()
+    {
+        GameObject cam = GameObject.FindGameObjectWithTag("MainCamera");
+        cam.AddComponent<UnityStandardAssets.CinematicEffects.LensAberrations>();
+        cam.AddComponent<UnityStandardAssets.CinematicEffects.TonemappingColorGrading>();
+        GameObject helper = new GameObject("Helper");
+        helper.transform.SetParent(cam.transform, false);
+        CameraSettings settings = cam.AddComponent<CameraSettings>();
+        settings.helperTransform = helper.transform;
+        PlayerLoopDriver.Frame();
+        return settings;
+    }
+
+    [Fact]
+    public void ShakesAndSwaysMoveTheHelperWithinTheirStrengthAndStopAtRest()
+    {
+        WorldScene.Boot();
+        CameraSettings settings = Settings();
+        Transform helper = settings.helperTransform;
+
+        // A delayed shake: still during the delay, within 5 x strength while it runs, back at rest after.
+        helper.localPosition = new Vector3(0f, 3f, 0f);
+        settings.ShakeCamera2(0.4f, 0.5f, 1f);
+        Assert.Equal(Vector3.zero, helper.localPosition);
+        WorldScene.Frames(20);
+        Assert.Equal(Vector3.zero, helper.localPosition);
+        float largest = 0f;
+        for (int i = 0; i < 50; i++)
+        {
+            PlayerLoopDriver.Frame();
+            largest = Mathf.Max(largest, helper.localPosition.magnitude);
+        }
+        Assert.InRange(largest, 0.01f, 2f * Mathf.Sqrt(3f));
+        WorldScene.Frames(30);
+        Assert.Equal(Vector3.zero, helper.localPosition);
+
+        // A stopped shake is left where it was; a reset puts the helper back.
+        settings.ShakeCamera(1f);
+        WorldScene.Frames(10);
+        settings.ShakeCameraStop();
+        Vector3 left = helper.localPosition;
+        WorldScene.Frames(10);
+        Assert.Equal(left, helper.localPosition);
+        settings.ResetHelperTransform();
+        Assert.Equal(Vector3.zero, helper.localPosition);
+
+        // The steadicam sways on (preset 1: up to 1.5 a side) until it is set to 0.
+        settings.Steadicam(1);
+        for (int i = 0; i < 200; i++)
+        {
+            PlayerLoopDriver.Frame();
+            Assert.InRange(Mathf.Max(Mathf.Abs(helper.localPosition.x), Mathf.Abs(helper.localPosition.y), Mathf.Abs(helper.localPosition.z)), 0f, 1.5f);
+        }
+        Assert.NotEqual(Vector3.zero, helper.localPosition);
+        settings.Steadicam(0);
+        WorldScene.Frames(30);
+        Assert.Equal(Vector3.zero, helper.localPosition);
+    }
+
+    [Fact]
+    public void FocusEffectZoomsAndReturnsAndVignetteAndGammaKeepToTheirRules()
+    {
+        GameManager gm = WorldScene.Boot();
+        CameraSettings settings = Settings();
+        var lens = settings.GetComponent<UnityStandardAssets.CinematicEffects.LensAberrations>();
+        Camera cam = settings.GetComponent<Camera>();
+        gm.data.global.enableFocusEffect = true;
+        gm.data.global.enableVignettingEffects = true;
+        gm.data.local.display_fov_ingame = 60f;
+        settings.ResetFOV();
+        Assert.Equal(60f, cam.fieldOfView);
+
+        // A kill's focus effect: zoom in with blur, hold, then back to the game's field of view.
+        settings.FocusEffect(60f, 40f, 0.8f, 1f, 0f, 0.5f);
+        WorldScene.Frames(40);
+        Assert.Equal(40f, cam.fieldOfView, 2);
+        Assert.Equal(0.8f, lens.vignette.blur, 2);
+        settings.FocusEffect(60f, 20f, 1f, 1f, 0f, 0.5f, DG.Tweening.Ease.InQuad, DG.Tweening.Ease.OutQuad, true);
+        WorldScene.Frames(60);
+        Assert.Equal(60f, cam.fieldOfView, 2);
+        Assert.Equal(0f, lens.vignette.blur, 2);
+
+        gm.data.global.enableFocusEffect = false;
+        settings.FocusEffect(60f, 40f, 0.8f, 1f, 0f);
+        WorldScene.Frames(40);
+        Assert.Equal(60f, cam.fieldOfView, 2);
+
+        settings.SetVignetteMode(CameraSettings.VIGNETTE_MODE.SHADOW);
+        WorldScene.Frames(40);
+        Assert.True(lens.vignette.enabled);
+        Assert.Equal(0.75f, lens.vignette.radius, 3);
+        gm.data.global.enableVignettingEffects = false;
+        settings.SetVignetteMode(CameraSettings.VIGNETTE_MODE.DISABLED);
+        Assert.True(lens.vignette.enabled);
+
+        settings.SetGamma(3.5f);
+        Assert.Equal(2f, settings.GetGamma());
+        settings.SetFovGameplay(70f);
+        Assert.Equal(70f, cam.fieldOfView);
+        settings.SetFovCinematic(30f);
+        Assert.Equal(70f, cam.fieldOfView);
+        Assert.Equal(30f, gm.data.local.display_fov_cinematic);
     }
 }
 

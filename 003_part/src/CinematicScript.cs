@@ -147,6 +147,7 @@ public abstract class CinematicScript : MonoBehaviour
 	{
 		// In multiplayer the network manager ends the level. In single player the score screen
 		// loads, with the fourth argument 0 when skipping and 1 otherwise.
+		MonoSingleton<LevelState>.instance.SaveEndLevel();
 		if (MonoSingleton<GameManager>.instance.GetIsMultiplayer())
 		{
 			MonoSingleton<GameManager>.instance.GetNetworkManagerRaw().EndLevelMulti();

@@ -41,9 +41,9 @@ public class TriggerSetObjective : SafeTrigger
         }
         if (onlyTriggerIfNoObjectiveActive)
         {
-            // When the flag is set, this trigger waits while any objective other than NONE is
-            // active.
-            if(GetObjectiveManager().objectiveData.id != ObjectiveDatabase.ObjectiveID.NONE)
+            // When the flag is set, this trigger waits while any objective is active; the manager
+            // holds DEFAULT when none is.
+            if(GetObjectiveManager().objectiveData.id != ObjectiveDatabase.ObjectiveID.DEFAULT)
             {
                 return;
             }           

@@ -563,3 +563,638 @@ public class CoopJoinTests : IDisposable
         Assert.False(menu.inviteMenu.playerButtons[0].activeSelf);
     }
 }
+
+/// <summary>
+/// Builds the mission editor's menu as its scene holds it: CanvasMissionsConroller with the
+/// selection buttons, the template buttons, the custom size sliders, the two mission panels and
+/// the mission row prefab (a button with its label as first child).
+/// </summary>
+static class MissionsMenu
+{
+    static GameObject Child(GameObject parent, string name, params Type[] types)
+    {
+        GameObject go = new GameObject(name, types);
+        go.transform.SetParent(parent.transform);
+        return go;
+    }
+
+    static Button NewButton(GameObject parent, string name)
+    {
+        return Child(parent, name, typeof(Image), typeof(Button)).GetComponent<Button>();
+    }
+
+    static Slider NewSlider(GameObject parent, string name, float value)
+    {
+        Slider s = Child(parent, name, typeof(Slider)).GetComponent<Slider>();
+        s.maxValue = 100f;
+        s.value = value;
+        return s;
+    }
+
+    public static CanvasMissionsConroller Build()
+    {
+        GameObject root = new GameObject("CanvasMissions", typeof(Canvas));
+        root.SetActive(false);
+        CanvasMissionsConroller c = root.AddComponent<CanvasMissionsConroller>();
+        c.SelectionButtons = Child(root, "Selection Buttons");
+        foreach (string n in new[] { "ButtonCommunity", "ButtonOwn", "ButtonNew" })
+        {
+            c.menuButtons.Add(NewButton(c.SelectionButtons, n).gameObject);
+        }
+        c.OwnMissionsPanel = Child(root, "OwnMissionsPanel");
+        c.OwnMissionsContainer = Child(c.OwnMissionsPanel, "Container", typeof(RectTransform));
+        c.CommunityMissionsPanel = Child(root, "CommunityMissionsPanel");
+        c.CommunityMissionsContainer = Child(c.CommunityMissionsPanel, "Container", typeof(RectTransform));
+        c.SettingsPanel = Child(root, "SettingsPanel");
+        c.SquareSmall = NewButton(c.SettingsPanel, "SquareSmall");
+        c.SquareMedium = NewButton(c.SettingsPanel, "SquareMedium");
+        c.SquareBig = NewButton(c.SettingsPanel, "SquareBig");
+        c.RectangleSmall = NewButton(c.SettingsPanel, "RectangleSmall");
+        c.RectangleMedium = NewButton(c.SettingsPanel, "RectangleMedium");
+        c.RectangleBig = NewButton(c.SettingsPanel, "RectangleBig");
+        c.CustomSize = NewButton(c.SettingsPanel, "CustomSize");
+        c.sizeX = NewSlider(c.SettingsPanel, "SizeX", 12.7f);
+        c.sizeY = NewSlider(c.SettingsPanel, "SizeY", 8.2f);
+        c.sizeZ = NewSlider(c.SettingsPanel, "SizeZ", 40.9f);
+        c.OwnMissionsPanel.SetActive(false);
+        c.CommunityMissionsPanel.SetActive(false);
+        c.SettingsPanel.SetActive(false);
+
+        GameObject row = PlayerLoopDriver.CreatePrefab("MissionButton", typeof(RectTransform), typeof(Image), typeof(Button));
+        new GameObject("Label", typeof(Text)).transform.SetParent(row.transform);
+        c.MissionButtonPrefab = row;
+        root.SetActive(true);
+        return c;
+    }
+
+    /// <summary>
+    /// Level files in the folder, each created after the one before, so their creation times
+    /// follow the given order.
+    /// </summary>
+    public static void Files(string folder, params string[] names)
+    {
+        foreach (string n in names)
+        {
+            File.WriteAllText(folder + n + ".json", "{}");
+            System.Threading.Thread.Sleep(30);
+        }
+    }
+
+    /// <summary>The labels of the listed rows, top to bottom (rows waiting to be destroyed left out).</summary>
+    public static string[] Rows(GameObject container)
+    {
+        System.Collections.Generic.List<string> rows = new System.Collections.Generic.List<string>();
+        foreach (Transform t in container.transform)
+        {
+            if (t.gameObject)
+            {
+                rows.Add(t.GetChild(0).GetComponent<Text>().text);
+            }
+        }
+        return rows.ToArray();
+    }
+
+    public static GameObject Selected()
+    {
+        return UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject;
+    }
+
+    public static void Press(InControl.InputDevice pad, InControl.InputControlType control)
+    {
+        pad.GetControl(control).UpdateWithValue(1f);
+        PlayerLoopDriver.Frame();
+        pad.GetControl(control).UpdateWithValue(0f);
+        PlayerLoopDriver.Frame();
+    }
+}
+
+/// <summary>
+/// Job 18: the missions menu (CanvasMissionsConroller) lists the saved levels newest first, opens
+/// one in the editor, and deletes the selected one.
+/// </summary>
+public class MissionsMenuTests : IDisposable
+{
+    public void Dispose()
+    {
+        GameProcess.New();
+    }
+
+    [Fact]
+    public void SavedLevelsAreListedOpenedAndDeleted()
+    {
+        string dir = EditorScene.NewFolder("missions");
+        EditorScene.FreshRun(dir);
+        VRInfoContainer info = EditorScene.Info();
+        MissionsMenu.Files(LevelExportTools.GetSavesDirectory(), "Old", "Mid", "New");
+        MissionsMenu.Files(LevelExportTools.GetPublishesDirectory(), "Shared");
+        CanvasMissionsConroller menu = MissionsMenu.Build();
+        PlayerLoopDriver.Frame();
+        Assert.Same(menu.menuButtons[0], MissionsMenu.Selected());
+
+        // The own missions panel lists the saves newest first, one 45-high row under the other.
+        menu.LoadOwnMissions();
+        Assert.True(menu.OwnMissionsPanel.activeSelf);
+        Assert.False(menu.SelectionButtons.activeSelf);
+        Assert.Equal(new[] { "New", "Mid", "Old" }, MissionsMenu.Rows(menu.OwnMissionsContainer));
+        RectTransform second = menu.OwnMissionsContainer.transform.GetChild(1).GetComponent<RectTransform>();
+        Assert.Equal(new Vector2(0f, -90f), second.offsetMin);
+        Assert.Equal(new Vector2(750f, -45f), second.offsetMax);
+        Assert.Same(menu.OwnMissionsContainer.transform.GetChild(0).gameObject, MissionsMenu.Selected());
+
+        // The pad moves down two rows (the list scrolls a row each time) and deletes that level:
+        // the oldest file goes and the list is filled again from the folder.
+        InControl.UnityInputDevice pad = new InControl.UnityInputDevice("Xbox One Controller");
+        InControl.InputManager.AttachDevice(pad);
+        try
+        {
+            MissionsMenu.Press(pad, InControl.InputControlType.DPadDown);
+            MissionsMenu.Press(pad, InControl.InputControlType.DPadDown);
+            Assert.Equal(90f, menu.OwnMissionsContainer.GetComponent<RectTransform>().localPosition.y);
+            Assert.Same(menu.OwnMissionsContainer.transform.GetChild(2).gameObject, MissionsMenu.Selected());
+            MissionsMenu.Press(pad, InControl.InputControlType.Action3);
+        }
+        finally
+        {
+            InControl.InputManager.DetachDevice(pad);
+        }
+        Assert.False(File.Exists(LevelExportTools.GetSavesDirectory() + "Old.json"));
+        Assert.True(File.Exists(LevelExportTools.GetSavesDirectory() + "New.json"));
+        Assert.True(File.Exists(LevelExportTools.GetSavesDirectory() + "Mid.json"));
+        Assert.Equal(new[] { "New", "Mid" }, MissionsMenu.Rows(menu.OwnMissionsContainer));
+
+        // Clicking a row opens that level in the editor scene, to be edited.
+        menu.OwnMissionsContainer.transform.GetChild(1).GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("Mid", info.userInfo.filename);
+        Assert.Equal("Mid", info.userInfo.lastFilename);
+        Assert.True(info.toLoad);
+        Assert.False(info.toPlay);
+        Assert.True(MonoSingleton<GARRINOSceneManager>.instance.loadingCalled);
+    }
+
+    [Fact]
+    public void TemplatesSizeTheNewLevelAndPublishedLevelsOpenToPlay()
+    {
+        EditorScene.FreshRun(EditorScene.NewFolder("templates"));
+        VRInfoContainer info = EditorScene.Info();
+        MissionsMenu.Files(LevelExportTools.GetSavesDirectory(), "First", "Second");
+        MissionsMenu.Files(LevelExportTools.GetPublishesDirectory(), "Shared");
+        CanvasMissionsConroller menu = MissionsMenu.Build();
+        PlayerLoopDriver.Frame();
+
+        // A custom size is cut to whole tiles and always pairs the custom shape with the custom
+        // size; a new level starts with a fresh user info in the graveyard.
+        info.userInfo.title = "Before";
+        info.toLoad = true;
+        menu.CustomSize.onClick.Invoke();
+        Assert.Equal(new Vector3(12f, 8f, 40f), info.customSize);
+        Assert.True(info.isCustomSize);
+        Assert.Equal(VRInfoContainer.VR_SHAPE.CUSTOM, info.vr_shape);
+        Assert.Equal(VRInfoContainer.VR_SIZE.CUSTOM, info.vr_size);
+        Assert.Equal(string.Empty, info.userInfo.title);
+        Assert.Equal("Unknown", info.userInfo.author);
+        Assert.False(info.toLoad);
+        Assert.Equal(VRInfoContainer.VR_ENVIROMENT.GRAVEYARD, info.vr_enviroment);
+        // A template clears the custom size.
+        menu.RectangleBig.onClick.Invoke();
+        Assert.False(info.isCustomSize);
+        Assert.Equal(VRInfoContainer.VR_SHAPE.RECTANGLE, info.vr_shape);
+        Assert.Equal(VRInfoContainer.VR_SIZE.BIG, info.vr_size);
+        menu.SquareMedium.onClick.Invoke();
+        Assert.Equal(VRInfoContainer.VR_SHAPE.SQUARE, info.vr_shape);
+        Assert.Equal(VRInfoContainer.VR_SIZE.MEDIUM, info.vr_size);
+
+        // Going up from the first own level wraps to the last one, scrolled to the list's end;
+        // cancel goes back to the menu with the own missions button selected.
+        menu = MissionsMenu.Build();
+        PlayerLoopDriver.Frame();
+        menu.LoadOwnMissions();
+        InControl.UnityInputDevice pad = new InControl.UnityInputDevice("Xbox One Controller");
+        InControl.InputManager.AttachDevice(pad);
+        try
+        {
+            MissionsMenu.Press(pad, InControl.InputControlType.DPadUp);
+            Assert.Equal(90f, menu.OwnMissionsContainer.GetComponent<RectTransform>().localPosition.y);
+            Assert.Equal("First", MissionsMenu.Selected().GetComponentInChildren<Text>().text);
+            MissionsMenu.Press(pad, InControl.InputControlType.Action2);
+        }
+        finally
+        {
+            InControl.InputManager.DetachDevice(pad);
+        }
+        Assert.False(menu.OwnMissionsPanel.activeSelf);
+        Assert.True(menu.SelectionButtons.activeSelf);
+        Assert.Same(menu.menuButtons[1], MissionsMenu.Selected());
+        Assert.True(File.Exists(LevelExportTools.GetSavesDirectory() + "First.json"));
+
+        // A published level opens only to be played.
+        menu.LoadCommunityMissions();
+        Assert.Equal(new[] { "Shared" }, MissionsMenu.Rows(menu.CommunityMissionsContainer));
+        menu.CommunityMissionsContainer.transform.GetChild(0).GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("Shared", info.userInfo.filename);
+        Assert.True(info.toLoad);
+        Assert.True(info.toPlay);
+    }
+}
+
+/// <summary>
+/// Job 18: what erasing a prop in the editor leaves behind - the play button once the player
+/// spawn is gone, and the navmesh rebuild that the next play owes to changed terrain.
+/// </summary>
+public class EditorEraseTests : IDisposable
+{
+    public void Dispose()
+    {
+        GameProcess.New();
+    }
+
+    /// <summary>The erase click of InputPlace, with the item's tool selected, on that tile.</summary>
+    static void Erase(VRManager vr, string category, int id, int x, int y, int z)
+    {
+        vr.itemCategorySelected = vr.database.GetCategory(category);
+        vr.itemSelected = EditorScene.Item(vr, id);
+        vr.RemoveItem(vr.GetTile(x, y, z), true);
+        vr.itemSelected = null;
+        vr.itemCategorySelected = null;
+    }
+
+    /// <summary>The play-in-editor navmesh step; true when the navmesh was built anew.</summary>
+    static bool Rebuilt(VRManager vr)
+    {
+        var before = RAIN.Navigation.NavigationManager.Instance.GraphsForPoint(Vector3.zero, 0f, RAIN.Navigation.NavigationManager.GraphType.Static, null, null);
+        vr.StartCoroutine(VRManager.GenerateNavMesh());
+        for (int i = 0; i < 10; i++)
+        {
+            PlayerLoopDriver.Frame();
+        }
+        var after = RAIN.Navigation.NavigationManager.Instance.GraphsForPoint(Vector3.zero, 0f, RAIN.Navigation.NavigationManager.GraphType.Static, null, null);
+        return after.Exists(g => !before.Contains(g));
+    }
+
+    [Fact]
+    public void ErasingTheSpawnStopsPlayAndErasingAPropKeepsTheNavMeshRebuild()
+    {
+        EditorScene.FreshRun(EditorScene.NewFolder("erase"));
+        EditorScene.Info();
+        VRManager vr = EditorScene.Build(EditorScene.Database());
+        GameObject navMesh = new GameObject("NavMesh", typeof(RAIN.Navigation.NavMesh.NavMeshRig));
+        navMesh.tag = "ExecNavMesh";
+        PlayerLoopDriver.Frame();
+        Animator menuPanel = GameObject.Find("MenuPanel").GetComponent<Animator>();
+        VRMenuButtonsChecker menuOpened = ScriptableObject.CreateInstance<VRMenuButtonsChecker>();
+        Button play = GameObject.Find("ButtonPlay").GetComponent<Button>();
+
+        // Play is offered while the player spawn stands, and no longer once it is erased.
+        EditorScene.Place(vr, "Characters", EditorScene.AragamiId, 2, 1, 3);
+        menuOpened.OnStateEnter(menuPanel, default(AnimatorStateInfo), 0);
+        Assert.True(play.interactable);
+        Erase(vr, "Characters", EditorScene.AragamiId, 2, 1, 3);
+        Assert.Null(vr.GetTile(2, 1, 3).gObject);
+        menuOpened.OnStateEnter(menuPanel, default(AnimatorStateInfo), 0);
+        Assert.False(play.interactable);
+
+        // A wall changes the terrain, so the next play rebuilds the navmesh; a scroll does not.
+        EditorScene.Place(vr, "Terrain", EditorScene.WallId, 5, 1, 5);
+        Assert.True(Rebuilt(vr));
+        EditorScene.Place(vr, "Triggers", EditorScene.ScrollId, 7, 1, 8);
+        Assert.False(Rebuilt(vr));
+        // Erasing the scroll after placing another wall still leaves the rebuild owed.
+        EditorScene.Place(vr, "Terrain", EditorScene.WallId, 9, 1, 9);
+        Erase(vr, "Triggers", EditorScene.ScrollId, 7, 1, 8);
+        Assert.Null(vr.GetTile(7, 1, 8).gObject);
+        Assert.True(Rebuilt(vr));
+        // Erasing a wall changes the terrain too.
+        Erase(vr, "Terrain", EditorScene.WallId, 9, 1, 9);
+        Assert.True(Rebuilt(vr));
+    }
+}
+
+/// <summary>
+/// Job 19: an invite accepted while the invite menu is open (the Steam invite or the join console
+/// command) closes the open menus before the join.
+/// </summary>
+public class CoopInviteTests : IDisposable
+{
+    public void Dispose()
+    {
+        GameProcess.New();
+    }
+
+    [Fact]
+    public void InviteAcceptedFromTheOpenInviteMenuClosesItAndJoins()
+    {
+        EditorScene.FreshRun(EditorScene.NewFolder("invite"));
+        UIMainMenu menu = CoopMenu.Build(2);
+        PlayerLoopDriver.Frame();
+        CoopMenu.Show(menu);
+        menu.ButtonMultiplayer();
+        menu.ButtonHost();
+        menu.ButtonInvite();
+        Assert.True(menu.inviteMenu.isActive);
+
+        MonoSingleton<GameManager>.instance.FakeJoinSession("FRIEND-1");
+        PlayerLoopDriver.Frame();
+        Assert.False(menu.inviteMenu.isActive);
+        Assert.Equal(0f, menu.inviteMenu.GetComponent<CanvasGroupTools>().desiredAlpha);
+        Assert.Equal(1f, menu.Menus[(int)UIMainMenu.MENU_TYPE.MULTI_ROOM].GetComponent<CanvasGroupTools>().desiredAlpha);
+        // The own room is left for the friend's, which the local network does not hold.
+        Assert.False(PhotonNetwork.inRoom);
+        UIEventPopup popup = MonoSingleton<GameManager>.instance.GetEventPopup();
+        Assert.True(popup.isActive);
+        Assert.Equal("MultiplayerRoomFullOrNull", popup.message.GetComponentInChildren<Text>().text);
+    }
+}
+
+/// <summary>
+/// Job 19: the in-level co-op session (NetworkManager) - the local player spawns at the first
+/// checkpoint, the master starts the level once every player is ready and spawns the queued
+/// enemies, and the level end sends everyone to the score screen.
+/// </summary>
+public class CoopLevelTests : IDisposable
+{
+    public void Dispose()
+    {
+        NetworkManager.enemySpawnQueue.Clear();
+        PhotonNetwork.isMessageQueueRunning = true;
+        GameProcess.New();
+    }
+
+    [Fact]
+    public void LevelSessionSpawnsStartsWhenAllAreReadyAndEndsForEveryone()
+    {
+        EditorScene.FreshRun(EditorScene.NewFolder("coop-level"));
+        GameManager gm = MonoSingleton<GameManager>.instance;
+        // What the main menu's room left behind: a multiplayer game in a room, players in order.
+        gm.SetMultiplayerGame(true);
+        PhotonNetwork.ConnectUsingSettings("v1");
+        PhotonNetwork.CreateRoom("ROOM-1");
+        gm.SetPlayerID(PhotonNetwork.player.ID);
+        gm.levelState.currentSceneData = new MySceneData { sceneName = "Level_1-1", isGameScene = true };
+        Transform respawn = new GameObject("RespawnP1").transform;
+        respawn.position = new Vector3(3f, 0f, 4f);
+        GameObject cp = new GameObject("Checkpoint0");
+        cp.SetActive(false);
+        gm.levelState.checkpoints.Clear();
+        gm.levelState.checkpoints.Add(cp.AddComponent<Checkpoint>());
+        gm.levelState.checkpoints[0].respawnP1 = respawn;
+        Resources.Register("Aragami", PlayerLoopDriver.CreatePrefab("Aragami", typeof(CharacterController), typeof(Animator), typeof(PlayerController)));
+        NetworkManager.enemySpawnQueue.Clear();
+
+        // The level scene's network manager wakes and spawns this client's player.
+        GameObject nmObject = new GameObject("NetworkManager", typeof(PhotonView));
+        nmObject.GetComponent<PhotonView>().viewID = 1;
+        NetworkManager nm = nmObject.AddComponent<NetworkManager>();
+        nm.pView = nmObject.GetComponent<PhotonView>();
+        GameObject player = gm.GetPlayer();
+        Assert.NotNull(player);
+        Assert.Equal(respawn.position, player.transform.position);
+        Assert.True(player.GetComponent<PhotonView>().isMine);
+        PlayerController pc = player.GetComponent<PlayerController>();
+        Assert.Same(player.GetComponent<PhotonView>(), pc.pView);
+        Assert.Equal(0, pc.skinIndex);
+
+        // A spawner of the level queues itself for the master; this one is broken and skipped.
+        EnemyInstantiator broken = new GameObject("Route1").AddComponent<EnemyInstantiator>();
+        PlayerLoopDriver.Frame();
+        Assert.Single(NetworkManager.enemySpawnQueue);
+        pc.waiting = true;
+
+        // Every player ready: the game starts once, the ready flag is cleared for rejoins.
+        gm.SetMultiReady(true);
+        Assert.True(nm.gameStarted);
+        Assert.False((bool)PhotonNetwork.player.customProperties["ready"]);
+        for (int i = 0; i < 30 && !nm.spawnedEnemies; i++)
+        {
+            PlayerLoopDriver.Frame(0.1f);
+        }
+        Assert.True(nm.spawnedEnemies);
+        Assert.Empty(NetworkManager.enemySpawnQueue);
+        Assert.Null(broken.instantiatedEnemy);
+        for (int i = 0; i < 60; i++)
+        {
+            PlayerLoopDriver.Frame(0.1f);
+        }
+        Assert.False(pc.waiting);
+        Assert.False(pc.animator.GetBool("Waiting"));
+
+        // An end for another scene is ignored; the level's own end takes everyone to the score
+        // screen, the sender after 2 seconds, with the players cleared and no more messages.
+        GARRINOSceneManager sm = MonoSingleton<GARRINOSceneManager>.instance;
+        sm.loadingCalled = false;
+        nm.EndLevelRPC("OtherLevel");
+        Assert.False(sm.loadingCalled);
+        nm.EndLevelMulti();
+        PlayerLoopDriver.Frame(1f);
+        Assert.False(sm.loadingCalled);
+        PlayerLoopDriver.Frame(1.1f);
+        Assert.True(sm.loadingCalled);
+        Assert.Null(gm.players[0]);
+        Assert.False(PhotonNetwork.isMessageQueueRunning);
+    }
+}
+
+/// <summary>
+/// Job 19: the Network* sync classes - what the owner's warrior writes in OnPhotonSerializeView,
+/// what the remote copy applies and how it moves, and the selector choices received by RPC.
+/// </summary>
+public class CoopSyncTests : IDisposable
+{
+    public void Dispose()
+    {
+        GameProcess.New();
+    }
+
+    /// <summary>A network warrior as the spawned prefab holds it; its AI and controller stay asleep.</summary>
+    static NetworkWarrior Warrior(string name, int viewId)
+    {
+        GameObject e = new GameObject(name);
+        e.SetActive(false);
+        e.AddComponent<Animator>();
+        e.AddComponent<PhotonView>().viewID = viewId;
+        EnemyController controller = e.AddComponent<EnemyController>();
+        controller.boneHip = new GameObject("hip").transform;
+        controller.boneHip.SetParent(e.transform);
+        GameObject ai = new GameObject("AI");
+        ai.transform.SetParent(e.transform);
+        ai.AddComponent<RAIN.Core.AIRig>().enabled = false;
+        e.AddComponent<EnemyDataScript>();
+        NetworkWarrior nw = e.AddComponent<NetworkWarrior>();
+        e.SetActive(true);
+        e.GetComponent<EnemyDataScript>().enabled = false;
+        controller.enabled = false;
+        return nw;
+    }
+
+    /// <summary>One network tick: the owner writes, the remote copy reads what was written.</summary>
+    static PhotonStream Tick(NetworkCharacter owner, NetworkCharacter remote)
+    {
+        PhotonStream written = new PhotonStream(true, null);
+        owner.OnPhotonSerializeView(written, default(PhotonMessageInfo));
+        PhotonStream read = new PhotonStream(false, written.ToArray());
+        remote.OnPhotonSerializeView(read, default(PhotonMessageInfo));
+        return read;
+    }
+
+    [Fact]
+    public void RemoteWarriorTakesTheOwnersStateAndMovesToIt()
+    {
+        EditorScene.FreshRun(EditorScene.NewFolder("sync"));
+        GameManager gm = MonoSingleton<GameManager>.instance;
+        gm.SetMultiplayerGame(true);
+        PhotonNetwork.ConnectUsingSettings("v1");
+        PhotonNetwork.CreateRoom("ROOM-1");
+        NetworkWarrior owner = Warrior("Warrior_Owner", PhotonNetwork.player.ID * 1000 + 1);
+        NetworkWarrior remote = Warrior("Warrior_Remote", 2001);
+        EnemyDataScript ownerEds = owner.GetComponent<EnemyDataScript>();
+        EnemyDataScript remoteEds = remote.GetComponent<EnemyDataScript>();
+        owner.transform.position = new Vector3(10f, 0f, 0f);
+        owner.animator.SetFloat("Speed", 2.5f);
+        owner.animator.SetInteger("Selector", 3);
+        owner.animator.SetFloat("DetectingPlayer", 0.7f);
+        owner.animator.SetInteger("UnsheatheAttack", 2);
+        owner.animator.SetInteger("IdleSelector", 4);
+        ownerEds.isDead = true;
+        ownerEds.lightEnergy = 40f;
+        ownerEds.isVulnerable = false;
+        ownerEds.SetTargetPos(new Vector3(1f, 2f, 3f));
+        ownerEds.attentionDegree = EnemyDataScript.AttentionDegrees.ALERT;
+
+        // Everything written is read back in order, and the remote copy takes it.
+        Assert.Equal(0, Tick(owner, remote).Count);
+        Assert.Equal(2.5f, remote.animator.GetFloat("Speed"));
+        Assert.Equal(3, remote.animator.GetInteger("Selector"));
+        Assert.Equal(0.7f, remote.animator.GetFloat("DetectingPlayer"));
+        Assert.Equal(2, remote.animator.GetInteger("UnsheatheAttack"));
+        Assert.Equal(4, remote.animator.GetInteger("IdleSelector"));
+        Assert.True(remoteEds.isDead);
+        Assert.Equal(40f, remoteEds.lightEnergy);
+        Assert.False(remoteEds.isVulnerable);
+        Assert.Equal(new Vector3(1f, 2f, 3f), remoteEds.GetTargetPos());
+        Assert.Equal(EnemyDataScript.AttentionDegrees.ALERT, remoteEds.attentionDegree);
+        Assert.Null(remoteEds.closestPlayerSensed);
+
+        // The remote copy eases towards a near position; the owner is not moved by the loop.
+        PlayerLoopDriver.Frame(0.1f);
+        Assert.Equal(5f, remote.transform.position.x, 3);
+        Assert.Equal(10f, owner.transform.position.x);
+        // A far position is taken at once.
+        owner.transform.position = new Vector3(50f, 0f, 0f);
+        Tick(owner, remote);
+        PlayerLoopDriver.Frame(0.1f);
+        Assert.Equal(new Vector3(50f, 0f, 0f), remote.transform.position);
+
+        // In Hikaru's mode the two extra values are neither sent nor read; during a cinematic the
+        // remote keeps its animator but still takes the rest of the stream.
+        owner.hikaruMode = remote.hikaruMode = true;
+        gm.gameCinematic = true;
+        owner.animator.SetFloat("Speed", 9f);
+        ownerEds.lightEnergy = 10f;
+        Assert.Equal(0, Tick(owner, remote).Count);
+        Assert.Equal(2.5f, remote.animator.GetFloat("Speed"));
+        Assert.Equal(10f, remoteEds.lightEnergy);
+        gm.gameCinematic = false;
+
+        // With sync off only the flag goes out, and the remote copy stays where it is. Only the
+        // owner may turn sync on again.
+        owner.SetSynchronize(false);
+        owner.transform.position = new Vector3(51f, 0f, 0f);
+        Assert.Equal(0, Tick(owner, remote).Count);
+        Assert.False(remote.GetSynchronize());
+        PlayerLoopDriver.Frame(0.1f);
+        Assert.Equal(new Vector3(50f, 0f, 0f), remote.transform.position);
+        remote.SetSynchronize(true);
+        Assert.False(remote.GetSynchronize());
+    }
+
+    [Fact]
+    public void SelectorChoicesAreTakenInOrderForTheirBehaviourPath()
+    {
+        EditorScene.FreshRun(EditorScene.NewFolder("selector"));
+        MonoSingleton<GameManager>.instance.SetMultiplayerGame(true);
+        PhotonNetwork.ConnectUsingSettings("v1");
+        PhotonNetwork.CreateRoom("ROOM-1");
+        NetworkWarrior warrior = Warrior("Warrior_1", 2001);
+        PhotonView view = warrior.GetComponent<PhotonView>();
+        view.RPC("EnQueueSelectorRPC", PhotonTargets.All, 7, 2);
+        view.RPC("EnQueueSelectorAndLookTurnRPC", PhotonTargets.All, 8, 1, 5);
+        view.RPC("EnQueueSelectorRPC", PhotonTargets.All, 7, 3);
+        Assert.Equal(5, warrior.GetLastRemoteLookTurn());
+
+        // A choice for another path ahead of the match is dropped with it.
+        int value = -1;
+        Assert.True(warrior.GetSelector(8, ref value));
+        Assert.Equal(1, value);
+        Assert.True(warrior.GetSelector(7, ref value));
+        Assert.Equal(3, value);
+        // Nothing left: the value stays as it was.
+        Assert.False(warrior.GetSelector(7, ref value));
+        Assert.Equal(3, value);
+    }
+}
+
+/// <summary>
+/// Job 19: the prototype lobby (NetworkManager2) - it connects on waking, and a level key joins a
+/// room of that level or, with none open, creates one and spawns the player at its spawn point.
+/// </summary>
+public class CoopLobbyPrototypeTests : IDisposable
+{
+    public void Dispose()
+    {
+        GameProcess.New();
+    }
+
+    [Fact]
+    public void LevelKeyCreatesARoomOfThatLevelAndSpawnsThePlayer()
+    {
+        EditorScene.FreshRun(EditorScene.NewFolder("lobby"));
+        GameObject prefab = PlayerLoopDriver.CreatePrefab("AragamiNetwork", typeof(CharacterController), typeof(Animator), typeof(PlayerController));
+        Resources.Register("AragamiNetwork", prefab);
+        GameObject points = new GameObject("SpawnPoints");
+        foreach (Vector3 p in new[] { new Vector3(1f, 0f, 2f), new Vector3(5f, 0f, 6f) })
+        {
+            GameObject point = new GameObject("Spawn");
+            point.transform.SetParent(points.transform);
+            point.transform.position = p;
+        }
+        int created = 0;
+        NetworkManager2.RoomEvent onCreated = () => created++;
+        NetworkManager2.roomCreationEvent += onCreated;
+        try
+        {
+            GameObject go = new GameObject("NetworkManager2");
+            go.SetActive(false);
+            NetworkManager2 nm = go.AddComponent<NetworkManager2>();
+            nm.playerPrefab = prefab;
+            nm.spawnPoints = points;
+            nm.playerName = "Ninja";
+            go.SetActive(true);
+            Assert.True(PhotonNetwork.connected);
+            PlayerLoopDriver.Frame();
+            Assert.False(PhotonNetwork.inRoom);
+
+            Input.SetKey(KeyCode.Alpha1, true);
+            PlayerLoopDriver.Frame();
+            Input.SetKey(KeyCode.Alpha1, false);
+            Assert.True(PhotonNetwork.inRoom);
+            Assert.StartsWith("MYROOM", PhotonNetwork.room.name);
+            Assert.Equal(NetworkManager2.multiPlayerLevels.level1, PhotonNetwork.room.customProperties["level"]);
+            Assert.Equal(4, PhotonNetwork.room.maxPlayers);
+            Assert.Equal(1, created);
+            Assert.Equal("Ninja", PhotonNetwork.playerName);
+            PlayerController pc = UnityEngine.Object.FindObjectOfType<PlayerController>();
+            Assert.Equal(new Vector3(1f, 0f, 2f), pc.transform.position);
+            Assert.True(pc.pView.isMine);
+            Assert.Equal(0, pc.skinIndex);
+
+            // Inside a room the level keys do nothing.
+            Input.SetKey(KeyCode.Alpha2, true);
+            PlayerLoopDriver.Frame();
+            Input.SetKey(KeyCode.Alpha2, false);
+            Assert.Equal(NetworkManager2.multiPlayerLevels.level1, PhotonNetwork.room.customProperties["level"]);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<PlayerController>());
+        }
+        finally
+        {
+            NetworkManager2.roomCreationEvent -= onCreated;
+        }
+    }
+}

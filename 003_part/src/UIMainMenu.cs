@@ -479,7 +479,7 @@ public class UIMainMenu : GameMenu
 			GameManager.instance.GetChaptersMenu().Back();
 		}
 		if(GameManager.instance.GetInviteMenu() != null) {
-			GameManager.instance.GetChaptersMenu().Back();
+			GameManager.instance.GetInviteMenu().Back();
 		}
 
 		if(GARRINO.IsDebug()) {

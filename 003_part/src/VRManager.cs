@@ -3503,7 +3503,7 @@ public partial class VRManager : MonoSingleton<VRManager> {
             return;
         }
 
-        if (targetTile.vrItem != null) {
+        if (targetTile.vrItem != null && !modified) {
             modified = targetTile.vrItem.modifiesTerrain;
         }
 
@@ -4084,8 +4084,8 @@ public partial class VRManager : MonoSingleton<VRManager> {
     #region AI_CHECK
     private void AragamiChecker(GameObject gObject) {
         if (gObject != null) {
-            // The player prop is matched by the exact object name "Aragami".
-            if (gObject.name == "Aragami") {
+            // The player prop is matched by its object name, "Aragami_x_y_z" (see SummonItem).
+            if (gObject.name.StartsWith("Aragami_")) {
                 playerInfo.summoned = false;
                 UnityEngine.Object.DestroyImmediate(playerInfo.spawnPoint);
             }

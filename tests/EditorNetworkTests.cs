@@ -19,12 +19,6 @@ static class EditorScene
     public const int WaypointId = 31;
     public const int AragamiId = 50;
 
-    public static string NewFolder(string name)
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "editor-tests", name + "-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        return dir;
-    }
 
     /// <summary>
     /// A fresh run of the game: the first scene is built and runs its first frame.
@@ -37,12 +31,6 @@ static class EditorScene
         PlayerLoopDriver.Frame();
     }
 
-    static GameObject Child(GameObject parent, string name, params Type[] types)
-    {
-        GameObject go = new GameObject(name, types);
-        go.transform.SetParent(parent.transform);
-        return go;
-    }
 
     public static VRItemDatabase Database()
     {
@@ -84,20 +72,20 @@ static class EditorScene
     public static VRManager Build(VRItemDatabase db)
     {
         GameObject panels = new GameObject("CanvasVR", typeof(Canvas));
-        Child(panels, "ItemPanel", typeof(Animator));
-        Child(panels, "HeaderPanel", typeof(Image));
-        Child(panels, "SettingsPanel", typeof(Animator));
-        Child(panels, "MenuPanel", typeof(Animator));
-        Child(panels, "LoadingImage", typeof(VRLoadingImage));
-        Child(panels, "Tooltip", typeof(Text));
-        Child(panels, "ButtonPlay", typeof(Image), typeof(Button));
-        Child(panels, "ButtonPublish", typeof(Image), typeof(Button));
-        GameObject pointer = Child(panels, "Pointer", typeof(Image), typeof(VRPointerSelector));
+        GameProcess.Child(panels, "ItemPanel", typeof(Animator));
+        GameProcess.Child(panels, "HeaderPanel", typeof(Image));
+        GameProcess.Child(panels, "SettingsPanel", typeof(Animator));
+        GameProcess.Child(panels, "MenuPanel", typeof(Animator));
+        GameProcess.Child(panels, "LoadingImage", typeof(VRLoadingImage));
+        GameProcess.Child(panels, "Tooltip", typeof(Text));
+        GameProcess.Child(panels, "ButtonPlay", typeof(Image), typeof(Button));
+        GameProcess.Child(panels, "ButtonPublish", typeof(Image), typeof(Button));
+        GameObject pointer = GameProcess.Child(panels, "Pointer", typeof(Image), typeof(VRPointerSelector));
         GameObject objectives = new GameObject("ObjectiveManager");
         objectives.SetActive(false);
         objectives.AddComponent<ObjectiveManager>().objectiveDatabase = ScriptableObject.CreateInstance<ObjectiveDatabase>();
         objectives.SetActive(true);
-        Child(new GameObject("Sky"), "MoonVR", typeof(Light));
+        GameProcess.Child(new GameObject("Sky"), "MoonVR", typeof(Light));
         new GameObject("VR_Floor");
         new GameObject("VR_TextOverlay", typeof(TextMesh));
         GameObject ground = new GameObject("VRGround", typeof(VRGroundGetter));
@@ -107,26 +95,26 @@ static class EditorScene
         GameObject subs = new GameObject("SubCategories");
         subs.SetActive(false);
         VRSubCategoriesController subController = subs.AddComponent<VRSubCategoriesController>();
-        subController.categoryName = Child(panels, "CategoryName", typeof(Text)).GetComponent<Text>();
+        subController.categoryName = GameProcess.Child(panels, "CategoryName", typeof(Text)).GetComponent<Text>();
 
         GameObject root = new GameObject("VRManager");
         root.SetActive(false);
-        Child(root, "Containers");
-        GameObject projectors = Child(root, "VR_Projectors");
-        Child(projectors, "VR_Projector", typeof(Projector)).GetComponent<Projector>().material = new Material(Shader.Find("VR/Projector"));
-        Child(projectors, "VR_GridProjector", typeof(Projector));
+        GameProcess.Child(root, "Containers");
+        GameObject projectors = GameProcess.Child(root, "VR_Projectors");
+        GameProcess.Child(projectors, "VR_Projector", typeof(Projector)).GetComponent<Projector>().material = new Material(Shader.Find("VR/Projector"));
+        GameProcess.Child(projectors, "VR_GridProjector", typeof(Projector));
         VRManager vr = root.AddComponent<VRManager>();
         vr.database = db;
         vr.groundTerrain = ground;
         vr.subCategoriesController = subController;
         vr.pointerLight = light.GetComponent<VRPointerLight>();
         vr.CanvasPointer = pointer.GetComponent<VRPointerSelector>();
-        vr.editPanel = Child(panels, "EditPanel", typeof(Animator));
-        vr.levelNameInput = Child(panels, "LevelName", typeof(InputField)).GetComponent<InputField>();
-        vr.levelDescriptionInput = Child(panels, "LevelDescription", typeof(InputField)).GetComponent<InputField>();
+        vr.editPanel = GameProcess.Child(panels, "EditPanel", typeof(Animator));
+        vr.levelNameInput = GameProcess.Child(panels, "LevelName", typeof(InputField)).GetComponent<InputField>();
+        vr.levelDescriptionInput = GameProcess.Child(panels, "LevelDescription", typeof(InputField)).GetComponent<InputField>();
 
         VR_EnemiesManager enemies = root.AddComponent<VR_EnemiesManager>();
-        enemies.currentWPVisuals_prev = Child(root, "WPVisuals", typeof(LineRenderer)).GetComponent<LineRenderer>();
+        enemies.currentWPVisuals_prev = GameProcess.Child(root, "WPVisuals", typeof(LineRenderer)).GetComponent<LineRenderer>();
 
         VR_RelationsManager_2 relations = root.AddComponent<VR_RelationsManager_2>();
         relations.relationManagerPrefab = RelationManagerPrefab();
@@ -192,7 +180,7 @@ public class LevelEditorTests : IDisposable
     [Fact]
     public void LevelBuiltInTheEditorIsSavedAndLoadedBack()
     {
-        string dir = EditorScene.NewFolder("save");
+        string dir = GameProcess.NewFolder();
         EditorScene.FreshRun(dir);
         VRInfoContainer info = EditorScene.Info();
         info.vr_level_variant = VRInfoContainer.VR_LEVEL_VARIANT.ASSASSINATE;
@@ -284,7 +272,7 @@ public class LevelEditorRuleTests : IDisposable
     [Fact]
     public void ShapeToolFillsAndErasesColumnsUpToTheTopRow()
     {
-        EditorScene.FreshRun(EditorScene.NewFolder("shape"));
+        EditorScene.FreshRun(GameProcess.NewFolder());
         EditorScene.Info();
         VRManager vr = EditorScene.Build(EditorScene.Database());
         PlayerLoopDriver.Frame();
@@ -312,7 +300,7 @@ public class LevelEditorRuleTests : IDisposable
     [Fact]
     public void EndTriggerEndsThePlayedLevelByItsVariant()
     {
-        EditorScene.FreshRun(EditorScene.NewFolder("end"));
+        EditorScene.FreshRun(GameProcess.NewFolder());
         VRInfoContainer info = EditorScene.Info();
         VRManager vr = EditorScene.Build(EditorScene.Database());
         PlayerLoopDriver.Frame();
@@ -491,7 +479,7 @@ public class CoopTests : IDisposable
     [Fact]
     public void HostedRoomStartsTheLevelWhenEveryPlayerIsReady()
     {
-        EditorScene.FreshRun(EditorScene.NewFolder("coop"));
+        EditorScene.FreshRun(GameProcess.NewFolder());
         UIMainMenu menu = CoopMenu.Build(1);
         PlayerLoopDriver.Frame();
         CoopMenu.Show(menu);
@@ -532,7 +520,7 @@ public class CoopJoinTests : IDisposable
     [Fact]
     public void JoinsFailWithTheirPopupsAndInvitesListNoFriends()
     {
-        EditorScene.FreshRun(EditorScene.NewFolder("join"));
+        EditorScene.FreshRun(GameProcess.NewFolder());
         UIMainMenu menu = CoopMenu.Build(2);
         PlayerLoopDriver.Frame();
         CoopMenu.Show(menu);
@@ -571,21 +559,15 @@ public class CoopJoinTests : IDisposable
 /// </summary>
 static class MissionsMenu
 {
-    static GameObject Child(GameObject parent, string name, params Type[] types)
-    {
-        GameObject go = new GameObject(name, types);
-        go.transform.SetParent(parent.transform);
-        return go;
-    }
 
     static Button NewButton(GameObject parent, string name)
     {
-        return Child(parent, name, typeof(Image), typeof(Button)).GetComponent<Button>();
+        return GameProcess.Child(parent, name, typeof(Image), typeof(Button)).GetComponent<Button>();
     }
 
     static Slider NewSlider(GameObject parent, string name, float value)
     {
-        Slider s = Child(parent, name, typeof(Slider)).GetComponent<Slider>();
+        Slider s = GameProcess.Child(parent, name, typeof(Slider)).GetComponent<Slider>();
         s.maxValue = 100f;
         s.value = value;
         return s;
@@ -596,16 +578,16 @@ static class MissionsMenu
         GameObject root = new GameObject("CanvasMissions", typeof(Canvas));
         root.SetActive(false);
         CanvasMissionsConroller c = root.AddComponent<CanvasMissionsConroller>();
-        c.SelectionButtons = Child(root, "Selection Buttons");
+        c.SelectionButtons = GameProcess.Child(root, "Selection Buttons");
         foreach (string n in new[] { "ButtonCommunity", "ButtonOwn", "ButtonNew" })
         {
             c.menuButtons.Add(NewButton(c.SelectionButtons, n).gameObject);
         }
-        c.OwnMissionsPanel = Child(root, "OwnMissionsPanel");
-        c.OwnMissionsContainer = Child(c.OwnMissionsPanel, "Container", typeof(RectTransform));
-        c.CommunityMissionsPanel = Child(root, "CommunityMissionsPanel");
-        c.CommunityMissionsContainer = Child(c.CommunityMissionsPanel, "Container", typeof(RectTransform));
-        c.SettingsPanel = Child(root, "SettingsPanel");
+        c.OwnMissionsPanel = GameProcess.Child(root, "OwnMissionsPanel");
+        c.OwnMissionsContainer = GameProcess.Child(c.OwnMissionsPanel, "Container", typeof(RectTransform));
+        c.CommunityMissionsPanel = GameProcess.Child(root, "CommunityMissionsPanel");
+        c.CommunityMissionsContainer = GameProcess.Child(c.CommunityMissionsPanel, "Container", typeof(RectTransform));
+        c.SettingsPanel = GameProcess.Child(root, "SettingsPanel");
         c.SquareSmall = NewButton(c.SettingsPanel, "SquareSmall");
         c.SquareMedium = NewButton(c.SettingsPanel, "SquareMedium");
         c.SquareBig = NewButton(c.SettingsPanel, "SquareBig");
@@ -682,7 +664,7 @@ public class MissionsMenuTests : IDisposable
     [Fact]
     public void SavedLevelsAreListedOpenedAndDeleted()
     {
-        string dir = EditorScene.NewFolder("missions");
+        string dir = GameProcess.NewFolder();
         EditorScene.FreshRun(dir);
         VRInfoContainer info = EditorScene.Info();
         MissionsMenu.Files(LevelExportTools.GetSavesDirectory(), "Old", "Mid", "New");
@@ -734,7 +716,7 @@ public class MissionsMenuTests : IDisposable
     [Fact]
     public void TemplatesSizeTheNewLevelAndPublishedLevelsOpenToPlay()
     {
-        EditorScene.FreshRun(EditorScene.NewFolder("templates"));
+        EditorScene.FreshRun(GameProcess.NewFolder());
         VRInfoContainer info = EditorScene.Info();
         MissionsMenu.Files(LevelExportTools.GetSavesDirectory(), "First", "Second");
         MissionsMenu.Files(LevelExportTools.GetPublishesDirectory(), "Shared");
@@ -833,7 +815,7 @@ public class EditorEraseTests : IDisposable
     [Fact]
     public void ErasingTheSpawnStopsPlayAndErasingAPropKeepsTheNavMeshRebuild()
     {
-        EditorScene.FreshRun(EditorScene.NewFolder("erase"));
+        EditorScene.FreshRun(GameProcess.NewFolder());
         EditorScene.Info();
         VRManager vr = EditorScene.Build(EditorScene.Database());
         GameObject navMesh = new GameObject("NavMesh", typeof(RAIN.Navigation.NavMesh.NavMeshRig));
@@ -882,7 +864,7 @@ public class CoopInviteTests : IDisposable
     [Fact]
     public void InviteAcceptedFromTheOpenInviteMenuClosesItAndJoins()
     {
-        EditorScene.FreshRun(EditorScene.NewFolder("invite"));
+        EditorScene.FreshRun(GameProcess.NewFolder());
         UIMainMenu menu = CoopMenu.Build(2);
         PlayerLoopDriver.Frame();
         CoopMenu.Show(menu);
@@ -921,7 +903,7 @@ public class CoopLevelTests : IDisposable
     [Fact]
     public void LevelSessionSpawnsStartsWhenAllAreReadyAndEndsForEveryone()
     {
-        EditorScene.FreshRun(EditorScene.NewFolder("coop-level"));
+        EditorScene.FreshRun(GameProcess.NewFolder());
         GameManager gm = MonoSingleton<GameManager>.instance;
         // What the main menu's room left behind: a multiplayer game in a room, players in order.
         gm.SetMultiplayerGame(true);
@@ -1037,7 +1019,7 @@ public class CoopSyncTests : IDisposable
     [Fact]
     public void RemoteWarriorTakesTheOwnersStateAndMovesToIt()
     {
-        EditorScene.FreshRun(EditorScene.NewFolder("sync"));
+        EditorScene.FreshRun(GameProcess.NewFolder());
         GameManager gm = MonoSingleton<GameManager>.instance;
         gm.SetMultiplayerGame(true);
         PhotonNetwork.ConnectUsingSettings("v1");
@@ -1108,7 +1090,7 @@ public class CoopSyncTests : IDisposable
     [Fact]
     public void SelectorChoicesAreTakenInOrderForTheirBehaviourPath()
     {
-        EditorScene.FreshRun(EditorScene.NewFolder("selector"));
+        EditorScene.FreshRun(GameProcess.NewFolder());
         MonoSingleton<GameManager>.instance.SetMultiplayerGame(true);
         PhotonNetwork.ConnectUsingSettings("v1");
         PhotonNetwork.CreateRoom("ROOM-1");
@@ -1145,7 +1127,7 @@ public class CoopLobbyPrototypeTests : IDisposable
     [Fact]
     public void LevelKeyCreatesARoomOfThatLevelAndSpawnsThePlayer()
     {
-        EditorScene.FreshRun(EditorScene.NewFolder("lobby"));
+        EditorScene.FreshRun(GameProcess.NewFolder());
         GameObject prefab = PlayerLoopDriver.CreatePrefab("AragamiNetwork", typeof(CharacterController), typeof(Animator), typeof(PlayerController));
         Resources.Register("AragamiNetwork", prefab);
         GameObject points = new GameObject("SpawnPoints");

@@ -72,7 +72,7 @@ static class EnemyScene
         return pc;
     }
 
-    static Transform Bone(Transform parent, string name, Vector3 local)
+    internal static Transform Bone(Transform parent, string name, Vector3 local)
     {
         Transform t = new GameObject(name).transform;
         t.SetParent(parent);
@@ -80,7 +80,7 @@ static class EnemyScene
         return t;
     }
 
-    static GameObject UIPrefab(string name, bool marks)
+    internal static GameObject UIPrefab(string name, bool marks)
     {
         GameObject prefab = PlayerLoopDriver.CreatePrefab(name, typeof(RectTransform));
         if (marks)

@@ -22,12 +22,6 @@ using Xunit;
 /// </summary>
 static class ConsoleScene
 {
-    public static string NewFolder()
-    {
-        string folder = Path.Combine(Path.GetTempPath(), "console-test-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(folder);
-        return folder;
-    }
 
     /// <summary>
     /// The first scene; with gameScene its entry in the scene list is a game scene, so the pause and
@@ -81,29 +75,7 @@ static class ConsoleScene
         PlayerLoopDriver.Frame();
     }
 
-    public static string CaptureLog(Action action)
-    {
-        TextWriter old = System.Console.Out;
-        StringWriter writer = new StringWriter();
-        System.Console.SetOut(writer);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            System.Console.SetOut(old);
-        }
-        return writer.ToString();
-    }
 
-    public static void Frames(int n)
-    {
-        for (int i = 0; i < n; i++)
-        {
-            PlayerLoopDriver.Frame();
-        }
-    }
 
     public static void Press(KeyCode key)
     {
@@ -143,7 +115,7 @@ public class InputBindingTests
     [Fact]
     public void PadThenKeyboardInputSwitchTheIconSetAndTheNamesShown()
     {
-        GameManager gm = ConsoleScene.Boot(ConsoleScene.NewFolder());
+        GameManager gm = ConsoleScene.Boot(GameProcess.NewFolder());
         Sprite cross = NewSprite(), buttonA = NewSprite(), keyF = NewSprite();
         gm.inputIconDB = IconDatabase(cross, buttonA, keyF, NewSprite());
         UnityInputDevice pad = new UnityInputDevice("PlayStation 4 Controller");
@@ -178,7 +150,7 @@ public class InputBindingTests
     [Fact]
     public void UnknownPadsMissingIconsAndUnboundActionsFallBack()
     {
-        GameManager gm = ConsoleScene.Boot(ConsoleScene.NewFolder());
+        GameManager gm = ConsoleScene.Boot(GameProcess.NewFolder());
         Sprite missing = NewSprite();
         gm.inputIconDB = IconDatabase(NewSprite(), NewSprite(), NewSprite(), missing);
         UnityInputDevice pad = new UnityInputDevice("Some Pad", false);
@@ -217,7 +189,7 @@ public class InputBindingTests
     [Fact]
     public void VibrationFollowsTheSettingAndAPauseStopsIt()
     {
-        GameManager gm = ConsoleScene.Boot(ConsoleScene.NewFolder());
+        GameManager gm = ConsoleScene.Boot(GameProcess.NewFolder());
         UnityInputDevice pad = new UnityInputDevice("XBox One Controller");
         InputManager.AttachDevice(pad);
         try
@@ -233,14 +205,14 @@ public class InputBindingTests
             PlayerLoopDriver.Frame();
             Assert.Equal(0.5f, pad.LeftMotorVibration);
             Assert.Equal(0.25f, pad.RightMotorVibration);
-            ConsoleScene.Frames(20);
+            GameProcess.Frames(20);
             Assert.Equal(0f, pad.LeftMotorVibration);
             Assert.False(gm.playerInput.isVibrating);
 
             // A vibration waiting for its start is stopped by a pause and must not start behind it.
             gm.InputVibration(1f, 1f, 1f, 0.2f);
             gm.SetTimeScalePause(true);
-            ConsoleScene.Frames(30);
+            GameProcess.Frames(30);
             Assert.False(gm.playerInput.isVibrating);
             Assert.Equal(0f, pad.LeftMotorVibration);
         }
@@ -260,7 +232,7 @@ public class AchievementTests
     [Fact]
     public void AnAchievementZoneSendsItsAchievementToTheSteamManagerOnceARun()
     {
-        GameManager gm = ConsoleScene.Boot(ConsoleScene.NewFolder());
+        GameManager gm = ConsoleScene.Boot(GameProcess.NewFolder());
         Collider player = new GameObject("Aragami", typeof(CapsuleCollider)).GetComponent<Collider>();
         List<TriggerAchievement> zones = new List<TriggerAchievement>();
         for (int i = 0; i < 2; i++)
@@ -271,7 +243,7 @@ public class AchievementTests
         }
         PlayerLoopDriver.Frame();
 
-        string[] logs = zones.Select(zone => ConsoleScene.CaptureLog(() =>
+        string[] logs = zones.Select(zone => GameProcess.Capture(() =>
         {
             zone.SendMessage("OnTriggerEnter", player);
             PlayerLoopDriver.Frame();
@@ -283,18 +255,18 @@ public class AchievementTests
         Assert.DoesNotContain("SteamManagerRenravia not initialized", logs[1]);
         Assert.Contains("Logro ya desbloqueado anteriormente desde el arranque de la aplicación: " + (int)GameManager.ACHIEVEMENTS.JUMPER, logs[1]);
         Assert.Contains("SteamManagerRenravia not initialized",
-            ConsoleScene.CaptureLog(() => gm.TriggerAchievement(GameManager.ACHIEVEMENTS.GOD_EATER)));
+            GameProcess.Capture(() => gm.TriggerAchievement(GameManager.ACHIEVEMENTS.GOD_EATER)));
     }
 
     [Fact]
     public void AnUnknownAchievementNumberIsLoggedAsAnError()
     {
-        ConsoleScene.Boot(ConsoleScene.NewFolder());
+        ConsoleScene.Boot(GameProcess.NewFolder());
         ConsoleScene.AddConsole();
         ConsoleScene.Type("CONTROLTHESHADOWS");
 
         string reply = null;
-        string log = ConsoleScene.CaptureLog(() => reply = ConsoleScene.Type("ACHIEVEMENT 99"));
+        string log = GameProcess.Capture(() => reply = ConsoleScene.Type("ACHIEVEMENT 99"));
 
         Assert.Equal("Done.", reply);
         Assert.Contains("[Error] Unknown achievement id 99", log);
@@ -310,7 +282,7 @@ public class ConsoleCommandTests
     [Fact]
     public void OnlyTheUnlockPhraseOpensTheCommandsAndTypedCommandsRun()
     {
-        GameManager gm = ConsoleScene.Boot(ConsoleScene.NewFolder());
+        GameManager gm = ConsoleScene.Boot(GameProcess.NewFolder());
         ConsoleScene.AddConsole();
         ConsoleController console = UnityEngine.Object.FindObjectOfType<ConsoleController>();
 
@@ -334,7 +306,7 @@ public class ConsoleCommandTests
     [Fact]
     public void BadArgumentsAreAnsweredAndEachSwitchRepliesForItself()
     {
-        GameManager gm = ConsoleScene.Boot(ConsoleScene.NewFolder());
+        GameManager gm = ConsoleScene.Boot(GameProcess.NewFolder());
         ConsoleScene.AddConsole();
         ConsoleScene.Type("CONTROLTHESHADOWS");
 
@@ -430,7 +402,7 @@ public class BugReportTests
     [Fact]
     public void BugWritesAndUploadsTheReportAndBugsShowsAndClearsItsMarker()
     {
-        string folder = ConsoleScene.NewFolder();
+        string folder = GameProcess.NewFolder();
         GameManager gm = ConsoleScene.Boot(folder);
         gm.prefabBugReport = MarkerPrefab();
         Camera.main.transform.position = new Vector3(1f, 5f, 3f);
@@ -445,7 +417,7 @@ public class BugReportTests
             {
                 Assert.Equal("Bug registered.", ConsoleScene.Type("BUG door stuck"));
                 Assert.True(tracker.Received.Wait(TimeSpan.FromSeconds(20)));
-                ConsoleScene.Frames(5);
+                GameProcess.Frames(5);
             }
             finally
             {
@@ -481,7 +453,7 @@ public class BugReportTests
     [Fact]
     public void LoadBugsShowsOnlyThisScenesReportsAndAMissingFileIsNotUploaded()
     {
-        string folder = ConsoleScene.NewFolder();
+        string folder = GameProcess.NewFolder();
         GameManager gm = ConsoleScene.Boot(folder);
         gm.prefabBugReport = MarkerPrefab();
         string bugs = Path.Combine(folder, "Bugs");
@@ -497,7 +469,7 @@ public class BugReportTests
         Assert.Equal("here", marker.GetComponent<BugReport>().text.text);
         Assert.Equal(new Vector3(2f, 1f, 2f), marker.transform.position);
 
-        string log = ConsoleScene.CaptureLog(() => gm.UploadBug(Path.Combine(bugs, "none.bug"), "none.bug"));
+        string log = GameProcess.Capture(() => gm.UploadBug(Path.Combine(bugs, "none.bug"), "none.bug"));
         Assert.Contains("[Error] Path " + Path.Combine(bugs, "none.bug") + " does not exist.", log);
     }
 }
@@ -527,7 +499,7 @@ public class PauseMenuTests
 
     static GameManager BootGameScene()
     {
-        GameManager gm = ConsoleScene.Boot(ConsoleScene.NewFolder(), true);
+        GameManager gm = ConsoleScene.Boot(GameProcess.NewFolder(), true);
         GameObject popup = new GameObject("EventPopup", typeof(CanvasGroup), typeof(CanvasGroupTools), typeof(UIEventPopup));
         new GameObject("Message", typeof(Text)).transform.SetParent(popup.transform);
         new GameObject("Button", typeof(Text)).transform.SetParent(popup.transform);

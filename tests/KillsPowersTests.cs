@@ -83,29 +83,6 @@ static class PowersScene
         return player;
     }
 
-    static Transform Bone(Transform parent, string name, Vector3 local)
-    {
-        Transform t = new GameObject(name).transform;
-        t.SetParent(parent);
-        t.localPosition = local;
-        return t;
-    }
-
-    static GameObject UIPrefab(string name, bool marks)
-    {
-        GameObject prefab = PlayerLoopDriver.CreatePrefab(name, typeof(RectTransform));
-        if (marks)
-        {
-            EnemyUIElements ui = prefab.AddComponent<EnemyUIElements>();
-            ui.noticeMark = prefab.AddComponent<Image>();
-            ui.suspectMark = new GameObject("Suspect", typeof(Image)).GetComponent<Image>();
-            ui.alertMark = new GameObject("Alert", typeof(Image)).GetComponent<Image>();
-            ui.suspectMark.transform.SetParent(prefab.transform);
-            ui.alertMark.transform.SetParent(prefab.transform);
-        }
-        return prefab;
-    }
-
     /// <summary>
     /// The level's pathfinding and an enemy as its prefab holds it (body, animator, head, bones,
     /// the "AI" rig with its main vision, the perception UI), facing +Z at pos. It wakes when
@@ -133,13 +110,13 @@ static class PowersScene
         e.AddComponent<Pathfinding.Seeker>();
         e.AddComponent<CustomNavigator>();
         T c = e.AddComponent<T>();
-        Transform hip = Bone(e.transform, "hip", Vector3.up);
+        Transform hip = EnemyScene.Bone(e.transform, "hip", Vector3.up);
         c.boneHip = hip;
-        c.boneChest = Bone(hip, "chest", Vector3.up * 0.4f);
-        c.boneNeck = Bone(c.boneChest, "neck", Vector3.up * 0.2f);
-        c.boneHead = Bone(c.boneNeck, "head", Vector3.up * 0.1f);
+        c.boneChest = EnemyScene.Bone(hip, "chest", Vector3.up * 0.4f);
+        c.boneNeck = EnemyScene.Bone(c.boneChest, "neck", Vector3.up * 0.2f);
+        c.boneHead = EnemyScene.Bone(c.boneNeck, "head", Vector3.up * 0.1f);
         c.boneHead.localRotation = Quaternion.Euler(90f, 0f, 0f);
-        c.boneEyes = Bone(c.boneNeck, "eyes", Vector3.up * 0.15f);
+        c.boneEyes = EnemyScene.Bone(c.boneNeck, "eyes", Vector3.up * 0.15f);
         if (c is WarriorController w)
         {
             GameObject shield = new GameObject("LightShieldTrigger");
@@ -150,7 +127,7 @@ static class PowersScene
             hitbox.layer = LayerMask.NameToLayer("_col_weapon");
             hitbox.transform.SetParent(hip);
             w.swordHitBox = hitbox;
-            c.boneWeapon = Bone(c.boneChest, "weapon", Vector3.right * 0.5f);
+            c.boneWeapon = EnemyScene.Bone(c.boneChest, "weapon", Vector3.right * 0.5f);
             w.sword = new GameObject("Sword", typeof(MeshRenderer), typeof(Rigidbody), typeof(BoxCollider));
             w.sword.transform.SetParent(c.boneWeapon);
             w.sword.layer = hitbox.layer;
@@ -172,8 +149,8 @@ static class PowersScene
         rig.AI.Senses.AddSensor(new RAIN.Perception.Sensors.VisualSensor { SensorName = "mainVision", Range = 20f, HorizontalAngle = 90f, VerticalAngle = 90f });
         EnemyDataScript eds = e.AddComponent<EnemyDataScript>();
         eds.playgroundId = 1;
-        eds.perceptionInterfacePrefab = UIPrefab("EnemyUI", true);
-        eds.visionInterfacePrefab = UIPrefab("EnemyVision", false);
+        eds.perceptionInterfacePrefab = EnemyScene.UIPrefab("EnemyUI", true);
+        eds.visionInterfacePrefab = EnemyScene.UIPrefab("EnemyVision", false);
         e.SetActive(true);
         return eds;
     }

@@ -32,12 +32,6 @@ static class MenuSaveStart
         };
     }
 
-    public static string NewFolder()
-    {
-        string folder = Path.Combine(Path.GetTempPath(), "menus-test-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(folder);
-        return folder;
-    }
 
     /// <summary>
     /// A fresh start on the folder: the host's first scene, whose GameManager wakes its singletons (GameData
@@ -100,20 +94,10 @@ static class MenuSaveStart
         gm.sceneManager.LoadScene(sceneName);
         FramesUntilLoaded(sceneName);
         gm.levelState.checkpoints[checkpoint].SendMessage("OnTriggerEnter", gm.GetPlayer().GetComponent<Collider>());
-        Frames(30);
+        GameProcess.Frames(30);
         return gm;
     }
 
-    /// <summary>
-    /// Runs frames after the start check's quit (PlayerLoopDriver.Run stops once the game has quit).
-    /// </summary>
-    public static void Frames(int count)
-    {
-        for (int i = 0; i < count; i++)
-        {
-            PlayerLoopDriver.Frame();
-        }
-    }
 
     /// <summary>
     /// Runs frames until the scene is the active one (the fade before a load takes half a second).
@@ -170,7 +154,7 @@ public class SaveCheckpointTests
     [Fact]
     public void CheckpointWritesTheSaveAndAFreshStartContinuesFromIt()
     {
-        string folder = MenuSaveStart.NewFolder();
+        string folder = GameProcess.NewFolder();
         // The player walks into the second checkpoint's trigger; the save is written 0.3 s later.
         GameManager gm = MenuSaveStart.SaveAtCheckpoint(folder, "Level_1-2", 1);
         Assert.True(File.Exists(Path.Combine(folder, GameData.SAVE_FILE)));
@@ -295,7 +279,7 @@ public class OptionsTests
     [Fact]
     public void ChangedOptionsAreSavedToTheSettingsFileAndTheNextStartAppliesThem()
     {
-        string folder = MenuSaveStart.NewFolder();
+        string folder = GameProcess.NewFolder();
         GameManager gm = Start(folder);
         Assert.True(BloomOn());
         UIOptions options = OpenOptions(gm);
@@ -330,7 +314,7 @@ public class OptionsTests
     [Fact]
     public void DefaultRestoresOnlyTheCurrentTabAndTheNextStartLoadsTheDefaults()
     {
-        string folder = MenuSaveStart.NewFolder();
+        string folder = GameProcess.NewFolder();
         GameManager gm = Start(folder);
         UIOptions options = OpenOptions(gm);
         Row(options, UIOptions.ITEM_ID.GENERAL_BLOOD).toggleToggle.isOn = false;
@@ -354,7 +338,7 @@ public class OptionsTests
     [Fact]
     public void AlertMusicSwitchMutesAndRestoresTheAlertVolume()
     {
-        string folder = MenuSaveStart.NewFolder();
+        string folder = GameProcess.NewFolder();
         GameManager gm = Start(folder);
         UIOptions options = OpenOptions(gm);
         UIOption alert = Row(options, UIOptions.ITEM_ID.AUDIO_ALERTMUSIC_ENABLE);
@@ -373,7 +357,7 @@ public class OptionsTests
     [Fact]
     public void DeletedSettingsFileGivesTheDefaultsOnTheNextStart()
     {
-        string folder = MenuSaveStart.NewFolder();
+        string folder = GameProcess.NewFolder();
         GameManager gm = Start(folder);
         gm.data.local.game_reflex = false;
         gm.data.SaveLocalSettings();
@@ -442,26 +426,10 @@ public class MainMenuTests
         return menu;
     }
 
-    static string Log(Action action)
-    {
-        TextWriter console = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return log.ToString();
-    }
-
     [Fact]
     public void ContinueLoadsTheSavedLevelAtItsCheckpoint()
     {
-        string folder = MenuSaveStart.NewFolder();
+        string folder = GameProcess.NewFolder();
         MenuSaveStart.SaveAtCheckpoint(folder, "Level_1-3", 1);
 
         // The next start: the main menu offers to continue the saved chapter.
@@ -473,7 +441,7 @@ public class MainMenuTests
         Assert.True(menu.buttonContinueContainer.activeSelf);
         Assert.Equal("Chapter 3", menu.textContinueDesc.text);
 
-        string log = Log(menu.ButtonContinue);
+        string log = GameProcess.Capture(menu.ButtonContinue);
         Assert.Contains("Loading Level: Level_1-3", log);
         MenuSaveStart.FramesUntilLoaded("Level_1-3");
         Assert.Same(gm.levelState.checkpoints[1], gm.levelState.lastReached);
@@ -483,7 +451,7 @@ public class MainMenuTests
     [Fact]
     public void WithoutASaveContinueIsHiddenAndStartsTheFirstChapter()
     {
-        GameManager gm = MenuSaveStart.Boot(MenuSaveStart.NewFolder());
+        GameManager gm = MenuSaveStart.Boot(GameProcess.NewFolder());
         UIMainMenu menu = BuildMainMenu(gm);
         MenuSaveStart.AddLevel(gm, "Level_1-1", 1);
         PlayerLoopDriver.Frame();
@@ -499,7 +467,7 @@ public class MainMenuTests
     [Fact]
     public void ChapterSelectShowsTheSavedStatsAndLoadsTheChapter()
     {
-        string folder = MenuSaveStart.NewFolder();
+        string folder = GameProcess.NewFolder();
         GameManager gm = MenuSaveStart.Boot(folder);
         gm.data.save.gameStats.SetLevelStats(new GameData.LevelStats("Level_1-1") { completed = true, bestRank = 3, scrollsFound = 2, totalScrolls = 3, seal_yurei = true });
         gm.data.save.gameStats.SetLevelStats(new GameData.LevelStats("Level_1-2") { completed = true, bestRank = 1 });
@@ -537,7 +505,7 @@ public class MainMenuTests
     [Fact]
     public void RestartPopupReloadsTheLevelOnYesAndDoesNothingOnNo()
     {
-        GameManager gm = MenuSaveStart.Boot(MenuSaveStart.NewFolder());
+        GameManager gm = MenuSaveStart.Boot(GameProcess.NewFolder());
         gm.popUpDB = ScriptableObject.CreateInstance<PopUpDatabase>();
         gm.popUpDB.Data = new System.Collections.Generic.List<PopUpDatabase.PopUpMessage>
         {
@@ -559,13 +527,13 @@ public class MainMenuTests
         popup.NoButton();
         Assert.False(gm.gamePaused);
         Assert.Equal(1f, Time.timeScale);
-        MenuSaveStart.Frames(60);
+        GameProcess.Frames(60);
         Assert.False(gm.sceneManager.isLoading);
 
         gm.LaunchEventPopup(UIEventPopup.TypeEventPopup.AreYouSureRestart, null, UIEventPopup.TypeConfirmation.YESNO);
         popup.YesButton();
         Assert.True(gm.sceneManager.isLoading);
-        MenuSaveStart.Frames(60);
+        GameProcess.Frames(60);
         Assert.False(gm.sceneManager.isLoading);
         Assert.Equal("Level_1-1", SceneManager.GetActiveScene().name);
     }
@@ -602,7 +570,7 @@ public class ScoreScreenTests
     [Fact]
     public void EndOfLevelShowsTheStatsAndWritesThemToTheSave()
     {
-        string folder = MenuSaveStart.NewFolder();
+        string folder = GameProcess.NewFolder();
         GameManager gm = MenuSaveStart.SaveAtCheckpoint(folder, "Level_1-2", 1);
         MenuSaveStart.Scenes["ScoreScreen"] = BuildScoreScene;
         TriggerEndLevel end = new GameObject("TriggerEndLevel", typeof(BoxCollider)).AddComponent<TriggerEndLevel>();

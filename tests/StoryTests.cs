@@ -26,12 +26,6 @@ static class StoryScene
         PlayerLoopDriver.BuildScene += s => { if (build != null) build(s); };
     }
 
-    public static string NewFolder()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "story-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        return dir;
-    }
 
     /// <summary>
     /// A fresh run: the first scene is built and its first frame runs.
@@ -88,16 +82,10 @@ static class StoryScene
         return gm.GetPlayer();
     }
 
-    static GameObject Child(GameObject parent, string name, params Type[] types)
-    {
-        GameObject go = new GameObject(name, types);
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
 
     static TextMeshProUGUI Text(GameObject parent, string name)
     {
-        return Child(parent, name, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+        return GameProcess.Child(parent, name, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
     }
 
     /// <summary>What every scene holds: the camera, the canvases and the event system.</summary>
@@ -106,13 +94,13 @@ static class StoryScene
         GameObject camera = new GameObject("Main Camera", typeof(Camera), typeof(UnityStandardAssets.ImageEffects.BlurOptimized),
             typeof(UnityStandardAssets.CinematicEffects.LensAberrations), typeof(UnityStandardAssets.CinematicEffects.DepthOfField),
             typeof(CameraSettings), typeof(CameraController), typeof(CinematicEventManager));
-        camera.GetComponent<CameraSettings>().helperTransform = Child(camera, "Helper").transform;
+        camera.GetComponent<CameraSettings>().helperTransform = GameProcess.Child(camera, "Helper").transform;
         camera.tag = "MainCamera";
 
         GameObject canvasGlobal = new GameObject("CanvasGlobal", typeof(Canvas));
-        Child(canvasGlobal, "Fade", typeof(Image));
-        Child(canvasGlobal, "BlackBars", typeof(CanvasGroup), typeof(CanvasGroupTools));
-        Child(canvasGlobal, "MovieManager", typeof(CanvasGroup), typeof(AudioSource), typeof(MovieManager));
+        GameProcess.Child(canvasGlobal, "Fade", typeof(Image));
+        GameProcess.Child(canvasGlobal, "BlackBars", typeof(CanvasGroup), typeof(CanvasGroupTools));
+        GameProcess.Child(canvasGlobal, "MovieManager", typeof(CanvasGroup), typeof(AudioSource), typeof(MovieManager));
         GameObject canvasGame = new GameObject("CanvasGame", typeof(Canvas), typeof(CanvasGroup), typeof(CanvasGroupTools));
         foreach (string canvas in new[] { "Canvas3D", "CanvasCamera", "CanvasInteractive" })
         {
@@ -126,10 +114,10 @@ static class StoryScene
         GameObject canvasGame = GameObject.Find("CanvasGame");
         new GameObject("Yamiko");
         new GameObject("Raven");
-        Child(canvasGame, "UI_Objectives", typeof(RectTransform));
+        GameProcess.Child(canvasGame, "UI_Objectives", typeof(RectTransform));
         new GameObject("NetworkManager", typeof(PhotonView), typeof(NetworkManager)).tag = "NetworkManager";
 
-        GameObject messages = Child(canvasGame, "UI_EventMessage");
+        GameObject messages = GameProcess.Child(canvasGame, "UI_EventMessage");
         messages.SetActive(false);
         UIEventMessage em = messages.AddComponent<UIEventMessage>();
         em.messageTexts = new[] { Text(messages, "TL"), Text(messages, "TR"), Text(messages, "BL"), Text(messages, "BR") };
@@ -137,16 +125,16 @@ static class StoryScene
         em.scoreReasonText = Text(messages, "Reason");
         messages.SetActive(true);
 
-        GameObject subs = Child(canvasGame, "Subtitles", typeof(CanvasGroup), typeof(CanvasGroupTools));
+        GameObject subs = GameProcess.Child(canvasGame, "Subtitles", typeof(CanvasGroup), typeof(CanvasGroupTools));
         subs.AddComponent<SubtitleScript>().subtitleText = Text(subs, "Text");
 
-        GameObject skip = Child(canvasGame, "UI_Skip", typeof(CanvasGroup), typeof(CanvasGroupTools));
-        skip.AddComponent<UI_Skip>().imgHold = Child(skip, "Hold", typeof(Image)).GetComponent<Image>();
+        GameObject skip = GameProcess.Child(canvasGame, "UI_Skip", typeof(CanvasGroup), typeof(CanvasGroupTools));
+        skip.AddComponent<UI_Skip>().imgHold = GameProcess.Child(skip, "Hold", typeof(Image)).GetComponent<Image>();
 
-        GameObject dialog = Child(canvasGame, "CinematicDialog", typeof(CanvasGroup), typeof(CanvasGroupTools));
+        GameObject dialog = GameProcess.Child(canvasGame, "CinematicDialog", typeof(CanvasGroup), typeof(CanvasGroupTools));
         CinematicDialogUI dui = dialog.AddComponent<CinematicDialogUI>();
         dui.subtitleText = Text(dialog, "Text");
-        dui.prompt = Child(dialog, "Prompt", typeof(Image)).GetComponent<Image>();
+        dui.prompt = GameProcess.Child(dialog, "Prompt", typeof(Image)).GetComponent<Image>();
 
         GameObject marker = PlayerLoopDriver.CreatePrefab("UI_Objective", typeof(RectTransform), typeof(CanvasGroup), typeof(CanvasGroupTools), typeof(ObjectiveUI));
         GameObject distance = new GameObject("Distance", typeof(Text));
@@ -198,44 +186,28 @@ static class StoryScene
         go.AddComponent<Animator>();
         Yamiko yamiko = go.AddComponent<Yamiko>();
         YamikoBlendShapesScript face = go.AddComponent<YamikoBlendShapesScript>();
-        face.headRenderer = Child(go, "Head", typeof(SkinnedMeshRenderer)).GetComponent<SkinnedMeshRenderer>();
+        face.headRenderer = GameProcess.Child(go, "Head", typeof(SkinnedMeshRenderer)).GetComponent<SkinnedMeshRenderer>();
         face.headRenderer.sharedMesh = new Mesh();
-        yamiko.body = Child(go, "Body", typeof(Animator), typeof(IKControllerEdu));
+        yamiko.body = GameProcess.Child(go, "Body", typeof(Animator), typeof(IKControllerEdu));
         yamiko.yamikoAnimator = yamiko.body.GetComponent<Animator>();
-        Child(yamiko.body, "Eyes");
-        SkinnedMeshRenderer skin = Child(yamiko.body, "Skin", typeof(SkinnedMeshRenderer)).GetComponent<SkinnedMeshRenderer>();
+        GameProcess.Child(yamiko.body, "Eyes");
+        SkinnedMeshRenderer skin = GameProcess.Child(yamiko.body, "Skin", typeof(SkinnedMeshRenderer)).GetComponent<SkinnedMeshRenderer>();
         skin.sharedMaterial = new Material(Shader.Find("Standard"));
         yamiko.model = skin.transform;
-        yamiko.skeleton = Child(yamiko.body, "Skeleton").transform;
-        yamiko.spirit = Child(go, "Spirit", typeof(ParticleSystem));
-        Child(yamiko.spirit, "Trail", typeof(ParticleSystem));
-        yamiko.particlesBody = Child(go, "BodyParticles", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-        yamiko.yamikoLight = Child(go, "Light", typeof(Light));
+        yamiko.skeleton = GameProcess.Child(yamiko.body, "Skeleton").transform;
+        yamiko.spirit = GameProcess.Child(go, "Spirit", typeof(ParticleSystem));
+        GameProcess.Child(yamiko.spirit, "Trail", typeof(ParticleSystem));
+        yamiko.particlesBody = GameProcess.Child(go, "BodyParticles", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        yamiko.yamikoLight = GameProcess.Child(go, "Light", typeof(Light));
         yamiko.particlesSmoke = PlayerLoopDriver.CreatePrefab("Smoke");
         yamiko.yamikoCollider = go.AddComponent<SphereCollider>();
-        yamiko.clothCamera = Child(go, "ClothCamera", typeof(Camera)).GetComponent<Camera>();
+        yamiko.clothCamera = GameProcess.Child(go, "ClothCamera", typeof(Camera)).GetComponent<Camera>();
         yamiko.state = Yamiko.YAMIKO_STATE.INVISIBLE;
         go.SetActive(true);
         return yamiko;
     }
 
-    /// <summary>Runs the action and returns what it logged.</summary>
-    public static string Capture(Action action)
-    {
-        TextWriter old = Console.Out;
-        StringWriter writer = new StringWriter();
-        Console.SetOut(writer);
-        try { action(); } finally { Console.SetOut(old); }
-        return writer.ToString();
-    }
 
-    public static void Frames(int n, float dt = 1f / 60f)
-    {
-        for (int i = 0; i < n; i++)
-        {
-            PlayerLoopDriver.Frame(dt);
-        }
-    }
 }
 
 /// <summary>
@@ -247,7 +219,7 @@ public class StoryObjectiveTests
     [Fact]
     public void WalkingThroughObjectiveTriggerShowsMarkerAndEndTriggerLoadsScoreScreen()
     {
-        GameManager gm = StoryScene.FreshRun(StoryScene.NewFolder());
+        GameManager gm = StoryScene.FreshRun(GameProcess.NewFolder());
         StoryScene.Term("OBJECTIVES/DEFEAT_YAMI", "Defeat Yami");
         Transform gate = null;
         TriggerSetObjective setObjective = null;
@@ -270,7 +242,7 @@ public class StoryObjectiveTests
 
         StoryScene.Send(setObjective, "OnTriggerEnter", body);
         StoryScene.Send(setObjective, "OnTriggerStay", body);
-        StoryScene.Frames(5);
+        GameProcess.Frames(5);
 
         ObjectiveManager om = MonoSingleton<ObjectiveManager>.instance;
         Assert.Equal("Obj_FindTheGate", om.currentObjective);
@@ -283,7 +255,7 @@ public class StoryObjectiveTests
         Assert.Equal("20 m", ui.distanceText.text);
 
         StoryScene.Send(endLevel, "OnTriggerEnter", body);
-        StoryScene.Frames(40);
+        GameProcess.Frames(40);
 
         Assert.True(endLevel == null);
         Assert.Equal(StoryScene.ScoreScreen, SceneManager.GetActiveScene().name);
@@ -300,7 +272,7 @@ public class StoryObjectiveTests
     [Fact]
     public void MarkersGoToAnActiveBarriersGeneratorsAndBreakingTheLastClearsTheObjective()
     {
-        GameManager gm = StoryScene.FreshRun(StoryScene.NewFolder());
+        GameManager gm = StoryScene.FreshRun(GameProcess.NewFolder());
         StoryScene.Term("OBJECTIVES/DEFEAT_YAMI", "Defeat Yami");
         LightHazard barrier = null;
         LightHazard dark = null;
@@ -322,7 +294,7 @@ public class StoryObjectiveTests
         ObjectiveManager om = MonoSingleton<ObjectiveManager>.instance;
 
         om.SetObjective(ObjectiveDatabase.ObjectiveID.DEFEAT_YAMI, new List<Transform> { barrier.transform, dark.transform, gate }, true, false, false);
-        StoryScene.Frames(3);
+        GameProcess.Frames(3);
 
         Assert.Equal(new Transform[] { near.transform, far.transform, gate }, om.objectiveUIs.ConvertAll(m => m.GetComponent<ObjectiveUI>().target));
         ObjectiveUI closest = om.GetClosestObjective();
@@ -333,7 +305,7 @@ public class StoryObjectiveTests
 
         // Hidden during a cinematic.
         gm.gameCinematic = true;
-        StoryScene.Frames(1);
+        GameProcess.Frames(1);
         Assert.All(om.objectiveUIs, m => Assert.False(m.GetComponent<ObjectiveUI>().visible));
         gm.gameCinematic = false;
 
@@ -342,7 +314,7 @@ public class StoryObjectiveTests
         Assert.Equal(2, om.objectiveUIs.Count);
         Assert.Equal(ObjectiveDatabase.ObjectiveID.DEFEAT_YAMI, om.objectiveData.id);
         barrier.DisconnectGenerator(far);
-        StoryScene.Frames(1);
+        GameProcess.Frames(1);
         Assert.Empty(om.objectiveUIs);
         Assert.Equal(ObjectiveDatabase.ObjectiveID.DEFAULT, om.objectiveData.id);
         Assert.Equal(string.Empty, gm.GetEventMessageUI().messageTexts[0].text);
@@ -352,7 +324,7 @@ public class StoryObjectiveTests
     [Fact]
     public void ATriggerThatWaitsForNoObjectiveFiresOnlyOnceTheCurrentOneIsCleared()
     {
-        StoryScene.FreshRun(StoryScene.NewFolder());
+        StoryScene.FreshRun(GameProcess.NewFolder());
         TriggerSetObjective first = null;
         TriggerSetObjective waiting = null;
         TriggerClearObjective clear = null;
@@ -368,20 +340,20 @@ public class StoryObjectiveTests
 
         StoryScene.Send(first, "OnTriggerEnter", body);
         StoryScene.Send(first, "OnTriggerStay", body);
-        StoryScene.Frames(2);
+        GameProcess.Frames(2);
         Assert.Equal("Obj_Yami", om.currentObjective);
 
         StoryScene.Send(waiting, "OnTriggerEnter", body);
         StoryScene.Send(waiting, "OnTriggerStay", body);
-        StoryScene.Frames(2);
+        GameProcess.Frames(2);
         Assert.False(waiting.hasTriggered);
         Assert.Equal("Obj_Yami", om.currentObjective);
 
         StoryScene.Send(clear, "OnTriggerEnter", body);
-        StoryScene.Frames(1);
+        GameProcess.Frames(1);
         Assert.Equal(string.Empty, om.currentObjective);
         StoryScene.Send(waiting, "OnTriggerStay", body);
-        StoryScene.Frames(2);
+        GameProcess.Frames(2);
 
         Assert.True(waiting.hasTriggered);
         Assert.Equal("Obj_Explore", om.currentObjective);
@@ -426,7 +398,7 @@ public class StoryDialogueTests
         LocalizationManager.Sources[0].AddLanguage("Spanish", "es");
         StoryScene.Term("DIALOG/11_03_01", "Follow me.", "Sígueme.");
         StoryScene.Term("DIALOG/11_03_02", "Who are you?", "¿Quién eres?");
-        string dir = StoryScene.NewFolder();
+        string dir = GameProcess.NewFolder();
         GameManager first = StoryScene.FreshRun(dir);
         first.data.local.game_language = "Spanish";
         first.data.SaveLocalSettings();
@@ -444,14 +416,14 @@ public class StoryDialogueTests
             });
 
             StoryScene.Send(trigger, "OnTriggerEnter", player.GetComponent<Collider>());
-            StoryScene.Frames(4);
+            GameProcess.Frames(4);
 
             SubtitleScript subs = gm.GetSubtitleScript();
             Assert.Equal("Sígueme.", subs.subtitleText.text);
             Assert.Equal(ConversationData.D_Line.GetAuthorColor(AudioVODatabase.DIALOG_AUDIO_AUTHOR.YAMIKO), subs.subtitleText.color);
             Assert.Contains(Fabric.EventManager.Instance.PostedEvents, e => e.eventName == "VO/Dialog/YAMIKO/FollowMe");
 
-            StoryScene.Frames(130);
+            GameProcess.Frames(130);
             Assert.Equal("¿Quién eres?", subs.subtitleText.text);
             Assert.True(subs.IsConversationActive());
         }
@@ -464,7 +436,7 @@ public class StoryDialogueTests
     [Fact]
     public void ConversationSetExportIsReadBackByImport()
     {
-        string dir = StoryScene.NewFolder();
+        string dir = GameProcess.NewFolder();
         StoryScene.FreshRun(dir);
         Directory.CreateDirectory(Path.Combine(dir, "Saves"));
         ConversationSet set = Database().Data[0];
@@ -495,7 +467,7 @@ public class StoryDialogueTests
         const string first = "Follow me, the shadows will hide us from the guards.";
         StoryScene.Term("DIALOG/11_03_01", first);
         StoryScene.Term("DIALOG/11_03_02", "Who are you?");
-        GameManager gm = StoryScene.FreshRun(StoryScene.NewFolder());
+        GameManager gm = StoryScene.FreshRun(GameProcess.NewFolder());
         gm.conversationsDatabase = Database();
         GameObject player;
         GARRINO_Cinematic2 cine = StoryCinematicTests.LoadLevelWithCinematic(out player);
@@ -516,10 +488,10 @@ public class StoryDialogueTests
         };
         cine.segments = new CinematicSegment[] { segment };
         gm.conversationsDatabase.Data[0].conversations[0].lines[1].speaker = 1;
-        StoryScene.Frames(1);
+        GameProcess.Frames(1);
 
         StoryScene.Send(cine, "OnTriggerStay", player.GetComponent<Collider>());
-        StoryScene.Frames(4);
+        GameProcess.Frames(4);
         CinematicDialogUI ui = gm.GetCinematicDialogUI();
         Assert.True(gm.gameDialog);
         Assert.True(Vector3.Distance(frame0.position, Camera.main.transform.position) < 0.5f);
@@ -527,27 +499,27 @@ public class StoryDialogueTests
         Assert.StartsWith("F", ui.subtitleText.text);
 
         // After the first second a press completes the line being typed, and the next one moves on.
-        StoryScene.Frames(60);
+        GameProcess.Frames(60);
         Assert.True(ui.lineAnimation);
         Assert.NotEqual(first, ui.subtitleText.text);
         Input.SetKey(KeyCode.F, true);
-        StoryScene.Frames(1);
+        GameProcess.Frames(1);
         Input.SetKey(KeyCode.F, false);
-        StoryScene.Frames(2);
+        GameProcess.Frames(2);
         Assert.Equal(first, ui.subtitleText.text);
         Assert.False(ui.lineAnimation);
 
         Input.SetKey(KeyCode.F, true);
-        StoryScene.Frames(1);
+        GameProcess.Frames(1);
         Input.SetKey(KeyCode.F, false);
-        StoryScene.Frames(40);
+        GameProcess.Frames(40);
         Assert.Equal("Who are you?", ui.subtitleText.text);
         Assert.True(Vector3.Distance(frame1.position, Camera.main.transform.position) < 0.5f);
 
         Input.SetKey(KeyCode.F, true);
-        StoryScene.Frames(1);
+        GameProcess.Frames(1);
         Input.SetKey(KeyCode.F, false);
-        StoryScene.Frames(2);
+        GameProcess.Frames(2);
         Assert.False(gm.gameDialog);
         Assert.False(cine.isPlaying);
         Assert.Contains(Fabric.EventManager.Instance.PostedEvents, e => e.eventName == "UI/CinematicDialog/Forward");
@@ -557,16 +529,16 @@ public class StoryDialogueTests
     public void CameraEventShowsACinematicCommentDuringTheCinematic()
     {
         StoryScene.Term("DIALOG/11_03_01", "Follow me.");
-        GameManager gm = StoryScene.FreshRun(StoryScene.NewFolder());
+        GameManager gm = StoryScene.FreshRun(GameProcess.NewFolder());
         gm.conversationsDatabase = Database();
         GameObject player;
         GARRINO_Cinematic2 cine = StoryCinematicTests.LoadLevelWithCinematic(out player, typeof(CinematicScript_Empty));
         StoryScene.Send(cine, "OnTriggerStay", player.GetComponent<Collider>());
-        StoryScene.Frames(2);
+        GameProcess.Frames(2);
         Assert.True(gm.gameCinematic);
 
         Camera.main.GetComponent<CinematicEventManager>().LaunchCinematicComment("11/03");
-        StoryScene.Frames(2);
+        GameProcess.Frames(2);
 
         Assert.Equal("Follow me.", gm.GetSubtitleScript().subtitleText.text);
     }
@@ -614,19 +586,19 @@ public class StoryCinematicTests
             }
             cine.segments = segments.ToArray();
         });
-        StoryScene.Frames(1);
+        GameProcess.Frames(1);
         return cine;
     }
 
     [Fact]
     public void CinematicTriggerPlaysItsSegmentsAndTheLastStepLoadsScoreScreen()
     {
-        GameManager gm = StoryScene.FreshRun(StoryScene.NewFolder());
+        GameManager gm = StoryScene.FreshRun(GameProcess.NewFolder());
         GameObject player;
         GARRINO_Cinematic2 cine = LoadLevelWithCinematic(out player, typeof(CinematicScript_122), typeof(CinematicScript_421c));
 
         StoryScene.Send(cine, "OnTriggerStay", player.GetComponent<Collider>());
-        StoryScene.Frames(2);
+        GameProcess.Frames(2);
 
         Assert.True(gm.gameCinematic);
         Assert.Same(cine.segments[0], cine.currentSegment);
@@ -641,7 +613,7 @@ public class StoryCinematicTests
         events.EndSegment();
         Assert.Same(cine.segments[1], cine.currentSegment);
         events.EndSegment();
-        StoryScene.Frames(40);
+        GameProcess.Frames(40);
 
         Assert.True(cine.triggered);
         Assert.False(cine.isPlaying);
@@ -651,7 +623,7 @@ public class StoryCinematicTests
         Assert.DoesNotContain("Cinematic", Fabric.EventManager.Instance.ActivePresets);
         Assert.Equal(StoryScene.Level, SceneManager.GetActiveScene().name);
 
-        StoryScene.Frames(40);
+        GameProcess.Frames(40);
         Assert.Equal(StoryScene.ScoreScreen, SceneManager.GetActiveScene().name);
         // The level ended on the cinematic: its final stats are kept for the score screen and the save.
         Assert.True(gm.levelState.lastGameSceneData.levelStats.completed);
@@ -660,26 +632,26 @@ public class StoryCinematicTests
     [Fact]
     public void OnlyAHeldCancelSkipsTheCinematicAndItsRemainingSteps()
     {
-        GameManager gm = StoryScene.FreshRun(StoryScene.NewFolder());
+        GameManager gm = StoryScene.FreshRun(GameProcess.NewFolder());
         GameObject player;
         GARRINO_Cinematic2 cine = LoadLevelWithCinematic(out player, typeof(CinematicScript_Empty), typeof(CinematicScript_122));
         StoryScene.Send(cine, "OnTriggerStay", player.GetComponent<Collider>());
-        StoryScene.Frames(2);
+        GameProcess.Frames(2);
         UI_Skip skipUI = gm.GetSkipUI();
 
         // A tap shows the prompt but does not skip.
         Input.SetKey(KeyCode.Space, true);
-        StoryScene.Frames(5);
+        GameProcess.Frames(5);
         Input.SetKey(KeyCode.Space, false);
-        StoryScene.Frames(2);
+        GameProcess.Frames(2);
         Assert.True(cine.isPlaying);
         Assert.True(skipUI.timeToLive > 0f);
         Assert.Equal(0f, skipUI.imgHold.fillAmount);
 
         Input.SetKey(KeyCode.Space, true);
-        StoryScene.Frames(45);
+        GameProcess.Frames(45);
         Input.SetKey(KeyCode.Space, false);
-        StoryScene.Frames(2);
+        GameProcess.Frames(2);
 
         Assert.False(cine.isPlaying);
         Assert.False(gm.gameCinematic);
@@ -694,7 +666,7 @@ public class StoryCinematicTests
     [Fact]
     public void TheBellsCinematicRunsItsStepsAcrossSegmentsAndSavesTheBells()
     {
-        GameManager gm = StoryScene.FreshRun(StoryScene.NewFolder());
+        GameManager gm = StoryScene.FreshRun(GameProcess.NewFolder());
         GameObject player;
         Yamiko yamiko = null;
         GARRINO_Cinematic2 next = null;
@@ -718,7 +690,7 @@ public class StoryCinematicTests
         Assert.Equal(Yamiko.YAMIKO_STATE.INVISIBLE, yamiko.GetState());
 
         StoryScene.Send(cine, "OnTriggerStay", player.GetComponent<Collider>());
-        StoryScene.Frames(2);
+        GameProcess.Frames(2);
         Assert.Equal(new Vector3(86.24f, -12.61f, -76.82f), player.transform.position);
         Assert.False(player.GetComponent<CharacterController>().enabled);
         Assert.False(pc.bells.activeSelf);
@@ -739,7 +711,7 @@ public class StoryCinematicTests
         Assert.Equal(new Vector3(87f, -12.61f, -77.194f), player.transform.position);
         Assert.False(gm.data.save.bellsObtained);
         events.EndSegment();
-        StoryScene.Frames(2);
+        GameProcess.Frames(2);
 
         Assert.True(bells == null);
         Assert.True(gm.data.save.bellsObtained);
@@ -754,7 +726,7 @@ public class StoryCinematicTests
     [Fact]
     public void CinematicManagerIndexesTheCinematicsAndTurnsAllButTwoBackOn()
     {
-        StoryScene.FreshRun(StoryScene.NewFolder());
+        StoryScene.FreshRun(GameProcess.NewFolder());
         GameObject player;
         LoadLevelWithCinematic(out player, () =>
         {
@@ -778,7 +750,7 @@ public class StoryCinematicTests
             Assert.Equal(i, cm.GetCinematic(i).GetIndex());
         }
         Assert.Same(cm.cinematics[2].segments[0], cm.GetSegment(2, 0));
-        string log = StoryScene.Capture(() => Assert.Null(cm.GetCinematic(3)));
+        string log = GameProcess.Capture(() => Assert.Null(cm.GetCinematic(3)));
         Assert.Contains("No Cinematic with index: 3", log);
 
         cm.TurnCinematics(false);
@@ -790,7 +762,7 @@ public class StoryCinematicTests
     [Fact]
     public void AMovieSegmentPlaysItsMovieFadesBeforeItsEndAndHandsOnToTheNextSegment()
     {
-        GameManager gm = StoryScene.FreshRun(StoryScene.NewFolder());
+        GameManager gm = StoryScene.FreshRun(GameProcess.NewFolder());
         MovieTexture movie = new MovieTexture();
         GameObject player;
         GARRINO_Cinematic2 cine = LoadLevelWithCinematic(out player, typeof(CinematicScript_Empty));
@@ -802,21 +774,21 @@ public class StoryCinematicTests
         movieSegment.fadeOnEnd = true;
         cine.segments = new CinematicSegment[] { movieSegment, cine.segments[0] };
         MovieManager mm = Player(gm);
-        StoryScene.Frames(1);
+        GameProcess.Frames(1);
 
         StoryScene.Send(cine, "OnTriggerStay", player.GetComponent<Collider>());
-        StoryScene.Frames(2);
+        GameProcess.Frames(2);
         Assert.True(mm.isPlaying);
         Assert.Same(movie, mm.movieImage.texture);
-        StoryScene.Frames(60);
+        GameProcess.Frames(60);
         Assert.True(movie.isPlaying);
         Assert.False(DG.Tweening.DOTween.IsTweening("FadeToBlack"));
 
         // One second before its end the screen starts to fade to black.
-        StoryScene.Frames(80);
+        GameProcess.Frames(80);
         Assert.True(DG.Tweening.DOTween.IsTweening("FadeToBlack"));
         Assert.Same(movieSegment, cine.currentSegment);
-        StoryScene.Frames(45);
+        GameProcess.Frames(45);
 
         Assert.False(mm.isPlaying);
         Assert.False(movie.isPlaying);
@@ -838,7 +810,7 @@ public class StoryCinematicTests
     [Fact]
     public void AMovieTriggerPlaysOnceFromBlackAndGivesTheGameBackWhenItEnds()
     {
-        GameManager gm = StoryScene.FreshRun(StoryScene.NewFolder());
+        GameManager gm = StoryScene.FreshRun(GameProcess.NewFolder());
         TriggerMovie trigger = null;
         GameObject player = StoryScene.LoadLevel(() =>
         {
@@ -852,7 +824,7 @@ public class StoryCinematicTests
         MovieManager mm = Player(gm);
         CanvasGroup screen = mm.GetComponent<CanvasGroup>();
         Collider body = player.GetComponent<Collider>();
-        StoryScene.Frames(120);
+        GameProcess.Frames(120);
 
         // Not while the game runs slowed.
         Time.timeScale = 0.5f;
@@ -861,18 +833,18 @@ public class StoryCinematicTests
         Time.timeScale = 1f;
 
         StoryScene.Send(trigger, "OnTriggerStay", body);
-        StoryScene.Frames(20);
+        GameProcess.Frames(20);
         Assert.True(mm.isPlaying);
         Assert.Equal(1f, gm.GetFadeUI().color.a);
         Assert.False(mm.audioSource.isPlaying);
 
-        StoryScene.Frames(60);
+        GameProcess.Frames(60);
         Assert.Equal(1f, screen.alpha);
         Assert.True(((MovieTexture)trigger.movie).isPlaying);
         Assert.True(mm.audioSource.isPlaying);
         Assert.Same(trigger.movieAudioClip, mm.audioSource.clip);
 
-        StoryScene.Frames(140);
+        GameProcess.Frames(140);
         Assert.False(mm.isPlaying);
         Assert.False(trigger.isPlaying);
         Assert.False(((MovieTexture)trigger.movie).isPlaying);
@@ -888,7 +860,7 @@ public class StoryCinematicTests
     [Fact]
     public void TheCreditsTriggerShowsEachNameInTurnNeverTwiceInTheSameCorner()
     {
-        GameManager gm = StoryScene.FreshRun(StoryScene.NewFolder());
+        GameManager gm = StoryScene.FreshRun(GameProcess.NewFolder());
         TriggerCredits credits = null;
         GameObject player = StoryScene.LoadLevel(() =>
         {
@@ -898,18 +870,18 @@ public class StoryCinematicTests
         TMP_Text[] corners = gm.GetEventMessageUI().messageTexts;
 
         StoryScene.Send(credits, "OnTriggerEnter", player.GetComponent<Collider>());
-        StoryScene.Frames(140, 1f / 60f);
+        GameProcess.Frames(140, 1f / 60f);
         Assert.True(credits.hasTriggered);
         Assert.DoesNotContain(corners, t => t.text == "Director");
 
-        StoryScene.Frames(20);
+        GameProcess.Frames(20);
         int first = Array.FindIndex(corners, t => t.text == "Director");
         Assert.True(first >= 0);
-        StoryScene.Frames(80, 0.1f);
+        GameProcess.Frames(80, 0.1f);
         int second = Array.FindIndex(corners, t => t.text == "Artist");
         Assert.True(second >= 0);
         Assert.NotEqual(first, second);
-        StoryScene.Frames(75, 0.1f);
+        GameProcess.Frames(75, 0.1f);
         int third = Array.FindIndex(corners, t => t.text == "Composer");
         Assert.True(third >= 0);
         Assert.NotEqual(second, third);
@@ -918,7 +890,7 @@ public class StoryCinematicTests
     [Fact]
     public void TheCreditsScreenThanksFirstThenFadesTheCreditsInAndScrollsThem()
     {
-        StoryScene.FreshRun(StoryScene.NewFolder());
+        StoryScene.FreshRun(GameProcess.NewFolder());
         GameObject screen = new GameObject("UI_Credits", typeof(RectTransform));
         screen.SetActive(false);
         UI_Credits ui = screen.AddComponent<UI_Credits>();
@@ -929,18 +901,18 @@ public class StoryCinematicTests
         ui.speed = 50f;
         screen.SetActive(true);
 
-        StoryScene.Frames(30, 0.1f);
+        GameProcess.Frames(30, 0.1f);
         Assert.Equal(1f, ui.canvasGroupThankyou.alpha);
         Assert.Equal(0f, ui.canvasGroupCredits.alpha);
         Assert.False(ui.moving);
         Assert.Equal(0f, ui.credits.position.y);
 
-        StoryScene.Frames(90, 0.1f);
+        GameProcess.Frames(90, 0.1f);
         Assert.Equal(0f, ui.canvasGroupThankyou.alpha);
         Assert.Equal(1f, ui.canvasGroupCredits.alpha);
         Assert.True(ui.moving);
         float y = ui.credits.position.y;
-        StoryScene.Frames(10, 0.1f);
+        GameProcess.Frames(10, 0.1f);
         Assert.Equal(y + 50f, ui.credits.position.y, 2);
     }
 }

@@ -94,22 +94,7 @@ static class WorldScene
         return Fabric.EventManager.Instance.PostedEvents.Select(e => e.eventName + (e.action == Fabric.EventAction.PlaySound ? "" : ":" + e.action)).ToArray();
     }
 
-    public static string Capture(Action action)
-    {
-        TextWriter old = Console.Out;
-        StringWriter writer = new StringWriter();
-        Console.SetOut(writer);
-        try { action(); } finally { Console.SetOut(old); }
-        return writer.ToString();
-    }
 
-    public static void Frames(int n, float dt = 1f / 60f)
-    {
-        for (int i = 0; i < n; i++)
-        {
-            PlayerLoopDriver.Frame(dt);
-        }
-    }
 }
 
 /// <summary>Job 16: light puzzles and hazards (generators, orbs, runes, barriers, the light destroyer, falling platforms, enemy lights).</summary>
@@ -167,9 +152,9 @@ public class LightPuzzleTests
 
         // The player walks into the generator's zone (the BREAK prompt shows) and holds Interact.
         WorldScene.Raise(gen, "OnTriggerEnter", player.GetComponent<Collider>());
-        WorldScene.Frames(2);
+        GameProcess.Frames(2);
         Input.SetKey(KeyCode.F, true);
-        WorldScene.Frames(70);
+        GameProcess.Frames(70);
 
         Assert.False(gen.IsActive);
         Assert.False(barrier.isActive);
@@ -201,7 +186,7 @@ public class LightPuzzleTests
 
         // LevelState's continue starts every enemy light the save lists as triggered.
         light.TriggerStart();
-        WorldScene.Frames(12);
+        GameProcess.Frames(12);
 
         Assert.True(light.hasExploded);
         Assert.Equal(EnemyLight.ENEMY_LIGHT_STATE.OFF, light.currentState);
@@ -236,14 +221,14 @@ public class LightPuzzleTests
         PlayerLoopDriver.Frame();
 
         WorldScene.Raise(platform, "OnTriggerEnter", player.GetComponent<Collider>());
-        WorldScene.Frames(30);
+        GameProcess.Frames(30);
         Assert.True(platform.isFalling);
         Assert.NotEqual(Vector3.zero, camera.helperTransform.localPosition);
         Assert.Contains("ActionEvent/FallingBlocks/Wood/Loop", WorldScene.Posted());
 
         // Stepping off stops the camera shake, not the fall.
         WorldScene.Raise(platform, "OnTriggerExit", player.GetComponent<Collider>());
-        WorldScene.Frames(100);
+        GameProcess.Frames(100);
         Assert.True(platform.hasFallen);
         Assert.All(platform.pieces, p => Assert.False(p.GetComponent<Rigidbody>().isKinematic));
         Assert.False(platform.colliderLeap.activeSelf);
@@ -287,12 +272,12 @@ public class LightPuzzleTests
 
         // A level trigger starts it.
         destroyer.TriggerStart();
-        WorldScene.Frames(70);
+        GameProcess.Frames(70);
         Assert.True(destroyer.lightDestroyer.gameObject.activeSelf);
         Assert.Equal(1, destroyer.currentPosition);
         Assert.Equal(new Vector3(10f, 0f, 0f), destroyer.lightDestroyer.position);
         Assert.Equal(1f, destroyer.lightDestroyer.GetComponent<MeshRenderer>().material.color.a, 3);
-        WorldScene.Frames(130);
+        GameProcess.Frames(130);
         Assert.Equal(2, destroyer.currentPosition);
         Assert.Equal(new Vector3(20f, 0f, 0f), destroyer.lightDestroyer.position);
         Material m = destroyer.meshRendererColumn.materials[3];
@@ -300,7 +285,7 @@ public class LightPuzzleTests
         Assert.True(m.GetFloat("_ValueEmissive") > 0.3f);
 
         destroyer.FinishDestroyer();
-        WorldScene.Frames(130);
+        GameProcess.Frames(130);
         Assert.Equal(2, destroyer.currentPosition);
         Assert.Equal(new Vector3(60f, 0f, 0f), destroyer.lightDestroyer.position);
 
@@ -334,7 +319,7 @@ public class LightPuzzleTests
         Assert.True(rune.isActive);
 
         first.SimpleBreak();
-        WorldScene.Frames(40);
+        GameProcess.Frames(40);
         Assert.True(barrier.isActive);
         Assert.True(barrier.GetComponent<BoxCollider>().enabled);
         Assert.False(barrier.runes[0].isActive);
@@ -343,7 +328,7 @@ public class LightPuzzleTests
         Assert.Contains("ActionEvent/LightRune/Big/Loop:StopSound", WorldScene.Posted());
 
         second.SimpleBreak();
-        WorldScene.Frames(40);
+        GameProcess.Frames(40);
         Assert.False(barrier.isActive);
         Assert.False(barrier.GetComponent<BoxCollider>().enabled);
 
@@ -445,7 +430,7 @@ public class CameraPhotoModeTests
         PlayerLoopDriver.Frame();
         Assert.Equal(CameraSettings.CAMERA_TYPE.GAME, settings.cameraType);
 
-        string log = WorldScene.Capture(() =>
+        string log = GameProcess.Capture(() =>
         {
             Input.SetKey(KeyCode.T, true);
             PlayerLoopDriver.Frame();
@@ -496,7 +481,7 @@ public class CameraPhotoModeTests
         helper.localPosition = new Vector3(0f, 3f, 0f);
         settings.ShakeCamera2(0.4f, 0.5f, 1f);
         Assert.Equal(Vector3.zero, helper.localPosition);
-        WorldScene.Frames(20);
+        GameProcess.Frames(20);
         Assert.Equal(Vector3.zero, helper.localPosition);
         float largest = 0f;
         for (int i = 0; i < 50; i++)
@@ -505,15 +490,15 @@ public class CameraPhotoModeTests
             largest = Mathf.Max(largest, helper.localPosition.magnitude);
         }
         Assert.InRange(largest, 0.01f, 2f * Mathf.Sqrt(3f));
-        WorldScene.Frames(30);
+        GameProcess.Frames(30);
         Assert.Equal(Vector3.zero, helper.localPosition);
 
         // A stopped shake is left where it was; a reset puts the helper back.
         settings.ShakeCamera(1f);
-        WorldScene.Frames(10);
+        GameProcess.Frames(10);
         settings.ShakeCameraStop();
         Vector3 left = helper.localPosition;
-        WorldScene.Frames(10);
+        GameProcess.Frames(10);
         Assert.Equal(left, helper.localPosition);
         settings.ResetHelperTransform();
         Assert.Equal(Vector3.zero, helper.localPosition);
@@ -527,7 +512,7 @@ public class CameraPhotoModeTests
         }
         Assert.NotEqual(Vector3.zero, helper.localPosition);
         settings.Steadicam(0);
-        WorldScene.Frames(30);
+        GameProcess.Frames(30);
         Assert.Equal(Vector3.zero, helper.localPosition);
     }
 
@@ -546,21 +531,21 @@ public class CameraPhotoModeTests
 
         // A kill's focus effect: zoom in with blur, hold, then back to the game's field of view.
         settings.FocusEffect(60f, 40f, 0.8f, 1f, 0f, 0.5f);
-        WorldScene.Frames(40);
+        GameProcess.Frames(40);
         Assert.Equal(40f, cam.fieldOfView, 2);
         Assert.Equal(0.8f, lens.vignette.blur, 2);
         settings.FocusEffect(60f, 20f, 1f, 1f, 0f, 0.5f, DG.Tweening.Ease.InQuad, DG.Tweening.Ease.OutQuad, true);
-        WorldScene.Frames(60);
+        GameProcess.Frames(60);
         Assert.Equal(60f, cam.fieldOfView, 2);
         Assert.Equal(0f, lens.vignette.blur, 2);
 
         gm.data.global.enableFocusEffect = false;
         settings.FocusEffect(60f, 40f, 0.8f, 1f, 0f);
-        WorldScene.Frames(40);
+        GameProcess.Frames(40);
         Assert.Equal(60f, cam.fieldOfView, 2);
 
         settings.SetVignetteMode(CameraSettings.VIGNETTE_MODE.SHADOW);
-        WorldScene.Frames(40);
+        GameProcess.Frames(40);
         Assert.True(lens.vignette.enabled);
         Assert.Equal(0.75f, lens.vignette.radius, 3);
         gm.data.global.enableVignettingEffects = false;
@@ -614,7 +599,7 @@ public class CompanionVisualsTests
 
         Vector3 spot = new Vector3(3f, 0f, 4f);
         yamiko.AppearAt(spot, Quaternion.identity, Yamiko.YAMIKO_STATE.BODY, Yamiko.YAMIKO_POSE.Idle2, 2f, BlendShapesScript.EMOTION.Smiling);
-        WorldScene.Frames(70);
+        GameProcess.Frames(70);
 
         Assert.Equal(Yamiko.YAMIKO_STATE.BODY, yamiko.GetState());
         Assert.Equal(spot, go.transform.position);
@@ -624,7 +609,7 @@ public class CompanionVisualsTests
         Assert.Equal(0f, skin.material.GetFloat("_SliceAmount"));
         Assert.Equal(0.5f, yamiko.yamikoLight.GetComponent<Light>().intensity, 3);
 
-        WorldScene.Frames(120);
+        GameProcess.Frames(120);
 
         Assert.Equal(Yamiko.YAMIKO_STATE.INVISIBLE, yamiko.GetState());
         Assert.False(yamiko.yamikoCollider.enabled);

@@ -322,6 +322,16 @@ public class ConsoleCommandTests
         gm.data.local.game_reflex = false;
         Assert.Equal("Reflex Toggled.", ConsoleScene.Type("REFLEX on"));
         Assert.True(gm.data.local.game_reflex);
+
+        // SAVEDISPLAY keeps the display as it is: vsync on is saved on, and the next load keeps it on.
+        CameraSettings cam = Camera.main.gameObject.AddComponent<CameraSettings>();
+        PlayerLoopDriver.Frame();
+        QualitySettings.vSyncCount = 1;
+        gm.data.local.display_vSync = 0;
+        Assert.Equal("Display option saved.", ConsoleScene.Type("SAVEDISPLAY"));
+        Assert.Equal(1, gm.data.local.display_vSync);
+        cam.LoadSettings();
+        Assert.Equal(1, QualitySettings.vSyncCount);
     }
 }
 

@@ -963,8 +963,8 @@ public class CameraSettings : MonoBehaviour
         Debug.Log("Applying changes and saving...");
         // config
         Debug.Log("Saving Graphic Settings");
-        if (QualitySettings.vSyncCount > 0) settings.local.display_vSync = 0;
-        else settings.local.display_vSync = 1;
+        if (QualitySettings.vSyncCount > 0) settings.local.display_vSync = 1;
+        else settings.local.display_vSync = 0;
         settings.local.display_antialiasing = antialiasingEnabled;
         settings.local.display_bloom = bloomEnabled;
         settings.local.display_dof = dofEnabled;

@@ -591,7 +591,7 @@ public class GARRINOConsoleCommands : MonoBehaviour {
     {
         // The camera records its current config before the local settings are written, so the
         // write includes it.
-        Camera.main.SendMessage("SaveCurrentConfig");
+        Camera.main.GetComponent<CameraSettings>().SaveCurrentConfig();
         GameData.instance.SaveLocalSettings(true);
         return "Display option saved.";
     }

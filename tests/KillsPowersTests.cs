@@ -163,26 +163,7 @@ static class PowersScene
     {
         GameManager gm = MonoSingleton<GameManager>.instance;
         gm.levelState.currentSceneData = new MySceneData { id = 5, sceneName = "Level_1-1", isGameScene = true };
-        gm.inputIconDB = ScriptableObject.CreateInstance<InputDatabase>();
-        GameObject slot = PlayerLoopDriver.CreatePrefab("Slot", typeof(RectTransform));
-        UI_Interaction ui = slot.AddComponent<UI_Interaction>();
-        ui.imgKey = SlotPart<Image>(slot, "Key");
-        ui.imgAction = SlotPart<Image>(slot, "Action");
-        ui.imgHoldBg = SlotPart<Image>(slot, "HoldBg");
-        ui.imgHold = SlotPart<Image>(slot, "Hold");
-        ui.txtKey = SlotPart<Text>(slot, "KeyText");
-        ui.txtHold = SlotPart<Text>(slot, "HoldText");
-        GameObject bar = new GameObject("UI_Interaction_Bar", typeof(RectTransform), typeof(CanvasGroup), typeof(CanvasGroupTools));
-        UI_Interaction_Bar b = bar.AddComponent<UI_Interaction_Bar>();
-        b.interactionSlotPrefab = slot;
-        return b;
-    }
-
-    static T SlotPart<T>(GameObject parent, string name) where T : Component
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go.AddComponent<T>();
+        return WorldScene.InteractionBar();
     }
 
     /// <summary>
@@ -199,31 +180,12 @@ static class PowersScene
     /// </summary>
     public static void Stay(MonoBehaviour trigger, Collider other)
     {
-        Send(trigger, "OnTriggerStay", other);
+        GameProcess.Raise(trigger, "OnTriggerStay", other);
     }
 
     public static void Exit(MonoBehaviour trigger, Collider other)
     {
-        Send(trigger, "OnTriggerExit", other);
-    }
-
-    static void Send(MonoBehaviour trigger, string message, Collider other)
-    {
-        trigger.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(trigger, new object[] { other });
-    }
-
-    /// <summary>
-    /// What the physics engine would send when other enters the trigger.
-    /// </summary>
-    public static void Enter(MonoBehaviour trigger, Collider other)
-    {
-        Type t = trigger.GetType();
-        while (t.GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) == null)
-        {
-            t = t.BaseType;
-        }
-        t.GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly)
-            .Invoke(trigger, new object[] { other });
+        GameProcess.Raise(trigger, "OnTriggerExit", other);
     }
 }
 
@@ -242,7 +204,7 @@ public class ShadowPowersTests
         trigger.skillID = SkillData.SkillID.SHINEN;
         PlayerLoopDriver.Frame();
 
-        PowersScene.Enter(trigger, player.GetComponent<CharacterController>());
+        GameProcess.Raise(trigger, "OnTriggerEnter", player.GetComponent<CharacterController>());
         PlayerLoopDriver.Frame();
 
         Assert.True(data.gameSkillTree.IsUnlocked(SkillData.SkillID.SHINEN));
@@ -404,7 +366,7 @@ public class ShadowPowersTests
         Assert.Single(om.scrollUIs);
 
         // Inside, the hold prompt is offered; a press let go at once does not take the scroll.
-        PowersScene.Enter(scroll, player.GetComponent<CharacterController>());
+        GameProcess.Raise(scroll, "OnTriggerEnter", player.GetComponent<CharacterController>());
         PlayerLoopDriver.Frame(0.1f);
         PlayerLoopDriver.Frame(0.1f);
         Assert.True(bar.ActionActive(gm.playerInput.Interact.Name, UI_Interaction_Bar.INTERACTIVE_ACTION.INTERACT, true));

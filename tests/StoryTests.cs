@@ -166,17 +166,6 @@ static class StoryScene
         }
     }
 
-    /// <summary>The physics message the engine would send (the stand-in sends none).</summary>
-    public static void Send(Component target, string message, Collider other)
-    {
-        MethodInfo m = target.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy);
-        for (Type t = target.GetType(); m == null && t != null; t = t.BaseType)
-        {
-            m = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-        }
-        m.Invoke(target, new object[] { other });
-    }
-
     /// <summary>Gives the level's "Yamiko" object the companion its prefab holds (body, spirit, light, collider).</summary>
     public static Yamiko Companion()
     {
@@ -240,8 +229,8 @@ public class StoryObjectiveTests
         Assert.NotNull(player);
         Collider body = player.GetComponent<Collider>();
 
-        StoryScene.Send(setObjective, "OnTriggerEnter", body);
-        StoryScene.Send(setObjective, "OnTriggerStay", body);
+        GameProcess.Raise(setObjective, "OnTriggerEnter", body);
+        GameProcess.Raise(setObjective, "OnTriggerStay", body);
         GameProcess.Frames(5);
 
         ObjectiveManager om = MonoSingleton<ObjectiveManager>.instance;
@@ -254,7 +243,7 @@ public class StoryObjectiveTests
         Assert.True(ui.visible);
         Assert.Equal("20 m", ui.distanceText.text);
 
-        StoryScene.Send(endLevel, "OnTriggerEnter", body);
+        GameProcess.Raise(endLevel, "OnTriggerEnter", body);
         GameProcess.Frames(40);
 
         Assert.True(endLevel == null);
@@ -338,21 +327,21 @@ public class StoryObjectiveTests
         Collider body = player.GetComponent<Collider>();
         ObjectiveManager om = MonoSingleton<ObjectiveManager>.instance;
 
-        StoryScene.Send(first, "OnTriggerEnter", body);
-        StoryScene.Send(first, "OnTriggerStay", body);
+        GameProcess.Raise(first, "OnTriggerEnter", body);
+        GameProcess.Raise(first, "OnTriggerStay", body);
         GameProcess.Frames(2);
         Assert.Equal("Obj_Yami", om.currentObjective);
 
-        StoryScene.Send(waiting, "OnTriggerEnter", body);
-        StoryScene.Send(waiting, "OnTriggerStay", body);
+        GameProcess.Raise(waiting, "OnTriggerEnter", body);
+        GameProcess.Raise(waiting, "OnTriggerStay", body);
         GameProcess.Frames(2);
         Assert.False(waiting.hasTriggered);
         Assert.Equal("Obj_Yami", om.currentObjective);
 
-        StoryScene.Send(clear, "OnTriggerEnter", body);
+        GameProcess.Raise(clear, "OnTriggerEnter", body);
         GameProcess.Frames(1);
         Assert.Equal(string.Empty, om.currentObjective);
-        StoryScene.Send(waiting, "OnTriggerStay", body);
+        GameProcess.Raise(waiting, "OnTriggerStay", body);
         GameProcess.Frames(2);
 
         Assert.True(waiting.hasTriggered);
@@ -415,7 +404,7 @@ public class StoryDialogueTests
                 trigger.subtitleID = "11/03";
             });
 
-            StoryScene.Send(trigger, "OnTriggerEnter", player.GetComponent<Collider>());
+            GameProcess.Raise(trigger, "OnTriggerEnter", player.GetComponent<Collider>());
             GameProcess.Frames(4);
 
             SubtitleScript subs = gm.GetSubtitleScript();
@@ -490,7 +479,7 @@ public class StoryDialogueTests
         gm.conversationsDatabase.Data[0].conversations[0].lines[1].speaker = 1;
         GameProcess.Frames(1);
 
-        StoryScene.Send(cine, "OnTriggerStay", player.GetComponent<Collider>());
+        GameProcess.Raise(cine, "OnTriggerStay", player.GetComponent<Collider>());
         GameProcess.Frames(4);
         CinematicDialogUI ui = gm.GetCinematicDialogUI();
         Assert.True(gm.gameDialog);
@@ -533,7 +522,7 @@ public class StoryDialogueTests
         gm.conversationsDatabase = Database();
         GameObject player;
         GARRINO_Cinematic2 cine = StoryCinematicTests.LoadLevelWithCinematic(out player, typeof(CinematicScript_Empty));
-        StoryScene.Send(cine, "OnTriggerStay", player.GetComponent<Collider>());
+        GameProcess.Raise(cine, "OnTriggerStay", player.GetComponent<Collider>());
         GameProcess.Frames(2);
         Assert.True(gm.gameCinematic);
 
@@ -597,7 +586,7 @@ public class StoryCinematicTests
         GameObject player;
         GARRINO_Cinematic2 cine = LoadLevelWithCinematic(out player, typeof(CinematicScript_122), typeof(CinematicScript_421c));
 
-        StoryScene.Send(cine, "OnTriggerStay", player.GetComponent<Collider>());
+        GameProcess.Raise(cine, "OnTriggerStay", player.GetComponent<Collider>());
         GameProcess.Frames(2);
 
         Assert.True(gm.gameCinematic);
@@ -635,7 +624,7 @@ public class StoryCinematicTests
         GameManager gm = StoryScene.FreshRun(GameProcess.NewFolder());
         GameObject player;
         GARRINO_Cinematic2 cine = LoadLevelWithCinematic(out player, typeof(CinematicScript_Empty), typeof(CinematicScript_122));
-        StoryScene.Send(cine, "OnTriggerStay", player.GetComponent<Collider>());
+        GameProcess.Raise(cine, "OnTriggerStay", player.GetComponent<Collider>());
         GameProcess.Frames(2);
         UI_Skip skipUI = gm.GetSkipUI();
 
@@ -689,7 +678,7 @@ public class StoryCinematicTests
         last.cinematic132 = next;
         Assert.Equal(Yamiko.YAMIKO_STATE.INVISIBLE, yamiko.GetState());
 
-        StoryScene.Send(cine, "OnTriggerStay", player.GetComponent<Collider>());
+        GameProcess.Raise(cine, "OnTriggerStay", player.GetComponent<Collider>());
         GameProcess.Frames(2);
         Assert.Equal(new Vector3(86.24f, -12.61f, -76.82f), player.transform.position);
         Assert.False(player.GetComponent<CharacterController>().enabled);
@@ -776,7 +765,7 @@ public class StoryCinematicTests
         MovieManager mm = Player(gm);
         GameProcess.Frames(1);
 
-        StoryScene.Send(cine, "OnTriggerStay", player.GetComponent<Collider>());
+        GameProcess.Raise(cine, "OnTriggerStay", player.GetComponent<Collider>());
         GameProcess.Frames(2);
         Assert.True(mm.isPlaying);
         Assert.Same(movie, mm.movieImage.texture);
@@ -828,11 +817,11 @@ public class StoryCinematicTests
 
         // Not while the game runs slowed.
         Time.timeScale = 0.5f;
-        StoryScene.Send(trigger, "OnTriggerStay", body);
+        GameProcess.Raise(trigger, "OnTriggerStay", body);
         Assert.False(trigger.triggered);
         Time.timeScale = 1f;
 
-        StoryScene.Send(trigger, "OnTriggerStay", body);
+        GameProcess.Raise(trigger, "OnTriggerStay", body);
         GameProcess.Frames(20);
         Assert.True(mm.isPlaying);
         Assert.Equal(1f, gm.GetFadeUI().color.a);
@@ -853,7 +842,7 @@ public class StoryCinematicTests
         Assert.Equal(0f, gm.GetFadeUI().color.a);
 
         // It does not play a second time.
-        StoryScene.Send(trigger, "OnTriggerStay", body);
+        GameProcess.Raise(trigger, "OnTriggerStay", body);
         Assert.False(mm.isPlaying);
     }
 
@@ -869,7 +858,7 @@ public class StoryCinematicTests
         });
         TMP_Text[] corners = gm.GetEventMessageUI().messageTexts;
 
-        StoryScene.Send(credits, "OnTriggerEnter", player.GetComponent<Collider>());
+        GameProcess.Raise(credits, "OnTriggerEnter", player.GetComponent<Collider>());
         GameProcess.Frames(140, 1f / 60f);
         Assert.True(credits.hasTriggered);
         Assert.DoesNotContain(corners, t => t.text == "Director");

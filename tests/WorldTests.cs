@@ -46,7 +46,7 @@ static class WorldScene
     /// <summary>The HUD's interaction bar with its slot prefab.</summary>
     public static UI_Interaction_Bar InteractionBar()
     {
-        gm.inputIconDB = ScriptableObject.CreateInstance<InputDatabase>();
+        MonoSingleton<GameManager>.instance.inputIconDB = ScriptableObject.CreateInstance<InputDatabase>();
         GameObject slot = PlayerLoopDriver.CreatePrefab("Slot", typeof(RectTransform));
         UI_Interaction ui = slot.AddComponent<UI_Interaction>();
         ui.imgKey = Child<Image>(slot, "Key");
@@ -78,17 +78,6 @@ static class WorldScene
         }
         return c;
     }
-
-    public static void Raise(Component target, string message, params object[] args)
-    {
-        MethodInfo m = null;
-        for (Type t = target.GetType(); m == null && t != null; t = t.BaseType)
-        {
-            m = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-        }
-        m.Invoke(target, args);
-    }
-
     public static string[] Posted()
     {
         return Fabric.EventManager.Instance.PostedEvents.Select(e => e.eventName + (e.action == Fabric.EventAction.PlaySound ? "" : ":" + e.action)).ToArray();
@@ -151,7 +140,7 @@ public class LightPuzzleTests
         Assert.True(barrier.GetComponent<BoxCollider>().enabled);
 
         // The player walks into the generator's zone (the BREAK prompt shows) and holds Interact.
-        WorldScene.Raise(gen, "OnTriggerEnter", player.GetComponent<Collider>());
+        GameProcess.Raise(gen, "OnTriggerEnter", player.GetComponent<Collider>());
         GameProcess.Frames(2);
         Input.SetKey(KeyCode.F, true);
         GameProcess.Frames(70);
@@ -220,14 +209,14 @@ public class LightPuzzleTests
         go.SetActive(true);
         PlayerLoopDriver.Frame();
 
-        WorldScene.Raise(platform, "OnTriggerEnter", player.GetComponent<Collider>());
+        GameProcess.Raise(platform, "OnTriggerEnter", player.GetComponent<Collider>());
         GameProcess.Frames(30);
         Assert.True(platform.isFalling);
         Assert.NotEqual(Vector3.zero, camera.helperTransform.localPosition);
         Assert.Contains("ActionEvent/FallingBlocks/Wood/Loop", WorldScene.Posted());
 
         // Stepping off stops the camera shake, not the fall.
-        WorldScene.Raise(platform, "OnTriggerExit", player.GetComponent<Collider>());
+        GameProcess.Raise(platform, "OnTriggerExit", player.GetComponent<Collider>());
         GameProcess.Frames(100);
         Assert.True(platform.hasFallen);
         Assert.All(platform.pieces, p => Assert.False(p.GetComponent<Rigidbody>().isKinematic));
@@ -633,7 +622,7 @@ public class CompanionVisualsTests
         for (int i = 0; i < 40; i++)
         {
             PlayerLoopDriver.Frame(0.02f);
-            WorldScene.Raise(ik, "OnAnimatorIK");
+            GameProcess.Raise(ik, "OnAnimatorIK");
         }
         Assert.Equal(1f, ik.lookAtWeight);
 
@@ -642,7 +631,7 @@ public class CompanionVisualsTests
         for (int i = 0; i < 27; i++)
         {
             PlayerLoopDriver.Frame(0.02f);
-            WorldScene.Raise(ik, "OnAnimatorIK");
+            GameProcess.Raise(ik, "OnAnimatorIK");
         }
         Assert.Equal(0f, ik.lookAtWeight);
     }

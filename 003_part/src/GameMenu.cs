@@ -30,6 +30,25 @@ public class GameMenu : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// A pad needs a focused button to navigate, so button gets the focus when none has it; when the
+    /// input changes to mouse or keyboard the focus is cleared.
+    /// </summary>
+    protected void KeepPadFocus(GameObject button)
+    {
+        if (gm.playerInput.LastInputType == InControl.BindingSourceType.DeviceBindingSource)
+        {
+            if (eventSystem.currentSelectedGameObject == null)
+            {
+                eventSystem.SetSelectedGameObject(button);
+            }
+        }
+        else if (gm.deviceChanged)
+        {
+            eventSystem.SetSelectedGameObject(null);
+        }
+    }
+
     public virtual void EnableUI(bool isTrue)
     {
         isActive = isTrue;

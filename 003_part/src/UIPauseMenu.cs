@@ -27,18 +27,7 @@ public class UIPauseMenu : GameMenu
 			return;
 		}
 
-		// A pad needs a focused button to navigate; mouse and keyboard get none.
-		if (gm.playerInput.LastInputType == InControl.BindingSourceType.DeviceBindingSource)
-		{
-			if (eventSystem.currentSelectedGameObject == null)
-			{
-				eventSystem.SetSelectedGameObject(defaultButton);
-			}
-		}
-		else if (gm.deviceChanged)
-		{
-			eventSystem.SetSelectedGameObject(null);
-		}
+		KeepPadFocus(defaultButton);
 	}
 
 	#endregion

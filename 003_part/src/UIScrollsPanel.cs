@@ -44,17 +44,7 @@ public class UIScrollsPanel : GameMenu
 			return;
 		}
 
-		if (gm.playerInput.LastInputType == InControl.BindingSourceType.DeviceBindingSource)
-		{
-			if (eventSystem.currentSelectedGameObject == null)
-			{
-				eventSystem.SetSelectedGameObject(defaultButton);
-			}
-		}
-		else if (gm.deviceChanged)
-		{
-			eventSystem.SetSelectedGameObject(null);
-		}
+		KeepPadFocus(defaultButton);
 
 		if (gm.playerInput.MenuCancel.WasPressed)
 		{

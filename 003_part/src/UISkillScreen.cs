@@ -28,18 +28,7 @@ public class UISkillScreen : GameMenu
 			return;
 		}
 
-		// A pad needs a focused button to navigate; mouse and keyboard get none.
-		if (gm.playerInput.LastInputType == InControl.BindingSourceType.DeviceBindingSource)
-		{
-			if (eventSystem.currentSelectedGameObject == null)
-			{
-				eventSystem.SetSelectedGameObject(defaultButton);
-			}
-		}
-		else if (gm.deviceChanged)
-		{
-			eventSystem.SetSelectedGameObject(null);
-		}
+		KeepPadFocus(defaultButton);
 
 		if (gm.playerInput.MenuCancel.WasPressed)
 		{

@@ -35,7 +35,7 @@ namespace UnityEngine
                 {
                     f.SetValue(target, Activator.CreateInstance(ft));
                 }
-                else if (ft.IsClass && !ft.IsAbstract && ft != typeof(string) && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
+                else if (ft.IsClass && !ft.IsAbstract && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
                     && ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null && ft != target.GetType())
                 {
                     object value = Activator.CreateInstance(ft);

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using System.Collections.Generic;
 using System.IO;
 using AstarPath = Pathfinding.AstarPath;
@@ -160,6 +159,21 @@ static class EnemyScene
         return eds;
     }
 
+    /// <summary>What Hikaru's prefab adds: its effects, the light-shield trigger and the light bubble.</summary>
+    public static void HikaruParts(HikaruController h)
+    {
+        h.gameObject.AddComponent<HikaruFXController>();
+        h.lightShieldTrigger = new GameObject("LightShieldTrigger");
+        h.lightShieldTrigger.transform.SetParent(h.transform);
+        GameObject bubble = new GameObject("LightBubble");
+        bubble.SetActive(false);
+        bubble.transform.SetParent(h.transform);
+        h.lightBubbleC = bubble.AddComponent<LightBubbleController>();
+        h.lightBubbleC.shield = new GameObject("Shield", typeof(MeshRenderer));
+        h.lightBubbleC.shield.GetComponent<MeshRenderer>().material = new Material(Shader.Find("LightShield"));
+        bubble.SetActive(true);
+    }
+
     /// <summary>
     /// An archer: its bow (with "AimT" and the sniper laser under it), "AttackPivot" and
     /// "targetPointerRoot" in its chest, and the light arrow and light signal prefabs.
@@ -300,19 +314,7 @@ public class EnemySensesTests
     {
         EnemyScene.FreshRun();
         PlayerController player = EnemyScene.Player(new Vector3(0.6f, 0f, -0.6f));
-        EnemyDataScript eds = EnemyScene.Enemy<HikaruController>("Hikaru", Vector3.zero, null, 1, h =>
-        {
-            h.gameObject.AddComponent<HikaruFXController>();
-            h.lightShieldTrigger = new GameObject("LightShieldTrigger");
-            h.lightShieldTrigger.transform.SetParent(h.transform);
-            GameObject bubble = new GameObject("LightBubble");
-            bubble.SetActive(false);
-            bubble.transform.SetParent(h.transform);
-            h.lightBubbleC = bubble.AddComponent<LightBubbleController>();
-            h.lightBubbleC.shield = new GameObject("Shield", typeof(MeshRenderer));
-            h.lightBubbleC.shield.GetComponent<MeshRenderer>().material = new Material((Shader)null);
-            bubble.SetActive(true);
-        });
+        EnemyDataScript eds = EnemyScene.Enemy<HikaruController>("Hikaru", Vector3.zero, null, 1, EnemyScene.HikaruParts);
         HikaruController hc = (HikaruController)eds.enemyController;
         PlayerLoopDriver.Frame();
         PlayerLoopDriver.Frame();
@@ -530,8 +532,7 @@ public class EnemyAttackTests
         w.EnableSwordHitbox();                  // the close attack's animation event
         Assert.True(w.swordHitBox.activeSelf);
         PlayerLoopDriver.Frame();
-        typeof(HurtPlayerSword).GetMethod("OnTriggerEnter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .Invoke(hurt, new object[] { player.GetComponent<CharacterController>() });
+        GameProcess.Raise(hurt, "OnTriggerEnter", player.GetComponent<CharacterController>());
 
         Assert.True(player.isDead());
         Assert.Contains(Fabric.EventManager.Instance.PostedEvents, e => e.eventName == "Enemies/Warrior/Attacks/CloseAttack/Hit");
@@ -683,8 +684,7 @@ public class ArcherTests
 
     static void Collide(LightArrowController arrow, Collider other)
     {
-        typeof(HurtPlayerLightArrow).GetMethod("OnCollisionEnter", BindingFlags.NonPublic | BindingFlags.Instance)
-            .Invoke(arrow.GetComponent<HurtPlayerLightArrow>(), new object[] { new Collision(other, null, Vector3.zero) });
+        GameProcess.Raise(arrow.GetComponent<HurtPlayerLightArrow>(), "OnCollisionEnter", new Collision(other, null, Vector3.zero));
     }
 
     [Fact]

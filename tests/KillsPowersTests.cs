@@ -95,64 +95,23 @@ static class PowersScene
             MonoSingleton<LevelState>.instance.Init(true, true);
             new GameObject("AstarPath").AddComponent<Pathfinding.AstarPath>();
         }
-        GameObject e = new GameObject(name);
-        e.SetActive(false);
-        e.tag = "Enemy";
-        e.layer = LayerMask.NameToLayer("_col_enemies");
-        e.transform.position = pos;
-        e.AddComponent<Animator>();
-        CharacterController body = e.AddComponent<CharacterController>();
-        body.center = Vector3.up;
-        body.height = 2f;
-        e.AddComponent<AudioEnemyManager>();
-        e.AddComponent<EnemyHeadController>();
-        e.AddComponent<IKController>();
-        e.AddComponent<Pathfinding.Seeker>();
-        e.AddComponent<CustomNavigator>();
-        T c = e.AddComponent<T>();
-        Transform hip = EnemyScene.Bone(e.transform, "hip", Vector3.up);
-        c.boneHip = hip;
-        c.boneChest = EnemyScene.Bone(hip, "chest", Vector3.up * 0.4f);
-        c.boneNeck = EnemyScene.Bone(c.boneChest, "neck", Vector3.up * 0.2f);
-        c.boneHead = EnemyScene.Bone(c.boneNeck, "head", Vector3.up * 0.1f);
-        c.boneHead.localRotation = Quaternion.Euler(90f, 0f, 0f);
-        c.boneEyes = EnemyScene.Bone(c.boneNeck, "eyes", Vector3.up * 0.15f);
-        if (c is WarriorController w)
+        return EnemyScene.Enemy<T>(name, pos, null, 1, c =>
         {
-            GameObject shield = new GameObject("LightShieldTrigger");
-            shield.transform.SetParent(e.transform);
-            w.lightShieldTrigger = shield;
-            // The weapon's colliders are on a layer of their own, not the level's geometry.
-            GameObject hitbox = new GameObject("hitbox", typeof(BoxCollider));
-            hitbox.layer = LayerMask.NameToLayer("_col_weapon");
-            hitbox.transform.SetParent(hip);
-            w.swordHitBox = hitbox;
-            c.boneWeapon = EnemyScene.Bone(c.boneChest, "weapon", Vector3.right * 0.5f);
-            w.sword = new GameObject("Sword", typeof(MeshRenderer), typeof(Rigidbody), typeof(BoxCollider));
-            w.sword.transform.SetParent(c.boneWeapon);
-            w.sword.layer = hitbox.layer;
-            w.swordSheath = new GameObject("Sheath");
-            w.swordSheath.transform.SetParent(hip);
-            w.swordLight = new GameObject("SwordLight").AddComponent<Light>();
-            w.swordLight.transform.SetParent(w.sword.transform);
-            w.particlesSword = new GameObject("ParticlesSword", typeof(LightAuraController));
-            w.particlesSword.transform.SetParent(w.sword.transform);
-        }
-        if (parts != null)
-        {
-            parts(c);
-        }
-        GameObject ai = new GameObject("AI");
-        ai.transform.SetParent(e.transform);
-        RAIN.Core.AIRig rig = ai.AddComponent<RAIN.Core.AIRig>();
-        rig.enabled = false;
-        rig.AI.Senses.AddSensor(new RAIN.Perception.Sensors.VisualSensor { SensorName = "mainVision", Range = 20f, HorizontalAngle = 90f, VerticalAngle = 90f });
-        EnemyDataScript eds = e.AddComponent<EnemyDataScript>();
-        eds.playgroundId = 1;
-        eds.perceptionInterfacePrefab = EnemyScene.UIPrefab("EnemyUI", true);
-        eds.visionInterfacePrefab = EnemyScene.UIPrefab("EnemyVision", false);
-        e.SetActive(true);
-        return eds;
+            CharacterController body = c.GetComponent<CharacterController>();
+            body.center = Vector3.up;
+            body.height = 2f;
+            c.gameObject.AddComponent<AudioEnemyManager>();
+            if (c is WarriorController w)
+            {
+                // The weapon's colliders are on a layer of their own, not the level's geometry.
+                w.swordHitBox.layer = LayerMask.NameToLayer("_col_weapon");
+                w.sword.layer = w.swordHitBox.layer;
+            }
+            if (parts != null)
+            {
+                parts(c);
+            }
+        });
     }
 
     /// <summary>
@@ -173,19 +132,6 @@ static class PowersScene
     {
         bool[] done = (bool[])typeof(GameManager).GetField("achievementsTriggered", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(MonoSingleton<GameManager>.instance);
         return done != null && done[(int)a];
-    }
-
-    /// <summary>
-    /// What the physics engine would send while other stays in, or leaves, the trigger.
-    /// </summary>
-    public static void Stay(MonoBehaviour trigger, Collider other)
-    {
-        GameProcess.Raise(trigger, "OnTriggerStay", other);
-    }
-
-    public static void Exit(MonoBehaviour trigger, Collider other)
-    {
-        GameProcess.Raise(trigger, "OnTriggerExit", other);
     }
 }
 
@@ -439,15 +385,15 @@ public class ShadowPowersTests
 
         shinen.SetOwner(shadows);
         shadows.SelectTechnique(shadows.powerWheel[(int)SkillData.WheelPosition.NorthEast]);
-        PowersScene.Stay(shinen, a.GetComponent<CharacterController>());
+        GameProcess.Raise(shinen, "OnTriggerStay", a.GetComponent<CharacterController>());
         Assert.Empty(shinen.enemies);
         shadows.SelectTechnique(shadows.powerWheel[(int)SkillData.WheelPosition.East]);
-        PowersScene.Stay(shinen, a.GetComponent<CharacterController>());
-        PowersScene.Stay(shinen, a.GetComponent<CharacterController>());
-        PowersScene.Stay(shinen, b.GetComponent<CharacterController>());
-        PowersScene.Stay(shinen, shadows.GetComponent<CharacterController>());
+        GameProcess.Raise(shinen, "OnTriggerStay", a.GetComponent<CharacterController>());
+        GameProcess.Raise(shinen, "OnTriggerStay", a.GetComponent<CharacterController>());
+        GameProcess.Raise(shinen, "OnTriggerStay", b.GetComponent<CharacterController>());
+        GameProcess.Raise(shinen, "OnTriggerStay", shadows.GetComponent<CharacterController>());
         Assert.Equal(new[] { a, b }, shinen.enemies);
-        PowersScene.Exit(shinen, b.GetComponent<CharacterController>());
+        GameProcess.Raise(shinen, "OnTriggerExit", b.GetComponent<CharacterController>());
         Assert.Equal(new[] { a }, shinen.enemies);
 
         // Three victims: the explosion stands 2 above the ground under it, the black hole 1.3
@@ -464,7 +410,7 @@ public class ShadowPowersTests
         Assert.Empty(shinen.enemies);
 
         // Once thrown it gathers no more.
-        PowersScene.Stay(shinen, b.GetComponent<CharacterController>());
+        GameProcess.Raise(shinen, "OnTriggerStay", b.GetComponent<CharacterController>());
         Assert.Empty(shinen.enemies);
     }
 }
@@ -666,19 +612,7 @@ public class BossFightTests
     {
         PowersScene.FreshRun("hikaru");
         PowersScene.Player(typeof(IKControllerEdu), typeof(AudioAragami), typeof(AssassinationSystemsController));
-        EnemyDataScript eds = PowersScene.Enemy<HikaruController>("Hikaru", new Vector3(0f, 0f, 5f), h =>
-        {
-            h.gameObject.AddComponent<HikaruFXController>();
-            h.lightShieldTrigger = new GameObject("LightShieldTrigger");
-            h.lightShieldTrigger.transform.SetParent(h.transform);
-            GameObject bubble = new GameObject("LightBubble");
-            bubble.SetActive(false);
-            bubble.transform.SetParent(h.transform);
-            h.lightBubbleC = bubble.AddComponent<LightBubbleController>();
-            h.lightBubbleC.shield = new GameObject("Shield", typeof(MeshRenderer));
-            h.lightBubbleC.shield.GetComponent<MeshRenderer>().material = new Material(Shader.Find("LightShield"));
-            bubble.SetActive(true);
-        });
+        EnemyDataScript eds = PowersScene.Enemy<HikaruController>("Hikaru", new Vector3(0f, 0f, 5f), EnemyScene.HikaruParts);
         HikaruController hikaru = (HikaruController)eds.enemyController;
         PlayerLoopDriver.Frame();
         Assert.True(eds.IsBoss());

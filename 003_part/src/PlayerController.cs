@@ -143,14 +143,15 @@ public class PlayerController : MonoBehaviour
     bool fullDead;
     bool crouching;
     bool sprinting;
-    bool controlEnabled = true;
-    bool actionsInterrupted;
+    bool airborne;
     bool godMode;
     float verticalSpeed;
     float shaderEnergy = 1f;
     float shaderEnergyRed;
     Constants.SHADER_MODE shaderMode = Constants.SHADER_MODE.DEFAULT;
     Vector2 input;
+    GameObject heardVictim;
+    LevelState.PlaygroundInfo noPlayground;
 
     GameManager gm;
     readonly List<Material> materials = new List<Material>();
@@ -191,7 +192,8 @@ public class PlayerController : MonoBehaviour
         {
             materials.AddRange(r.materials);
         }
-        currentPlayground = new LevelState.PlaygroundInfo(-1);
+        noPlayground = new LevelState.PlaygroundInfo(-1);
+        currentPlayground = noPlayground;
     }
 
     void Start()
@@ -222,6 +224,13 @@ public class PlayerController : MonoBehaviour
         {
             return;
         }
+        // A kill is heard from its victim's place when it starts; a chained kill starts another.
+        GameObject victim = killing && assassinationSystemsController != null ? assassinationSystemsController.dyingVictim : null;
+        if (victim != null && victim != heardVictim)
+        {
+            MonoSingleton<aiBlackboard>.instance.PlayerKilling(victim.transform.position);
+        }
+        heardVictim = victim;
         if (!CanMove())
         {
             input = Vector2.zero;
@@ -229,11 +238,37 @@ public class PlayerController : MonoBehaviour
             return;
         }
         ReadInput();
+        if (controllerSpeed > 0f)
+        {
+            MonoSingleton<aiBlackboard>.instance.PlayerMoving();
+        }
     }
 
     void LateUpdate()
     {
         posBefore = transform.position;
+    }
+
+    /// <summary>
+    /// The numbered areas are trigger volumes named by their playground id, as the enemies' routes
+    /// take it from their area's name.
+    /// </summary>
+    void OnTriggerEnter(Collider other)
+    {
+        int id;
+        if (int.TryParse(other.name, out id))
+        {
+            currentPlayground = MonoSingleton<LevelState>.instance.GetPlayground(id) ?? currentPlayground;
+        }
+    }
+
+    void OnTriggerExit(Collider other)
+    {
+        int id;
+        if (int.TryParse(other.name, out id) && id == currentPlayground.id)
+        {
+            currentPlayground = noPlayground;
+        }
     }
 
     #endregion
@@ -242,7 +277,7 @@ public class PlayerController : MonoBehaviour
 
     bool CanMove()
     {
-        return controlEnabled && !actionsInterrupted && !dead && !cinematic && !killing && !leaping && !stunned && !castingTechnique;
+        return !dead && !cinematic && !killing && !leaping && !stunned && !castingTechnique;
     }
 
     void ReadInput()
@@ -293,6 +328,11 @@ public class PlayerController : MonoBehaviour
         }
         verticalSpeed -= gravity * Time.deltaTime;
         characterController.Move((motion + Vector3.up * verticalSpeed) * Time.deltaTime);
+        if (airborne && characterController.isGrounded)
+        {
+            MonoSingleton<aiBlackboard>.instance.PlayerLanding(transform.position);
+        }
+        airborne = !characterController.isGrounded;
 
         if (direction.sqrMagnitude > 0.001f)
         {
@@ -303,6 +343,11 @@ public class PlayerController : MonoBehaviour
 
     void SetCrouching(bool crouch)
     {
+        if (crouch != crouching && gm != null)
+        {
+            // Crouching fades the player's footsteps and foley down; standing up fades them back.
+            gm.GetAudioMixer().CrouchMix(crouch, 0.5f);
+        }
         crouching = crouch;
         if (characterController != null)
         {
@@ -408,7 +453,7 @@ public class PlayerController : MonoBehaviour
 
     public bool CanInteract()
     {
-        return !dead && !killing && !leaping && !stunned && !cinematic && !castingTechnique && controlEnabled && !actionsInterrupted;
+        return CanMove();
     }
 
     /// <summary>
@@ -436,9 +481,13 @@ public class PlayerController : MonoBehaviour
 
     #region Control
 
+    /// <summary>
+    /// StopControl halts the player's motion and InterruptActions drops what it was doing. Neither
+    /// holds a lock: each caller sets the flag (killing, cinematic, castingTechnique, stunned, dead)
+    /// that keeps control off for as long as it is set, and clears it when control comes back.
+    /// </summary>
     public void StopControl()
     {
-        controlEnabled = false;
         SetSprinting(false);
         speed = 0f;
         controllerSpeed = 0f;
@@ -450,16 +499,16 @@ public class PlayerController : MonoBehaviour
 
     public void InterruptActions()
     {
-        actionsInterrupted = true;
         creatingShadow = false;
         SetSprinting(false);
         motion = Vector3.zero;
     }
 
+    /// <summary>
+    /// Nothing is held to undo (see StopControl): control comes back when the caller clears its flag.
+    /// </summary>
     public void ResumeActions()
     {
-        actionsInterrupted = false;
-        controlEnabled = true;
     }
 
     public void SetTrigger(string triggerName)
@@ -499,8 +548,6 @@ public class PlayerController : MonoBehaviour
         timeSliding = 0f;
         creatingShadow = false;
         castingTechnique = false;
-        actionsInterrupted = false;
-        controlEnabled = true;
         verticalSpeed = 0f;
         SetSprinting(false);
         SetCrouching(false);

@@ -318,6 +318,7 @@ public class ShadowSystemsController : MonoBehaviour
         playerController.leaping = false;
         if (playerController.characterController != null) playerController.characterController.enabled = true;
         if (leapParticles != null) leapParticles.LL_end();
+        MonoSingleton<aiBlackboard>.instance.PlayerLanding(transform.position);
     }
 
     /// <summary>

@@ -221,6 +221,43 @@ public class aiBlackboard : MonoSingleton<aiBlackboard>
     }
 
     /// <summary>
+    /// The player moves; each enemy tells from the player's pace how far it is heard.
+    /// </summary>
+    public void PlayerMoving()
+    {
+        if (OnPlayerMoving != null)
+        {
+            OnPlayerMoving();
+        }
+    }
+
+    /// <summary>
+    /// The player landed from a fall or a leap at pos.
+    /// </summary>
+    public void PlayerLanding(Vector3 pos)
+    {
+        landingHeardPos = pos;
+
+        if (OnPlayerLanding != null)
+        {
+            OnPlayerLanding();
+        }
+    }
+
+    /// <summary>
+    /// The player kills at pos, the victim's place.
+    /// </summary>
+    public void PlayerKilling(Vector3 pos)
+    {
+        killHeardPos = pos;
+
+        if (OnPlayerKilling != null)
+        {
+            OnPlayerKilling();
+        }
+    }
+
+    /// <summary>
     /// A Shinen blast at pos.
     /// </summary>
     public void BlackHole(Vector3 pos)

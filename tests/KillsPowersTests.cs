@@ -476,6 +476,48 @@ public class StealthKillTests
         Assert.Equal(1, data.save.gameStats.globalStats.total_kills);
         Assert.Equal("Stealth Kill", UnityEngine.Object.FindObjectOfType<UIEventMessage>().scoreReasonText.text);
     }
+    [Fact]
+    public void TwoGuardsAreKilledOneAfterTheOtherAndThePlayerWalksBetweenAndAfter()
+    {
+        PowersScene.FreshRun("twokills");
+        PowersScene.LoadSkills();
+        EnemyDataScript first = PowersScene.Enemy<WarriorController>("Warrior", Vector3.zero);
+        EnemyDataScript second = PowersScene.Enemy<WarriorController>("Warrior2", new Vector3(7f, 0f, 0f));
+        AssassinationSystemsController assassination = KillReadyPlayer(new Vector3(0f, 0f, -1.2f));
+        PlayerController pc = assassination.playerController;
+        GameObject floor = new GameObject("Floor", typeof(BoxCollider));
+        floor.transform.position = Vector3.down * 0.5f;
+        floor.transform.localScale = new Vector3(50f, 1f, 50f);
+        GameProcess.Frames(2);
+
+        foreach (EnemyDataScript victim in new[] { first, second })
+        {
+            Assert.Same(victim.gameObject, assassination.targetEnemies[1].victim);
+            Input.SetKey(KeyCode.Space, true);
+            PlayerLoopDriver.Frame();
+            Input.SetKey(KeyCode.Space, false);
+            new CheckSilentKillBehaviour().OnStateUpdate(pc.animator, new AnimatorStateInfo(), 0);
+            Assert.True(victim.isDead);
+
+            // The kill's sub-state machine plays out; then D held walks the player 7 m to the right.
+            KillsBehaviour kills = new KillsBehaviour();
+            kills.OnStateMachineEnter(pc.animator, 0);
+            GameProcess.Frames(20);
+            kills.OnStateMachineExit(pc.animator, 0);
+            Vector3 before = pc.transform.position;
+            Input.SetKey(KeyCode.D, true);
+            for (int i = 0; i < 40; i++)
+            {
+                PlayerLoopDriver.Frame(7f / 3.5f / 40f);
+                new UpdateMotionBehaviour().OnStateUpdate(pc.animator, new AnimatorStateInfo(), 0);
+            }
+            Input.SetKey(KeyCode.D, false);
+            Assert.Equal(7f, pc.transform.position.x - before.x, 1);
+            PlayerLoopDriver.Frame();
+        }
+        Assert.Equal(2, MonoSingleton<GameManager>.instance.data.save.gameStats.globalStats.total_kills);
+    }
+
     static void Kill(StealthKillDatabase kills, string name, Constants.KillTypes type, int id)
     {
         StealthKillData k = kills.AddNewItem();

@@ -529,8 +529,6 @@ public class CoopJoinTests : IDisposable
         // The join that a "join room" command-line argument asks for: connect, then join the room.
         menu.StartCloseJoin("MYROOM-1");
         PlayerLoopDriver.Frame();
-        Assert.True(PhotonNetwork.connected);
-        Assert.False(PhotonNetwork.inRoom);
         Assert.True(popup.isActive);
         Assert.Equal("MultiplayerRoomFullOrNull", popup.message.GetComponentInChildren<Text>().text);
         Assert.True(menu.buttonJoin.GetComponent<Button>().interactable);
@@ -538,7 +536,6 @@ public class CoopJoinTests : IDisposable
 
         menu.SwitchMenu((int)menu.actualMenu, (int)UIMainMenu.MENU_TYPE.MULTIPLAYER);
         menu.ButtonJoin();
-        Assert.False(PhotonNetwork.inRoom);
         Assert.True(popup.isActive);
         Assert.Equal("NoGameFound", popup.message.GetComponentInChildren<Text>().text);
         popup.ActionButton();

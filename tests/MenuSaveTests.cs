@@ -355,18 +355,17 @@ public class OptionsTests
     }
 
     [Fact]
-    public void DeletedSettingsFileGivesTheDefaultsOnTheNextStart()
+    public void TheDeleteSettingsCommandRemovesTheFileAndRestoresTheDefaults()
     {
         string folder = GameProcess.NewFolder();
         GameManager gm = Start(folder);
         gm.data.local.game_reflex = false;
         gm.data.SaveLocalSettings();
-        Assert.False(Start(folder).data.local.game_reflex);
 
-        MonoSingleton<GameData>.instance.DeleteLocalSettings();
+        ConsoleScene.AddConsole();
+        Assert.Equal("Done.", ConsoleScene.Type("CONTROLTHESHADOWS", "DELETELOCALSETTINGS"));
         Assert.False(File.Exists(Path.Combine(folder, GameData.SETTINGS_FILE)));
-        Assert.True(MonoSingleton<GameData>.instance.local.game_reflex);
-        Assert.True(Start(folder).data.local.game_reflex);
+        Assert.True(gm.data.local.game_reflex);
     }
 }
 

@@ -16,7 +16,7 @@ public class AudioAragami : MonoBehaviour
     }
 
     /// <summary>
-    /// The slow-motion part of a kill: its sound starts after startTime and lasts duration.
+    /// Posts the kill's slow-motion sound event startTime seconds from now; duration is not used.
     /// </summary>
     public void AudioKillSlowMotion(string killName, float startTime, float duration)
     {

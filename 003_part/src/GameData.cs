@@ -1,11 +1,7 @@
 using UnityEngine;
 using System;
 using System.IO;
-using System.Reflection;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
-using System.Text.Json;
-using System.Text.Json.Serialization.Metadata;
 using I2.Loc;
 
 /// <summary>
@@ -606,56 +602,10 @@ public class GameData : MonoSingleton<GameData>
 
     #region FILES
 
-    private static JsonSerializerOptions jsonOptions;
-
-    /// <summary>
-    /// JSON of the objects' fields, as the engine serializes them: public fields, no properties,
-    /// no [NonSerialized] fields; objects are made without running a constructor when they have
-    /// no parameterless one.
-    /// </summary>
-    private static JsonSerializerOptions JsonOptions
-    {
-        get
-        {
-            if (jsonOptions == null)
-            {
-                DefaultJsonTypeInfoResolver resolver = new DefaultJsonTypeInfoResolver();
-                resolver.Modifiers.Add(FieldsOnly);
-                jsonOptions = new JsonSerializerOptions();
-                jsonOptions.IncludeFields = true;
-                jsonOptions.WriteIndented = true;
-                jsonOptions.NumberHandling = System.Text.Json.Serialization.JsonNumberHandling.AllowNamedFloatingPointLiterals;
-                jsonOptions.TypeInfoResolver = resolver;
-            }
-            return jsonOptions;
-        }
-    }
-
-    private static void FieldsOnly(JsonTypeInfo typeInfo)
-    {
-        if (typeInfo.Kind != JsonTypeInfoKind.Object)
-        {
-            return;
-        }
-        for (int i = typeInfo.Properties.Count - 1; i >= 0; i--)
-        {
-            FieldInfo field = typeInfo.Properties[i].AttributeProvider as FieldInfo;
-            if (field == null || field.IsDefined(typeof(NonSerializedAttribute), false))
-            {
-                typeInfo.Properties.RemoveAt(i);
-            }
-        }
-        Type type = typeInfo.Type;
-        if (!type.IsValueType && type.GetConstructor(Type.EmptyTypes) == null)
-        {
-            typeInfo.CreateObject = () => RuntimeHelpers.GetUninitializedObject(type);
-        }
-    }
-
     private static void WriteJson(string path, object value)
     {
         Directory.CreateDirectory(Path.GetDirectoryName(path));
-        File.WriteAllText(path, JsonSerializer.Serialize(value, value.GetType(), JsonOptions));
+        File.WriteAllText(path, JsonUtility.ToJson(value, true));
     }
 
     /// <summary>
@@ -669,7 +619,7 @@ public class GameData : MonoSingleton<GameData>
         }
         try
         {
-            return JsonSerializer.Deserialize<T>(File.ReadAllText(path), JsonOptions);
+            return JsonUtility.FromJson<T>(File.ReadAllText(path));
         }
         catch (Exception e)
         {

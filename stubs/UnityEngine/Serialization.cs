@@ -10,6 +10,14 @@ namespace UnityEngine
     /// </summary>
     internal static class Serialization
     {
+        /// <summary>
+        /// A field the serializer keeps: public or [SerializeField], neither readonly nor [NonSerialized].
+        /// </summary>
+        internal static bool IsSerialized(FieldInfo f)
+        {
+            return !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null);
+        }
+
         internal static void FillDefaults(object target, int depth = 0)
         {
             if (depth > 7)
@@ -18,7 +26,7 @@ namespace UnityEngine
             }
             foreach (FieldInfo f in Cloner.CopiedFields(target.GetType()))
             {
-                if (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetValue(target) != null)
+                if (!IsSerialized(f) || f.GetValue(target) != null)
                 {
                     continue;
                 }

@@ -288,6 +288,27 @@ public class EnemySensesTests
     }
 
     [Fact]
+    public void AGuardHearsThePlayerSprintingBehindItButNotWalkingThere()
+    {
+        EnemyScene.FreshRun();
+        PlayerController player = EnemyScene.Player(new Vector3(0f, 0f, -4f));
+        EnemyDataScript eds = EnemyScene.Enemy<WarriorController>("Warrior_1", Vector3.zero, new BTActionNode(new UpdateSenses()));
+        PlayerLoopDriver.Frame();
+
+        Input.SetKey(KeyCode.W, true);
+        GameProcess.Frames(3);
+        Assert.True(player.IsWalking());
+        Assert.Equal(EnemyDataScript.AttentionDegrees.NORMAL, eds.attentionDegree);
+
+        Input.SetKey(KeyCode.LeftShift, true);
+        GameProcess.Frames(3);
+        Input.SetKey(KeyCode.W, false);
+        Input.SetKey(KeyCode.LeftShift, false);
+        Assert.Equal(EnemyDataScript.AttentionDegrees.CAUTION, eds.attentionDegree);
+        Assert.Equal(player.transform.position, eds.AI.WorkingMemory.GetItem<Vector3>("lastPointSensed"));
+    }
+
+    [Fact]
     public void ThePlayersDeathEndsTheAlertOfTheGuardsNearby()
     {
         EnemyScene.FreshRun();

@@ -477,13 +477,13 @@ public class StealthKillTests
         Assert.Equal("Stealth Kill", UnityEngine.Object.FindObjectOfType<UIEventMessage>().scoreReasonText.text);
     }
     [Fact]
-    public void TwoGuardsAreKilledOneAfterTheOtherAndThePlayerWalksBetweenAndAfter()
+    public void TwoGuardsAreKilledOneAfterTheOtherTheSecondHearsTheFirstAndThePlayerWalksBetweenAndAfter()
     {
         PowersScene.FreshRun("twokills");
         PowersScene.LoadSkills();
-        EnemyDataScript first = PowersScene.Enemy<WarriorController>("Warrior", Vector3.zero);
-        EnemyDataScript second = PowersScene.Enemy<WarriorController>("Warrior2", new Vector3(7f, 0f, 0f));
-        AssassinationSystemsController assassination = KillReadyPlayer(new Vector3(0f, 0f, -1.2f));
+        EnemyDataScript first = PowersScene.Enemy<WarriorController>("Warrior", new Vector3(0f, 0f, 3f));
+        EnemyDataScript second = PowersScene.Enemy<WarriorController>("Warrior2", new Vector3(5f, 0f, 3f));
+        AssassinationSystemsController assassination = KillReadyPlayer(new Vector3(0f, 0f, 1.8f));
         PlayerController pc = assassination.playerController;
         GameObject floor = new GameObject("Floor", typeof(BoxCollider));
         floor.transform.position = Vector3.down * 0.5f;
@@ -499,20 +499,26 @@ public class StealthKillTests
             new CheckSilentKillBehaviour().OnStateUpdate(pc.animator, new AnimatorStateInfo(), 0);
             Assert.True(victim.isDead);
 
-            // The kill's sub-state machine plays out; then D held walks the player 7 m to the right.
+            // The kill's sub-state machine plays out; then D held walks the player 5 m to the right.
             KillsBehaviour kills = new KillsBehaviour();
             kills.OnStateMachineEnter(pc.animator, 0);
             GameProcess.Frames(20);
+            if (victim == first)
+            {
+                // The other guard, 5 m away, heard the kill.
+                Assert.True(second.event_noise);
+                Assert.Equal(first.transform.position, second.eventSoundPos);
+            }
             kills.OnStateMachineExit(pc.animator, 0);
             Vector3 before = pc.transform.position;
             Input.SetKey(KeyCode.D, true);
             for (int i = 0; i < 40; i++)
             {
-                PlayerLoopDriver.Frame(7f / 3.5f / 40f);
+                PlayerLoopDriver.Frame(5f / 3.5f / 40f);
                 new UpdateMotionBehaviour().OnStateUpdate(pc.animator, new AnimatorStateInfo(), 0);
             }
             Input.SetKey(KeyCode.D, false);
-            Assert.Equal(7f, pc.transform.position.x - before.x, 1);
+            Assert.Equal(5f, pc.transform.position.x - before.x, 1);
             PlayerLoopDriver.Frame();
         }
         Assert.Equal(2, MonoSingleton<GameManager>.instance.data.save.gameStats.globalStats.total_kills);

@@ -338,14 +338,19 @@ public class LightPuzzleTests
 public class AudioMusicTests
 {
     [Fact]
-    public void APlaygroundAlertPlaysTheAlertThemeAndCalmEndsIt()
+    public void AGuardsAlertInThePlayersAreaPlaysTheAlertThemeAndCalmEndsIt()
     {
-        GameManager gm = WorldScene.Boot();
-        PlayerController player = WorldScene.Player(Vector3.zero);
+        EnemyScene.FreshRun();
+        EnemyScene.gm.levelState.currentSceneData = new MySceneData { id = 5, sceneName = "Level_1-1", isGameScene = true, name = "Level" };
+        PlayerController player = EnemyScene.Player(new Vector3(0f, 0f, -20f));
+        EnemyDataScript guard = EnemyScene.Enemy<WarriorController>("Warrior_1", Vector3.zero, null, 3);
         MusicManager music = MonoSingleton<MusicManager>.instance;
-        PlayerLoopDriver.Frame();
+        LevelState ls = MonoSingleton<LevelState>.instance;
+        PlayerLoopDriver.Frame();   // the guard's Start registers its area, 3
 
-        player.currentPlayground.SetAlertState(LevelState.PlaygroundInfo.ALERT_STATE.ALERT);
+        // The player walks into the area's trigger volume, named by its number, and the guard there alerts it.
+        GameProcess.Raise(player, "OnTriggerEnter", new GameObject("3", typeof(BoxCollider)).GetComponent<Collider>());
+        ls.SetPlaygroundAlertState(guard, LevelState.PlaygroundInfo.ALERT_STATE.ALERT);
         PlayerLoopDriver.Frame();
 
         Assert.Contains("Music/Themes/Alert", WorldScene.Posted());
@@ -355,7 +360,7 @@ public class AudioMusicTests
         Assert.True(Fabric.EventManager.Instance.TryGetParameter("Music/System/Alert", "alert", music.gameObject, out alert));
         Assert.Equal(0f, alert);
 
-        player.currentPlayground.SetAlertState(LevelState.PlaygroundInfo.ALERT_STATE.NORMAL);
+        ls.RestorePlaygroundAlerts();
         PlayerLoopDriver.Frame();
 
         Assert.Contains("Music/Themes/Alert:StopSound", WorldScene.Posted());

@@ -606,6 +606,29 @@ public class CompanionVisualsTests
     }
 
     [Fact]
+    public void YamikosHeadTurnsToThePlayerBesideHerAsHerLookWeightRisesOverFrames()
+    {
+        WorldScene.Boot();
+        PlayerController player = WorldScene.Player(new Vector3(1f, 0f, 2f));
+        player.boneEyes = GameProcess.Child(player.gameObject, "Eyes").transform;
+        new GameObject("Yamiko");
+        Yamiko yamiko = StoryScene.Companion();
+        IKControllerEdu ik = yamiko.body.GetComponent<IKControllerEdu>();
+        ik.ikActive = true;
+        PlayerLoopDriver.Frame();
+        yamiko.AppearAt(Vector3.zero, Quaternion.identity, Yamiko.YAMIKO_STATE.BODY, Yamiko.YAMIKO_POSE.Idle2, 5f);
+
+        // She looks from straight ahead towards the player's eyes (a little below them, as she aims).
+        Vector3 toEyes = player.boneEyes.position - ik.headT.position;
+        GameProcess.Frames(10);
+        Assert.InRange(ik.lookAtWeight, 0.1f, 0.3f);
+        Assert.InRange(Vector3.Angle(ik.headIKCurrentTarget - ik.headT.position, toEyes), 8f, 20f);
+        GameProcess.Frames(80);
+        Assert.Equal(1f, ik.lookAtWeight);
+        Assert.InRange(Vector3.Angle(ik.headIKCurrentTarget - ik.headT.position, toEyes), 0f, 3f);
+    }
+
+    [Fact]
     public void ACinematicHeadLookFadesInToFullWeightAndOutInItsTime()
     {
         WorldScene.Boot();
@@ -618,20 +641,12 @@ public class CompanionVisualsTests
         // An animation segment starts with the head look on: a half-second fade in.
         ik.FadeInIKLookAt(0.5f);
         ik.headIKActive = true;
-        for (int i = 0; i < 40; i++)
-        {
-            PlayerLoopDriver.Frame(0.02f);
-            GameProcess.Raise(ik, "OnAnimatorIK");
-        }
+        GameProcess.Frames(40, 0.02f);
         Assert.Equal(1f, ik.lookAtWeight);
 
         // Switching the look off fades out over the default half second.
         ik.headIKActive = false;
-        for (int i = 0; i < 27; i++)
-        {
-            PlayerLoopDriver.Frame(0.02f);
-            GameProcess.Raise(ik, "OnAnimatorIK");
-        }
+        GameProcess.Frames(27, 0.02f);
         Assert.Equal(0f, ik.lookAtWeight);
     }
 }

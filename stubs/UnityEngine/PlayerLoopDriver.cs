@@ -104,6 +104,7 @@ namespace UnityEngine
             ForEachStarted("Update");
             RunInvokes();
             ResumeCoroutines(Coroutine.WaitKind.None);
+            SendAnimatorIK();
             ForEachStarted("LateUpdate");
             SceneManager.ProcessAsync();
             ResumeCoroutines(Coroutine.WaitKind.EndOfFrame);
@@ -359,6 +360,23 @@ namespace UnityEngine
                 if (mb.started && !mb.destroyed && mb.isActiveAndEnabled)
                 {
                     Messages.Send(mb, message);
+                }
+            }
+        }
+
+        // The animators' IK pass (the base layer's): OnAnimatorIK, with or without the layer index, to the started
+        // behaviours on an object whose Animator is enabled.
+        static void SendAnimatorIK()
+        {
+            foreach (MonoBehaviour mb in behaviours.ToArray())
+            {
+                if (mb.started && !mb.destroyed && mb.isActiveAndEnabled && Messages.Has(mb, "OnAnimatorIK"))
+                {
+                    Animator animator = mb.GetComponent<Animator>();
+                    if (animator != null && animator.enabled)
+                    {
+                        Messages.Invoke(mb, "OnAnimatorIK", new object[] { 0 }, false);
+                    }
                 }
             }
         }

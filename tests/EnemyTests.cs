@@ -96,12 +96,12 @@ static class EnemyScene
 
     /// <summary>
     /// A warrior (or an archer) facing +Z at pos, whose behaviour tree is the given node. Its Start
-    /// runs on the next frame.
+    /// runs on the next frame; as a prefab it gets no messages until it is instantiated.
     /// </summary>
-    public static EnemyDataScript Enemy<TController>(string name, Vector3 pos, BTNode tree, int playground = 1, Action<TController> setup = null)
-        where TController : EnemyController
+    public static EnemyDataScript Enemy<TController>(string name, Vector3 pos, BTNode tree, int playground = 1, Action<TController> setup = null,
+        bool prefab = false) where TController : EnemyController
     {
-        GameObject e = new GameObject(name);
+        GameObject e = prefab ? PlayerLoopDriver.CreatePrefab(name) : new GameObject(name);
         e.SetActive(false);
         e.tag = "Enemy";
         e.layer = LayerMask.NameToLayer("_col_enemies");
@@ -250,6 +250,36 @@ public class EnemySensesTests
         Assert.Equal("Alert Triggered", EnemyScene.Message.scoreReasonText.text);
         PlayerLoopDriver.Frame();
         Assert.Equal(1, ls.currentLevelStats.timesDetected);
+    }
+
+    [Fact]
+    public void TwoGuardsSpawnedFromOnePrefabEachHaveTheirOwnAIAndOnlyTheOneThatSeesThePlayerIsAlerted()
+    {
+        EnemyScene.FreshRun();
+        EnemyScene.Player(new Vector3(0f, 0f, 4f));
+        GameObject prefab = EnemyScene.Enemy<WarriorController>("Warrior", Vector3.zero, null, 1, null, true).gameObject;
+        EnemyInstantiator[] routes = new EnemyInstantiator[2];
+        for (int i = 0; i < 2; i++)
+        {
+            WaypointExtension we = EnemyScene.Route("WR_" + i, false, new Vector3(20f * i, 0f, 0f));
+            we.extras.Add(new WaypointExtension.Waypoint_Extras());
+            routes[i] = we.gameObject.AddComponent<EnemyInstantiator>();
+            routes[i].enemyPrefab = prefab;
+            routes[i].area = new GameObject((i + 1).ToString()).transform;
+        }
+        PlayerLoopDriver.Frame();   // the routes spawn their guards, which start
+
+        EnemyDataScript[] guards = new EnemyDataScript[2];
+        for (int i = 0; i < 2; i++)
+        {
+            guards[i] = routes[i].instantiatedEnemy.GetComponent<EnemyDataScript>();
+            Assert.Same(guards[i], guards[i].AI.WorkingMemory.GetItem<EnemyDataScript>("eds"));
+            // Each guard's mind runs its own instance of the prefab's tree asset.
+            ((BasicMind)guards[i].AI.Mind).BehaviorTree = new BTActionNode(new UpdateSenses());
+        }
+        GameProcess.Frames(2);      // the trees' first ticks: the first guard notices the player, then is alerted
+        Assert.Equal(EnemyDataScript.AttentionDegrees.ALERT, guards[0].attentionDegree);
+        Assert.Equal(EnemyDataScript.AttentionDegrees.NORMAL, guards[1].attentionDegree);
     }
 
     [Fact]

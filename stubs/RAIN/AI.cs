@@ -12,6 +12,7 @@ namespace RAIN.Core
     /// The AI an AIRig holds: working memory, the body it drives, its mind (behaviour tree), senses,
     /// motor and navigator.
     /// </summary>
+    [System.Serializable]
     public class AI
     {
         private GameObject body;

@@ -11,8 +11,8 @@ namespace RAIN.Core
     public class AIRig : MonoBehaviour
     {
         private AI ai;
-        private bool awoken;
-        private bool started;
+        private bool aiAwoken;
+        private bool aiStarted;
 
         public AI AI
         {
@@ -29,22 +29,22 @@ namespace RAIN.Core
 
         public void AIAwake()
         {
-            if (awoken)
+            if (aiAwoken)
             {
                 return;
             }
-            awoken = true;
+            aiAwoken = true;
             AI.rig = this;
         }
 
         public void AIStart()
         {
             AIAwake();
-            if (started)
+            if (aiStarted)
             {
                 return;
             }
-            started = true;
+            aiStarted = true;
             AI.Mind.AIInit();
         }
 

@@ -4,6 +4,7 @@ using UnityEngine;
 namespace RAIN.Motion
 {
     /// <summary>A point to move to or look at: a fixed position, or a transform followed as it moves.</summary>
+    [System.Serializable]
     public class MoveLookTarget
     {
         private Vector3 vectorTarget;

@@ -8,6 +8,7 @@ namespace RAIN.Memory
     /// The AI's working memory: named items of any type. Reading a missing item, or one that holds
     /// a value of another type, gives the type's default.
     /// </summary>
+    [System.Serializable]
     public class RAINMemory
     {
         private readonly Dictionary<string, object> items = new Dictionary<string, object>();

@@ -19,6 +19,7 @@ namespace RAIN.Minds
     /// A mind running a behaviour tree. The tree assets are engine data, so the tree is built in
     /// code from BTNode objects and set here. With no tree, thinking does nothing.
     /// </summary>
+    [System.Serializable]
     public class BasicMind : RAINMind
     {
         public BTNode BehaviorTree { get; set; }

@@ -8,6 +8,7 @@ namespace RAIN.Motion
     /// Moves the AI's body in a straight line towards MoveTarget, one frame's step per Move call
     /// (Speed * Time.deltaTime), turning it to face the way it goes.
     /// </summary>
+    [System.Serializable]
     public class RAINMotor
     {
         public RAINMotor()

@@ -5,6 +5,7 @@ using RAIN.Perception.Sensors;
 namespace RAIN.Perception
 {
     /// <summary>The AI's sensors, found by name. The sensors a rig has are scene data and are added by whoever builds it.</summary>
+    [System.Serializable]
     public class BasicSenses
     {
         private readonly List<RAINSensor> sensors = new List<RAINSensor>();
@@ -33,6 +34,7 @@ namespace RAIN.Perception
 
 namespace RAIN.Perception.Sensors
 {
+    [System.Serializable]
     public class RAINSensor
     {
         public string SensorName { get; set; }
@@ -41,6 +43,7 @@ namespace RAIN.Perception.Sensors
     }
 
     /// <summary>A vision cone: its range and its full horizontal and vertical angles in degrees.</summary>
+    [System.Serializable]
     public class VisualSensor : RAINSensor
     {
         public float HorizontalAngle { get; set; } = 90f;

@@ -569,6 +569,10 @@ public class PauseMenuTests
         Assert.False(gm.gamePaused);
         Assert.False(pause.isActive);
         Assert.Equal(1f, Time.timeScale);
+
+        // Only a Cancel close blocks Escape: after Resume one press pauses again.
+        ConsoleScene.Press(KeyCode.Escape);
+        Assert.True(gm.gamePaused);
     }
 
     [Fact]
@@ -598,5 +602,9 @@ public class PauseMenuTests
         Assert.False(skills.isActive);
         Assert.False(gm.gameSkillScreen);
         Assert.Equal(1f, Time.timeScale);
+
+        // Neither the tutorial closed with Return nor the screen closed with its key blocks Escape.
+        ConsoleScene.Press(KeyCode.Escape);
+        Assert.True(gm.gamePaused);
     }
 }

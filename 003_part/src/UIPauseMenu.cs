@@ -47,7 +47,10 @@ public class UIPauseMenu : GameMenu
 	public void PauseClose()
 	{
 		EnableUI(false);
-		gm.BlockEsc();
+		if (gm.playerInput.MenuCancel.WasPressed)
+		{
+			gm.BlockEsc();
+		}
 		AudioButtonManager.PostAudioButton(AudioButtonManager.AudioButton.Close);
 
 		// The caller menu, if any, gets the focus back.

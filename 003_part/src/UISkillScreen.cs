@@ -32,6 +32,7 @@ public class UISkillScreen : GameMenu
 
 		if (gm.playerInput.MenuCancel.WasPressed)
 		{
+			gm.BlockEsc();
 			Close();
 		}
 	}
@@ -63,7 +64,6 @@ public class UISkillScreen : GameMenu
 		}
 
 		gm.SkillsScreen(false);
-		gm.BlockEsc();
 		AudioButtonManager.PostAudioButton(AudioButtonManager.AudioButton.Close);
 
 		if (callerMenu != null)

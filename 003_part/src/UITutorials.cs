@@ -124,7 +124,10 @@ public class UITutorials : GameMenu
 			callerMenu.EnableUI(true);
 		}
 
-		gm.BlockEsc();
+		if (gm.playerInput.MenuCancel.WasPressed)
+		{
+			gm.BlockEsc();
+		}
 		AudioButtonManager.PostAudioButton(AudioButtonManager.AudioButton.TutorialClose);
 		Destroy(gameObject);
 	}

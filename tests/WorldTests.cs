@@ -154,10 +154,9 @@ public class LightPuzzleTests
         Assert.Equal(gen.transform.position, MonoSingleton<aiBlackboard>.instance.decoyPos);
     }
 
-    [Fact]
-    public void AnEnemyLightStartedFromTheSaveExplodesAndGoesOff()
+    /// <summary>A light without a summoner, started (GATEKEEP at its own place).</summary>
+    static EnemyLight Light()
     {
-        WorldScene.Boot();
         GameObject go = new GameObject("EnemyLight", typeof(Light));
         go.SetActive(false);
         GameObject fx = new GameObject("Fx");
@@ -170,6 +169,14 @@ public class LightPuzzleTests
         light.particlesLightExplosionPrefab = PlayerLoopDriver.CreatePrefab("Explosion");
         go.SetActive(true);
         PlayerLoopDriver.Frame();
+        return light;
+    }
+
+    [Fact]
+    public void AnEnemyLightStartedFromTheSaveExplodesAndGoesOff()
+    {
+        WorldScene.Boot();
+        EnemyLight light = Light();
         Assert.Equal(EnemyLight.ENEMY_LIGHT_STATE.GATEKEEP, light.currentState);
 
         // LevelState's continue starts every enemy light the save lists as triggered.
@@ -180,6 +187,33 @@ public class LightPuzzleTests
         Assert.Equal(EnemyLight.ENEMY_LIGHT_STATE.OFF, light.currentState);
         Assert.False(light.colliderExplosion.enabled);
         Assert.Contains("Enemies/Warrior/Attacks/EnemyLight/Explosion/Explode", WorldScene.Posted());
+    }
+
+    [Fact]
+    public void AnExploderLightChecksItsSightEachQuarterSecondAndArmsWhenThePlayerLeavesCover()
+    {
+        WorldScene.Boot();
+        EnemyLight light = Light();
+        light.exploderLight = true;
+        light.colliderExplosion.radius = 3f;
+        PlayerController player = WorldScene.Player(new Vector3(0f, 0f, 2f));
+        player.gameObject.layer = LayerMask.NameToLayer("_col_player");
+        player.boneChest = player.transform;
+        // Its ray towards the player must meet geometry within twice its radius: a wall behind him.
+        new GameObject("Wall", typeof(BoxCollider)).transform.position = new Vector3(0f, 0f, 4f);
+        GameObject cover = new GameObject("Cover", typeof(BoxCollider));
+        cover.transform.position = new Vector3(0f, 0f, 1f);
+
+        // The player stays in the light's zone, behind cover at its first check (a quarter second
+        // in), then steps out: the next check arms it.
+        for (int i = 0; i < 40; i++)
+        {
+            cover.SetActive(i < 20);
+            PlayerLoopDriver.Frame();
+            GameProcess.Raise(light, "OnTriggerStay", player.GetComponent<Collider>());
+            Assert.False(i < 20 && light.explosionModeTriggered);
+        }
+        Assert.True(light.explosionModeTriggered);
     }
 
     [Fact]

@@ -4,7 +4,9 @@ using System;
 /// <summary>
 /// Countdown timer advanced by its owner: SetTarget starts it, each Count() takes the frame's time
 /// off counter and returns true once, on the call that runs it out; it is stopped after that.
-/// A real time timer counts unscaled time.
+/// A timer made with its period instead fires each period: Stop only starts its period again
+/// (Hikaru's Init stops its track timer, which must go on firing). A real time timer counts
+/// unscaled time.
 /// </summary>
 [Serializable]
 public class GARRINOTimer
@@ -26,6 +28,9 @@ public class GARRINOTimer
 
     private bool stopped = true;
 
+    /// Made with its period: fires each period.
+    private bool repeat = false;
+
     #endregion
 
     #region CONSTRUCTORS
@@ -42,6 +47,7 @@ public class GARRINOTimer
     public GARRINOTimer(float target)
     {
         SetTarget(target);
+        repeat = true;
     }
 
     #endregion
@@ -67,7 +73,7 @@ public class GARRINOTimer
     }
 
     /// <summary>
-    /// Advances the timer; true on the call that runs it out.
+    /// Advances the timer; true on the call that runs it out (or ends a period).
     /// </summary>
     public bool Count()
     {
@@ -78,18 +84,24 @@ public class GARRINOTimer
         counter -= realTime ? Time.unscaledDeltaTime : Time.deltaTime;
         if (counter <= 0f)
         {
-            counter = 0f;
-            stopped = true;
+            counter = repeat ? target : 0f;
+            stopped = !repeat;
             return true;
         }
         return false;
     }
 
     /// <summary>
-    /// Stops the timer; complete also runs the counter out.
+    /// Stops the timer; complete also runs the counter out. A timer made with its period starts it
+    /// again.
     /// </summary>
     public void Stop(bool complete)
     {
+        if (repeat)
+        {
+            counter = target;
+            return;
+        }
         stopped = true;
         if (complete)
         {

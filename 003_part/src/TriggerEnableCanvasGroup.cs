@@ -60,6 +60,8 @@ public class TriggerEnableCanvasGroup : SafeTrigger
         base.DoTriggerExit(c);
         if (disableOnExit)
         {
+            // The shows still queued by the stay frames are dropped, or they bring the group back.
+            CancelInvoke("Trigger");
             canvas.SetDesiredAlpha(disabledAlpha);
         }
     }

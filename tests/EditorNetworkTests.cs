@@ -347,7 +347,8 @@ public class LevelEditorRuleTests : IDisposable
 
 /// <summary>
 /// Builds the main menu's co-op part as the main menu scene holds it: UIMainMenu with its menus,
-/// buttons and name plates, the match maker with its PhotonView, and the multiplayer text.
+/// buttons and name plates, the match maker with its PhotonView, the multiplayer text and the
+/// other player's menu character.
 /// </summary>
 static class CoopMenu
 {
@@ -367,6 +368,7 @@ static class CoopMenu
         multiText.AddComponent<UIMultiText>().textLocalize = multiText.AddComponent<I2.Loc.Localize>();
         multiText.SetActive(true);
 
+        new GameObject("OtherAragami").AddComponent<MenuAragamiMulti>().skins = new System.Collections.Generic.List<PlayerController.PlayerSkin> { new PlayerController.PlayerSkin() };
         GameObject mm = new GameObject("MatchMaker", typeof(PhotonView));
         MatchMaker matchMaker = mm.AddComponent<MatchMaker>();
         matchMaker.maxPlayers = maxPlayers;
@@ -497,6 +499,14 @@ public class CoopTests : IDisposable
         Assert.True(menu.buttonInvite.GetComponent<Button>().interactable);
         Assert.Equal(PhotonNetwork.player.ID, Assert.Single(gm.playerIDsInOrder));
         Assert.Equal(menu.ReadyCross, menu.namePlates[0].transform.FindChild("Ready").GetComponent<Image>().sprite);
+
+        // Leaving hides the name plates; hosting again shows the player's.
+        menu.ButtonBack();
+        Assert.False(PhotonNetwork.inRoom);
+        PhotonNetwork.playerName = "Kai";
+        menu.ButtonHost();
+        Assert.True(menu.namePlates[0].activeSelf);
+        Assert.Equal("Kai", menu.namePlates[0].GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
 
         menu.ButtonMultiPlay();
         Assert.True((bool)PhotonNetwork.player.customProperties["LobbyReady"]);

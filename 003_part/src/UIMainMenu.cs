@@ -835,7 +835,7 @@ public class UIMainMenu : GameMenu
 				continue;
 			}
 			PhotonPlayer pPlayer = GameManager.instance.GetPhotonPlayer(info.PhotonID);
-			TMPro.TextMeshProUGUI  nameText = namePlates[info.index].GetComponentInChildren<TMPro.TextMeshProUGUI>();
+			TMPro.TextMeshProUGUI  nameText = namePlates[info.index].GetComponentInChildren<TMPro.TextMeshProUGUI>(true);
 			bool isPS4 = false;
 			if(pPlayer.customProperties.ContainsKey("PS4user"))
 				isPS4 = (bool) pPlayer.customProperties["PS4user"];

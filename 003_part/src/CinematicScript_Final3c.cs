@@ -152,8 +152,8 @@ public class CinematicScript_Final3c : CinematicScript
 				component2.extraMaterials.Add(material2);
 			}
 		}
-		// RespawnAtCheckpoint does not reset the scene, so the staging above is kept through the respawn.
-		LevelState.instance.RespawnAtCheckpoint(1);
+		// false: the checkpoint is taken without saving the game. The scene is not reset, so the staging above is kept.
+		LevelState.instance.RespawnAtCheckpoint(1, false);
 		YamiBossFight.instance.StartBossFight();
 		gm.GetChapterTitleUI().TriggerTitle(LevelState.instance.currentSceneData.GetTranslatedTitle());
 	}

@@ -65,7 +65,7 @@ public class UI_Sight : MonoBehaviour
         }
 
         // Hidden when aim sight or UI is off in settings, inside menus or cinematics, or when the
-        // camera is not FREE.
+        // camera is not GAME.
         if (!settings.global.enableAimSight || !settings.global.enableUI || !gm.levelState.currentSceneData.isGameScene || gm.InsideMenu() || gm.gameCinematic || cameraSettings.cameraType != CameraSettings.CAMERA_TYPE.GAME || player == null)
         {
             canvasGroupTools.SetDesiredAlpha(0f);

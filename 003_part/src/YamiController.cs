@@ -761,11 +761,11 @@ public class YamiController : EnemyController
     {
         yield return new WaitForSeconds(delay);
         if (numOfHit == 1)
-            MonoSingleton<GameManager>.instance.LaunchDialog("F/22", SubtitleScript.subPriority.YAMIKO_COMMENT);
+            MonoSingleton<GameManager>.instance.LaunchDialog("F/22", SubtitleScript.subPriority.YAMIKO_COMMENT, overwrite: true);
         else if (numOfHit == 2)
-            MonoSingleton<GameManager>.instance.LaunchDialog("F/23", SubtitleScript.subPriority.YAMIKO_COMMENT);
+            MonoSingleton<GameManager>.instance.LaunchDialog("F/23", SubtitleScript.subPriority.YAMIKO_COMMENT, overwrite: true);
         else
-            MonoSingleton<GameManager>.instance.LaunchDialog("F/24", SubtitleScript.subPriority.YAMIKO_COMMENT);
+            MonoSingleton<GameManager>.instance.LaunchDialog("F/24", SubtitleScript.subPriority.YAMIKO_COMMENT, overwrite: true);
     }
 
     [PunRPC]

@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// The level editor's camera: orbits the middle of the editor's floor by the angles x and y at
 /// distance, and pans over the floor with the mouse's middle button at spanSpeed, kept inside the
-/// floor's bounds. The editor pauses it with the "Pause" message while a menu takes the input.
+/// floor's bounds. VRManager turns it and zooms it (the wheel too, not over the UI) through x, y and
+/// distance. The editor pauses it with the "Pause" message while a menu takes the input.
 /// </summary>
 public class TouchCamera : MonoBehaviour
 {
@@ -19,7 +20,6 @@ public class TouchCamera : MonoBehaviour
     public float distance = 30f;
     public float distanceMin = 5f;
     public float distanceMax = 80f;
-    public float zoomSpeed = 10f;
 
     public float spanSpeed = 0.015f;
 
@@ -40,9 +40,6 @@ public class TouchCamera : MonoBehaviour
     {
         if (!paused)
         {
-            float scroll = Input.GetAxis("Mouse ScrollWheel");
-            distance = Mathf.Clamp(distance - scroll * zoomSpeed, distanceMin, distanceMax);
-
             if (Input.GetMouseButtonDown(2)) lastMouse = Input.mousePosition;
             if (Input.GetMouseButton(2))
             {

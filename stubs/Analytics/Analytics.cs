@@ -26,12 +26,6 @@ namespace UnityEngine.Analytics
 
         private static readonly List<TakenEvent> taken = new List<TakenEvent>();
 
-        /// <summary>Every event taken so far, oldest first (stand-in only, not Unity API).</summary>
-        public static IReadOnlyList<TakenEvent> TakenEvents
-        {
-            get { return taken; }
-        }
-
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             Dictionary<string, object> copy = eventData == null

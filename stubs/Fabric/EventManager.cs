@@ -87,11 +87,6 @@ namespace Fabric
             }
         }
 
-        public bool PostEvent(string eventName)
-        {
-            return PostEvent(eventName, EventAction.PlaySound, null, null);
-        }
-
         public bool PostEvent(string eventName, GameObject parentGameObject)
         {
             return PostEvent(eventName, EventAction.PlaySound, null, parentGameObject);
@@ -100,11 +95,6 @@ namespace Fabric
         public bool PostEvent(string eventName, EventAction eventAction)
         {
             return PostEvent(eventName, eventAction, null, null);
-        }
-
-        public bool PostEvent(string eventName, EventAction eventAction, GameObject parentGameObject)
-        {
-            return PostEvent(eventName, eventAction, null, parentGameObject);
         }
 
         public bool PostEvent(string eventName, EventAction eventAction, object parameter, GameObject parentGameObject)
@@ -166,18 +156,6 @@ namespace Fabric
         public bool TryGetParameter(string eventName, string parameterName, GameObject parentGameObject, out float value)
         {
             return m_Parameters.TryGetValue((eventName, parameterName, parentGameObject), out value);
-        }
-
-        public bool IsEventActive(string eventName, GameObject parentGameObject)
-        {
-            foreach (var key in m_Active)
-            {
-                if (key.Item1 == eventName && (parentGameObject == null || key.Item2 == parentGameObject))
-                {
-                    return true;
-                }
-            }
-            return false;
         }
     }
 }

@@ -48,14 +48,6 @@ namespace I2.Loc
             }
         }
 
-        public static void AddSource(LanguageSourceData source)
-        {
-            if (source != null && !Sources.Contains(source))
-            {
-                sources.Add(source);
-            }
-        }
-
         /// <summary>The current language's name; setting an unsupported name changes nothing.</summary>
         public static string CurrentLanguage
         {
@@ -72,15 +64,6 @@ namespace I2.Loc
                     return;
                 }
                 SetLanguage(supported);
-            }
-        }
-
-        public static string CurrentLanguageCode
-        {
-            get
-            {
-                SelectStartLanguageIfNeeded();
-                return currentLanguageCode;
             }
         }
 

@@ -8,7 +8,6 @@ namespace InControl
     /// <summary>One input an action is bound to: a key combination, a mouse control or a pad control.</summary>
     public abstract class BindingSource
     {
-        public abstract string Name { get; }
         public abstract BindingSourceType BindingSourceType { get; }
 
         /// <summary>The binding's current value (0 when not pressed) read from the engine's input or the device.</summary>
@@ -91,11 +90,6 @@ namespace InControl
 
         public KeyCombo Control { get; private set; }
 
-        public override string Name
-        {
-            get { return Control.ToString(); }
-        }
-
         public override BindingSourceType BindingSourceType
         {
             get { return BindingSourceType.KeyBindingSource; }
@@ -121,11 +115,6 @@ namespace InControl
         }
 
         public Mouse Control { get; private set; }
-
-        public override string Name
-        {
-            get { return Control.ToString(); }
-        }
 
         public override BindingSourceType BindingSourceType
         {
@@ -169,11 +158,6 @@ namespace InControl
         }
 
         public InputControlType Control { get; private set; }
-
-        public override string Name
-        {
-            get { return Control.ToString(); }
-        }
 
         public override BindingSourceType BindingSourceType
         {

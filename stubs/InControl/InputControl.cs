@@ -35,11 +35,6 @@ namespace InControl
             }
         }
 
-        public bool IsPressed
-        {
-            get { return Value != 0f; }
-        }
-
         /// <summary>Sets the control's raw value (0..1 for buttons and stick directions).</summary>
         public void UpdateWithValue(float newValue)
         {

@@ -1,7 +1,6 @@
 // Stand-in for InControl (InControl), written for this game's calls.
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using UnityEngine;
 
 namespace InControl
@@ -27,11 +26,6 @@ namespace InControl
         public static event Action<ulong, float> OnUpdate;
 
         public static ulong CurrentTick { get; private set; }
-
-        public static ReadOnlyCollection<InputDevice> Devices
-        {
-            get { return devices.AsReadOnly(); }
-        }
 
         /// <summary>The device that last gave input; InputDevice.Null when there is none.</summary>
         public static InputDevice ActiveDevice

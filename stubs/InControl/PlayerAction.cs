@@ -1,6 +1,5 @@
 // Stand-in for InControl (InControl), written for this game's calls.
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 
 namespace InControl
 {
@@ -29,11 +28,6 @@ namespace InControl
 
         public string Name { get; private set; }
         public PlayerActionSet Owner { get; private set; }
-
-        public ReadOnlyCollection<BindingSource> Bindings
-        {
-            get { return bindings.AsReadOnly(); }
-        }
 
         public void AddDefaultBinding(params Key[] keys)
         {
@@ -149,11 +143,6 @@ namespace InControl
         public static implicit operator bool(PlayerAction action)
         {
             return action != null && action.IsPressed;
-        }
-
-        public static implicit operator float(PlayerAction action)
-        {
-            return action == null ? 0f : action.Value;
         }
     }
 }

@@ -10,10 +10,6 @@ namespace ExitGames.Client.Photon
         {
         }
 
-        public Hashtable(IDictionary<object, object> other) : base(other)
-        {
-        }
-
         public new object this[object key]
         {
             get

@@ -95,11 +95,6 @@ public static class PhotonNetwork
     /// <summary>The lobby used to list rooms (the default lobby unless set).</summary>
     public static TypedLobby lobby { get; set; }
 
-    public static bool insideLobby
-    {
-        get { return isInLobby; }
-    }
-
     public static bool inRoom
     {
         get { return currentRoom != null; }
@@ -127,31 +122,6 @@ public static class PhotonNetwork
         get { return currentRoom == null ? new PhotonPlayer[0] : currentRoom.players.ToArray(); }
     }
 
-    /// <summary>The other players of the current room: the local network never has any.</summary>
-    public static PhotonPlayer[] otherPlayers
-    {
-        get
-        {
-            if (currentRoom == null)
-            {
-                return new PhotonPlayer[0];
-            }
-            return currentRoom.players.FindAll(p => !ReferenceEquals(p, localPlayer)).ToArray();
-        }
-    }
-
-    public static PhotonPlayer masterClient
-    {
-        get
-        {
-            if (isOffline && currentRoom == null)
-            {
-                return localPlayer;
-            }
-            return currentRoom == null ? null : currentRoom.players.Find(p => p.ID == currentRoom.masterClientId);
-        }
-    }
-
     public static bool isMasterClient
     {
         get { return isOffline || (currentRoom != null && currentRoom.masterClientId == localPlayer.ID); }
@@ -164,9 +134,6 @@ public static class PhotonNetwork
 
     /// <summary>Kept; no message ever arrives from elsewhere, so there is nothing to hold back.</summary>
     public static bool isMessageQueueRunning { get; set; }
-
-    /// <summary>Kept; with no other client there is no scene to keep in step.</summary>
-    public static bool automaticallySyncScene { get; set; }
 
     // ---- connection ----
 
@@ -210,20 +177,6 @@ public static class PhotonNetwork
         isInLobby = false;
         RaiseCallback("OnLeftLobby");
         return true;
-    }
-
-    /// <summary>The visible rooms of the local network (while in the lobby).</summary>
-    public static RoomInfo[] GetRoomList()
-    {
-        List<RoomInfo> list = new List<RoomInfo>();
-        foreach (Room r in openRooms)
-        {
-            if (r.visible)
-            {
-                list.Add(r);
-            }
-        }
-        return list.ToArray();
     }
 
     // ---- rooms ----
@@ -278,24 +231,6 @@ public static class PhotonNetwork
         return true;
     }
 
-    public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
-    {
-        if (!CanEnterRoom("JoinOrCreateRoom"))
-        {
-            return false;
-        }
-        if (FindRoom(roomName) != null)
-        {
-            return JoinRoom(roomName);
-        }
-        return CreateRoom(roomName, roomOptions, typedLobby);
-    }
-
-    public static bool JoinRandomRoom()
-    {
-        return JoinRandomRoom(null, 0);
-    }
-
     /// <summary>
     /// Joins an open, visible, not full room whose properties hold the expected values and whose
     /// player limit is the expected one (0: any).
@@ -343,11 +278,6 @@ public static class PhotonNetwork
             EnterLobby();
         }
         return true;
-    }
-
-    public static void SetPlayerCustomProperties(Hashtable customProperties)
-    {
-        localPlayer.SetCustomProperties(customProperties);
     }
 
     // ---- objects ----
@@ -411,11 +341,6 @@ public static class PhotonNetwork
     /// </summary>
     public static void RemoveRPCs(PhotonPlayer targetPlayer)
     {
-    }
-
-    public static void LoadLevel(string levelName)
-    {
-        UnityEngine.SceneManagement.SceneManager.LoadScene(levelName);
     }
 
     // ---- inside the local network ----

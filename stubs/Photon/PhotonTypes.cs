@@ -36,12 +36,6 @@ public struct PhotonMessageInfo
         time = timestamp;
         photonView = view;
     }
-
-    /// <summary>Seconds of the local network's clock (PhotonNetwork's start) when it was sent.</summary>
-    public double timestamp
-    {
-        get { return time; }
-    }
 }
 
 /// <summary>

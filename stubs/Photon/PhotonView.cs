@@ -116,18 +116,6 @@ public class PhotonView : UnityEngine.MonoBehaviour
         }
     }
 
-    public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters)
-    {
-        if (!CanSend(methodName))
-        {
-            return;
-        }
-        if (targetPlayer != null && ReferenceEquals(targetPlayer, PhotonNetwork.player))
-        {
-            Execute(methodName, parameters);
-        }
-    }
-
     private bool CanSend(string methodName)
     {
         if (PhotonNetwork.room == null && !PhotonNetwork.offlineMode)

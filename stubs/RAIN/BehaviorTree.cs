@@ -1,5 +1,4 @@
 // Stand-in for RAIN AI (RAIN.BehaviorTrees), written for this game's calls.
-using System.Collections.Generic;
 using RAIN.Action;
 using RAIN.Core;
 
@@ -73,62 +72,6 @@ namespace RAIN.BehaviorTrees
                     Action.Stop(ai);
                 }
             }
-        }
-    }
-
-    /// <summary>
-    /// Runs its children in order: a child that succeeds hands on to the next in the same tick, a
-    /// running child holds the sequence there, and a failing child fails the sequence. It succeeds
-    /// when every child has succeeded.
-    /// </summary>
-    public class BTSequencer : BTNode
-    {
-        private int current;
-
-        public BTSequencer(params BTNode[] children)
-        {
-            Children = new List<BTNode>(children);
-        }
-
-        public List<BTNode> Children { get; private set; }
-
-        public override RAINAction.ActionResult Run(AI ai)
-        {
-            int before = resets;
-            IsRunning = true;
-            while (current < Children.Count)
-            {
-                RAINAction.ActionResult result = Children[current].Run(ai);
-                if (resets != before)
-                {
-                    return RAINAction.ActionResult.RUNNING;
-                }
-                if (result == RAINAction.ActionResult.RUNNING)
-                {
-                    return result;
-                }
-                if (result == RAINAction.ActionResult.FAILURE)
-                {
-                    current = 0;
-                    IsRunning = false;
-                    return result;
-                }
-                current++;
-            }
-            current = 0;
-            IsRunning = false;
-            return RAINAction.ActionResult.SUCCESS;
-        }
-
-        public override void Reset(AI ai)
-        {
-            resets++;
-            for (int i = 0; i < Children.Count; i++)
-            {
-                Children[i].Reset(ai);
-            }
-            current = 0;
-            IsRunning = false;
         }
     }
 }

@@ -7,27 +7,8 @@ namespace RAIN.Motion
     public class MoveLookTarget
     {
         private Vector3 vectorTarget;
-        private bool hasVector;
-
-        public Vector3 VectorTarget
-        {
-            get { return vectorTarget; }
-            set
-            {
-                vectorTarget = value;
-                hasVector = true;
-                TransformTarget = null;
-            }
-        }
 
         public Transform TransformTarget { get; set; }
-
-        public float CloseEnoughDistance { get; set; } = 0.1f;
-
-        public bool IsValid
-        {
-            get { return TransformTarget != null || hasVector; }
-        }
 
         /// <summary>The target's current position: the transform's when one is set, otherwise the vector.</summary>
         public Vector3 Position

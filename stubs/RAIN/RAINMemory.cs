@@ -12,11 +12,6 @@ namespace RAIN.Memory
     {
         private readonly Dictionary<string, object> items = new Dictionary<string, object>();
 
-        public bool ItemExists(string itemName)
-        {
-            return itemName != null && items.ContainsKey(itemName);
-        }
-
         public object GetItem(string itemName)
         {
             object value;

@@ -22,19 +22,16 @@ namespace Steamworks
 
     public struct GameOverlayActivated_t
     {
-        public byte m_bActive;
     }
 
     public struct GameRichPresenceJoinRequested_t
     {
-        public CSteamID m_steamIDFriend;
         public string m_rgchConnect;
     }
 
     public struct GameLobbyJoinRequested_t
     {
         public CSteamID m_steamIDLobby;
-        public CSteamID m_steamIDFriend;
     }
 
     public struct LobbyCreated_t
@@ -50,19 +47,16 @@ namespace Steamworks
 
     public struct LobbyKicked_t
     {
-        public ulong m_ulSteamIDLobby;
     }
 
     public struct LobbyChatUpdate_t
     {
-        public ulong m_ulSteamIDLobby;
         public ulong m_ulSteamIDUserChanged;
         public uint m_rgfChatMemberStateChange;
     }
 
     public struct UserAchievementStored_t
     {
-        public string m_rgchAchievementName;
     }
 
     public struct FriendGameInfo_t

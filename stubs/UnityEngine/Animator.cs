@@ -35,8 +35,6 @@ namespace UnityEngine
         readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
         readonly List<Layer> layers = new List<Layer>();
         readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
-        readonly Dictionary<int, Vector3> ikPositions = new Dictionary<int, Vector3>();
-        readonly Dictionary<int, Quaternion> ikRotations = new Dictionary<int, Quaternion>();
         readonly Dictionary<int, float> ikWeights = new Dictionary<int, float>();
 
         public Animator()
@@ -81,29 +79,14 @@ namespace UnityEngine
             bools[StringToHash(name)] = true;
         }
 
-        public void SetTrigger(int id)
-        {
-            bools[id] = true;
-        }
-
         public void ResetTrigger(string name)
         {
             bools[StringToHash(name)] = false;
         }
 
-        public void ResetTrigger(int id)
-        {
-            bools[id] = false;
-        }
-
         public void SetBool(string name, bool value)
         {
             bools[StringToHash(name)] = value;
-        }
-
-        public void SetBool(int id, bool value)
-        {
-            bools[id] = value;
         }
 
         public bool GetBool(string name)
@@ -122,11 +105,6 @@ namespace UnityEngine
             ints[StringToHash(name)] = value;
         }
 
-        public void SetInteger(int id, int value)
-        {
-            ints[id] = value;
-        }
-
         public int GetInteger(string name)
         {
             return GetInteger(StringToHash(name));
@@ -141,11 +119,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value)
         {
             floats[StringToHash(name)] = value;
-        }
-
-        public void SetFloat(int id, float value)
-        {
-            floats[id] = value;
         }
 
         public void SetFloat(string name, float value, float dampTime, float deltaTime)
@@ -195,11 +168,6 @@ namespace UnityEngine
         public void SetLayerWeight(int layerIndex, float weight)
         {
             GetLayer(layerIndex).weight = weight;
-        }
-
-        public float GetLayerWeight(int layerIndex)
-        {
-            return layerIndex < layers.Count ? layers[layerIndex].weight : 0f;
         }
 
         // ---- states ----
@@ -253,33 +221,6 @@ namespace UnityEngine
             l.transitionEnd = -1f;
             l.nextHash = 0;
             l.nextFullHash = 0;
-        }
-
-        public void CrossFade(string stateName, float transitionDuration)
-        {
-            CrossFade(stateName, transitionDuration, -1, 0f);
-        }
-
-        public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime)
-        {
-            int s, f;
-            Hashes(stateName, layer, out s, out f);
-            Fade(layer, s, f, transitionDuration);
-        }
-
-        void Fade(int layer, int shortHash, int fullHash, float duration)
-        {
-            if (duration <= 0f)
-            {
-                Enter(layer, shortHash, fullHash, 0f);
-                return;
-            }
-            Layer l = GetLayer(Math.Max(0, layer));
-            Settle(l);
-            l.nextHash = shortHash;
-            l.nextFullHash = fullHash;
-            l.transitionStart = Time.time;
-            l.transitionEnd = Time.time + duration;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -353,27 +294,7 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetBehaviours<T>() where T : StateMachineBehaviour
-        {
-            List<T> list = new List<T>();
-            foreach (StateMachineBehaviour b in behaviours)
-            {
-                if (b is T)
-                {
-                    list.Add((T)b);
-                }
-            }
-            return list.ToArray();
-        }
-
         // ---- bones and IK ----
-
-        public Transform GetBoneTransform(HumanBodyBones humanBoneId)
-        {
-            string bone = humanBoneId.ToString();
-            Transform exact = FindBone(transform, bone, true);
-            return exact is null ? FindBone(transform, bone, false) : exact;
-        }
 
         static Transform FindBone(Transform t, string bone, bool exact)
         {
@@ -393,36 +314,9 @@ namespace UnityEngine
             return null;
         }
 
-        public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition)
-        {
-            ikPositions[(int)goal] = goalPosition;
-        }
-
-        public Vector3 GetIKPosition(AvatarIKGoal goal)
-        {
-            Vector3 v;
-            return ikPositions.TryGetValue((int)goal, out v) ? v : Vector3.zero;
-        }
-
-        public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation)
-        {
-            ikRotations[(int)goal] = goalRotation;
-        }
-
         public void SetIKPositionWeight(AvatarIKGoal goal, float value)
         {
             ikWeights[(int)goal] = value;
-        }
-
-        public float GetIKPositionWeight(AvatarIKGoal goal)
-        {
-            float v;
-            return ikWeights.TryGetValue((int)goal, out v) ? v : 0f;
-        }
-
-        public void SetIKRotationWeight(AvatarIKGoal goal, float value)
-        {
-            ikWeights[10 + (int)goal] = value;
         }
 
         float lookAtWeight;
@@ -459,16 +353,6 @@ namespace UnityEngine
             get { return fullHash; }
         }
 
-        public int shortNameHash
-        {
-            get { return shortHash; }
-        }
-
-        public int nameHash
-        {
-            get { return fullHash; }
-        }
-
         // States have no clips here: each counts as one second long.
         public float length
         {
@@ -478,11 +362,6 @@ namespace UnityEngine
         public float normalizedTime
         {
             get { return time; }
-        }
-
-        public float speed
-        {
-            get { return stateSpeed; }
         }
 
         public bool IsName(string name)
@@ -510,24 +389,9 @@ namespace UnityEngine
             get { return hash; }
         }
 
-        public int nameHash
-        {
-            get { return hash; }
-        }
-
         public float normalizedTime
         {
             get { return time; }
-        }
-
-        public float duration
-        {
-            get { return length; }
-        }
-
-        public bool IsName(string name)
-        {
-            return Animator.StringToHash(name) == hash;
         }
     }
 }

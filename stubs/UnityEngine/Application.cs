@@ -47,11 +47,6 @@ namespace UnityEngine
             get { return Existing(persistentDataPathValue ?? Path.Combine(DefaultRoot, "Persistent")); }
         }
 
-        public static string streamingAssetsPath
-        {
-            get { return Path.Combine(dataPath, "StreamingAssets"); }
-        }
-
         public static bool isPlaying
         {
             get { return true; }

@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine), written for this game's calls.
-using UnityEngine.Audio;
-
 namespace UnityEngine
 {
     /// <summary>An audio source keeps its settings and a play state; no sound is made. While playing,
@@ -16,17 +14,9 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
 
-        public float volume { get; set; } = 1f;
-
         public float pitch { get; set; } = 1f;
 
         public bool loop { get; set; }
-
-        public bool mute { get; set; }
-
-        public float spatialBlend { get; set; }
-
-        public AudioMixerGroup outputAudioMixerGroup { get; set; }
 
         private static float Now
         {
@@ -105,48 +95,12 @@ namespace UnityEngine
             startStamp = Now + (delay > 0f ? delay : 0f);
         }
 
-        public void PlayOneShot(AudioClip shot)
-        {
-            PlayOneShot(shot, 1f);
-        }
-
-        public void PlayOneShot(AudioClip shot, float volumeScale)
-        {
-            if (shot == null)
-            {
-                return;
-            }
-            float end = Now + (pitch != 0f ? shot.length / System.Math.Abs(pitch) : 0f);
-            if (end > oneShotEnd)
-            {
-                oneShotEnd = end;
-            }
-        }
-
         public void Stop()
         {
             playing = false;
             paused = false;
             baseTime = 0f;
             oneShotEnd = -1f;
-        }
-
-        public void Pause()
-        {
-            if (playing && !paused)
-            {
-                baseTime = time;
-                paused = true;
-            }
-        }
-
-        public void UnPause()
-        {
-            if (playing && paused)
-            {
-                paused = false;
-                startStamp = Now;
-            }
         }
     }
 }

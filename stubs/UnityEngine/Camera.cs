@@ -54,11 +54,7 @@ namespace UnityEngine
 
         public float nearClipPlane { get; set; } = 0.3f;
 
-        public float farClipPlane { get; set; } = 1000f;
-
         public float depth { get; set; }
-
-        public int cullingMask { get; set; } = -1;
 
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 
@@ -71,8 +67,6 @@ namespace UnityEngine
         public float orthographicSize { get; set; } = 5f;
 
         public bool layerCullSpherical { get; set; }
-
-        public DepthTextureMode depthTextureMode { get; set; }
 
         /// <summary>The normalized viewport rectangle on the target.</summary>
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
@@ -190,11 +184,6 @@ namespace UnityEngine
             return FromCameraSpace(local);
         }
 
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            return ViewportToWorldPoint(ScreenToViewportPoint(position));
-        }
-
         private Vector3 ViewportToScreenPoint(Vector3 position)
         {
             Rect p = pixelRect;
@@ -224,32 +213,6 @@ namespace UnityEngine
         {
             return ViewportPointToRay(ScreenToViewportPoint(position));
         }
-
-        /// <summary>Whether some part of the box lies inside the view volume (not Unity API).</summary>
-        internal bool Sees(Bounds box)
-        {
-            if (InView(box.center))
-            {
-                return true;
-            }
-            Vector3 min = box.min;
-            Vector3 max = box.max;
-            for (int i = 0; i < 8; i++)
-            {
-                Vector3 corner = new Vector3((i & 1) != 0 ? max.x : min.x, (i & 2) != 0 ? max.y : min.y, (i & 4) != 0 ? max.z : min.z);
-                if (InView(corner))
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        private bool InView(Vector3 world)
-        {
-            Vector3 v = WorldToViewportPoint(world);
-            return v.z >= nearClipPlane && v.z <= farClipPlane && v.x >= 0f && v.x <= 1f && v.y >= 0f && v.y <= 1f;
-        }
     }
 
     public enum CameraClearFlags
@@ -259,14 +222,5 @@ namespace UnityEngine
         SolidColor = 2,
         Depth = 3,
         Nothing = 4
-    }
-
-    [Flags]
-    public enum DepthTextureMode
-    {
-        None = 0,
-        Depth = 1,
-        DepthNormals = 2,
-        MotionVectors = 4
     }
 }

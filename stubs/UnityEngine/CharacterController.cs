@@ -12,33 +12,20 @@ namespace UnityEngine
         private Vector3 m_Velocity;
         private bool m_IsGrounded;
         private CollisionFlags m_Flags;
-        private float m_FallSpeed;
 
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
-        public float slopeLimit { get; set; } = 45f;
         public float stepOffset { get; set; } = 0.3f;
         public float skinWidth { get; set; } = 0.08f;
         public float minMoveDistance { get; set; } = 0.001f;
         public bool detectCollisions { get; set; } = true;
 
-        public Vector3 velocity { get { return m_Velocity; } }
         public bool isGrounded { get { return m_IsGrounded; } }
-        public CollisionFlags collisionFlags { get { return m_Flags; } }
 
         internal override WorldShape GetWorldShape()
         {
             return CapsuleShape(transform, center, radius, height, 1);
-        }
-
-        public bool SimpleMove(Vector3 speed)
-        {
-            float dt = Time.deltaTime;
-            if (m_IsGrounded) m_FallSpeed = 0f;
-            m_FallSpeed += Physics.gravity.y * dt;
-            Move(new Vector3(speed.x * dt, m_FallSpeed * dt, speed.z * dt));
-            return m_IsGrounded;
         }
 
         public CollisionFlags Move(Vector3 motion)

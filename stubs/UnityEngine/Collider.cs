@@ -21,43 +21,6 @@ namespace UnityEngine
             set { m_IsTrigger = value; }
         }
 
-        public Rigidbody attachedRigidbody
-        {
-            get { return gameObject is null ? null : GetComponentInParent<Rigidbody>(); }
-        }
-
-        // World-space axis-aligned bounds of the shape; empty when the collider is disabled or inactive, as in Unity.
-        public Bounds bounds
-        {
-            get
-            {
-                if (!IsLive) return new Bounds(Vector3.zero, Vector3.zero);
-                return GetWorldShape().Bounds;
-            }
-        }
-
-        // Closest point on the collider to position; position itself when it lies inside.
-        public Vector3 ClosestPoint(Vector3 position)
-        {
-            return GetWorldShape().ClosestPoint(position);
-        }
-
-        public Vector3 ClosestPointOnBounds(Vector3 position)
-        {
-            return bounds.ClosestPoint(position);
-        }
-
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            hitInfo = default(RaycastHit);
-            if (!IsLive) return false;
-            float t;
-            Vector3 n;
-            if (!GetWorldShape().Cast(ray.origin, ray.direction, 0f, out t, out n) || t > maxDistance) return false;
-            hitInfo = new RaycastHit(ray.origin + ray.direction * t, n, t, this);
-            return true;
-        }
-
         internal bool IsLive
         {
             get
@@ -147,26 +110,6 @@ namespace UnityEngine
         internal override WorldShape GetWorldShape()
         {
             return CapsuleShape(transform, center, radius, height, direction);
-        }
-    }
-
-    // Mesh colliders answer as the box of their mesh's bounds.
-    public class MeshCollider : Collider
-    {
-        public Mesh sharedMesh { get; set; }
-        public bool convex { get; set; }
-
-        internal override WorldShape GetWorldShape()
-        {
-            Transform t = transform;
-            Mesh mesh = sharedMesh;
-            if (mesh == null)
-            {
-                MeshFilter filter = GetComponent<MeshFilter>();
-                if (filter != null) mesh = filter.sharedMesh;
-            }
-            Bounds local = mesh == null ? new Bounds(Vector3.zero, Vector3.zero) : mesh.bounds;
-            return WorldShape.Box(t.TransformPoint(local.center), t.rotation, Vector3.Scale(local.extents, t.lossyScale));
         }
     }
 }

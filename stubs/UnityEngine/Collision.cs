@@ -18,31 +18,13 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
         public ContactPoint[] contacts { get; internal set; } = new ContactPoint[0];
         public Vector3 relativeVelocity { get; internal set; }
-        public Vector3 impulse { get; internal set; }
-        public Transform transform { get { return collider == null ? null : collider.transform; } }
         public GameObject gameObject { get { return collider == null ? null : collider.gameObject; } }
-        public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
-        public int contactCount { get { return contacts.Length; } }
-
-        public ContactPoint GetContact(int index) { return contacts[index]; }
     }
 
     public struct ContactPoint
     {
-        public ContactPoint(Vector3 point, Vector3 normal, Collider thisCollider, Collider otherCollider, float separation)
-        {
-            this.point = point;
-            this.normal = normal;
-            this.thisCollider = thisCollider;
-            this.otherCollider = otherCollider;
-            this.separation = separation;
-        }
-
         public Vector3 point { get; }
         public Vector3 normal { get; }
-        public Collider thisCollider { get; }
-        public Collider otherCollider { get; }
-        public float separation { get; }
     }
 
     // What OnControllerColliderHit receives from CharacterController.Move.
@@ -64,8 +46,5 @@ namespace UnityEngine
         public Vector3 normal { get; }
         public Vector3 moveDirection { get; }
         public float moveLength { get; }
-        public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
-        public GameObject gameObject { get { return collider == null ? null : collider.gameObject; } }
-        public Transform transform { get { return collider == null ? null : collider.transform; } }
     }
 }

@@ -35,22 +35,7 @@ namespace UnityEngine
             Write(LogType.Log, Text(message));
         }
 
-        public static void Log(object message, Object context)
-        {
-            Write(LogType.Log, Text(message));
-        }
-
-        public static void LogFormat(string format, params object[] args)
-        {
-            Write(LogType.Log, string.Format(format, args));
-        }
-
         public static void LogWarning(object message)
-        {
-            Write(LogType.Warning, Text(message));
-        }
-
-        public static void LogWarning(object message, Object context)
         {
             Write(LogType.Warning, Text(message));
         }
@@ -83,27 +68,11 @@ namespace UnityEngine
         {
         }
 
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
-        {
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest)
-        {
-        }
-
         public static void DrawRay(Vector3 start, Vector3 dir)
         {
         }
 
         public static void DrawRay(Vector3 start, Vector3 dir, Color color)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest)
         {
         }
 

@@ -7,10 +7,7 @@ namespace UnityEngine
     /// is checked.</summary>
     public sealed class GL
     {
-        public const int TRIANGLES = 4;
-        public const int TRIANGLE_STRIP = 5;
         public const int QUADS = 7;
-        public const int LINES = 1;
 
         private static int matrixDepth;
 

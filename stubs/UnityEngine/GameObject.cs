@@ -90,11 +90,6 @@ namespace UnityEngine
 
         public bool isStatic { get; set; }
 
-        public Scene scene
-        {
-            get { return new Scene(dontDestroyOnLoad ? SceneManager.DontDestroyHandle : sceneHandle); }
-        }
-
         public bool CompareTag(string tag)
         {
             return tagValue == tag;
@@ -315,24 +310,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponentsInParent<T>()
-        {
-            return GetComponentsInParent<T>(false);
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            List<T> list = new List<T>();
-            for (Transform t = transformRef; !(t is null); t = t.parentRef)
-            {
-                if (includeInactive || t.owner.activeInHierarchy)
-                {
-                    Collect(t.owner, list);
-                }
-            }
-            return list.ToArray();
-        }
-
         // ---- messages ----
 
         public void SendMessage(string methodName)
@@ -345,39 +322,12 @@ namespace UnityEngine
             SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
         }
 
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            SendMessage(methodName, null, options);
-        }
-
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool any = SendTo(this, methodName, value);
             if (!any && options == SendMessageOptions.RequireReceiver)
             {
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
-        }
-
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = false;
-            for (Transform t = transformRef; !(t is null); t = t.parentRef)
-            {
-                any |= SendTo(t.owner, methodName, value);
-            }
-            if (!any && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = Broadcast(this, methodName, parameter);
-            if (!any && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
             }
         }
 

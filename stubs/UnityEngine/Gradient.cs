@@ -30,24 +30,6 @@ namespace UnityEngine
         private GradientColorKey[] m_ColorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
         private GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
 
-        public GradientColorKey[] colorKeys
-        {
-            get { return (GradientColorKey[])m_ColorKeys.Clone(); }
-            set { m_ColorKeys = Sorted(value); }
-        }
-
-        public GradientAlphaKey[] alphaKeys
-        {
-            get { return (GradientAlphaKey[])m_AlphaKeys.Clone(); }
-            set { m_AlphaKeys = Sorted(value); }
-        }
-
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            m_ColorKeys = Sorted(colorKeys);
-            m_AlphaKeys = Sorted(alphaKeys);
-        }
-
         // Colour and alpha are blended linearly between the keys around time; outside the keys the end key holds.
         public Color Evaluate(float time)
         {
@@ -81,20 +63,6 @@ namespace UnityEngine
             }
             c.a = alpha;
             return c;
-        }
-
-        private static GradientColorKey[] Sorted(GradientColorKey[] keys)
-        {
-            GradientColorKey[] copy = keys == null ? new GradientColorKey[0] : (GradientColorKey[])keys.Clone();
-            System.Array.Sort(copy, (p, q) => p.time.CompareTo(q.time));
-            return copy;
-        }
-
-        private static GradientAlphaKey[] Sorted(GradientAlphaKey[] keys)
-        {
-            GradientAlphaKey[] copy = keys == null ? new GradientAlphaKey[0] : (GradientAlphaKey[])keys.Clone();
-            System.Array.Sort(copy, (p, q) => p.time.CompareTo(q.time));
-            return copy;
         }
     }
 }

@@ -32,28 +32,6 @@ namespace UnityEngine
             }
         }
 
-        public static void SetMouseButton(int button, bool pressed)
-        {
-            SetKey(KeyCode.Mouse0 + button, pressed);
-        }
-
-        public static void SetButton(string buttonName, bool pressed)
-        {
-            if (pressed)
-            {
-                fedButtons.Add(buttonName);
-            }
-            else
-            {
-                fedButtons.Remove(buttonName);
-            }
-        }
-
-        public static void SetAxis(string axisName, float value)
-        {
-            fedAxes[axisName] = value;
-        }
-
         public static Vector3 mousePosition { get; set; }
 
         internal static void BeginFrame()
@@ -114,21 +92,6 @@ namespace UnityEngine
             return GetKeyUp(KeyCode.Mouse0 + button);
         }
 
-        public static bool GetButton(string buttonName)
-        {
-            return buttons.Contains(buttonName);
-        }
-
-        public static bool GetButtonDown(string buttonName)
-        {
-            return buttons.Contains(buttonName) && !lastButtons.Contains(buttonName);
-        }
-
-        public static bool GetButtonUp(string buttonName)
-        {
-            return !buttons.Contains(buttonName) && lastButtons.Contains(buttonName);
-        }
-
         public static float GetAxis(string axisName)
         {
             float v;
@@ -138,38 +101,6 @@ namespace UnityEngine
         public static float GetAxisRaw(string axisName)
         {
             return GetAxis(axisName);
-        }
-
-        public static bool anyKey
-        {
-            get { return keys.Count > 0 || buttons.Count > 0; }
-        }
-
-        public static bool anyKeyDown
-        {
-            get
-            {
-                foreach (KeyCode k in keys)
-                {
-                    if (!lastKeys.Contains(k))
-                    {
-                        return true;
-                    }
-                }
-                foreach (string b in buttons)
-                {
-                    if (!lastButtons.Contains(b))
-                    {
-                        return true;
-                    }
-                }
-                return false;
-            }
-        }
-
-        public static string[] GetJoystickNames()
-        {
-            return new string[0];
         }
     }
 }

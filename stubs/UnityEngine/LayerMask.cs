@@ -22,8 +22,6 @@ namespace UnityEngine
             return names;
         }
 
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
-
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
 
         public static implicit operator LayerMask(int intVal)
@@ -31,15 +29,6 @@ namespace UnityEngine
             LayerMask mask;
             mask.m_Mask = intVal;
             return mask;
-        }
-
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer > 31) return string.Empty;
-            lock (s_Lock)
-            {
-                return s_Names[layer] ?? string.Empty;
-            }
         }
 
         // A name not yet in the table takes the first free user layer (8..31, then 3, 6, 7); -1 when the table is full or the name is empty.

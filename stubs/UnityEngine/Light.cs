@@ -13,8 +13,6 @@ namespace UnityEngine
         public float range { get; set; } = 10f;
 
         public float spotAngle { get; set; } = 30f;
-
-        public LightShadows shadows { get; set; } = LightShadows.None;
     }
 
     public enum LightType
@@ -23,12 +21,5 @@ namespace UnityEngine
         Directional = 1,
         Point = 2,
         Area = 3
-    }
-
-    public enum LightShadows
-    {
-        None = 0,
-        Hard = 1,
-        Soft = 2
     }
 }

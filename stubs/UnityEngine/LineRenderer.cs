@@ -24,11 +24,6 @@ namespace UnityEngine
             points = next;
         }
 
-        public Vector3 GetPosition(int index)
-        {
-            return points[index];
-        }
-
         public void SetPositions(Vector3[] positions)
         {
             if (positions == null)
@@ -38,13 +33,6 @@ namespace UnityEngine
             Vector3[] next = (Vector3[])points.Clone();
             System.Array.Copy(positions, next, System.Math.Min(positions.Length, next.Length));
             points = next;
-        }
-
-        public int GetPositions(Vector3[] positions)
-        {
-            int n = System.Math.Min(positions.Length, points.Length);
-            System.Array.Copy(points, positions, n);
-            return n;
         }
     }
 }

@@ -49,33 +49,9 @@ namespace UnityEngine
             set { SetTexture(MainTexId, value); }
         }
 
-        public int renderQueue
-        {
-            get { return queue; }
-            set { queue = value; }
-        }
-
-        public void EnableKeyword(string keyword)
-        {
-            if (!keywords.Contains(keyword))
-            {
-                keywords.Add(keyword);
-            }
-        }
-
-        public void DisableKeyword(string keyword)
-        {
-            keywords.Remove(keyword);
-        }
-
         public bool HasProperty(string name)
         {
             return sheet.Has(Shader.PropertyToID(name));
-        }
-
-        public bool HasProperty(int nameID)
-        {
-            return sheet.Has(nameID);
         }
 
         public void SetFloat(string name, float value)
@@ -83,24 +59,9 @@ namespace UnityEngine
             sheet.Set(Shader.PropertyToID(name), value);
         }
 
-        public void SetFloat(int nameID, float value)
-        {
-            sheet.Set(nameID, value);
-        }
-
         public float GetFloat(string name)
         {
             return sheet.Get<float>(Shader.PropertyToID(name));
-        }
-
-        public float GetFloat(int nameID)
-        {
-            return sheet.Get<float>(nameID);
-        }
-
-        public void SetInt(string name, int value)
-        {
-            sheet.Set(Shader.PropertyToID(name), (float)value);
         }
 
         public void SetColor(string name, Color value)
@@ -123,16 +84,6 @@ namespace UnityEngine
             return sheet.Get<Color>(nameID);
         }
 
-        public void SetVector(string name, Vector4 value)
-        {
-            sheet.Set(Shader.PropertyToID(name), value);
-        }
-
-        public void SetVector(int nameID, Vector4 value)
-        {
-            sheet.Set(nameID, value);
-        }
-
         public void SetTexture(string name, Texture value)
         {
             sheet.Set(Shader.PropertyToID(name), value);
@@ -141,11 +92,6 @@ namespace UnityEngine
         public void SetTexture(int nameID, Texture value)
         {
             sheet.Set(nameID, value);
-        }
-
-        public Texture GetTexture(string name)
-        {
-            return sheet.Get<Texture>(Shader.PropertyToID(name));
         }
 
         public Texture GetTexture(int nameID)

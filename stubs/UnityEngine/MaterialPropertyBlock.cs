@@ -47,11 +47,6 @@ namespace UnityEngine
     {
         private readonly Dictionary<int, object> values = new Dictionary<int, object>();
 
-        internal int Count
-        {
-            get { return values.Count; }
-        }
-
         internal void Set(int id, object value)
         {
             values[id] = value;
@@ -75,11 +70,6 @@ namespace UnityEngine
         internal bool TryGet(int id, out object value)
         {
             return values.TryGetValue(id, out value);
-        }
-
-        internal void Clear()
-        {
-            values.Clear();
         }
 
         internal void CopyFrom(PropertySheet other)

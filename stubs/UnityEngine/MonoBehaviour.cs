@@ -86,15 +86,5 @@ namespace UnityEngine
         {
             PlayerLoopDriver.CancelInvokes(this, methodName);
         }
-
-        public bool IsInvoking()
-        {
-            return PlayerLoopDriver.IsInvoking(this, null);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return PlayerLoopDriver.IsInvoking(this, methodName);
-        }
     }
 }

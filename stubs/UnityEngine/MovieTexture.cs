@@ -17,19 +17,9 @@ namespace UnityEngine
             get { return playing; }
         }
 
-        /// <summary>Length in seconds as set by whoever built the movie (0 when unknown).</summary>
-        public float duration { get; set; }
-
-        public AudioClip audioClip { get; set; }
-
         public void Play()
         {
             playing = true;
-        }
-
-        public void Pause()
-        {
-            playing = false;
         }
 
         public void Stop()

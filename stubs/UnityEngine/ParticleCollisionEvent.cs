@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine), written for this game's calls.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     /// <summary>Where a particle hit a collider.</summary>
@@ -8,8 +6,6 @@ namespace UnityEngine
     {
         internal Vector3 hitPoint;
         internal Vector3 hitNormal;
-        internal Vector3 hitVelocity;
-        internal Component hitCollider;
 
         public Vector3 intersection
         {
@@ -19,16 +15,6 @@ namespace UnityEngine
         public Vector3 normal
         {
             get { return hitNormal; }
-        }
-
-        public Vector3 velocity
-        {
-            get { return hitVelocity; }
-        }
-
-        public Component colliderComponent
-        {
-            get { return hitCollider; }
         }
     }
 
@@ -43,15 +29,6 @@ namespace UnityEngine
 
         public static int GetCollisionEvents(this ParticleSystem ps, GameObject go, ParticleCollisionEvent[] collisionEvents)
         {
-            return 0;
-        }
-
-        public static int GetCollisionEvents(this ParticleSystem ps, GameObject go, List<ParticleCollisionEvent> collisionEvents)
-        {
-            if (collisionEvents != null)
-            {
-                collisionEvents.Clear();
-            }
             return 0;
         }
     }

@@ -20,7 +20,6 @@ namespace UnityEngine
         private int aliveCount;
 
         private float mainDuration = 5f;
-        private bool mainLoop = true;
         private bool mainPlayOnAwake = true;
 
         // Emission module values.
@@ -44,26 +43,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isEmitting
-        {
-            get { return isPlaying && emitting; }
-        }
-
-        public bool isStopped
-        {
-            get { return !isPlaying && state != State.Paused; }
-        }
-
-        public bool isPaused
-        {
-            get { return state == State.Paused; }
-        }
-
-        public int particleCount
-        {
-            get { return aliveCount; }
-        }
-
         /// <summary>Playback position in seconds; it moves only through Simulate here.</summary>
         public float time { get; set; }
 
@@ -77,25 +56,7 @@ namespace UnityEngine
 
         public float startLifetime { get; set; } = 5f;
 
-        public float startSpeed { get; set; } = 5f;
-
-        public float startSize { get; set; } = 1f;
-
         public Color startColor { get; set; } = Color.white;
-
-        public float emissionRate
-        {
-            get { return emissionRateOverTime; }
-            set { emissionRateOverTime = value; }
-        }
-
-        public bool loop
-        {
-            get { return mainLoop; }
-            set { mainLoop = value; }
-        }
-
-        public float playbackSpeed { get; set; } = 1f;
 
         private ParticleSystem[] Targets(bool withChildren)
         {
@@ -125,11 +86,6 @@ namespace UnityEngine
             Stop(true, ParticleSystemStopBehavior.StopEmitting);
         }
 
-        public void Stop(bool withChildren)
-        {
-            Stop(withChildren, ParticleSystemStopBehavior.StopEmitting);
-        }
-
         public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
         {
             foreach (ParticleSystem ps in Targets(withChildren))
@@ -144,32 +100,6 @@ namespace UnityEngine
             }
         }
 
-        public void Pause()
-        {
-            Pause(true);
-        }
-
-        public void Pause(bool withChildren)
-        {
-            foreach (ParticleSystem ps in Targets(withChildren))
-            {
-                ps.state = State.Paused;
-            }
-        }
-
-        public void Clear()
-        {
-            Clear(true);
-        }
-
-        public void Clear(bool withChildren)
-        {
-            foreach (ParticleSystem ps in Targets(withChildren))
-            {
-                ps.aliveCount = 0;
-            }
-        }
-
         /// <summary>Adds count particles at once.</summary>
         public void Emit(int count)
         {
@@ -177,31 +107,6 @@ namespace UnityEngine
             {
                 aliveCount += count;
             }
-        }
-
-        /// <summary>Moves the playback position by t seconds (from 0 when restart) and leaves the
-        /// systems paused, as Unity does. Nothing is simulated.</summary>
-        public void Simulate(float t, bool withChildren, bool restart)
-        {
-            foreach (ParticleSystem ps in Targets(withChildren))
-            {
-                ps.time = restart ? t : ps.time + t;
-                if (!ps.mainLoop && ps.time > ps.mainDuration)
-                {
-                    ps.time = ps.mainDuration;
-                }
-                ps.state = State.Paused;
-            }
-        }
-
-        public void Simulate(float t, bool withChildren)
-        {
-            Simulate(t, withChildren, true);
-        }
-
-        public void Simulate(float t)
-        {
-            Simulate(t, true, true);
         }
 
         public struct EmissionModule

@@ -15,7 +15,6 @@ namespace UnityEngine
         private static readonly bool[,] s_IgnoredLayers = new bool[32, 32];
         private static readonly HashSet<long> s_IgnoredPairs = new HashSet<long>();
 
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
         public static bool queriesHitTriggers { get; set; } = true;
 
         // ---- Raycast ----
@@ -31,25 +30,9 @@ namespace UnityEngine
             return ClosestCast(origin, direction, 0f, maxDistance, layerMask, queryTriggerInteraction, null, out hitInfo);
         }
 
-        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            RaycastHit hit;
-            return Raycast(ray.origin, ray.direction, out hit, maxDistance, layerMask, queryTriggerInteraction);
-        }
-
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-        }
-
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return AllCasts(origin, direction, 0f, maxDistance, layerMask, queryTriggerInteraction);
-        }
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return AllCasts(ray.origin, ray.direction, 0f, maxDistance, layerMask, queryTriggerInteraction);
         }
 
         public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -71,25 +54,9 @@ namespace UnityEngine
             return ClosestCast(origin, direction, radius, maxDistance, layerMask, queryTriggerInteraction, null, out hitInfo);
         }
 
-        public static bool SphereCast(Ray ray, float radius, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            RaycastHit hit;
-            return SphereCast(ray.origin, radius, ray.direction, out hit, maxDistance, layerMask, queryTriggerInteraction);
-        }
-
         public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return SphereCast(ray.origin, radius, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-        }
-
-        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return AllCasts(origin, direction, radius, maxDistance, layerMask, queryTriggerInteraction);
-        }
-
-        public static RaycastHit[] SphereCastAll(Ray ray, float radius, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return AllCasts(ray.origin, ray.direction, radius, maxDistance, layerMask, queryTriggerInteraction);
         }
 
         // ---- overlaps ----
@@ -102,30 +69,6 @@ namespace UnityEngine
                 if (SphereTouches(c, position, radius)) found.Add(c);
             }
             return found.ToArray();
-        }
-
-        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            List<Collider> found = new List<Collider>();
-            foreach (Collider c in Candidates(layerMask, queryTriggerInteraction))
-            {
-                if (c.GetWorldShape().OverlapsBox(center, orientation, halfExtents)) found.Add(c);
-            }
-            return found.ToArray();
-        }
-
-        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents)
-        {
-            return OverlapBox(center, halfExtents, Quaternion.identity);
-        }
-
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            foreach (Collider c in Candidates(layerMask, queryTriggerInteraction))
-            {
-                if (SphereTouches(c, position, radius)) return true;
-            }
-            return false;
         }
 
         public static bool CheckCapsule(Vector3 start, Vector3 end, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -233,20 +176,6 @@ namespace UnityEngine
                 }
             }
             return found;
-        }
-
-        private static RaycastHit[] AllCasts(Vector3 origin, Vector3 direction, float radius, float maxDistance, int layerMask, QueryTriggerInteraction q)
-        {
-            List<RaycastHit> hits = new List<RaycastHit>();
-            Vector3 dir = direction.normalized;
-            if (dir == Vector3.zero || maxDistance < 0f) return hits.ToArray();
-            foreach (Collider c in Candidates(layerMask, q))
-            {
-                RaycastHit h;
-                if (CastOne(c, origin, dir, radius, maxDistance, out h)) hits.Add(h);
-            }
-            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
-            return hits.ToArray();
         }
     }
 }

@@ -54,33 +54,6 @@ namespace UnityEngine
             return s;
         }
 
-        public Bounds Bounds
-        {
-            get
-            {
-                switch (kind)
-                {
-                    case ShapeKind.Sphere:
-                        return new Bounds(center, Vector3.one * (radius * 2f));
-                    case ShapeKind.Capsule:
-                    {
-                        Bounds b = new Bounds(p0, Vector3.one * (radius * 2f));
-                        b.Encapsulate(new Bounds(p1, Vector3.one * (radius * 2f)));
-                        return b;
-                    }
-                    default:
-                    {
-                        Vector3 ax = rotation * Vector3.right, ay = rotation * Vector3.up, az = rotation * Vector3.forward;
-                        Vector3 ext = new Vector3(
-                            Math.Abs(ax.x) * half.x + Math.Abs(ay.x) * half.y + Math.Abs(az.x) * half.z,
-                            Math.Abs(ax.y) * half.x + Math.Abs(ay.y) * half.y + Math.Abs(az.y) * half.z,
-                            Math.Abs(ax.z) * half.x + Math.Abs(ay.z) * half.y + Math.Abs(az.z) * half.z);
-                        return new Bounds(center, ext * 2f);
-                    }
-                }
-            }
-        }
-
         // Closest point of the solid shape to p (p itself when inside).
         public Vector3 ClosestPoint(Vector3 p)
         {
@@ -107,11 +80,6 @@ namespace UnityEngine
                     return center + rotation * l;
                 }
             }
-        }
-
-        public bool Contains(Vector3 p)
-        {
-            return (ClosestPoint(p) - p).sqrMagnitude < 1e-10f;
         }
 
         // Distance from the segment a-b to the solid shape (0 when they touch).
@@ -211,21 +179,6 @@ namespace UnityEngine
             t = best;
             normal = rotation * bestN;
             return true;
-        }
-
-        // Separating-axis test between this shape and an oriented box.
-        public bool OverlapsBox(Vector3 c, Quaternion rot, Vector3 h)
-        {
-            WorldShape query = Box(c, rot, h);
-            switch (kind)
-            {
-                case ShapeKind.Sphere:
-                    return (query.ClosestPoint(center) - center).sqrMagnitude <= radius * radius;
-                case ShapeKind.Capsule:
-                    return query.SegmentDistance(p0, p1) <= radius;
-                default:
-                    return Geometry.BoxBox(center, rotation, half, c, rot, h);
-            }
         }
     }
 
@@ -382,29 +335,6 @@ namespace UnityEngine
             Vector3 n = Vector3.zero;
             n[enterAxis] = d[enterAxis] > 0f ? -1f : 1f;
             normal = n;
-            return true;
-        }
-
-        public static bool BoxBox(Vector3 ca, Quaternion ra, Vector3 ha, Vector3 cb, Quaternion rb, Vector3 hb)
-        {
-            Vector3[] A = { ra * Vector3.right, ra * Vector3.up, ra * Vector3.forward };
-            Vector3[] B = { rb * Vector3.right, rb * Vector3.up, rb * Vector3.forward };
-            Vector3 tv = cb - ca;
-            Vector3[] axes = new Vector3[15];
-            int n = 0;
-            for (int i = 0; i < 3; i++) axes[n++] = A[i];
-            for (int i = 0; i < 3; i++) axes[n++] = B[i];
-            for (int i = 0; i < 3; i++)
-            {
-                for (int j = 0; j < 3; j++) axes[n++] = Vector3.Cross(A[i], B[j]);
-            }
-            foreach (Vector3 axis in axes)
-            {
-                if (axis.sqrMagnitude < 1e-10f) continue;
-                float pa = Math.Abs(Vector3.Dot(A[0], axis)) * ha.x + Math.Abs(Vector3.Dot(A[1], axis)) * ha.y + Math.Abs(Vector3.Dot(A[2], axis)) * ha.z;
-                float pb = Math.Abs(Vector3.Dot(B[0], axis)) * hb.x + Math.Abs(Vector3.Dot(B[1], axis)) * hb.y + Math.Abs(Vector3.Dot(B[2], axis)) * hb.z;
-                if (Math.Abs(Vector3.Dot(tv, axis)) > pa + pb) return false;
-            }
             return true;
         }
     }

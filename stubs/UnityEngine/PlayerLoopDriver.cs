@@ -182,23 +182,6 @@ namespace UnityEngine
             return list;
         }
 
-        internal static int RootIndex(Transform t)
-        {
-            int i = 0;
-            foreach (GameObject go in gameObjects)
-            {
-                if (!go.destroyed && go.transform.parentRef is null)
-                {
-                    if (ReferenceEquals(go.transform, t))
-                    {
-                        return i;
-                    }
-                    i++;
-                }
-            }
-            return 0;
-        }
-
         internal static List<Object> FindLive(Type type, bool includeInactive)
         {
             List<Object> found = new List<Object>();
@@ -699,18 +682,6 @@ namespace UnityEngine
                     invokes.Remove(e);
                 }
             }
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            foreach (InvokeEntry e in invokes)
-            {
-                if (ReferenceEquals(e.owner, owner) && (method == null || e.method == method))
-                {
-                    return true;
-                }
-            }
-            return false;
         }
 
         static void RunInvokes()

@@ -93,59 +93,6 @@ namespace UnityEngine
             return sb.ToString();
         }
 
-        public static void SetInt(string key, int value)
-        {
-            Values[key] = value;
-            changed = true;
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            Values[key] = value;
-            changed = true;
-        }
-
-        public static void SetString(string key, string value)
-        {
-            Values[key] = value ?? "";
-            changed = true;
-        }
-
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            object v;
-            return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            object v;
-            return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
-        }
-
-        public static string GetString(string key, string defaultValue = "")
-        {
-            object v;
-            return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue;
-        }
-
-        public static bool HasKey(string key)
-        {
-            return Values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-            changed = true;
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            changed = true;
-        }
-
         public static void Save()
         {
             List<string> lines = new List<string>();

@@ -8,14 +8,6 @@ namespace UnityEngine
         private static System.Random s_Rng = new System.Random();
         private static readonly object s_Lock = new object();
 
-        public static void InitState(int seed)
-        {
-            lock (s_Lock)
-            {
-                s_Rng = new System.Random(seed);
-            }
-        }
-
         private static double Next()
         {
             lock (s_Lock)
@@ -43,8 +35,6 @@ namespace UnityEngine
             return minInclusive + (int)Math.Floor(Next() * ((long)maxExclusive - minInclusive));
         }
 
-        public static float value { get { return Range(0f, 1f); } }
-
         public static Vector3 insideUnitSphere
         {
             get
@@ -62,16 +52,6 @@ namespace UnityEngine
                 double a = Next() * 2.0 * Math.PI;
                 double r = Math.Sqrt(1.0 - zc * zc);
                 return new Vector3((float)(r * Math.Cos(a)), (float)(r * Math.Sin(a)), (float)zc);
-            }
-        }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                double a = Next() * 2.0 * Math.PI;
-                double r = Math.Sqrt(Next());
-                return new Vector2((float)(r * Math.Cos(a)), (float)(r * Math.Sin(a)));
             }
         }
     }

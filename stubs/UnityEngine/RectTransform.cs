@@ -4,20 +4,6 @@ namespace UnityEngine
     // Keeps anchors, pivot, size and offsets; rect is computed from them and the parent's rect.
     public sealed class RectTransform : Transform
     {
-        public enum Edge
-        {
-            Left = 0,
-            Right = 1,
-            Top = 2,
-            Bottom = 3
-        }
-
-        public enum Axis
-        {
-            Horizontal = 0,
-            Vertical = 1
-        }
-
         Vector2 anchorMinValue = new Vector2(0.5f, 0.5f);
         Vector2 anchorMaxValue = new Vector2(0.5f, 0.5f);
         Vector2 pivotValue = new Vector2(0.5f, 0.5f);
@@ -25,18 +11,6 @@ namespace UnityEngine
 
         internal RectTransform()
         {
-        }
-
-        public Vector2 anchorMin
-        {
-            get { return anchorMinValue; }
-            set { anchorMinValue = value; }
-        }
-
-        public Vector2 anchorMax
-        {
-            get { return anchorMaxValue; }
-            set { anchorMaxValue = value; }
         }
 
         public Vector2 pivot
@@ -55,12 +29,6 @@ namespace UnityEngine
         {
             get { return new Vector2(localPositionValue.x, localPositionValue.y); }
             set { localPositionValue = new Vector3(value.x, value.y, localPositionValue.z); }
-        }
-
-        public Vector3 anchoredPosition3D
-        {
-            get { return localPositionValue; }
-            set { localPositionValue = value; }
         }
 
         Vector2 ParentSize
@@ -118,37 +86,6 @@ namespace UnityEngine
         {
             sizeDeltaValue = new Vector2(max.x - min.x, max.y - min.y);
             anchoredPosition = new Vector2(min.x + sizeDeltaValue.x * pivotValue.x, min.y + sizeDeltaValue.y * pivotValue.y);
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            Vector2 ps = ParentSize;
-            if (axis == Axis.Horizontal)
-            {
-                sizeDeltaValue.x = size - ps.x * (anchorMaxValue.x - anchorMinValue.x);
-            }
-            else
-            {
-                sizeDeltaValue.y = size - ps.y * (anchorMaxValue.y - anchorMinValue.y);
-            }
-        }
-
-        public void GetLocalCorners(Vector3[] fourCornersArray)
-        {
-            Rect r = rect;
-            fourCornersArray[0] = new Vector3(r.xMin, r.yMin, 0f);
-            fourCornersArray[1] = new Vector3(r.xMin, r.yMax, 0f);
-            fourCornersArray[2] = new Vector3(r.xMax, r.yMax, 0f);
-            fourCornersArray[3] = new Vector3(r.xMax, r.yMin, 0f);
-        }
-
-        public void GetWorldCorners(Vector3[] fourCornersArray)
-        {
-            GetLocalCorners(fourCornersArray);
-            for (int i = 0; i < 4; i++)
-            {
-                fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
-            }
         }
     }
 }

@@ -19,11 +19,5 @@ namespace UnityEngine
         public static int reflectionBounces { get; set; } = 1;
 
         public static Material skybox { get; set; }
-
-        public static bool fog { get; set; }
-
-        public static Color fogColor { get; set; } = new Color(0.5f, 0.5f, 0.5f, 1f);
-
-        public static float fogDensity { get; set; } = 0.01f;
     }
 }

@@ -28,8 +28,6 @@ namespace UnityEngine
 
         public ReflectionProbeUsage reflectionProbeUsage { get; set; } = ReflectionProbeUsage.BlendProbes;
 
-        public int sortingOrder { get; set; }
-
         public Material sharedMaterial
         {
             get { return shared.Length > 0 ? shared[0] : null; }
@@ -111,22 +109,6 @@ namespace UnityEngine
             block.CopyFrom(properties.sheet);
         }
 
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
-        {
-            if (dest == null)
-            {
-                return;
-            }
-            if (block == null)
-            {
-                dest.sheet.Clear();
-            }
-            else
-            {
-                dest.sheet.CopyFrom(block);
-            }
-        }
-
         /// <summary>The local-space box of what this renderer draws, if known (not Unity API).</summary>
         internal virtual bool TryGetLocalBounds(out Bounds local)
         {
@@ -159,27 +141,6 @@ namespace UnityEngine
                     world.Encapsulate(t.TransformPoint(corner));
                 }
                 return world;
-            }
-        }
-
-        public bool isVisible
-        {
-            get
-            {
-                if (!isEnabled || !gameObject.activeInHierarchy)
-                {
-                    return false;
-                }
-                Bounds b = bounds;
-                Camera[] cameras = Camera.allCameras;
-                for (int i = 0; i < cameras.Length; i++)
-                {
-                    if (cameras[i].Sees(b))
-                    {
-                        return true;
-                    }
-                }
-                return false;
             }
         }
     }

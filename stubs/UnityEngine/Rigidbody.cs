@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine), written for this game's calls.
-using System;
-
 namespace UnityEngine
 {
     // Keeps its values; forces change the velocity at once (no simulation integrates it over frames).
@@ -9,55 +7,14 @@ namespace UnityEngine
         private float m_Mass = 1f;
 
         public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
         public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
         public bool detectCollisions { get; set; } = true;
-        public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
         public RigidbodyConstraints constraints { get; set; }
-
-        public float mass
-        {
-            get { return m_Mass; }
-            set { m_Mass = Math.Max(1e-7f, value); }
-        }
-
-        public Vector3 position
-        {
-            get { return transform.position; }
-            set { transform.position = value; }
-        }
-
-        public Quaternion rotation
-        {
-            get { return transform.rotation; }
-            set { transform.rotation = value; }
-        }
-
-        public void MovePosition(Vector3 position) { transform.position = position; }
-
-        public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
-
-        public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 
         public void AddForce(Vector3 force, ForceMode mode)
         {
             if (isKinematic) return;
             velocity = ApplyConstraints(velocity + VelocityChange(force, mode), RigidbodyConstraints.FreezePositionX, RigidbodyConstraints.FreezePositionY, RigidbodyConstraints.FreezePositionZ);
-        }
-
-        public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
-
-        public void AddForce(float x, float y, float z, ForceMode mode) { AddForce(new Vector3(x, y, z), mode); }
-
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.rotation * force, mode); }
-
-        // Unit inertia is assumed: torque changes the angular velocity like a force changes the velocity.
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
-        {
-            if (isKinematic) return;
-            angularVelocity = ApplyConstraints(angularVelocity + VelocityChange(torque, mode), RigidbodyConstraints.FreezeRotationX, RigidbodyConstraints.FreezeRotationY, RigidbodyConstraints.FreezeRotationZ);
         }
 
         // Pushes away from the explosion, stronger nearer it (linear falloff to zero at the radius; radius 0 = no falloff);
@@ -74,10 +31,6 @@ namespace UnityEngine
             float falloff = explosionRadius > 0f ? 1f - distance / explosionRadius : 1f;
             AddForce(dir * (explosionForce * falloff), mode);
         }
-
-        public void Sleep() { velocity = Vector3.zero; angularVelocity = Vector3.zero; }
-
-        public void WakeUp() { }
 
         private Vector3 VelocityChange(Vector3 f, ForceMode mode)
         {

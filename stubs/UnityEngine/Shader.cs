@@ -54,40 +54,12 @@ namespace UnityEngine
             }
         }
 
-        internal static string IDToName(int id)
-        {
-            lock (ids)
-            {
-                return id >= 0 && id < idNames.Count ? idNames[id] : null;
-            }
-        }
-
         public static void SetGlobalFloat(string name, float value)
         {
             SetGlobal(PropertyToID(name), value);
         }
 
-        public static void SetGlobalFloat(int nameID, float value)
-        {
-            SetGlobal(nameID, value);
-        }
-
         public static void SetGlobalVector(string name, Vector4 value)
-        {
-            SetGlobal(PropertyToID(name), value);
-        }
-
-        public static void SetGlobalVector(int nameID, Vector4 value)
-        {
-            SetGlobal(nameID, value);
-        }
-
-        public static void SetGlobalColor(string name, Color value)
-        {
-            SetGlobal(PropertyToID(name), value);
-        }
-
-        public static void SetGlobalTexture(string name, Texture value)
         {
             SetGlobal(PropertyToID(name), value);
         }

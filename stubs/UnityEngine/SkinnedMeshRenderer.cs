@@ -7,17 +7,10 @@ namespace UnityEngine
     public class SkinnedMeshRenderer : Renderer
     {
         private readonly Dictionary<int, float> weights = new Dictionary<int, float>();
-        private Transform[] boneList = new Transform[0];
 
         public Mesh sharedMesh { get; set; }
 
         public Bounds localBounds { get; set; }
-
-        public Transform[] bones
-        {
-            get { return (Transform[])boneList.Clone(); }
-            set { boneList = value == null ? new Transform[0] : (Transform[])value.Clone(); }
-        }
 
         public void SetBlendShapeWeight(int index, float value)
         {

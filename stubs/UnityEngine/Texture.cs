@@ -17,16 +17,7 @@ namespace UnityEngine
             get { return texHeight; }
         }
 
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-
         public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
-    }
-
-    public enum FilterMode
-    {
-        Point = 0,
-        Bilinear = 1,
-        Trilinear = 2
     }
 
     public enum TextureWrapMode

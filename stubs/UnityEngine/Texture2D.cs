@@ -11,10 +11,6 @@ namespace UnityEngine
     {
         private Color[] pixels;
 
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true, false)
-        {
-        }
-
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false)
         {
         }

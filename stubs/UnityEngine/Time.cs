@@ -71,11 +71,6 @@ namespace UnityEngine
 
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
-        public static float fixedTime
-        {
-            get { return fixedTimeValue; }
-        }
-
         public static int frameCount
         {
             get { return frames; }

@@ -133,48 +133,6 @@ namespace UnityEngine
             return children[index];
         }
 
-        public int GetSiblingIndex()
-        {
-            return parentRef is null ? PlayerLoopDriver.RootIndex(this) : parentRef.children.IndexOf(this);
-        }
-
-        public void SetSiblingIndex(int index)
-        {
-            if (parentRef is null)
-            {
-                return;
-            }
-            List<Transform> list = parentRef.children;
-            list.Remove(this);
-            if (index < 0)
-            {
-                index = 0;
-            }
-            if (index > list.Count)
-            {
-                index = list.Count;
-            }
-            list.Insert(index, this);
-        }
-
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform c in children.ToArray())
-            {
-                c.SetParent(null, true);
-            }
-        }
-
         public bool IsChildOf(Transform p)
         {
             for (Transform t = this; !(t is null); t = t.parentRef)
@@ -244,12 +202,6 @@ namespace UnityEngine
             set { localScaleValue = value; }
         }
 
-        public Vector3 localEulerAngles
-        {
-            get { return localRotationValue.eulerAngles; }
-            set { localRotationValue = Quaternion.Euler(value); }
-        }
-
         // ---- world values ----
 
         public Vector3 position
@@ -302,11 +254,6 @@ namespace UnityEngine
             }
         }
 
-        public Matrix4x4 worldToLocalMatrix
-        {
-            get { return localToWorldMatrix.inverse; }
-        }
-
         // ---- conversions ----
 
         public Vector3 TransformPoint(Vector3 p)
@@ -337,18 +284,7 @@ namespace UnityEngine
             return Quaternion.Inverse(rotation) * d;
         }
 
-        public Vector3 TransformVector(Vector3 v)
-        {
-            Vector3 inParent = localRotationValue * Vector3.Scale(localScaleValue, v);
-            return parentRef is null ? inParent : parentRef.TransformVector(inParent);
-        }
-
         // ---- movement ----
-
-        public void Translate(Vector3 translation)
-        {
-            Translate(translation, Space.Self);
-        }
 
         public void Translate(Vector3 translation, Space relativeTo)
         {

@@ -59,11 +59,6 @@ namespace UnityEngine
             });
         }
 
-        public bool isDone
-        {
-            get { return done; }
-        }
-
         public override bool keepWaiting
         {
             get { return !done; }
@@ -72,11 +67,6 @@ namespace UnityEngine
         public string error
         {
             get { return done ? errorText : null; }
-        }
-
-        public byte[] bytes
-        {
-            get { return done ? data : new byte[0]; }
         }
 
         public string text

@@ -10,7 +10,6 @@ namespace UnityEngine.Audio
     {
         private readonly Dictionary<string, float> exposed = new Dictionary<string, float>();
         private readonly Dictionary<string, AudioMixerSnapshot> snapshots = new Dictionary<string, AudioMixerSnapshot>();
-        private readonly List<AudioMixerGroup> groups = new List<AudioMixerGroup>();
 
         public AudioMixer()
         {
@@ -58,51 +57,6 @@ namespace UnityEngine.Audio
                 snapshots[name] = snapshot;
             }
             return snapshot;
-        }
-
-        /// <summary>Groups whose path ("Master/Music/...") contains the sub path, case-insensitively;
-        /// a group of that exact name is made when none exists yet.</summary>
-        public AudioMixerGroup[] FindMatchingGroups(string subPath)
-        {
-            string wanted = subPath ?? string.Empty;
-            List<AudioMixerGroup> result = new List<AudioMixerGroup>();
-            foreach (AudioMixerGroup group in groups)
-            {
-                if (group.name.IndexOf(wanted, System.StringComparison.OrdinalIgnoreCase) >= 0)
-                {
-                    result.Add(group);
-                }
-            }
-            if (result.Count == 0 && wanted.Length > 0)
-            {
-                AudioMixerGroup made = new AudioMixerGroup(this, wanted);
-                groups.Add(made);
-                result.Add(made);
-            }
-            return result.ToArray();
-        }
-
-        /// <summary>Moves to the snapshot with the largest weight.</summary>
-        public void TransitionToSnapshots(AudioMixerSnapshot[] snapshots, float[] weights, float timeToReach)
-        {
-            if (snapshots == null || weights == null)
-            {
-                return;
-            }
-            AudioMixerSnapshot best = null;
-            float bestWeight = float.NegativeInfinity;
-            for (int i = 0; i < snapshots.Length && i < weights.Length; i++)
-            {
-                if (snapshots[i] != null && weights[i] > bestWeight)
-                {
-                    best = snapshots[i];
-                    bestWeight = weights[i];
-                }
-            }
-            if (best != null)
-            {
-                currentSnapshot = best;
-            }
         }
     }
 }

@@ -4,17 +4,5 @@ namespace UnityEngine.EventSystems
     /// <summary>Data passed with a UI event.</summary>
     public class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem)
-        {
-            currentInputModuleSystem = eventSystem;
-        }
-
-        /// <summary>The event system that raised the event.</summary>
-        public EventSystem currentInputModuleSystem { get; private set; }
-
-        public GameObject selectedObject
-        {
-            get { return currentInputModuleSystem != null ? currentInputModuleSystem.currentSelectedGameObject : null; }
-        }
     }
 }

@@ -28,16 +28,6 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        public static bool operator ==(Scene a, Scene b)
-        {
-            return a.handle == b.handle;
-        }
-
-        public static bool operator !=(Scene a, Scene b)
-        {
-            return a.handle != b.handle;
-        }
-
         public override bool Equals(object other)
         {
             return other is Scene && ((Scene)other).handle == handle;

@@ -111,11 +111,6 @@ namespace UnityEngine.SceneManagement
             return buildScenes.Count - 1;
         }
 
-        static string NameOf(int buildIndex)
-        {
-            return buildIndex >= 0 && buildIndex < buildScenes.Count ? buildScenes[buildIndex] : "Scene" + buildIndex;
-        }
-
         public static Scene GetActiveScene()
         {
             return new Scene(activeHandle);
@@ -131,16 +126,6 @@ namespace UnityEngine.SceneManagement
             requests.Add(new LoadRequest { name = sceneName, buildIndex = IndexOf(sceneName), mode = mode });
         }
 
-        public static void LoadScene(int sceneBuildIndex)
-        {
-            LoadScene(sceneBuildIndex, LoadSceneMode.Single);
-        }
-
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
-        {
-            requests.Add(new LoadRequest { name = NameOf(sceneBuildIndex), buildIndex = sceneBuildIndex, mode = mode });
-        }
-
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             return LoadSceneAsync(sceneName, LoadSceneMode.Single);
@@ -152,16 +137,6 @@ namespace UnityEngine.SceneManagement
             r.op.completeFrame = Time.frameCount + 1;
             asyncRequests.Add(r);
             return r.op;
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
-        {
-            return LoadSceneAsync(NameOf(sceneBuildIndex), LoadSceneMode.Single);
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
-        {
-            return LoadSceneAsync(NameOf(sceneBuildIndex), mode);
         }
 
         static void Unload(SceneInfo info)

@@ -3,18 +3,16 @@ using UnityEngine;
 
 namespace RAIN.Motion
 {
-    /// <summary>A point to move to or look at: a fixed position, or a transform followed as it moves.</summary>
+    /// <summary>A point to move to or look at: a transform followed as it moves.</summary>
     [System.Serializable]
     public class MoveLookTarget
     {
-        private Vector3 vectorTarget;
-
         public Transform TransformTarget { get; set; }
 
-        /// <summary>The target's current position: the transform's when one is set, otherwise the vector.</summary>
+        /// <summary>The target's current position: the transform's when one is set, otherwise the origin.</summary>
         public Vector3 Position
         {
-            get { return TransformTarget != null ? TransformTarget.position : vectorTarget; }
+            get { return TransformTarget != null ? TransformTarget.position : Vector3.zero; }
         }
     }
 }

@@ -7,10 +7,8 @@ namespace UnityEngine
     public sealed class AudioSource : Behaviour
     {
         private bool playing;
-        private bool paused;
         private float startStamp;
         private float baseTime;
-        private float oneShotEnd = -1f;
 
         public AudioClip clip { get; set; }
 
@@ -34,7 +32,7 @@ namespace UnityEngine
             get
             {
                 Advance();
-                if (!playing || paused)
+                if (!playing)
                 {
                     return baseTime;
                 }
@@ -62,14 +60,14 @@ namespace UnityEngine
             get
             {
                 Advance();
-                return (playing && !paused) || (oneShotEnd >= 0f && Now < oneShotEnd);
+                return playing;
             }
         }
 
         /// <summary>Ends a non-looping clip of known length once its time has run out.</summary>
         private void Advance()
         {
-            if (!playing || paused || loop)
+            if (!playing || loop)
             {
                 return;
             }
@@ -89,7 +87,6 @@ namespace UnityEngine
         public void PlayDelayed(float delay)
         {
             playing = true;
-            paused = false;
             baseTime = 0f;
             // A delayed start counts from now plus the delay; time reads 0 until then.
             startStamp = Now + (delay > 0f ? delay : 0f);
@@ -98,9 +95,7 @@ namespace UnityEngine
         public void Stop()
         {
             playing = false;
-            paused = false;
             baseTime = 0f;
-            oneShotEnd = -1f;
         }
     }
 }

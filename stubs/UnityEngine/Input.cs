@@ -3,20 +3,13 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    // Fed by the host or a test through the Set* methods; the values are taken over at the start of each frame,
+    // Keys are fed by the host or a test through SetKey; they are taken over at the start of each frame,
     // so GetKeyDown/GetKeyUp answer true for exactly the frame after the change.
     public static class Input
     {
         static readonly HashSet<KeyCode> fedKeys = new HashSet<KeyCode>();
-        static readonly HashSet<string> fedButtons = new HashSet<string>();
-        static readonly Dictionary<string, float> fedAxes = new Dictionary<string, float>();
         static HashSet<KeyCode> keys = new HashSet<KeyCode>();
         static HashSet<KeyCode> lastKeys = new HashSet<KeyCode>();
-        static HashSet<string> buttons = new HashSet<string>();
-        static HashSet<string> lastButtons = new HashSet<string>();
-        static Dictionary<string, float> axes = new Dictionary<string, float>();
-        static string fedInputString = "";
-        static string frameInputString = "";
 
         // ---- feed (not Unity API) ----
 
@@ -38,25 +31,13 @@ namespace UnityEngine
         {
             lastKeys = keys;
             keys = new HashSet<KeyCode>(fedKeys);
-            lastButtons = buttons;
-            buttons = new HashSet<string>(fedButtons);
-            axes = new Dictionary<string, float>(fedAxes);
-            frameInputString = fedInputString;
-            fedInputString = "";
         }
 
         internal static void ResetState()
         {
             fedKeys.Clear();
-            fedButtons.Clear();
-            fedAxes.Clear();
             keys = new HashSet<KeyCode>();
             lastKeys = new HashSet<KeyCode>();
-            buttons = new HashSet<string>();
-            lastButtons = new HashSet<string>();
-            axes = new Dictionary<string, float>();
-            fedInputString = "";
-            frameInputString = "";
             mousePosition = default(Vector3);
         }
 
@@ -92,10 +73,10 @@ namespace UnityEngine
             return GetKeyUp(KeyCode.Mouse0 + button);
         }
 
+        /// <summary>Only keys are fed here: every axis rests at 0.</summary>
         public static float GetAxis(string axisName)
         {
-            float v;
-            return axes.TryGetValue(axisName, out v) ? v : 0f;
+            return 0f;
         }
 
         public static float GetAxisRaw(string axisName)

@@ -3,13 +3,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    /// <summary>Mesh data kept as set: vertices, triangles, normals, uvs, colours and named blend shapes.
-    /// bounds follows the vertices (RecalculateBounds, or when vertices are set).</summary>
+    /// <summary>Mesh data kept as set: its bounds and its named blend shapes.</summary>
     public sealed class Mesh : Object
     {
-        private Vector3[] normalData = new Vector3[0];
-        private Vector2[] uvData = new Vector2[0];
-        private Color[] colorData = new Color[0];
         private readonly List<string> blendShapes = new List<string>();
         private Bounds box;
 

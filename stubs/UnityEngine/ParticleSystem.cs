@@ -43,7 +43,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Playback position in seconds; it moves only through Simulate here.</summary>
+        /// <summary>Playback position in seconds, kept as set.</summary>
         public float time { get; set; }
 
         public float duration

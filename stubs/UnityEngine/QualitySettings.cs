@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine), written for this game's calls.
 namespace UnityEngine
 {
-    /// <summary>Quality levels by name and the current level's settings, kept as set.</summary>
+    /// <summary>The current quality settings, kept as set.</summary>
     public sealed class QualitySettings : Object
     {
         public static int vSyncCount { get; set; } = 1;

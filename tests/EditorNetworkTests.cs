@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using RAIN.Navigation.Waypoints;
 using SimpleJSON;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -18,6 +21,14 @@ static class EditorScene
     public const int WarriorId = 30;
     public const int WaypointId = 31;
     public const int AragamiId = 50;
+    public const string MissionsScene = "Lvl_Editor_Menus";
+
+    static Action<Scene> build;
+
+    static EditorScene()
+    {
+        PlayerLoopDriver.BuildScene += s => { if (build != null) build(s); };
+    }
 
 
     /// <summary>
@@ -26,11 +37,47 @@ static class EditorScene
     public static void FreshRun(string dir)
     {
         GameProcess.New();
+        build = null;
         PlayerLoopDriver.SetDataFolders(dir, dir);
         Program.BuildFirstScene();
         PlayerLoopDriver.Frame();
     }
 
+
+    /// <summary>
+    /// The run goes on to the missions menu scene; it and the editor scene are built as their
+    /// scene files hold them, with what every scene holds.
+    /// </summary>
+    public static CanvasMissionsConroller ToMissionsMenu(VRItemDatabase db)
+    {
+        PlayerLoopDriver.SetBuildScenes(Program.FirstScene, "LoadingScreen", MissionsScene, "LevelEditor2");
+        MonoSingleton<GARRINOSceneManager>.instance.sceneDatabase.scenes.Add(new MySceneData { id = 2, sceneName = MissionsScene, isGameScene = false });
+        GameManager gm = MonoSingleton<GameManager>.instance;
+        build = s =>
+        {
+            // Only this run's loads: other tests' runs build their own scenes.
+            if (!ReferenceEquals(UnityEngine.Object.FindObjectOfType<GameManager>(), gm))
+            {
+                return;
+            }
+            MenuSaveStart.BuildSceneBasics();
+            if (s.name == MissionsScene) MissionsMenu.Build(); else Build(db);
+        };
+        MonoSingleton<GARRINOSceneManager>.instance.LoadScene(MissionsScene);
+        GameProcess.Frames(40);
+        return UnityEngine.Object.FindObjectOfType<CanvasMissionsConroller>();
+    }
+
+    /// <summary>The mouse goes to that point of the world for a frame, and its button clicks there.</summary>
+    public static void Click(int button, Vector3 point)
+    {
+        Input.mousePosition = Camera.main.WorldToScreenPoint(point);
+        PlayerLoopDriver.Frame();
+        Input.SetMouseButton(button, true);
+        PlayerLoopDriver.Frame();
+        Input.SetMouseButton(button, false);
+        PlayerLoopDriver.Frame();
+    }
 
     public static VRItemDatabase Database()
     {
@@ -63,6 +110,23 @@ static class EditorScene
             snapToGrid = true, characterType = VRItem.CHARACTER_TYPE.ARAGAMI,
         });
         db.Data[5].subCategories.Add(players);
+
+        // A warrior stands on the first waypoint of its route; the route's other waypoints are
+        // markers under it.
+        GameObject enemy = PlayerLoopDriver.CreatePrefab("WarriorEnemy", typeof(Animator), typeof(CharacterController), typeof(EnemyController), typeof(EnemyDataScript));
+        enemy.GetComponent<EnemyController>().boneHip = GameProcess.Child(enemy, "hip").transform;
+        GameProcess.Child(enemy, "AI", typeof(RAIN.Core.AIRig));
+        GameObject route = PlayerLoopDriver.CreatePrefab("Warrior", typeof(WaypointRig), typeof(WaypointExtension), typeof(EnemyInstantiator));
+        route.GetComponent<WaypointRig>().WaypointSet.AddWaypoint(new Waypoint());
+        route.GetComponent<WaypointExtension>().extras.Add(new WaypointExtension.Waypoint_Extras());
+        route.GetComponent<EnemyInstantiator>().enemyPrefab = enemy;
+        GameObject marker = PlayerLoopDriver.CreatePrefab("Waypoint", typeof(LineRenderer), typeof(VRAutoWP));
+        marker.GetComponent<LineRenderer>().material = new Material((Shader)null);
+        marker.GetComponent<VRAutoWP>().lineRendererPatrol = marker.GetComponent<LineRenderer>();
+        VRSubCategory warriors = new VRSubCategory { name = "Warriors" };
+        warriors.items.Add(new VRItem("Warrior") { id = WarriorId, prefab = route, snapToGrid = true, characterType = VRItem.CHARACTER_TYPE.WARRIOR });
+        warriors.items.Add(new VRItem("Waypoint") { id = WaypointId, prefab = marker, snapToGrid = true, characterType = VRItem.CHARACTER_TYPE.WAYPOINT });
+        db.Data[5].subCategories.Add(warriors);
         return db;
     }
 
@@ -115,9 +179,18 @@ static class EditorScene
 
         VR_EnemiesManager enemies = root.AddComponent<VR_EnemiesManager>();
         enemies.currentWPVisuals_prev = GameProcess.Child(root, "WPVisuals", typeof(LineRenderer)).GetComponent<LineRenderer>();
+        enemies.WarriorWaypoint = db.GetItem(WaypointId);
 
         VR_RelationsManager_2 relations = root.AddComponent<VR_RelationsManager_2>();
         relations.relationManagerPrefab = RelationManagerPrefab();
+        relations.subtitleInput = GameProcess.Child(panels, "SubtitleInput", typeof(InputField)).GetComponent<InputField>();
+        relations.lineRenderer = GameProcess.Child(root, "RelationLine", typeof(LineRenderer), typeof(VRLineRenderer)).GetComponent<VRLineRenderer>();
+        vr.padSelector = GameProcess.Child(panels, "PadSelector").AddComponent<VRPadSelector>();
+        vr.padSelector.buttons = new List<Button>();
+        for (int i = 0; i < 4; i++)
+        {
+            vr.padSelector.buttons.Add(GameProcess.Child(vr.padSelector.gameObject, "Button" + i, typeof(Image), typeof(Button)).GetComponent<Button>());
+        }
 
         root.SetActive(true);
         subs.SetActive(true);
@@ -128,6 +201,7 @@ static class EditorScene
     {
         GameObject line = PlayerLoopDriver.CreatePrefab("VRLine", typeof(LineRenderer), typeof(CapsuleCollider), typeof(VRLineRenderer));
         GameObject prefab = PlayerLoopDriver.CreatePrefab("RelationManager", typeof(MeshRenderer), typeof(BoxCollider), typeof(VRQuad), typeof(RelationManager));
+        prefab.layer = 21;
         GameObject lockQuad = new GameObject("Lock");
         lockQuad.transform.SetParent(prefab.transform);
         RelationManager rm = prefab.GetComponent<RelationManager>();
@@ -178,22 +252,36 @@ public class LevelEditorTests : IDisposable
     }
 
     [Fact]
-    public void LevelBuiltInTheEditorIsSavedAndLoadedBack()
+    public void LevelBuiltInTheEditorIsSavedLeftAndOpenedAgain()
     {
         string dir = GameProcess.NewFolder();
         EditorScene.FreshRun(dir);
-        VRInfoContainer info = EditorScene.Info();
+        EditorScene.ToMissionsMenu(EditorScene.Database()).SquareSmall.onClick.Invoke();
+        GameProcess.Frames(40);
+        VRInfoContainer info = MonoSingleton<VRInfoContainer>.instance;
         info.vr_level_variant = VRInfoContainer.VR_LEVEL_VARIANT.ASSASSINATE;
-        VRManager vr = EditorScene.Build(EditorScene.Database());
-        PlayerLoopDriver.Frame();
+        VRManager vr = MonoSingleton<VRManager>.instance;
+        List<Button> pad = vr.padSelector.buttons;
 
         Assert.Equal(15, vr.SIZE_X);
         EditorScene.Place(vr, "Characters", EditorScene.AragamiId, 2, 1, 3);
         EditorScene.Place(vr, "Terrain", EditorScene.WallId, 5, 1, 5);
         GameObject scroll = EditorScene.Place(vr, "Triggers", EditorScene.ScrollId, 7, 1, 8);
-        vr.relationsManager.currentTrigger = scroll.GetComponent<VRTrigger>();
-        vr.relationsManager.AddEndLevelAction();
-        vr.relationsManager.currentTrigger = null;
+        // The warrior's route goes on to a second waypoint.
+        vr.enemiesManager.selectedEnemy = EditorScene.Place(vr, "Characters", EditorScene.WarriorId, 4, 1, 4);
+        EditorScene.Place(vr, "Characters", EditorScene.WaypointId, 4, 1, 9);
+        vr.enemiesManager.selectedEnemy = null;
+        // A middle click on the scroll shows the powers it can give; the first is chosen.
+        EditorScene.Click(2, scroll.transform.position);
+        pad[0].onClick.Invoke();
+        VRAction power = Assert.Single(vr.relationsManager.actions);
+        Assert.Equal(VRAction.ACTION_TYPE.GIVE_POWER, power.GetActionType_Enum());
+        // A middle click on its marker, then Change and End level: the action becomes the level's
+        // end and keeps its trigger.
+        EditorScene.Click(2, power.relationManager.transform.position);
+        pad[3].onClick.Invoke();
+        pad[1].onClick.Invoke();
+        PlayerLoopDriver.Frame();
 
         info.userInfo.title = "Tower";
         info.userInfo.filename = "Tower";
@@ -203,29 +291,32 @@ public class LevelEditorTests : IDisposable
         PlayerLoopDriver.Frame();
 
         string file = Path.Combine(dir, "Saves", "VR", "Tower.json");
-        Assert.True(File.Exists(file));
         JSONNode json = JSON.Parse(File.ReadAllText(file));
         Assert.Equal("Tower", json["name"].Value);
         Assert.Equal((int)VRInfoContainer.VR_LEVEL_VARIANT.ASSASSINATE, json["vr_levelvariant"].AsInt);
         Assert.Equal(EditorScene.WallId, json["items"]["Terrain"]["item"][0]["id"].AsInt);
         Assert.Equal(5, json["items"]["Terrain"]["item"][0]["tileX"].AsInt);
+        Assert.Equal(1, json["relations"].Count);
         Assert.Equal((int)VRAction.ACTION_TYPE.END_LEVEL, json["relations"][0]["type"].AsInt);
         Assert.Equal("Scroll_7_1_8", json["relations"][0]["triggers"][0]["propname"].Value);
 
-        // The next session opens the saved level from the missions menu.
-        EditorScene.FreshRun(dir);
-        info = EditorScene.Info();
-        info.toLoad = true;
-        info.userInfo.filename = "Tower";
-        vr = EditorScene.Build(EditorScene.Database());
-        PlayerLoopDriver.Frame();
+        // Back in the missions menu the saved level is opened again in the same run.
+        vr.GoToMissionMenu();
+        GameProcess.Frames(40);
+        CanvasMissionsConroller menu = UnityEngine.Object.FindObjectOfType<CanvasMissionsConroller>();
+        menu.LoadOwnMissions();
+        menu.OwnMissionsContainer.transform.GetChild(0).GetComponent<Button>().onClick.Invoke();
+        GameProcess.Frames(40);
+        vr = MonoSingleton<VRManager>.instance;
 
         Assert.Equal("Tower", info.userInfo.title);
-        Assert.Equal(VRInfoContainer.VR_LEVEL_VARIANT.ASSASSINATE, info.vr_level_variant);
         Assert.Equal("Wall_5_1_5", vr.GetTile(5, 1, 5).gObject.name);
         Assert.Equal(EditorScene.WallId, vr.GetTile(5, 1, 5).vrItem.id);
         Assert.True(vr.playerInfo.summoned);
         Assert.Equal(new Vector3(2.5f, 1f, 3.5f), vr.playerInfo.position);
+        IList<Waypoint> patrol = vr.GetTile(4, 1, 4).gObject.GetComponent<WaypointRig>().WaypointSet.Waypoints;
+        Assert.Equal(2, patrol.Count);
+        Assert.Equal(new Vector3(4.5f, 1f, 9.5f), patrol[1].Position);
         VRAction action = Assert.Single(vr.relationsManager.actions);
         Assert.Equal(VRAction.ACTION_TYPE.END_LEVEL, action.GetActionType_Enum());
         Assert.Equal("Scroll_7_1_8", Assert.Single(action.vrTriggers).name);

@@ -42,11 +42,6 @@ static class MenuSaveStart
         GameProcess.New();
         Scenes.Clear();
         PlayerLoopDriver.SetDataFolders(folder, folder);
-        // The objective manager as the level's scene holds it, with its database.
-        GameObject objectives = new GameObject("ObjectiveManager");
-        objectives.SetActive(false);
-        objectives.AddComponent<ObjectiveManager>().objectiveDatabase = ScriptableObject.CreateInstance<ObjectiveDatabase>();
-        objectives.SetActive(true);
         Program.BuildFirstScene();
         GameManager gm = MonoSingleton<GameManager>.instance;
         booted = gm;
@@ -68,6 +63,11 @@ static class MenuSaveStart
         Scenes[sceneName] = () =>
         {
             BuildSceneBasics();
+            // The objective manager as the level's scene holds it, with its database.
+            GameObject objectives = new GameObject("ObjectiveManager");
+            objectives.SetActive(false);
+            objectives.AddComponent<ObjectiveManager>().objectiveDatabase = ScriptableObject.CreateInstance<ObjectiveDatabase>();
+            objectives.SetActive(true);
             Checkpoints list = new GameObject("Checkpoints").AddComponent<Checkpoints>();
             list.checkpoints = new System.Collections.Generic.List<Checkpoint>();
             for (int i = 0; i < checkpointCount; i++)

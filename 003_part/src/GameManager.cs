@@ -694,6 +694,13 @@ public class GameManager : MonoSingleton<GameManager> {
 		musicManager = MonoSingleton<MusicManager>.instance;
 		audioMixerManager = GetComponent<AudioMixerManager>();
         steamManager = SteamManagerRenravia.Instance;
+
+        // The GameManager and the managers it boots outlive scene loads; the scenes' own
+        // singletons go with their scene.
+        foreach (MonoBehaviour manager in new MonoBehaviour[] { this, data, sceneManager, levelState, audioManager, musicManager })
+        {
+            DontDestroyOnLoad(manager.gameObject);
+        }
 	}
 
     public override void OnSingletonDestroy()

@@ -3,8 +3,9 @@ using UnityEngine;
 /// <summary>
 /// Base of the game's managers: there is one live object of T. instance returns the registered
 /// object, else the one found in the scene, else a new GameObject carrying T (never while the
-/// application is quitting). The registered object survives scene loads when it sits on a root
-/// object; a second copy destroys its GameObject.
+/// application is quitting). A second copy destroys its GameObject. Like any object, the
+/// registered one goes with its scene; the game-wide ones are kept by DontDestroyOnLoad where the
+/// game boots them (GameManager) or by themselves.
 /// </summary>
 public class MonoSingleton<T> : MonoBehaviour where T : MonoBehaviour
 {
@@ -46,15 +47,7 @@ public class MonoSingleton<T> : MonoBehaviour where T : MonoBehaviour
             m_instance = this as T;
         }
 
-        if (m_instance == this)
-        {
-            // As in the engine, only a root object can be kept across scene loads.
-            if (transform.parent == null)
-            {
-                DontDestroyOnLoad(gameObject);
-            }
-        }
-        else
+        if (m_instance != this)
         {
             // A second copy (for example the one in a reloaded scene) removes itself.
             Destroy(gameObject);

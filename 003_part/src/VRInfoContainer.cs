@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Carries the choices of the editor's menus scene into the editor scene: which level to open,
 /// whether only to play it, the level's shape and size, its variant and the file and text the user
-/// gave it. It survives scene loads as a singleton.
+/// gave it. Unlike a scene's singletons, it is kept across scene loads.
 /// </summary>
 public class VRInfoContainer : MonoSingleton<VRInfoContainer>
 {
@@ -97,6 +97,19 @@ public class VRInfoContainer : MonoSingleton<VRInfoContainer>
         { new Vector3(15, 10, 30), new Vector3(25, 10, 50), new Vector3(35, 10, 75) },
     };
     #endregion
+
+    /// <summary>
+    /// The registered copy is kept across scene loads, so the editor scene reads what the menus
+    /// scene chose.
+    /// </summary>
+    protected override void Awake()
+    {
+        base.Awake();
+        if (MonoSingleton<VRInfoContainer>.instance == this)
+        {
+            DontDestroyOnLoad(gameObject);
+        }
+    }
 
     /// <summary>
     /// Starts a new editor session: nothing to load or play, and no file or texts yet. The shape,

@@ -1154,6 +1154,20 @@ public partial class VRManager : MonoSingleton<VRManager> {
             }
         }
 
+        // The special input on a relation marker selects that relation, and on a trigger (a prop
+        // or an area) selects the trigger; either shows its choices on the pad selector, so the
+        // enemy editing below does not take the input.
+        if (inputSpecial && itemPreview == null) {
+            if (relationsManager.SelectRelationManager()) {
+                ToRelationSelected();
+                return;
+            }
+            if (relationsManager.SelectTrigger()) {
+                ToTriggerSelected();
+                return;
+            }
+        }
+
         if (itemPreview == null) {
             if (hit.collider != null) {
                 VRPropInfoContainer vrItem = GetCollidedVRItem(hit.collider.gameObject);
@@ -4162,7 +4176,7 @@ public partial class VRManager : MonoSingleton<VRManager> {
         changePADState(INPUT_PAD_STATE.PAD_Selector);
         padSelector.RelationManagerSelected();
     }
-    void ToCreateNewAction() {
+    public void ToCreateNewAction() {
         PauseEditorInteraction(true);
         //give 3 options, new relation new inner subtitle, an empty new one.
         padSelector.CreateNewAction();

@@ -193,7 +193,7 @@ public class VRPadSelector : MonoBehaviour
             "Change", () =>
             {
                 GetRelations().changeAction = true;
-                CreateNewAction();
+                GetVR().ToCreateNewAction();
             });
     }
 
@@ -229,7 +229,7 @@ public class VRPadSelector : MonoBehaviour
     public void WarriorSpecialSelected(VRManager.TILE_INFO tile)
     {
         SetOptions(
-            "Action", CreateNewAction,
+            "Action", () => GetVR().ToCreateNewAction(),
             "Spawn", () => GetRelations().ToSpawnObject(),
             "Patrol", () =>
             {
@@ -256,7 +256,7 @@ public class VRPadSelector : MonoBehaviour
     {
         VRTrigger_Area area = GetRelations().currentTrigger as VRTrigger_Area;
         SetOptions(
-            "Action", CreateNewAction,
+            "Action", () => GetVR().ToCreateNewAction(),
             "Spawn", () => GetRelations().ToSpawnObject(),
             "Delete", () =>
             {

@@ -73,9 +73,9 @@ static class EditorScene
     {
         Input.mousePosition = Camera.main.WorldToScreenPoint(point);
         PlayerLoopDriver.Frame();
-        Input.SetMouseButton(button, true);
+        Input.SetKey(KeyCode.Mouse0 + button, true);
         PlayerLoopDriver.Frame();
-        Input.SetMouseButton(button, false);
+        Input.SetKey(KeyCode.Mouse0 + button, false);
         PlayerLoopDriver.Frame();
     }
 

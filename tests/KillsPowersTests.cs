@@ -155,16 +155,7 @@ public class ShadowPowersTests
 
         Assert.True(data.gameSkillTree.IsUnlocked(SkillData.SkillID.SHINEN));
 
-        GameObject wheelObject = new GameObject("UI_PowerWheel", typeof(CanvasGroup), typeof(CanvasGroupTools));
-        UI_PowerWheel wheel = wheelObject.AddComponent<UI_PowerWheel>();
-        wheel.slots = new Image[6];
-        for (int i = 0; i < 6; i++)
-        {
-            wheel.slots[i] = new GameObject("Slot" + i, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
-        }
-        wheel.selectedImage = new GameObject("Selected", typeof(Image)).GetComponent<Image>();
-        wheel.selectedText = new GameObject("Name", typeof(Text)).GetComponent<Text>();
-        wheel.selectedTextDescription = new GameObject("Description", typeof(Text)).GetComponent<Text>();
+        UI_PowerWheel wheel = PowerWheel();
         ShadowSystemsController shadows = player.GetComponent<ShadowSystemsController>();
         wheel.Init(shadows);
 
@@ -178,6 +169,161 @@ public class ShadowPowersTests
         data.LoadSavedData();
         Assert.True(data.gameSkillTree.IsUnlocked(SkillData.SkillID.SHINEN));
         Assert.False(data.gameSkillTree.IsUnlocked(SkillData.SkillID.KUNAI));
+    }
+
+    /// <summary>
+    /// The HUD's power wheel with its six slots, cursor and preview.
+    /// </summary>
+    static UI_PowerWheel PowerWheel()
+    {
+        GameObject wheelObject = new GameObject("UI_PowerWheel", typeof(CanvasGroup), typeof(CanvasGroupTools));
+        UI_PowerWheel wheel = wheelObject.AddComponent<UI_PowerWheel>();
+        wheel.slots = new Image[6];
+        for (int i = 0; i < 6; i++)
+        {
+            wheel.slots[i] = new GameObject("Slot" + i, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+        }
+        wheel.cursorRect = new GameObject("Cursor", typeof(RectTransform)).GetComponent<RectTransform>();
+        wheel.selectedImage = new GameObject("Selected", typeof(Image)).GetComponent<Image>();
+        wheel.selectedText = new GameObject("Name", typeof(Text)).GetComponent<Text>();
+        wheel.selectedTextDescription = new GameObject("Description", typeof(Text)).GetComponent<Text>();
+        return wheel;
+    }
+
+    /// <summary>
+    /// A level with the HUD's bar and wheel, the given powers unlocked, guards at the places, the
+    /// kill-ready player at the origin (the camera behind it aims at the floor 6 ahead) and that
+    /// floor, once everything has started.
+    /// </summary>
+    static ShadowSystemsController PowersLevel(string name, SkillData.SkillID[] powers, Vector3[] guards)
+    {
+        PowersScene.FreshRun(name);
+        GameData data = PowersScene.LoadSkills();
+        foreach (SkillData.SkillID id in powers)
+        {
+            data.gameSkillTree.UnlockSkill(id);
+        }
+        for (int i = 0; i < guards.Length; i++)
+        {
+            PowersScene.Enemy<WarriorController>("Warrior" + i, guards[i]);
+        }
+        PowersScene.InteractionBar();
+        PowerWheel();
+        ShadowSystemsController shadows = StealthKillTests.KillReadyPlayer(Vector3.zero).GetComponent<ShadowSystemsController>();
+        shadows.energyRecovery = 0f;
+        GameObject floor = new GameObject("Floor", typeof(BoxCollider));
+        floor.transform.position = new Vector3(0f, -0.1f, 0f);
+        floor.transform.localScale = new Vector3(40f, 0.2f, 40f);
+        GameProcess.Frames(4);
+        return shadows;
+    }
+
+    static void Press(KeyCode key)
+    {
+        Input.SetKey(key, true);
+        PlayerLoopDriver.Frame();
+        Input.SetKey(key, false);
+        GameProcess.Frames(2);
+    }
+
+    [Fact]
+    public void WheelKeyPicksShinenWhoseTriggerTakesThreeGuardsOnUsePower()
+    {
+        Vector3[] places = { new Vector3(2f, 0f, 6f), new Vector3(-2f, 0f, 6f), new Vector3(0f, 0f, 8f) };
+        ShadowSystemsController shadows = PowersLevel("wheel-shinen", new[] { SkillData.SkillID.KUNAI, SkillData.SkillID.SHINEN }, places);
+        shadows.shinenTriggerPrefab = PlayerLoopDriver.CreatePrefab("ShinenTrigger", typeof(SphereCollider), typeof(ShinenTrigger));
+        shadows.shinenTriggerPrefab.GetComponent<ShinenTrigger>().explosionPrefab = PlayerLoopDriver.CreatePrefab("ShinenExplosion");
+        GameManager gm = MonoSingleton<GameManager>.instance;
+        UI_PowerWheel wheel = gm.GetPowerWheelUI();
+        ShadowSystemsController.ShadowTechnique shinen = shadows.powerWheel[(int)SkillData.WheelPosition.East];
+        // The player's start readied the wheel with the first power.
+        Assert.Equal(SkillData.ShadowPowerID.Kunai, shadows.selectedShadowTechnique.GetPowerID());
+
+        // Held, the wheel key opens the wheel and stops time; the stick to the right picks Shinen.
+        Input.SetKey(KeyCode.D, true);
+        Input.SetKey(KeyCode.Q, true);
+        GameProcess.Frames(3);
+        Assert.True(wheel.IsOpen());
+        Assert.Equal(0f, Time.timeScale);
+        Input.SetKey(KeyCode.D, false);
+        Press(KeyCode.Q);
+        Assert.False(wheel.IsOpen());
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Same(shinen, shadows.selectedShadowTechnique);
+
+        // Use Power spawns the trigger where the player aims, for a use and energy.
+        Press(KeyCode.E);
+        ShinenTrigger trigger = shadows.shinenTriggerSpawned;
+        Assert.Equal(0f, trigger.transform.position.y, 3);
+        Assert.Equal(5.97f, trigger.transform.position.z, 1);
+        Assert.Equal(1, shinen.uses);
+        Assert.Equal(1f - shadows.techniqueCost, shadows.energy, 3);
+
+        // The guards that walk in are its victims and the bar offers the throw; Use Power throws it.
+        EnemyController[] guards = Array.ConvertAll(new[] { 0, 1, 2 }, i => GameObject.Find("Warrior" + i).GetComponent<EnemyController>());
+        foreach (EnemyController g in guards)
+        {
+            GameProcess.Raise(trigger, "OnTriggerStay", g.GetComponent<CharacterController>());
+        }
+        PlayerLoopDriver.Frame();
+        Assert.Equal(guards, shadows.techniqueVictims);
+        Assert.True(gm.GetInteractionBar().ActionActive(gm.playerInput.Power.Name, UI_Interaction_Bar.INTERACTIVE_ACTION.SHINEN));
+        Press(KeyCode.E);
+        PlayerLoopDriver.Frame();
+        Assert.All(guards, g => Assert.True(g.eds.isDead));
+        Assert.True(PowersScene.Achieved(GameManager.ACHIEVEMENTS.GOD_EATER));
+        Assert.Null(shadows.shinenTriggerSpawned);
+        Assert.Equal(1, shinen.uses);
+    }
+
+    [Fact]
+    public void KunaiKillsTheAimedGuardALeapLandsInShadowAndKageEndsWithTheEnergy()
+    {
+        ShadowSystemsController shadows = PowersLevel("kunai-leap-kage", new[] { SkillData.SkillID.KUNAI, SkillData.SkillID.KAGE }, new[] { new Vector3(0f, 0f, 3f) });
+        GameManager gm = MonoSingleton<GameManager>.instance;
+        AssassinationSystemsController assassination = shadows.GetComponent<AssassinationSystemsController>();
+        EnemyController guard = assassination.aimedEnemy;
+        ShadowSystemsController.ShadowTechnique kunai = shadows.selectedShadowTechnique;
+        Assert.Equal("Warrior0", guard.name);
+        Assert.True(gm.GetInteractionBar().ActionActive(gm.playerInput.Power.Name, UI_Interaction_Bar.INTERACTIVE_ACTION.KUNAI));
+
+        // Mark marks the aimed guard; Use Power throws the kunai: it dies, heard around it.
+        Press(KeyCode.R);
+        Assert.True(guard.isMarked);
+        Press(KeyCode.E);
+        Assert.True(guard.eds.isDead);
+        Assert.Equal(1, kunai.uses);
+        Assert.Equal(1f - shadows.techniqueCost, shadows.energy, 3);
+        Assert.Equal(guard.transform.position, MonoSingleton<aiBlackboard>.instance.decoyPos);
+
+        // The leap, let go, takes the player to the shadowed floor it aims at, for its cost.
+        Input.SetMouseButton(1, true);
+        PlayerLoopDriver.Frame();
+        Assert.True(shadows.playerController.canLeapAndLand);
+        Assert.Equal(ShadowSystemsController.HiddenStatus.SHADOWS_NATURAL, shadows.hiddenStatusDestiny);
+        Vector3 destiny = shadows.playerController.teleportLocation;
+        Input.SetMouseButton(1, false);
+        GameProcess.Frames(3, 0.1f);
+        Assert.Equal(destiny, shadows.transform.position);
+        Assert.Equal(1f - shadows.techniqueCost - shadows.leapCost, shadows.energy, 3);
+
+        // Kage, picked on the wheel's left, hides the player and changes the mix until the energy
+        // is spent, even as it comes back.
+        Input.SetKey(KeyCode.A, true);
+        Input.SetKey(KeyCode.Q, true);
+        GameProcess.Frames(3);
+        Input.SetKey(KeyCode.A, false);
+        Press(KeyCode.Q);
+        Press(KeyCode.E);
+        Assert.True(shadows.IsKage());
+        Assert.Equal(ShadowSystemsController.HiddenStatus.INVISIBLE, shadows.hiddenStatus);
+        UnityEngine.Audio.AudioMixer mixer = gm.GetAudioMixer().m_mixer;
+        Assert.Equal("KageEffect", mixer.currentSnapshot.name);
+        shadows.energyRecovery = 0.1f;
+        shadows.energy = 0f;
+        PlayerLoopDriver.Frame();
+        Assert.False(shadows.IsKage());
+        Assert.Equal("Default", mixer.currentSnapshot.name);
     }
 
     [Fact]

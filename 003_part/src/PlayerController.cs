@@ -231,6 +231,10 @@ public class PlayerController : MonoBehaviour
             MonoSingleton<aiBlackboard>.instance.PlayerKilling(victim.transform.position);
         }
         heardVictim = victim;
+        if (shadowSystemsController != null && assassinationSystemsController != null)
+        {
+            ReadShadowInput();
+        }
         if (!CanMove())
         {
             input = Vector2.zero;
@@ -568,6 +572,122 @@ public class PlayerController : MonoBehaviour
     {
         Reset(true);
         if (shadowSystemsController != null) shadowSystemsController.ResetKi();
+    }
+
+    #endregion
+
+    #region Shadow actions
+
+    /// <summary>
+    /// Radius within which the enemies hear the player's Make Noise.
+    /// </summary>
+    public float noiseAreaSize = 6.5f;
+
+    RaycastHit aimHit;
+    bool summoningBrush;
+
+    /// <summary>
+    /// The shadow actions' input, read while the player can interact: the power wheel is open
+    /// while held; the leap and the powers aim where the camera looks; Shadow Leap, let go, makes
+    /// the leap kill on the interaction bar's victim or else leaps; Create Shadow summons the brush
+    /// while held and leaves the shadow where it aims when let go; Use Power casts the selected
+    /// technique; Make Noise is heard around; Mark marks the aimed enemy. Summon Raven is not read:
+    /// nothing in the game tells what it does in play.
+    /// </summary>
+    void ReadShadowInput()
+    {
+        GameManager.TSInputActions actions = gm.playerInput;
+        ShadowSystemsController ssc = shadowSystemsController;
+        bool able = CanInteract() && targetCamera != null;
+        bool wasCreating = creatingShadow;
+        ssc.selectingTechnique = able && actions.PowerWheel.IsPressed;
+        creatingShadow = able && !ssc.selectingTechnique && ssc.canCreateShadow && actions.CreateShadow.IsPressed && (wasCreating || actions.CreateShadow.WasPressed);
+        if (creatingShadow != summoningBrush)
+        {
+            summoningBrush = creatingShadow;
+            ssc.SummoningShadowBrush(creatingShadow);
+            animator.SetBool("CreateShadow", creatingShadow);
+        }
+        aimingValid = false;
+        if (!able || ssc.selectingTechnique)
+        {
+            return;
+        }
+        AimShadowPowers();
+
+        if (wasCreating && !creatingShadow && ssc.shadowPowerValidDestiny)
+        {
+            ssc.CreateShadowBrushInPlace(teleportLocation);
+            if (gm.GetIsMultiplayer()) pView.RPC("CreateShadowBrushInPlaceRemote", PhotonTargets.Others, teleportLocation);
+        }
+        aimingValid = actions.Leap.IsPressed && ssc.shadowPowerValidDestiny;
+        if (ssc.leapPreview != null)
+        {
+            if (aimingValid) ssc.leapPreview.Enable(teleportType, aimHit, teleportLocation, assassinationSystemsController.KillAvailableLeap());
+            else ssc.leapPreview.Disable();
+        }
+        if (actions.Leap.WasReleased && !assassinationSystemsController.StartSilentKill(0, teleportLocation, false) && canLeapAndLand)
+        {
+            ssc.Leap(teleportLocation);
+            if (gm.GetIsMultiplayer()) pView.RPC("LeapRemote", PhotonTargets.Others, teleportLocation, false);
+        }
+        if (actions.Power.WasPressed)
+        {
+            ssc.CastTechnique();
+        }
+        if (actions.Noise.WasPressed)
+        {
+            MonoSingleton<aiBlackboard>.instance.Noise(transform.position, noiseAreaSize);
+        }
+        if (actions.Mark.WasPressed && assassinationSystemsController.aimedEnemy != null)
+        {
+            assassinationSystemsController.aimedEnemy.MarkEnemy();
+        }
+    }
+
+    /// <summary>
+    /// The first surface the camera's view meets within the mark distance: a floor is landed on,
+    /// a ceiling hung from (the arrival height below it), a wall's top within the stand height is a
+    /// ledge, and the wall itself otherwise. A leap lands only where it is hidden, with energy left.
+    /// </summary>
+    void AimShadowPowers()
+    {
+        ShadowSystemsController ssc = shadowSystemsController;
+        int mask = GARRINO.GetCollisionLayerMask(Constants.COL_LAYER_MASKS.ARAGAMI_MOVEMENT_NO_ENEMIES);
+        Transform view = targetCamera.transform;
+        ssc.shadowPowerValidDestiny = Physics.Raycast(view.position, view.forward, out aimHit, ssc.markDistance, mask, QueryTriggerInteraction.Ignore);
+        canLeapAndLand = false;
+        if (!ssc.shadowPowerValidDestiny)
+        {
+            return;
+        }
+        RaycastHit land = aimHit;
+        RaycastHit top;
+        float radius = characterController != null ? characterController.radius : 0.3f;
+        if (aimHit.normal.y > 0.5f)
+        {
+            teleportType = TeleportType.Ground;
+            teleportLocation = aimHit.point;
+        }
+        else if (aimHit.normal.y < -0.5f)
+        {
+            teleportType = TeleportType.Ceiling;
+            teleportLocation = aimHit.point - Vector3.up * (IsCrouchedArrival() ? crouchHeight : standHeight) * 1.1f;
+        }
+        else if (Physics.Raycast(aimHit.point - aimHit.normal * radius + Vector3.up * standHeight, Vector3.down, out top, standHeight, mask, QueryTriggerInteraction.Ignore))
+        {
+            teleportType = TeleportType.Ledge;
+            teleportLocation = top.point;
+            land = top;
+        }
+        else
+        {
+            teleportType = TeleportType.Wall;
+            teleportLocation = aimHit.point + aimHit.normal * radius - Vector3.up * wallLeapOffset;
+        }
+        teleportNormal = land.normal;
+        ssc.hiddenStatusDestiny = ShadowSystemsController.CheckHiddenStatus(land.point, land.normal, 0, false, teleportType);
+        canLeapAndLand = ShadowSystemsController.IsHidden(ssc.hiddenStatusDestiny) && ssc.energy > 0f;
     }
 
     #endregion

@@ -35,6 +35,7 @@ public class Sakkaku : MonoBehaviour {
 		MonoSingleton<aiBlackboard>.instance.Noise(visionEventPos.position, 13f);
 		// OnDestroy removes this again so the blackboard holds no destroyed transform.
 		MonoSingleton<aiBlackboard>.instance.interestingVisionTargets.Add(visionEventPos);
+		MonoSingleton<aiBlackboard>.instance.SakkakuUsed();
 	}
 
 	void Update() 

@@ -66,6 +66,9 @@ public class ShadowSystemsController : MonoBehaviour
     public bool canCreateShadow = true;
     public bool showParticles = true;
 
+    /// <summary>
+    /// The reach of the aim: the leap's and the powers' destinations, the aimed (and marked) enemy.
+    /// </summary>
     public float markDistance = 20f;
     public float hideCorpseDistance = 2f;
     public float corpseAngle = 0.5f;
@@ -76,6 +79,17 @@ public class ShadowSystemsController : MonoBehaviour
     public LeapPreviewScript leapPreview;
     public ShadowLeapController_particles leapParticles;
     public GameObject shadowBrushPrefab;
+    public GameObject shinenTriggerPrefab;
+    public GameObject sakkakuPrefab;
+
+    /// <summary>
+    /// Shadow energy a technique's cast takes, besides one of its uses.
+    /// </summary>
+    public float techniqueCost = 0.2f;
+    /// <summary>
+    /// Kurosuna reaches the enemies in clear view within this angle of the camera's aim.
+    /// </summary>
+    public float kurosunaAngle = 30f;
 
     public List<EnemyController> techniqueVictims = new List<EnemyController>();
     public ShinenTrigger shinenTriggerSpawned;
@@ -115,17 +129,27 @@ public class ShadowSystemsController : MonoBehaviour
             tech.skill = skill;
             tech.uses = skill.kiMaxUses;
         }
+        UI_PowerWheel wheel = MonoSingleton<GameManager>.instance.GetPowerWheelUI();
+        if (playerController.isMine && wheel != null)
+        {
+            wheel.Init(this);
+        }
     }
 
     void Update()
     {
+        // Kage ends on the frame the energy is found spent, before any of it comes back.
+        if (kage && energy <= 0f)
+        {
+            KageEnd();
+        }
         if (!summoningBrush && energy < 1f)
         {
             energy = Mathf.Min(1f, energy + energyRecovery * Time.deltaTime);
         }
-        if (kage && energy <= 0f)
+        if (playerController.isMine && playerController.assassinationSystemsController != null)
         {
-            KageEnd();
+            UpdateTechniqueVictims(playerController.assassinationSystemsController);
         }
         hiddenStatus = kage ? HiddenStatus.INVISIBLE : (triggerStatus != HiddenStatus.NONE ? triggerStatus : CheckHiddenStatus(transform.position));
         if (playerController != null)
@@ -372,6 +396,7 @@ public class ShadowSystemsController : MonoBehaviour
     {
         kage = true;
         playerController.SelectShaderMode(Constants.SHADER_MODE.INVISIBLE);
+        MonoSingleton<GameManager>.instance.GetAudioMixer().SetKageEffect(true);
     }
 
     public bool IsKage()
@@ -383,6 +408,99 @@ public class ShadowSystemsController : MonoBehaviour
     {
         kage = false;
         playerController.SelectShaderMode(Constants.SHADER_MODE.DEFAULT);
+        MonoSingleton<GameManager>.instance.GetAudioMixer().SetKageEffect(false);
+    }
+
+    #endregion
+
+    #region Techniques
+
+    /// <summary>
+    /// The enemies the selected technique would reach, as the interaction bar's prompts and the
+    /// enemies' power marks read them: Kunai the aimed enemy, Kurosuna those in clear view ahead,
+    /// Shinen those its spawned trigger holds.
+    /// </summary>
+    void UpdateTechniqueVictims(AssassinationSystemsController asc)
+    {
+        techniqueVictims.Clear();
+        switch (selectedShadowTechnique != null ? selectedShadowTechnique.GetPowerID() : SkillData.ShadowPowerID.None)
+        {
+            case SkillData.ShadowPowerID.Kunai:
+                if (asc.aimedEnemy != null) techniqueVictims.Add(asc.aimedEnemy);
+                break;
+            case SkillData.ShadowPowerID.Kurosuna:
+                foreach (Transform t in asc.GetEnemiesInDistanceAndAngle(markDistance, kurosunaAngle))
+                {
+                    techniqueVictims.Add(t.GetComponent<EnemyController>());
+                }
+                break;
+            case SkillData.ShadowPowerID.Shinen:
+                if (shinenTriggerSpawned != null) techniqueVictims.AddRange(shinenTriggerSpawned.enemies);
+                break;
+        }
+    }
+
+    /// <summary>
+    /// Casts the selected technique on its target: one use and techniqueCost of energy, and its
+    /// animator trigger, whose sub-state ShadowPowersBehaviour handles. A spawned Shinen is thrown
+    /// instead, at no cost. Nothing happens when the technique is locked or spent, with no energy
+    /// or with no target.
+    /// </summary>
+    public void CastTechnique()
+    {
+        ShadowTechnique tech = selectedShadowTechnique;
+        if (tech == null || tech.skill == null)
+        {
+            return;
+        }
+        if (tech.GetPowerID() == SkillData.ShadowPowerID.Shinen && shinenTriggerSpawned != null)
+        {
+            shinenTriggerSpawned.ThrowShinen();
+            shinenTriggerSpawned = null;
+            return;
+        }
+        if (!tech.skill.unlocked || !tech.HasUses() || energy <= 0f)
+        {
+            return;
+        }
+        Vector3 destiny = playerController.teleportLocation;
+        EnemyController aimed = playerController.assassinationSystemsController.aimedEnemy;
+        switch (tech.GetPowerID())
+        {
+            case SkillData.ShadowPowerID.Kunai:
+                if (!techniqueVictims.Contains(aimed)) return;
+                aimed.eds.ShadowTechniqueReceived(Constants.ShadowTechniques.KUNAI, MonoSingleton<GameData>.instance.gameSkillTree.IsUnlocked(SkillData.SkillID.KUNAI_2));
+                break;
+            case SkillData.ShadowPowerID.Kurosuna:
+                if (techniqueVictims.Count == 0) return;
+                foreach (EnemyController e in techniqueVictims)
+                {
+                    e.eds.ShadowTechniqueReceived(Constants.ShadowTechniques.KUROSUNA);
+                }
+                break;
+            case SkillData.ShadowPowerID.Shinen:
+                if (!shadowPowerValidDestiny) return;
+                shinenTriggerSpawned = ((GameObject)Instantiate(shinenTriggerPrefab, destiny, Quaternion.identity)).GetComponent<ShinenTrigger>();
+                shinenTriggerSpawned.SetOwner(this);
+                break;
+            case SkillData.ShadowPowerID.Sakkaku:
+                // The clone makes itself seen and heard (Sakkaku.Start).
+                if (!shadowPowerValidDestiny) return;
+                Instantiate(sakkakuPrefab, destiny, transform.rotation);
+                break;
+            case SkillData.ShadowPowerID.Kage:
+                if (kage) return;
+                KageStart();
+                break;
+            case SkillData.ShadowPowerID.Karasu:
+                playerController.targetCamera.GetComponent<CameraSettings>().TriggerKarasuFX(1f, Ease.OutQuad, 0f, markDistance, 0f);
+                break;
+            default:
+                return;
+        }
+        tech.uses--;
+        SpendEnergy(techniqueCost, true);
+        playerController.animator.SetTrigger(tech.skill.animatorTriggerID);
     }
 
     #endregion

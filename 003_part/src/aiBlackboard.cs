@@ -258,6 +258,17 @@ public class aiBlackboard : MonoSingleton<aiBlackboard>
     }
 
     /// <summary>
+    /// A Sakkaku clone shows itself; each enemy looks for the interesting vision targets in sight.
+    /// </summary>
+    public void SakkakuUsed()
+    {
+        if (OnSakkakuUsed != null)
+        {
+            OnSakkakuUsed();
+        }
+    }
+
+    /// <summary>
     /// A Shinen blast at pos.
     /// </summary>
     public void BlackHole(Vector3 pos)

@@ -73,9 +73,9 @@ static class EditorScene
     {
         Input.mousePosition = Camera.main.WorldToScreenPoint(point);
         PlayerLoopDriver.Frame();
-        Input.SetKey(KeyCode.Mouse0 + button, true);
+        Input.SetMouseButton(button, true);
         PlayerLoopDriver.Frame();
-        Input.SetKey(KeyCode.Mouse0 + button, false);
+        Input.SetMouseButton(button, false);
         PlayerLoopDriver.Frame();
     }
 

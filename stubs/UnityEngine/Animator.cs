@@ -79,6 +79,11 @@ namespace UnityEngine
             bools[StringToHash(name)] = true;
         }
 
+        public void SetTrigger(int id)
+        {
+            bools[id] = true;
+        }
+
         public void ResetTrigger(string name)
         {
             bools[StringToHash(name)] = false;

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    // Keys are fed by the host or a test through SetKey; they are taken over at the start of each frame,
-    // so GetKeyDown/GetKeyUp answer true for exactly the frame after the change.
+    // Keys and mouse buttons are fed by the host or a test through SetKey and SetMouseButton; they are taken over
+    // at the start of each frame, so GetKeyDown/GetKeyUp answer true for exactly the frame after the change.
     public static class Input
     {
         static readonly HashSet<KeyCode> fedKeys = new HashSet<KeyCode>();
@@ -23,6 +23,11 @@ namespace UnityEngine
             {
                 fedKeys.Remove(key);
             }
+        }
+
+        public static void SetMouseButton(int button, bool pressed)
+        {
+            SetKey(KeyCode.Mouse0 + button, pressed);
         }
 
         public static Vector3 mousePosition { get; set; }

@@ -174,7 +174,7 @@ public class ShadowPowersTests
     /// <summary>
     /// The HUD's power wheel with its six slots, cursor and preview.
     /// </summary>
-    static UI_PowerWheel PowerWheel()
+    internal static UI_PowerWheel PowerWheel()
     {
         GameObject wheelObject = new GameObject("UI_PowerWheel", typeof(CanvasGroup), typeof(CanvasGroupTools));
         UI_PowerWheel wheel = wheelObject.AddComponent<UI_PowerWheel>();

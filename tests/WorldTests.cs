@@ -451,7 +451,8 @@ public class CameraPhotoModeTests
         helper.transform.SetParent(cam.transform, false);
         CameraSettings settings = cam.AddComponent<CameraSettings>();
         settings.helperTransform = helper.transform;
-        new GameObject("UI_PowerWheel", typeof(CanvasGroup), typeof(CanvasGroupTools), typeof(UI_PowerWheel));
+        PowersScene.LoadSkills();
+        ShadowPowersTests.PowerWheel();
         gm.data.global.enableFreeCamera = true;
         gm.data.global.enableUI = true;
         PlayerLoopDriver.Frame();

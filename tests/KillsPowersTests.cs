@@ -622,6 +622,7 @@ public class StealthKillTests
         Assert.Equal(1, data.save.gameStats.globalStats.total_kills);
         Assert.Equal("Stealth Kill", UnityEngine.Object.FindObjectOfType<UIEventMessage>().scoreReasonText.text);
     }
+
     [Fact]
     public void TwoGuardsAreKilledOneAfterTheOtherTheSecondHearsTheFirstAndThePlayerWalksBetweenAndAfter()
     {

@@ -62,7 +62,7 @@ public class CinematicScript_231b : CinematicScript
 
     void Step3()
     {
-        // This is the last step. It hands play back at checkpoint 1.
+        // This is the last step. It hands play back at checkpoint 1; false takes it without saving the game.
         LevelState.instance.RespawnAtCheckpoint(1, false);
     }
 }

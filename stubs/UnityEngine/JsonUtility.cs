@@ -15,6 +15,9 @@ namespace UnityEngine
     /// </summary>
     public static class JsonUtility
     {
+        static readonly JsonSerializerOptions compact = Options(false);
+        static readonly JsonSerializerOptions pretty = Options(true);
+
         static JsonSerializerOptions Options(bool prettyPrint)
         {
             DefaultJsonTypeInfoResolver resolver = new DefaultJsonTypeInfoResolver();
@@ -50,12 +53,12 @@ namespace UnityEngine
 
         public static string ToJson(object obj, bool prettyPrint)
         {
-            return JsonSerializer.Serialize(obj, obj.GetType(), Options(prettyPrint));
+            return JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? pretty : compact);
         }
 
         public static T FromJson<T>(string json)
         {
-            return JsonSerializer.Deserialize<T>(json, Options(false));
+            return JsonSerializer.Deserialize<T>(json, compact);
         }
     }
 }

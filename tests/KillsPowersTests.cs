@@ -126,6 +126,16 @@ static class PowersScene
     }
 
     /// <summary>
+    /// A square floor of the given size whose top is at centre.
+    /// </summary>
+    public static void Floor(Vector3 centre, float size)
+    {
+        GameObject floor = new GameObject("Floor", typeof(BoxCollider));
+        floor.transform.position = centre + Vector3.down * 0.1f;
+        floor.transform.localScale = new Vector3(size, 0.2f, size);
+    }
+
+    /// <summary>
     /// Whether the run has sent the achievement (each one is sent once a run).
     /// </summary>
     public static bool Achieved(GameManager.ACHIEVEMENTS a)
@@ -211,9 +221,7 @@ public class ShadowPowersTests
         PowerWheel();
         ShadowSystemsController shadows = StealthKillTests.KillReadyPlayer(Vector3.zero).GetComponent<ShadowSystemsController>();
         shadows.energyRecovery = 0f;
-        GameObject floor = new GameObject("Floor", typeof(BoxCollider));
-        floor.transform.position = new Vector3(0f, -0.1f, 0f);
-        floor.transform.localScale = new Vector3(40f, 0.2f, 40f);
+        PowersScene.Floor(Vector3.zero, 40f);
         GameProcess.Frames(4);
         return shadows;
     }
@@ -516,9 +524,7 @@ public class ShadowPowersTests
         EnemyController b = PowersScene.Enemy<WarriorController>("WarriorB", new Vector3(-25f, 0f, 0f)).enemyController;
         EnemyController c = PowersScene.Enemy<WarriorController>("WarriorC", new Vector3(-30f, 0f, 0f)).enemyController;
         PlayerLoopDriver.Frame();
-        GameObject floor = new GameObject("Floor", typeof(BoxCollider));
-        floor.transform.position = new Vector3(10f, -0.1f, 10f);
-        floor.transform.localScale = new Vector3(10f, 0.2f, 10f);
+        PowersScene.Floor(new Vector3(10f, 0f, 10f), 10f);
         GameObject explosion = PlayerLoopDriver.CreatePrefab("ShinenExplosion");
         ShinenTrigger shinen = new GameObject("ShinenTrigger", typeof(SphereCollider)).AddComponent<ShinenTrigger>();
         shinen.transform.position = new Vector3(10f, 0.5f, 10f);
@@ -632,9 +638,7 @@ public class StealthKillTests
         EnemyDataScript second = PowersScene.Enemy<WarriorController>("Warrior2", new Vector3(5f, 0f, 3f));
         AssassinationSystemsController assassination = KillReadyPlayer(new Vector3(0f, 0f, 1.8f));
         PlayerController pc = assassination.playerController;
-        GameObject floor = new GameObject("Floor", typeof(BoxCollider));
-        floor.transform.position = Vector3.down * 0.5f;
-        floor.transform.localScale = new Vector3(50f, 1f, 50f);
+        PowersScene.Floor(Vector3.zero, 40f);
         GameProcess.Frames(2);
 
         foreach (EnemyDataScript victim in new[] { first, second })

@@ -469,6 +469,7 @@ public class ShadowSystemsController : MonoBehaviour
         {
             case SkillData.ShadowPowerID.Kunai:
                 if (!techniqueVictims.Contains(aimed)) return;
+                if (aimed is YamiController) ((YamiController)aimed).NotifyKunai();
                 aimed.eds.ShadowTechniqueReceived(Constants.ShadowTechniques.KUNAI, MonoSingleton<GameData>.instance.gameSkillTree.IsUnlocked(SkillData.SkillID.KUNAI_2));
                 break;
             case SkillData.ShadowPowerID.Kurosuna:

@@ -383,7 +383,8 @@ public class AudioMusicTests
         PlayerLoopDriver.Frame();   // the guard's Start registers its area, 3
 
         // The player walks into the area's trigger volume, named by its number, and the guard there alerts it.
-        GameProcess.Raise(player, "OnTriggerEnter", new GameObject("3", typeof(BoxCollider)).GetComponent<Collider>());
+        Collider area = new GameObject("3", typeof(BoxCollider)).GetComponent<Collider>();
+        GameProcess.Raise(player, "OnTriggerEnter", area);
         ls.SetPlaygroundAlertState(guard, LevelState.PlaygroundInfo.ALERT_STATE.ALERT);
         PlayerLoopDriver.Frame();
 
@@ -394,8 +395,16 @@ public class AudioMusicTests
         Assert.True(Fabric.EventManager.Instance.TryGetParameter("Music/System/Alert", "alert", music.gameObject, out alert));
         Assert.Equal(0f, alert);
 
-        ls.RestorePlaygroundAlerts();
+        // Stepping out of the area, still on alert, keeps the theme; it ends when the area calms.
+        GameProcess.Raise(player, "OnTriggerExit", area);
         PlayerLoopDriver.Frame();
+        Assert.Equal(-1, player.currentPlayground.id);
+        Assert.DoesNotContain("Music/Themes/Alert:StopSound", WorldScene.Posted());
+        Assert.Equal("Music/Themes/Alert", music.m_currentPlayingCombatMusic);
+
+        // The player takes the calm on in its own Update, so the music may hear it a frame later.
+        ls.RestorePlaygroundAlerts();
+        GameProcess.Frames(2);
 
         Assert.Contains("Music/Themes/Alert:StopSound", WorldScene.Posted());
         Assert.DoesNotContain("InCombat", Fabric.EventManager.Instance.ActivePresets);

@@ -152,6 +152,7 @@ public class PlayerController : MonoBehaviour
     Vector2 input;
     GameObject heardVictim;
     LevelState.PlaygroundInfo noPlayground;
+    LevelState.PlaygroundInfo playgroundLeft;
 
     GameManager gm;
     readonly List<Material> materials = new List<Material>();
@@ -216,6 +217,8 @@ public class PlayerController : MonoBehaviour
 
     void Update()
     {
+        // Outside every area the player's -1 playground keeps the alert state of the area it left.
+        if (playgroundLeft != null) noPlayground.alertState = playgroundLeft.alertState;
         if (sliding)
         {
             timeSliding += Time.deltaTime;
@@ -271,6 +274,8 @@ public class PlayerController : MonoBehaviour
         int id;
         if (int.TryParse(other.name, out id) && id == currentPlayground.id)
         {
+            playgroundLeft = currentPlayground;
+            noPlayground.alertState = playgroundLeft.alertState;
             currentPlayground = noPlayground;
         }
     }

@@ -250,6 +250,44 @@ public class StoryObjectiveTests
         Assert.Equal(StoryScene.ScoreScreen, SceneManager.GetActiveScene().name);
         Assert.Equal(StoryScene.ScoreScreen, gm.levelState.currentSceneData.sceneName);
     }
+    [Fact]
+    public void SummonRavenShowsTheObjectiveAndTheScrollMarkersOnlyOnceTheirSkillIsUnlocked()
+    {
+        GameManager gm = StoryScene.FreshRun(GameProcess.NewFolder());
+        StoryScene.Term("OBJECTIVES/DEFEAT_YAMI", "Defeat Yami");
+        Transform gate = null;
+        StoryScene.LoadLevel(() =>
+        {
+            gate = new GameObject("Gate").transform;
+            gate.position = new Vector3(0f, 0f, 20f);
+        });
+        ObjectiveManager om = MonoSingleton<ObjectiveManager>.instance;
+        om.uiscrollPrefab = PlayerLoopDriver.CreatePrefab("UI_Scroll", typeof(RectTransform), typeof(CanvasGroup), typeof(CanvasGroupTools), typeof(ObjectiveUI));
+        om.SetObjective(ObjectiveDatabase.ObjectiveID.DEFEAT_YAMI, gate);
+        om.AddScrollUI(new GameObject("SkillScroll").transform);
+        GameProcess.Frames(2);
+        ObjectiveUI marker = om.objectiveUIs[0].GetComponent<ObjectiveUI>();
+        ObjectiveUI scroll = om.scrollUIs[0].GetComponent<ObjectiveUI>();
+        Assert.False(marker.visible);
+        Assert.Equal(string.Empty, gm.GetEventMessageUI().messageTexts[0].text);
+
+        Action summonRaven = () =>
+        {
+            Input.SetKey(KeyCode.C, true);
+            GameProcess.Frames(1);
+            Input.SetKey(KeyCode.C, false);
+            GameProcess.Frames(2);
+        };
+        summonRaven();
+        Assert.Equal("Defeat Yami", gm.GetEventMessageUI().messageTexts[0].text);
+        Assert.True(marker.visible);
+        Assert.False(scroll.visible);
+
+        Assert.True(gm.data.gameSkillTree.UnlockSkill(SkillData.SkillID.CROW_UNLOCKABLES));
+        summonRaven();
+        Assert.True(scroll.visible);
+    }
+
     static LightGenerator Generator(string name, Vector3 pos)
     {
         GameObject go = new GameObject(name);

@@ -596,8 +596,8 @@ public class PlayerController : MonoBehaviour
     /// while held; the leap and the powers aim where the camera looks; Shadow Leap, let go, makes
     /// the leap kill on the interaction bar's victim or else leaps; Create Shadow summons the brush
     /// while held and leaves the shadow where it aims when let go; Use Power casts the selected
-    /// technique; Make Noise is heard around; Mark marks the aimed enemy. Summon Raven is not read:
-    /// nothing in the game tells what it does in play.
+    /// technique; Make Noise is heard around; Mark marks the aimed enemy; Summon Raven shows the
+    /// objective and, with its skill, the scrolls.
     /// </summary>
     void ReadShadowInput()
     {
@@ -612,6 +612,10 @@ public class PlayerController : MonoBehaviour
             summoningBrush = creatingShadow;
             ssc.SummoningShadowBrush(creatingShadow);
             animator.SetBool("CreateShadow", creatingShadow);
+        }
+        if (CanInteract() && actions.SummonRaven.WasPressed)
+        {
+            MonoSingleton<ObjectiveManager>.instance.ShowObjective(0f, true);
         }
         aimingValid = false;
         if (!able || ssc.selectingTechnique)

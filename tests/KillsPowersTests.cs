@@ -226,7 +226,7 @@ public class ShadowPowersTests
         return shadows;
     }
 
-    static void Press(KeyCode key)
+    internal static void Press(KeyCode key)
     {
         Input.SetKey(key, true);
         PlayerLoopDriver.Frame();

@@ -250,6 +250,7 @@ public class StoryObjectiveTests
         Assert.Equal(StoryScene.ScoreScreen, SceneManager.GetActiveScene().name);
         Assert.Equal(StoryScene.ScoreScreen, gm.levelState.currentSceneData.sceneName);
     }
+
     [Fact]
     public void SummonRavenShowsTheObjectiveAndTheScrollMarkersOnlyOnceTheirSkillIsUnlocked()
     {
@@ -271,20 +272,13 @@ public class StoryObjectiveTests
         Assert.False(marker.visible);
         Assert.Equal(string.Empty, gm.GetEventMessageUI().messageTexts[0].text);
 
-        Action summonRaven = () =>
-        {
-            Input.SetKey(KeyCode.C, true);
-            GameProcess.Frames(1);
-            Input.SetKey(KeyCode.C, false);
-            GameProcess.Frames(2);
-        };
-        summonRaven();
+        ShadowPowersTests.Press(KeyCode.C);
         Assert.Equal("Defeat Yami", gm.GetEventMessageUI().messageTexts[0].text);
         Assert.True(marker.visible);
         Assert.False(scroll.visible);
 
         Assert.True(gm.data.gameSkillTree.UnlockSkill(SkillData.SkillID.CROW_UNLOCKABLES));
-        summonRaven();
+        ShadowPowersTests.Press(KeyCode.C);
         Assert.True(scroll.visible);
     }
 

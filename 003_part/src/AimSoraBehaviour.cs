@@ -60,8 +60,11 @@ public class AimSoraBehaviour : StateMachineBehaviour
 
         // Leaving for any state other than Shoot drops the aim, the look-at and the pitch.
         if (!toShoot){
-            ac.isAiming = false;
-            ac.doAimTLookAt = false;
+            if (ac)
+            {
+                ac.isAiming = false;
+                ac.doAimTLookAt = false;
+            }
             animator.SetFloat("AimPitch", 0);
         }
     }

@@ -25,7 +25,7 @@ public class Aragami_FX_controller : MonoBehaviour {
     public void StartArmShine()
     {
         if (gm == null)
-            Debug.Log("Landing GM");
+            gm = MonoSingleton<GameManager>.instance;
         if (playerController == null)
             playerController = gm.GetPlayer().GetComponent<PlayerController>();
 
@@ -36,7 +36,7 @@ public class Aragami_FX_controller : MonoBehaviour {
     public void LandingDust()
     {
         if (gm == null)
-            Debug.Log("Landing GM");
+            gm = MonoSingleton<GameManager>.instance;
         if (playerController == null)
             playerController = gm.GetPlayer().GetComponent<PlayerController>();
 

@@ -14,15 +14,17 @@ public class AreaLight : MonoBehaviour {
 	}
 
     /// <summary>
-    /// Any collider sets the flag. With several colliders inside, the first exit clears it.
+    /// Only the player's collider sets the flag, and only its exit clears it.
     /// </summary>
     void OnTriggerEnter(Collider c)
     {
-        playerInside = true;
+        if (c.CompareTag("Player"))
+            playerInside = true;
     }
 
     void OnTriggerExit(Collider c)
     {
-        playerInside = false;
+        if (c.CompareTag("Player"))
+            playerInside = false;
     }
 }

@@ -1222,7 +1222,7 @@ public class AssassinationSystemsController : MonoBehaviour {
                 if(gm.GetIsMultiplayer()) {
                     int WarViewId = dyingVictim.GetComponent<PhotonView>().viewID;
 
-                    playerController.pView.RPC("PreAerialKillSettingsRemote", PhotonTargets.Others, delay, killSelector, killType, WarViewId, bestKillInfo.id);
+                    playerController.pView.RPC("PreAerialKillSettingsRemote", PhotonTargets.Others, delay, killSelector, (int)killType, WarViewId, bestKillInfo.id);
 
                     dyingVictim.GetComponent<PhotonView>().RPC("StopMovingRPC", PhotonTargets.MasterClient);
                     playerController.pView.RPC("LeapRemote", PhotonTargets.Others, playerController.teleportLocation, true);
@@ -1360,7 +1360,7 @@ public class AssassinationSystemsController : MonoBehaviour {
 
     void AnimateKillMulti(int killSel) {
         // Other clients get the selector and type before the local trigger fires.
-        playerController.pView.RPC("SetKillVarsRemote", PhotonTargets.Others, killSel, killType);
+        playerController.pView.RPC("SetKillVarsRemote", PhotonTargets.Others, killSel, (int)killType);
         playerController.animator.SetInteger("KillSelector", killSel);
         playerController.animator.SetInteger("TypeKill", (int)killType);
         playerController.SetTrigger("SilentKill");

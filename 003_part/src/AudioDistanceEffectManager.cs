@@ -16,7 +16,8 @@ public class AudioDistanceEffectManager : MonoBehaviour {
 		// GameObject.
 		if (m_mixer == null)
 		{
-			m_mixer =	GetComponent<AudioMixer>();
+			AudioSource source = GetComponent<AudioSource>();
+			m_mixer =	(source != null && source.outputAudioMixerGroup != null) ? source.outputAudioMixerGroup.audioMixer : null;
 			if (m_mixer != null)
 			{
 				m_mixer.FindSnapshot("MasterMixer");

@@ -16,6 +16,8 @@ namespace UnityEngine
 
         public bool loop { get; set; }
 
+        public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
+
         private static float Now
         {
             get { return Time.unscaledTime; }

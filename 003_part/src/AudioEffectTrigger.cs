@@ -17,7 +17,7 @@ public class AudioEffectTrigger : SafeTrigger {
 		typeTrigger = TRIGGER_TARGET.MINE;
 	}
 
-    protected override void DoTriggerStay(Collider col)
+    protected override void DoTriggerEnter(Collider col)
     {
         base.DoTriggerEnter(col);
 

@@ -68,7 +68,7 @@ public class AudioEnemySmb : StateMachineBehaviour
 
     /// <summary>
     /// Numbers are zero-padded to two digits to match event names: _1 becomes "01", _13 becomes
-    /// "13". A value with no case here keeps the previous m_deathString.
+    /// "13".
     /// </summary>
     void SetEnumNumber()
     {
@@ -88,6 +88,7 @@ public class AudioEnemySmb : StateMachineBehaviour
         if (m_deathNumber == deathNumber.Dragon) m_deathString = "Dragon";
         if (m_deathNumber == deathNumber.BigSnake) m_deathString = "BigSnake";
         if (m_deathNumber == deathNumber.Aerial) m_deathString = "Aerial";
+        if (m_deathNumber == deathNumber.KunaiHit) m_deathString = "KunaiHit";
     }
 
     void GetVoEvent()

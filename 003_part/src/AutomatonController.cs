@@ -109,7 +109,7 @@ public class AutomatonController : MonoBehaviour {
   static public int jumpToAerialIdle = Animator.StringToHash("Base Layer.Kills.AerialKills.AerialJump -> Base Layer.Kills.AerialKills.AerialIdle");
 
   static public int idleTochoosingShadowPower = Animator.StringToHash("ShadowPower Layer.Idle -> ShadowPower Layer.ChoosingShadowPower");
-  static public int choosingShadowPowerToIdle = Animator.StringToHash("ShadowPower Layer.ChoosingShadowPower -> ShadowPower Layer.ChoosingShadowPower");
+  static public int choosingShadowPowerToIdle = Animator.StringToHash("ShadowPower Layer.ChoosingShadowPower -> ShadowPower Layer.Idle");
 
 
   // Use this for initialization

@@ -110,7 +110,7 @@ public class BigBlackHole_Controller : MonoBehaviour
 		AbsList = AbsorbRoot.GetComponentsInChildren<ParticleSystem>();
 		TSCamera.GetComponent<CameraSettings>().ShakeCameraStop();
 		TSCamera.GetComponent<CameraSettings>().ShakeCamera2(0.1f, 2f, 3f);
-		for (int i = 0; i < AbsList.Length - 1; i++)
+		for (int i = 0; i < AbsList.Length; i++)
 		{
 			if (Debugmode)
 			{

@@ -126,6 +126,7 @@ public class CanvasGroupTools : MonoBehaviour
         if( forceDisable ){
             canvasGroup.blocksRaycasts = false;
             canvasGroup.interactable = false;
+            return;
         }
 
         // With interactableOriginally false the flags are only ever changed through forceDisable.

@@ -853,7 +853,7 @@ public class MissionsMenuTests : IDisposable
         try
         {
             MissionsMenu.Press(pad, InControl.InputControlType.DPadUp);
-            Assert.Equal(90f, menu.OwnMissionsContainer.GetComponent<RectTransform>().localPosition.y);
+            Assert.Equal(45f, menu.OwnMissionsContainer.GetComponent<RectTransform>().localPosition.y);
             Assert.Equal("First", MissionsMenu.Selected().GetComponentInChildren<Text>().text);
             MissionsMenu.Press(pad, InControl.InputControlType.Action2);
         }

@@ -315,8 +315,8 @@ public class CanvasMissionsConroller : MonoBehaviour
             if (missionSelected < 0)
             {
                 // Wrapping above the first row jumps to the last one, with an offset of 45 ×
-                // Count, e.g. 225 with five missions.
-                position.localPosition = new Vector3(position.localPosition.x, 45 * missionsButtons.Count, position.localPosition.z);
+                // (Count - 1), e.g. 180 with five missions.
+                position.localPosition = new Vector3(position.localPosition.x, 45 * (missionsButtons.Count - 1), position.localPosition.z);
                 missionSelected = missionsButtons.Count - 1;
             }
             missionsButtons[missionSelected].GetComponent<Button>().Select();
@@ -415,6 +415,7 @@ public class CanvasMissionsConroller : MonoBehaviour
         SelectionButtons.SetActive(false);
 
         RectTransform panel = OwnMissionsContainer.GetComponent<RectTransform>();
+        panel.localPosition = new Vector3(panel.localPosition.x, 0, panel.localPosition.z);
         FillMissionPanelFromDirectory(panel, LevelExportTools.GetSavesDirectory());
     }
     public void LoadCommunityMissions()

@@ -137,6 +137,7 @@ public class CinematicDialogUI : MonoBehaviour {
             }
         }
 
+        subtitleText.text = shownText;
         lineAnimation = false;
 
         // Loops forever under the id "prompt", so SetText and EndCinematicDialog can kill it.

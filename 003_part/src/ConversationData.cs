@@ -239,11 +239,11 @@ public class ConversationData {
           }
           if (currentLine.audioName != AudioVODatabase.DIALOG_AUDIO_NAME.NONE)
           {
-              MonoSingleton<AudioManager>.instance.PostEvent("VO/Dialog/" + _owner + "/Names/" + "Long" + "/" + _audioEvent, _go);
+              MonoSingleton<AudioManager>.instance.PostEvent("VO/Dialog/" + _owner + "/Names/" + "Long" + "/" + currentLine.audioName.ToString(), _go);
           }
           if (currentLine.audioReaction != AudioVODatabase.DIALOG_AUDIO_REACTION.NONE)
           {
-              MonoSingleton<AudioManager>.instance.PostEvent("VO/Dialog/" + _owner + "/Reaction/" + "Long" + "/" + _audioEvent, _go);
+              MonoSingleton<AudioManager>.instance.PostEvent("VO/Dialog/" + _owner + "/Reaction/" + "Long" + "/" + currentLine.audioReaction.ToString(), _go);
           }
           if (MonoSingleton<AudioManager>.instance.m_debugCinematicDialogue)
               Debug.Log("Audio Author =  " + _owner + "   Audio Event=  " + _audioEvent + "Long");

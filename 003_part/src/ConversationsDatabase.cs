@@ -106,6 +106,9 @@ public class ConversationsDatabase : ScriptableObject
         ConversationSet t = Data[indexA];
         Data[indexA] = Data[indexB];
         Data[indexB] = t;
+        int tId = Data[indexA].id;
+        Data[indexA].id = Data[indexB].id;
+        Data[indexB].id = tId;
     }
     /// <summary>
     /// Returns null when the category already has a set. The id is taken before the add, so
@@ -117,7 +120,7 @@ public class ConversationsDatabase : ScriptableObject
         {
             ConversationSet newItem = new ConversationSet();
             newItem.id = GetFreeId();
-            Data.Add(newItem);
+            Data.Insert(newItem.id, newItem);
             newItem.level = level;
             return newItem;
         }

@@ -87,7 +87,7 @@ public class EnemyInstantiator : MonoBehaviour
         Vector3 pos = ws.Waypoints[waypointID].Position;
 
         if (!we.extras[waypointID].customLookAt)
-            enemyRot.eulerAngles = transform.forward;
+            enemyRot.eulerAngles = new Vector3(0f, transform.eulerAngles.y, 0f);
 
         EnemyDataScript ed = null;
 

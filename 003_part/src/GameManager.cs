@@ -505,9 +505,9 @@ public class GameManager : MonoSingleton<GameManager> {
     /// <returns></returns>
     public bool InsideMenuThatStopsGameplay()
     {
-		// The tutorial menu counts for as long as its object exists, shown or hidden, since
-		// LaunchTutorial keeps and reuses it.
-		return (gamePaused || gameSkillScreen || uiTutorialMenu != null); 
+		// The tutorial menu counts only while it is shown; LaunchTutorial keeps and reuses its
+		// object.
+		return (gamePaused || gameSkillScreen || (uiTutorialMenu != null && uiTutorialMenu.isActive)); 
 	}
 	
 	#endregion

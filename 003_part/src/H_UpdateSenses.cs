@@ -110,9 +110,9 @@ public class H_UpdateSenses : RAINAction
         for (int i = 0; i < eds.playerPerception.Count; i++)
         {
             EnemyDataScript.PlayerPerceptionData ppd = eds.playerPerception[i];
-            // A player counts as heard when not leaping, within 1.5 units vertically and within
+            // A player counts as heard when alive, not leaping, within 1.5 units vertically and within
             // 0.9 units horizontally.
-            if (!ppd.pController.leaping && 
+            if (!ppd.pController.isDead() && !ppd.pController.leaping && 
                 Mathf.Abs(eds.transform.position.y - ppd.player.transform.position.y) < 1.5f && 
                 GARRINO.CloserThanDistance2D(eds.transform.position, ppd.player.transform.position, .9f))
             {

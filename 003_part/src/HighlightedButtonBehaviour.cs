@@ -25,7 +25,13 @@ public class HighlightedButtonBehaviour : StateMachineBehaviour
         {
             // This deselects only when this button is the selected object, leaving any other
             // selection untouched.
-            if (!buttonRect.Contains(new Vector2(Input.mousePosition.x, Input.mousePosition.y)) &&
+            Canvas canvas = animator.GetComponentInParent<Canvas>();
+            Camera cam = canvas != null && canvas.renderMode != RenderMode.ScreenSpaceOverlay ? canvas.worldCamera : null;
+            Vector2 localMouse;
+            bool inside = RectTransformUtility.ScreenPointToLocalPointInRectangle(animator.GetComponent<RectTransform>(),
+                new Vector2(Input.mousePosition.x, Input.mousePosition.y), cam, out localMouse) &&
+                buttonRect.Contains(localMouse);
+            if (!inside &&
                 eventSystem.currentSelectedGameObject == animator.gameObject)
                 eventSystem.SetSelectedGameObject(null);
         }

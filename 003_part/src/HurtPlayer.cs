@@ -28,13 +28,15 @@ public class HurtPlayer : MonoBehaviour {
                 GetComponent<SphereCollider>().enabled = false;     // Don't collide against anything anymore
                 lightSlash.DeactiveCollider(id);
                 lightSlash.CollisionSlash = collision.contacts[0].point;
-            } 
+            } else {
+                return;     // Other objects on this layer are passed through
+            }
         } else {   // Warrior Light against anything
             GetComponent<SphereCollider>().enabled = false;         // Don't collide against anything anymore
             lightSlash.CollisionSlash = collision.contacts[0].point;
             lightSlash.DeactiveCollider(id);
         }
-        // Runs after any contact, so each sphere handles at most one collision.
+        // Runs after any other contact, so each sphere handles at most one collision.
         GetComponent<SphereCollider>().enabled = false;             // Don't collide against anything anymore
 	}
 }

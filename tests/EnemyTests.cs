@@ -771,6 +771,17 @@ public class ArcherTests
         Assert.False(player.isDead());
         Assert.True(arrow.hit);
 
+        // A light attack blocker stops an arrow.
+        ac.CreateLightArrow();
+        LightArrowController blocked = ac.currentLightArrow;
+        PlayerLoopDriver.Frame();
+        ac.ShootLightArrow();
+        GameObject blocker = new GameObject("Blocker", typeof(BoxCollider));
+        blocker.layer = 16;
+        blocker.tag = "LightAttackBlocker";
+        Collide(blocked, blocker.GetComponent<BoxCollider>());
+        Assert.True(blocked.hit);
+
         ac.CreateLightArrow();
         LightArrowController second = ac.currentLightArrow;
         PlayerLoopDriver.Frame();

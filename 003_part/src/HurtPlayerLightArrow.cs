@@ -41,6 +41,9 @@ public class HurtPlayerLightArrow : MonoBehaviour
 				{
 					return;
 				}
+				base.transform.GetComponent<BoxCollider>().enabled = false;
+				MonoSingleton<AudioManager>.instance.PostEvent("Enemies/Archer/Attacks/NormalArrow/Hit/Other", base.gameObject);
+				lc.Hit(true);
 			}
 			else
 			{

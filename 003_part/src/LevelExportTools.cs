@@ -267,6 +267,10 @@ public class LevelExportTools
                         break;
                 }
 
+                if (action == null)
+                {
+                    continue;
+                }
                 // Triggers are attached while the position is locked, then the saved lock state is
                 // applied.
                 action.relationManager.LockPosition(true);
@@ -316,6 +320,10 @@ public class LevelExportTools
                 // Ids come from the saved "id" values, not from positions in the array.
                 VRAction parentAction = vr.relationsManager.GetActionByID(relations_relations[i].Key);
                 VRAction childAction = vr.relationsManager.GetActionByID(relations_relations[i].Value);
+                if (parentAction == null || childAction == null)
+                {
+                    continue;
+                }
                 vr.relationsManager.ConcatenateAction(parentAction.relationManager, childAction.relationManager, false, true);
             }
         }
@@ -376,6 +384,8 @@ public class LevelExportTools
 
         VRManager vr = MonoSingleton<VRManager>.instance;
 
+        try
+        {
         // Save all the elements to JSON
         JSONClass json = new JSONClass();
         // The whole level is built in memory and written in one call at the end.
@@ -540,11 +550,15 @@ public class LevelExportTools
             }
         }
         File.WriteAllText(filepath, json.ToString(""));
+        }
+        finally
+        {
         isSaving = false;
-        Debug.Log("Finished Saving Level.");
         MonoSingleton<VRManager>.instance.LoadingImage.SetActive(false);
         // Restores the pan speed that was set to 0 at the start.
         MonoSingleton<VRManager>.instance.vrCamera.GetComponent<TouchCamera>().spanSpeed = 0.015f;
+        }
+        Debug.Log("Finished Saving Level.");
 
         yield return null; // wait to make the Spinny Controller disappear
     }

@@ -174,6 +174,29 @@ public class SaveCheckpointTests
         Assert.False(gm.levelState.checkpoints[2].hasTriggered);
         Assert.Equal(new Vector3(10f, 0f, 0f), gm.GetPlayer().transform.position);
     }
+
+    [Fact]
+    public void ScoreEarnedBeforeACheckpointIsKeptWhenTheLevelRestartsFromIt()
+    {
+        // 200 points before the third checkpoint, 50 after it; the restart keeps only the 200.
+        GameManager gm = MenuSaveStart.SaveAtCheckpoint(GameProcess.NewFolder(), "Level_1-2", 1);
+        gm.levelState.AddScore(200);
+        gm.levelState.checkpoints[2].SendMessage("OnTriggerEnter", gm.GetPlayer().GetComponent<Collider>());
+        GameProcess.Frames(30);
+        gm.levelState.AddScore(50);
+        // What the level's scene holds for a restart: Yamiko, the subtitles and the event messages.
+        new GameObject("Yamiko");
+        StoryScene.Companion();
+        new GameObject("Subtitles", typeof(CanvasGroup), typeof(CanvasGroupTools)).AddComponent<SubtitleScript>().subtitleText = new GameObject("Text").AddComponent<TMPro.TextMeshProUGUI>();
+        UIEventMessage messages = new GameObject("UIEventMessage").AddComponent<UIEventMessage>();
+        messages.scoreText = new GameObject("Score").AddComponent<TMPro.TextMeshProUGUI>();
+        messages.scoreReasonText = new GameObject("ScoreReason").AddComponent<TMPro.TextMeshProUGUI>();
+        PlayerLoopDriver.Frame();
+
+        gm.levelState.RestartFromLastCheckpoint(false);
+        Assert.Equal(200, gm.levelState.currentLevelStats.levelScore);
+        Assert.Equal(0, gm.levelState.currentLevelStats.tempScore);
+    }
 }
 
 /// <summary>

@@ -637,6 +637,8 @@ public class LevelState : MonoSingleton<LevelState>
         // The stats are copied before lastReached changes, so RestartState returns to the values
         // as they were on arrival here. Score earned afterwards does not alter this copy.
         lastCheckpointLevelStats = new GameData.LevelStats(currentLevelStats);
+        lastCheckpointLevelStats.levelScore += lastCheckpointLevelStats.tempScore;
+        lastCheckpointLevelStats.tempScore = 0;
         lastReached = cp;
         if (flag)
         {

@@ -73,6 +73,10 @@ public class LightDestroyer : MonoBehaviour, IReseteable
         started = false;
         startCountdown = false;
 
+        StopCoroutine("Destroyer");
+        DOTween.Kill(lightDestroyer);
+        DOTween.Kill(meshRendererLightDestroyer.material);
+
         lightDestroyer.gameObject.SetActive(false);
         // Alpha is set to 0 so the fade to 1 in StartEvent starts from invisible.
         Color col = meshRendererLightDestroyer.material.color;
@@ -107,7 +111,7 @@ public class LightDestroyer : MonoBehaviour, IReseteable
             SetColumnValue(timeElapsed / (4 * timeBetweenSteps));
         }
 
-        if (Input.GetKeyDown(KeyCode.L))
+        if (GARRINO.IsDebug() && Input.GetKeyDown(KeyCode.L))
         {
             StartCoroutine("Destroyer");
         }

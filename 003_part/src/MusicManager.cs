@@ -440,6 +440,9 @@ public class MusicManager : MonoSingleton<MusicManager>
                 return;
             }
 
+            if (combatNormal != null)
+                StopCoroutine(combatNormal);
+
             combatNormal = StartCoroutine(DelayToNormal(combatTimer));
         }
         else if (state == LevelState.PlaygroundInfo.ALERT_STATE.NORMAL)

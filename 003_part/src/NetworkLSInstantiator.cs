@@ -45,7 +45,7 @@ public class NetworkLSInstantiator : MonoBehaviour
 		// Both clients rely on the same child order.
 		foreach (LightSphereInstantiator lsi in instantiators)
 		{
-			GameObject t = lsi.GetSphereLight();
+			GameObject t = lsi == null ? null : lsi.GetSphereLight();
 			if(t == null)
 			{
 				stream.SendNext(false);
@@ -62,11 +62,11 @@ public class NetworkLSInstantiator : MonoBehaviour
 	{
 		foreach (LightSphereInstantiator lsi in instantiators)
 		{
-			GameObject t = lsi.GetSphereLight();
+			GameObject t = lsi == null ? null : lsi.GetSphereLight();
 
 			if((bool)stream.ReceiveNext() == false)
 			{
-				if(lsi.GetSphereLight() != null)
+				if(t != null)
 				{
 					Debug.LogError("This client has One spherelight and in the master is null");
 				}

@@ -219,7 +219,7 @@ public class ObjectiveUI : MonoBehaviour
 		}
 		// The target is in front and inside the edge curve, so the icon sits on its projected
 		// point. Otherwise it is clamped to the curve along the target's direction.
-		if (this.screenPos.z > 0f && this.screenPos.sqrMagnitude < (num3 - this.ir * this.distFromEdgeFactor) * (num3 - this.ir * this.distFromEdgeFactor))
+		if (this.screenPos.z > 0f && ((Vector2)this.screenPos).sqrMagnitude < (num3 - this.ir * this.distFromEdgeFactor) * (num3 - this.ir * this.distFromEdgeFactor))
 		{
 			this.rectT.anchoredPosition = this.screenPos;
 			this.canvasGroupTools.SetDesiredAlpha(this.desiredAlpha, false, false, 1f);

@@ -154,6 +154,18 @@ public class LightPuzzleTests
         Assert.Equal(gen.transform.position, MonoSingleton<aiBlackboard>.instance.decoyPos);
     }
 
+    [Fact]
+    public void ALampPlacedOffGoesDarkAtStart()
+    {
+        WorldScene.Boot();
+        GameObject lamp = new GameObject("Lamp");
+        Light bulb = WorldScene.Child<Light>(lamp, "Light");
+        bulb.intensity = 2f;
+        bulb.gameObject.AddComponent<PointLightScript>().isOn = false;
+        GameProcess.Frames(2);
+        Assert.Equal(0f, bulb.intensity);
+    }
+
     /// <summary>A light without a summoner, started (GATEKEEP at its own place).</summary>
     static EnemyLight Light()
     {

@@ -73,7 +73,7 @@ public class PointLightScript : MonoBehaviour
         originalState = isOn;
         if (originalState)
             TurnOn(.1f, true);
-        if (!myLight.enabled)
+        if (!originalState)
             TurnOff(0, true);
     }
 
@@ -105,11 +105,13 @@ public class PointLightScript : MonoBehaviour
             MonoSingleton<LevelState>.instance.levelLights.Remove(myLight);
 
         // A tween starts only when intensity is not already 0. Its completion updates the flicker
-        // and clears updatingLightStatus.
+        // and clears updatingLightStatus; without a tween the flag is cleared at once.
         if (myLight != null && myLight.intensity != 0) {
             DOTween.Kill(this.gameObject);
             myLight.DOIntensity(0, time).OnComplete(OnCompleteUpdateLight).SetEase(Ease.Linear);
         }
+        else
+            updatingLightStatus = false;
 
         // Effects fade only on a real on-to-off change, so a forced call on an off light leaves
         // them as they are.
@@ -153,6 +155,8 @@ public class PointLightScript : MonoBehaviour
             DOTween.Kill(this.gameObject);
             myLight.DOIntensity(originalIntensity, time).OnComplete(OnCompleteUpdateLight).SetEase(Ease.Linear);
         }
+        else
+            updatingLightStatus = false;
 
         if (!isOn)
             TurnOnEffects(time);

@@ -84,6 +84,10 @@ public class SafeTrigger : MonoBehaviour, IReseteable
         playerInsideFlag = false;
         playerInsidePrevious = false;
         lastCollider = null;
+        if (collidersInside != null)
+        {
+            collidersInside.Clear();
+        }
 
         GARRINO_Cinematic2 cinematic = GetComponent<GARRINO_Cinematic2>();
 

@@ -22,18 +22,17 @@ public class SceneDatabase : ScriptableObject
     }
 
     /// <summary>
-    /// Same scan as for conversations: ids 0,1,3 give 2, and an empty list gives 0. It assumes
-    /// scenes is sorted by id.
+    /// Ids 0,1,3 give 2, and an empty list gives 0. It does not need scenes to be sorted by id.
     /// </summary>
     public int GetFreeId() {
         int id = 0;
         for (int i=0;i<scenes.Count; i++) {
-            if (scenes[i].id != i) {
+            if (!scenes.Exists(x => x.id == i)) {
                 id = i;
                 break;
             }
             else {
-                id = scenes[i].id+1;
+                id = i+1;
             }
         }
         return id;

@@ -62,7 +62,10 @@ public class SetPatrolWaypoint : RAINAction
                         eds.patrolDirection = (int)Constants.WPDirection.BACKWARD;
                     }
 
-                    eds.currentPatrolWaypoint += eds.patrolDirection;
+                    if (eds.we.waypoints.Waypoints.Count > 1)
+                    {
+                        eds.currentPatrolWaypoint += eds.patrolDirection;
+                    }
                 }
                 else
                 {

@@ -19,10 +19,11 @@ public class SkillDatabase : ScriptableObject
 	}
 
 	/// <summary>
-	/// Appends without clearing Data, so each call adds another full set of entries.
+	/// Clears Data, then adds one full set of entries.
 	/// </summary>
 	public void Reset ()
 	{
+		Data.Clear ();
 
 		Data.Add (new SkillData (SkillData.SkillID.SHADOW_LEAP));
 		Data.Add (new SkillData (SkillData.SkillID.SHADOW_LEAP_2));

@@ -18,16 +18,14 @@ public class StealthKillDatabase : ScriptableObject {
 
 		for (int i = 0; i< Data.Count; i++)
 		{
-			StealthKillData d = Data [i];
-
-			if (d.id != i)
+			if (GetItemByID(i) == null)
 			{
 				newID = i;
 				break;
 			}
 			else
 			{
-				newID = d.id + 1;
+				newID = i + 1;
 			}
 		}
 
@@ -133,7 +131,7 @@ public class StealthKillDatabase : ScriptableObject {
 		Data.Add(aux);
 
 		System.Comparison<StealthKillData> comp = new System.Comparison<StealthKillData>(StealthKillData.CompareId);
-		// Re-sorting by id keeps GetFreeId's index scan valid; it also undoes any order made with
+		// Re-sorting by id keeps the list in id order; it also undoes any order made with
 		// the swaps.
 		Data.Sort(comp);
 		return aux;

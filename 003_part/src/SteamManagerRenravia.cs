@@ -56,7 +56,7 @@ class SteamManagerRenravia : MonoBehaviour
     /// </summary>
     private bool inviteOverlayPending = false;
     /// <summary>
-    /// Blocks a second CreateLobby while a request is in flight. It is cleared by a successful
+    /// Blocks a second CreateLobby while a request is in flight. It is cleared by the
     /// LobbyCreated callback or by LeaveLobby.
     /// </summary>
     public bool creatingLobby;
@@ -273,6 +273,7 @@ class SteamManagerRenravia : MonoBehaviour
         if(pCallback.m_eResult != EResult.k_EResultOK)
         {
             Debug.LogError("Error creating the lobby: Error Code: " + pCallback.m_eResult.ToString());
+            creatingLobby = false;
         }            
         else
         {
@@ -473,7 +474,7 @@ class SteamManagerRenravia : MonoBehaviour
         // only invited players can join:
         SteamMatchmaking.CreateLobby(ELobbyType.k_ELobbyTypePrivate, maxMembers);
 
-        // Set after the request is made; OnSteamLobbyCreated clears it on success.
+        // Set after the request is made; OnSteamLobbyCreated clears it when the reply arrives.
         creatingLobby = true;
     }
 

@@ -909,6 +909,25 @@ public class StoryCinematicTests
     }
 
     [Fact]
+    public void TheCreditsTriggerWithOneCornerShowsEachNameThere()
+    {
+        GameManager gm = StoryScene.FreshRun(GameProcess.NewFolder());
+        TriggerCredits credits = null;
+        GameObject player = StoryScene.LoadLevel(() =>
+        {
+            credits = new GameObject("TriggerCredits", typeof(BoxCollider)).AddComponent<TriggerCredits>();
+            credits.credits = new List<string> { "Director", "Artist" };
+            credits.posiblePositions.Add(2);
+        });
+
+        GameProcess.Raise(credits, "OnTriggerEnter", player.GetComponent<Collider>());
+        // The frames run on another thread, so a credit loop that never ends fails the test
+        // instead of hanging it.
+        Assert.True(System.Threading.Tasks.Task.Run(() => GameProcess.Frames(120, 0.1f)).Wait(TimeSpan.FromSeconds(30)));
+        Assert.Contains(gm.GetEventMessageUI().messageTexts, t => t.text == "Artist");
+    }
+
+    [Fact]
     public void TheCreditsScreenThanksFirstThenFadesTheCreditsInAndScrollsThem()
     {
         StoryScene.FreshRun(GameProcess.NewFolder());

@@ -51,8 +51,8 @@ public class TriggerCredits : SafeTrigger
         for(int i = 0; i < credits.Count; i++)
         {
             string s = credits[i];
-            // Picks a position that differs from the previous credit's.
-            while(pos == prev)
+            // Picks a position that differs from the previous credit's, when more than one is set.
+            while(pos == prev && (i == 0 || posiblePositions.Count > 1))
             {
                 pos = posiblePositions[Random.Range(0, posiblePositions.Count)];
             }

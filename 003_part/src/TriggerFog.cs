@@ -5,7 +5,7 @@ using DG.Tweening;
 
 /// <summary>
 /// Fades the fog end distance when something enters, and optionally swaps the fog gradient. Leaving
-/// reverses this when setOriginalFogOnExit is not consulted.
+/// reverses this; setOriginalFogOnExit is not consulted.
 /// </summary>
 public class TriggerFog : SafeTrigger
 {
@@ -69,8 +69,6 @@ public class TriggerFog : SafeTrigger
         }
         StopAllCoroutines();
         DG.Tweening.DOTween.Kill(this);
-        originalDistance = fog.distanceFog.endDistance;
-        originalGradient = fog.distanceColorSource.gradient;
         StartCoroutine(DoTriggerFogExit());
     }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -11,6 +12,7 @@ public class TriggerHiddenStatus : MonoBehaviour {
     public bool playerInside = false;
     public bool playerInsidePrevious = false;
     private Collider lastCollider;
+    private readonly HashSet<Collider> stayedColliders = new HashSet<Collider>();
     public bool isEnabled = true;
 
     private void FixedUpdate()
@@ -33,8 +35,12 @@ public class TriggerHiddenStatus : MonoBehaviour {
         else  {
             if (playerInsidePrevious)
             {
-                // Exit is applied to the last collider that stayed.
-                DoTriggerExit(lastCollider);
+                // Exit is applied to every collider that stayed.
+                foreach (Collider col in stayedColliders)
+                {
+                    DoTriggerExit(col);
+                }
+                stayedColliders.Clear();
             }
             playerInside = false;
         }
@@ -59,6 +65,7 @@ public class TriggerHiddenStatus : MonoBehaviour {
         }
         playerInsideFlag = true;
         lastCollider = c;
+        stayedColliders.Add(c);
         // The status is re-applied on every stay, not only on entry.
         lastCollider.GetComponent<ShadowSystemsController>().SetHiddenTrigger(hiddenStatus);
     }

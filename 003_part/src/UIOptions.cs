@@ -660,6 +660,18 @@ public class UIOptions : GameMenu
 							result = "60 FPS";
 						SetSelectionVisuals(item, n > 0, n < 2, result);
 					}
+					else if (item.itemId == ITEM_ID.VIDEO_LEVEL_OF_DETAIL)
+					{
+						float n = item.valueFloat;
+						string result = string.Empty;
+						if (n <= 0.5f)
+							result = LocalizationManager.GetTranslation(LocID, "Low", "Low");
+						else if (n <= 1)
+							result = LocalizationManager.GetTranslation(LocID, "Medium", "Medium");
+						else
+							result = LocalizationManager.GetTranslation(LocID, "High", "High");
+						SetSelectionVisuals(item, n > item.valueSliderMin, n < item.valueSliderMax, result);
+					}
 					else if (item.itemId == ITEM_ID.GENERAL_LANGUAGE)
 					{
 						string lang = LocalizationManager.CurrentLanguage;

@@ -62,7 +62,8 @@ public class UI_Chapters : MonoBehaviour
 	/// </summary>
 	public void PopulateVars()
 	{
-        c_panel = transform.FindChild("PanelChapter").GetComponent<ChapterPanel>();
+        Transform panelTransform = transform.FindChild("PanelChapter");
+        c_panel = panelTransform != null ? panelTransform.GetComponent<ChapterPanel>() : null;
  
         if(c_panel == null)
             c_panel = GetComponentInChildren<ChapterPanel>();
@@ -189,7 +190,8 @@ public class UI_Chapters : MonoBehaviour
         else
         {
             gm.GetMainMenu().matchMaker.SetMultiLevel(GARRINO.SceneIndexToString(chapterIndex));
-            callerObj.GetComponent<UIMainMenu>().EnableUI(true);
+            if(callerObj)
+                callerObj.GetComponent<UIMainMenu>().EnableUI(true);
             EnableUI(false);
             eventSystem.SetSelectedGameObject(null);
 
@@ -203,9 +205,10 @@ public class UI_Chapters : MonoBehaviour
         EnableUI(false);
 
         if(callerObj)
+        {
             callerObj.GetComponent<UIMainMenu>().backBlocked = true;
-
-        callerObj.GetComponent<UIMainMenu>().EnableUI(true);
+            callerObj.GetComponent<UIMainMenu>().EnableUI(true);
+        }
         eventSystem.SetSelectedGameObject(null);
     }
 

@@ -28,6 +28,7 @@ public class UI_Interaction : MonoBehaviour
     public Sprite sprSteam;
 
     GameManager gm;
+    bool holdShown;
 
     void Start()
     {
@@ -52,7 +53,9 @@ public class UI_Interaction : MonoBehaviour
         if (holdable)
         {
             imgHold.enabled = true;
-            imgHold.fillAmount = 0;
+            if (!holdShown)
+                imgHold.fillAmount = 0;
+            holdShown = true;
             imgHoldBg.enabled = true;
 
             txtHold.enabled = true;
@@ -60,6 +63,7 @@ public class UI_Interaction : MonoBehaviour
         else
         {
             imgHold.enabled = false;
+            holdShown = false;
             imgHoldBg.enabled = false;
 
             txtHold.enabled = false;

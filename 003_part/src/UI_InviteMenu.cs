@@ -40,7 +40,7 @@ public class UI_InviteMenu : MonoBehaviour
     GameObject callerObj;
 
     /// <summary>
-    /// Avatar textures collected here are released only in OnDestroy.
+    /// Avatar textures collected here are released when replaced or in OnDestroy.
     /// </summary>
     List<UnityEngine.Object> toDestroy;
     public EventSystem eventSystem
@@ -153,13 +153,16 @@ public class UI_InviteMenu : MonoBehaviour
     {
         isActive = enable;
 
-        UpdateFriendsMenu();
-
         if (enable)
         {
             currentPage = 1;
             nPages = 1;
+        }
 
+        UpdateFriendsMenu();
+
+        if (enable)
+        {
             if (callerObj)
             {
                 callerObj.GetComponent<CanvasGroupTools>().SetDesiredAlpha(0, true);
@@ -279,6 +282,11 @@ public class UI_InviteMenu : MonoBehaviour
         /// AVATAR
         // Avatar STEAM
         Texture2D tex = SteamManagerRenravia.Instance.GetFriendAvatar((CSteamID)friendID);
+        Texture oldTex = avatar.GetComponent<RawImage>().texture;
+        if (oldTex != null && oldTex != tex && toDestroy.Remove(oldTex))
+        {
+            UnityEngine.Object.Destroy(oldTex);
+        }
         toDestroy.Add(tex);
 
         avatar.GetComponent<RawImage>().texture = tex;

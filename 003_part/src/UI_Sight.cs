@@ -19,6 +19,7 @@ public class UI_Sight : MonoBehaviour
     public Image imgCenter;
     public Image imgTop;
     public Image imgSkill;
+    Color imgTopDefaultColor;
 
     public Sprite sprNormal;
     public Sprite sprForbidden;
@@ -38,6 +39,7 @@ public class UI_Sight : MonoBehaviour
         gm = MonoSingleton<GameManager>.instance;
         settings = MonoSingleton<GameData>.instance;
         cameraSettings = gm.GetMainCamera().GetComponent<CameraSettings>();
+        imgTopDefaultColor = imgTop.color;
     }
 
     // Update is called once per frame
@@ -117,6 +119,7 @@ public class UI_Sight : MonoBehaviour
 
         // The enemy colour is applied after the sprite is chosen, so it changes only the colour
         // and keeps the leap or ledge icon.
+        imgTop.color = imgTopDefaultColor;
         if (aiController.aimedEnemy != null)
         {
             imgCenter.color = colorEnemy;

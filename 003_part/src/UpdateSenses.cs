@@ -258,8 +258,8 @@ public class UpdateSenses : RAINAction
 		for (int i = 0; i < eds.playerPerception.Count; ++i) {
 			EnemyDataScript.PlayerPerceptionData ppd = eds.playerPerception[i];
 
-			// Leaping players cannot be touched.
-			if ( ppd.pController.leaping ) continue;
+			// Dead or leaping players cannot be touched.
+			if ( ppd.pController.isDead() || ppd.pController.leaping ) continue;
 			
 			// Contact means less than 1.5 apart vertically and within 0.9 horizontally.
 			if (Mathf.Abs(eds.transform.position.y - ppd.player.transform.position.y) < 1.5f &&

@@ -36,7 +36,7 @@ public class VRAction_GivePower : VRAction
             }
         }
 
-        executed = result;
+        executed = executed || result;
         base.DoAction();
 
         return result;

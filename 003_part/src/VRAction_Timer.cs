@@ -18,8 +18,9 @@ public class VRAction_Timer : VRAction {
     public override void Reset()
     {
         base.Reset();
-        // Stops a pending RealizeActions so a reset level does not run it later.
+        // Stops a pending RealizeActions or CancelActions so a reset level does not run it later.
         CancelInvoke("RealizeActions");
+        CancelInvoke("CancelActions");
     }
 
     public override bool DoAction(bool force = false)

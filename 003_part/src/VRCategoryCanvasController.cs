@@ -10,6 +10,7 @@ public class VRCategoryCanvasController : MonoBehaviour {
     public Text text;
     public int currentIndex = 0;
     public VRSubCategory subCategory;
+    private HashSet<GameObject> hookedButtons = new HashSet<GameObject>();
 
     public void Awake()
     {
@@ -94,7 +95,11 @@ public class VRCategoryCanvasController : MonoBehaviour {
 
         Button btn = button.GetComponent<Button>();
 
-        // Selection runs on PointerUp. Each call adds a new entry to the button's trigger list.
+        // Selection runs on PointerUp. The entry is added to the button's trigger list only once.
+        if (!hookedButtons.Add(button))
+        {
+            return;
+        }
         EventTrigger trigger = btn.gameObject.transform.GetOrAddComponent<EventTrigger>();
         var pointerDown = new EventTrigger.Entry();
         pointerDown.eventID = EventTriggerType.PointerUp;

@@ -420,7 +420,7 @@ public class VR_RelationsManager : MonoBehaviour, IReseteable
         else
         {
             this.TileInfoPointer();
-            var prop = hit.collider.transform.GetComponent<VRPropInfoContainer>();
+            var prop = hit.collider != null ? hit.collider.transform.GetComponent<VRPropInfoContainer>() : null;
             vr.Set3DVisualsPositoin(hit.point + (hit.normal * 0.25f));
             if (prop != null)
             {
@@ -500,7 +500,7 @@ public class VR_RelationsManager : MonoBehaviour, IReseteable
         {
             this.TileInfoPointer();
 
-            var prop = hit.collider.transform.GetComponent<VRPropInfoContainer>();
+            var prop = hit.collider != null ? hit.collider.transform.GetComponent<VRPropInfoContainer>() : null;
 
             if (prop != null)
             {

@@ -355,7 +355,7 @@ public class WarriorController: EnemyController
 		float rotation = LightSlashPrefab.transform.rotation.eulerAngles.z;
 		GameObject newLS = Instantiate (LightSlashPrefab, attackPivot.position + attackPivot.forward, attackPivot.rotation) as GameObject;
 		newLS.transform.parent = MonoSingleton<aiBlackboard>.instance.GetEnemyEffects ().transform;
-		newLS.transform.Rotate (newLS.transform.forward, rotation);
+		newLS.transform.Rotate (Vector3.forward, rotation);
 
 		// Energy is spent once per throw, although two effects are spawned.
 		eds.lightEnergy -= eds.w_lightSlashEnergy;
@@ -553,11 +553,17 @@ public class WarriorController: EnemyController
 
 	[PunRPC]
 	public void TurnOffEnemyLightRemote(){
+		if (!lightSphere) {
+			return;
+		}
 		lightSphere.TurnOff (1.0f);
 	}
 
 	[PunRPC]
 	public void ResetEnemyLightPos(){
+		if (!lightSphere) {
+			return;
+		}
 		// Places the sphere 0.5 m up and 1.5 m in front of the enemy.
 		lightSphere.transform.position = transform.position + Vector3.up * 0.5f + transform.forward * 1.5f;
 	}

@@ -280,6 +280,7 @@ public class YamiKunaiController : MonoBehaviour {
 			if (collision.collider.gameObject.tag != "LightAttackBlocker") {
 				return;
 			}
+			Hit (true);
 		}
 		else if (collision.collider.gameObject.CompareTag ("Player")
 			&& !collision.collider.gameObject.GetComponent<PlayerController> ().leaping) {

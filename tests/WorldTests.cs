@@ -664,6 +664,15 @@ public class CompanionVisualsTests
         Assert.False(yamiko.yamikoCollider.enabled);
         Assert.Equal(1f, skin.material.GetFloat("_SliceAmount"));
         Assert.False(yamiko.model.gameObject.activeSelf);
+
+        // A second appearance cuts the first one's time short: she stays for the second's 5 s.
+        yamiko.AppearAt(spot, Quaternion.identity, Yamiko.YAMIKO_STATE.BODY, Yamiko.YAMIKO_POSE.Idle2, 2f);
+        GameProcess.Frames(30);
+        Vector3 other = new Vector3(-3f, 0f, 4f);
+        yamiko.AppearAt(other, Quaternion.identity, Yamiko.YAMIKO_STATE.BODY, Yamiko.YAMIKO_POSE.Idle2, 5f);
+        GameProcess.Frames(150);
+        Assert.Equal(Yamiko.YAMIKO_STATE.BODY, yamiko.GetState());
+        Assert.Equal(other, go.transform.position);
     }
 
     [Fact]

@@ -173,10 +173,15 @@ public class Yamiko : MonoBehaviour
 
 	// -----------------------------------------------------------------------------------
 
+	private Coroutine appearAtCoroutine;
+
 	public void AppearAt(Vector3 position, Quaternion rotation, YAMIKO_STATE newState, YAMIKO_POSE newPose, float duration, BlendShapesScript.EMOTION newEmotion = BlendShapesScript.EMOTION.Normal, bool disappearWhenConversationEnds = false) 
 	{
-		StopCoroutine("AppearAtCoroutine");
-		StartCoroutine(AppearAtCoroutine(position, rotation, newState, newPose, duration, newEmotion, disappearWhenConversationEnds));
+		if (appearAtCoroutine != null)
+		{
+			StopCoroutine(appearAtCoroutine);
+		}
+		appearAtCoroutine = StartCoroutine(AppearAtCoroutine(position, rotation, newState, newPose, duration, newEmotion, disappearWhenConversationEnds));
 	}
     IEnumerator AppearAtCoroutine(Vector3 position, Quaternion rotation, YAMIKO_STATE newState, YAMIKO_POSE newPose, float duration, BlendShapesScript.EMOTION newEmotion = BlendShapesScript.EMOTION.Normal, bool disappearWhenConversationEnds = false)
     {
@@ -209,7 +214,10 @@ public class Yamiko : MonoBehaviour
         if (duration > 0.0f)
         {
             yield return new WaitForSeconds(duration);
-			SetState(YAMIKO_STATE.INVISIBLE, newPose);
+			if (state != YAMIKO_STATE.FOLLOWER || !conversationSticky)
+			{
+				SetState(YAMIKO_STATE.INVISIBLE, newPose);
+			}
 		}
     }
 
@@ -592,6 +600,7 @@ public class Yamiko : MonoBehaviour
     public void StartPathCine(SpiritPath path)
     {
         currentPath = path;
+        timeFlying = 0.0f;
 
         DOTween.Kill("YamikoPath");
 

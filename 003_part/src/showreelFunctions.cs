@@ -348,7 +348,7 @@ public class showreelFunctions : MonoBehaviour {
 
     //SHOT 34 KS_trailer_shot34_1//////////////////////////
     void setSeq34(){
-		e3.SetActive(false);
+		e4.SetActive(false);
 		a5.SetActive(false);
 		shadowOrb.SetActive(false);
 		a6.SetActive(true);

@@ -47,7 +47,8 @@ public class AudioMixerManager : MonoBehaviour
         gm = MonoSingleton<GameManager>.instance;
         if (m_mixer == null)
         {
-            m_mixer = GetComponent<AudioMixer>();
+            AudioSource source = GetComponent<AudioSource>();
+            m_mixer = (source != null && source.outputAudioMixerGroup != null) ? source.outputAudioMixerGroup.audioMixer : null;
             if (m_mixer != null)
                 m_mixer.FindSnapshot("MasterMixer");
         }

@@ -2966,7 +2966,7 @@ public class EnemyDataScript : MonoBehaviour
             q.eulerAngles = new Vector3(0f, q.eulerAngles.y, 0f);
             if (!waypointRouteObject.GetComponent<WaypointExtension>().extras[i].customLookAt)
             {
-                q.eulerAngles = transform.forward;
+                q.eulerAngles = new Vector3(0f, transform.eulerAngles.y, 0f);
             }
             initRotation = q;
             initLookAt = q * Vector3.forward;

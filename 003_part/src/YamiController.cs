@@ -1112,11 +1112,11 @@ public class YamiController : EnemyController
         {
             EnemyDataScript.PlayerPerceptionData ppd = eds.playerPerception[i];
 
-            if (ppd.pController.leaping || leaping)
+            if (ppd.pController.isDead() || ppd.pController.leaping || leaping)
                 continue;
 
             // A player within 0.9 units on the ground plane and 1.5 vertically counts as touching.
-            // The enemy looks at them and flees. Leaps on either side are ignored.
+            // The enemy looks at them and flees. Dead players and leaps on either side are ignored.
             if (Mathf.Abs(eds.transform.position.y - ppd.player.transform.position.y) < 1.5f && GARRINO.CloserThanDistance2D(eds.transform.position, ppd.player.transform.position, 0.9f))
             {
                 ppd.isBeingSensed = true;

@@ -135,6 +135,8 @@ public class YamiAreaAttackBitController : MonoBehaviour
             {
                 return;
             }
+            transform.GetComponent<BoxCollider>().enabled = false;
+            Hit(false);
         }
         else if (collision.collider.gameObject.CompareTag("Player") &&
            !collision.collider.gameObject.GetComponent<PlayerController>().leaping)

@@ -28,7 +28,8 @@ public class ScoreScreen : MonoBehaviour
 		MonoSingleton<AudioManager>.instance.PostEvent("Menu/Scorescreen/Start", null);
 		if (this.panel == null)
 		{
-			this.panel = base.transform.FindChild("Panel").GetComponent<ScorePanel>();
+			Transform panelTransform = base.transform.FindChild("Panel");
+			this.panel = panelTransform != null ? panelTransform.GetComponent<ScorePanel>() : null;
 		}
 		if (this.panel == null)
 		{

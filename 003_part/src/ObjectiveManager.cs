@@ -234,10 +234,15 @@ public class ObjectiveManager : MonoSingleton<ObjectiveManager>
         objectiveUIs.Add(ui);
     }
 
+    private Coroutine showObjectiveCoroutine;
+
     public void ShowObjective(float delay, bool showUnlockables, bool cameraFocus = true)
     {
-        StopCoroutine("ShowObjectiveCoroutine");
-        StartCoroutine(ShowObjectiveCoroutine(delay, showUnlockables, cameraFocus));
+        if (showObjectiveCoroutine != null)
+        {
+            StopCoroutine(showObjectiveCoroutine);
+        }
+        showObjectiveCoroutine = StartCoroutine(ShowObjectiveCoroutine(delay, showUnlockables, cameraFocus));
     }
 
     IEnumerator ShowObjectiveCoroutine(float delay, bool showUnlockables, bool cameraFocus)

@@ -552,7 +552,7 @@ public class HikaruController : EnemyController {
 		float rotlist = LightSlashPrefab.transform.rotation.eulerAngles.z;
 		GameObject instLightSlash = Instantiate(LightSlashPrefab, attackPivot.position + attackPivot.forward, attackPivot.rotation) as GameObject;
 		instLightSlash.transform.parent = MonoSingleton<aiBlackboard>.instance.GetEnemyEffects().transform;
-		instLightSlash.transform.Rotate(instLightSlash.transform.forward,rotlist);
+		instLightSlash.transform.Rotate(Vector3.forward,rotlist);
 		
 		eds.lightEnergy -= eds.w_lightSlashEnergy;
 		
@@ -570,7 +570,7 @@ public class HikaruController : EnemyController {
 			rotlist = LightSlashPrefab.transform.rotation.eulerAngles.z;
 			instLightSlash = Instantiate(LightSlashPrefab, attackPivot.position + attackPivot.forward, attackPivot.rotation) as GameObject;
 			instLightSlash.transform.parent = MonoSingleton<aiBlackboard>.instance.GetEnemyEffects().transform;
-			instLightSlash.transform.Rotate(instLightSlash.transform.forward,rotlist);
+			instLightSlash.transform.Rotate(Vector3.forward,rotlist);
 			instLightSlash.transform.Rotate(Vector3.forward, 75);
 			
 			eds.lightEnergy -= eds.w_lightSlashEnergy;

@@ -242,7 +242,7 @@ static class EditorScene
 }
 
 /// <summary>
-/// Job 18: the level editor - a level built in the editor is saved to JSON and loaded back.
+/// The level editor - a level built in the editor is saved to JSON and loaded back.
 /// </summary>
 public class LevelEditorTests : IDisposable
 {
@@ -324,7 +324,7 @@ public class LevelEditorTests : IDisposable
 }
 
 /// <summary>
-/// Job 18: the rules of the editor's end trigger (VR_TriggerEndLevel), publishing, and the missions
+/// The rules of the editor's end trigger (VR_TriggerEndLevel), publishing, and the missions
 /// menu (CanvasMissionsConroller) that lists, opens and deletes saved levels.
 /// </summary>
 public class LevelEditorRuleTests : IDisposable
@@ -559,7 +559,7 @@ static class CoopMenu
 }
 
 /// <summary>
-/// Job 19: co-op multiplayer from the main menu - host a room, get ready, and the master starts the
+/// Co-op multiplayer from the main menu - host a room, get ready, and the master starts the
 /// chosen level for everyone.
 /// </summary>
 public class CoopTests : IDisposable
@@ -608,7 +608,7 @@ public class CoopTests : IDisposable
 }
 
 /// <summary>
-/// Job 19: joining fails on the stand-in (no room list), the command-line join included, and the
+/// Joining fails on the stand-in (no room list), the command-line join included, and the
 /// invite menu finds no friends while Steam is not running.
 /// </summary>
 public class CoopJoinTests : IDisposable
@@ -749,7 +749,7 @@ static class MissionsMenu
 }
 
 /// <summary>
-/// Job 18: the missions menu (CanvasMissionsConroller) lists the saved levels newest first, opens
+/// The missions menu (CanvasMissionsConroller) lists the saved levels newest first, opens
 /// one in the editor, and deletes the selected one.
 /// </summary>
 public class MissionsMenuTests : IDisposable
@@ -877,7 +877,7 @@ public class MissionsMenuTests : IDisposable
 }
 
 /// <summary>
-/// Job 18: what erasing a prop in the editor leaves behind - the play button once the player
+/// What erasing a prop in the editor leaves behind - the play button once the player
 /// spawn is gone, and the navmesh rebuild that the next play owes to changed terrain.
 /// </summary>
 public class EditorEraseTests : IDisposable
@@ -949,7 +949,7 @@ public class EditorEraseTests : IDisposable
 }
 
 /// <summary>
-/// Job 19: an invite accepted while the invite menu is open (the Steam invite or the join console
+/// An invite accepted while the invite menu is open (the Steam invite or the join console
 /// command) closes the open menus before the join.
 /// </summary>
 public class CoopInviteTests : IDisposable
@@ -985,7 +985,7 @@ public class CoopInviteTests : IDisposable
 }
 
 /// <summary>
-/// Job 19: the in-level co-op session (NetworkManager) - the local player spawns at the first
+/// The in-level co-op session (NetworkManager) - the local player spawns at the first
 /// checkpoint, the master starts the level once every player is ready and spawns the queued
 /// enemies, and the level end sends everyone to the score screen.
 /// </summary>
@@ -1073,7 +1073,7 @@ public class CoopLevelTests : IDisposable
 }
 
 /// <summary>
-/// Job 19: the Network* sync classes - what the owner's warrior writes in OnPhotonSerializeView,
+/// The Network* sync classes - what the owner's warrior writes in OnPhotonSerializeView,
 /// what the remote copy applies and how it moves, and the selector choices received by RPC.
 /// </summary>
 public class CoopSyncTests : IDisposable
@@ -1212,7 +1212,7 @@ public class CoopSyncTests : IDisposable
 }
 
 /// <summary>
-/// Job 19: the prototype lobby (NetworkManager2) - it connects on waking, and a level key joins a
+/// The prototype lobby (NetworkManager2) - it connects on waking, and a level key joins a
 /// room of that level or, with none open, creates one and spawns the player at its spawn point.
 /// </summary>
 public class CoopLobbyPrototypeTests : IDisposable

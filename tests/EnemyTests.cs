@@ -225,7 +225,7 @@ static class EnemyScene
     }
 }
 
-/// <summary>Job 6: enemy senses and detection (UpdateSenses, H_UpdateSenses, EnemyDataScript, aiBlackboard events).</summary>
+/// <summary>Enemy senses and detection (UpdateSenses, H_UpdateSenses, EnemyDataScript, aiBlackboard events).</summary>
 public class EnemySensesTests
 {
     [Fact]
@@ -429,7 +429,7 @@ public class EnemySensesTests
     }
 }
 
-/// <summary>Job 7: enemy behaviour-tree actions (patrol, search, chase, investigate, look around) reading and writing working memory.</summary>
+/// <summary>Enemy behaviour-tree actions (patrol, search, chase, investigate, look around) reading and writing working memory.</summary>
 public class EnemyActionTests
 {
     [Fact]
@@ -566,7 +566,7 @@ public class EnemyActionTests
     }
 }
 
-/// <summary>Job 8: enemy animator states, attacks hurting the player, and hit reactions.</summary>
+/// <summary>Enemy animator states, attacks hurting the player, and hit reactions.</summary>
 public class EnemyAttackTests
 {
     [Fact]

@@ -93,7 +93,7 @@ static class ConsoleScene
 }
 
 /// <summary>
-/// Job 5: input bindings and controller icons (SetInputBindings, UpdateJoysticks, GetStringForInput,
+/// Input bindings and controller icons (SetInputBindings, UpdateJoysticks, GetStringForInput,
 /// GetSpriteForInput with InputDatabase) and the vibration setting.
 /// </summary>
 public class InputBindingTests
@@ -224,7 +224,7 @@ public class InputBindingTests
 }
 
 /// <summary>
-/// Job 20: achievements, sent once a run from GameManager.TriggerAchievement to the Steam manager,
+/// Achievements, sent once a run from GameManager.TriggerAchievement to the Steam manager,
 /// which here stands behind the Steam start check (not initialized).
 /// </summary>
 public class AchievementTests
@@ -274,7 +274,7 @@ public class AchievementTests
 }
 
 /// <summary>
-/// Job 21: console commands registered in the Wenzil console and run from typed lines, the unlock
+/// Console commands registered in the Wenzil console and run from typed lines, the unlock
 /// phrase included.
 /// </summary>
 public class ConsoleCommandTests
@@ -396,7 +396,7 @@ sealed class BugTrackerStandIn : IWebProxy, IDisposable
 }
 
 /// <summary>
-/// Job 22: bug reports: the BUG command writes the .bug JSON file and uploads it, BUGS loads the
+/// Bug reports: the BUG command writes the .bug JSON file and uploads it, BUGS loads the
 /// scene's reports as markers and clears them.
 /// </summary>
 public class BugReportTests
@@ -485,7 +485,7 @@ public class BugReportTests
 }
 
 /// <summary>
-/// Job 23: pause, skill screen, tutorials and popups: GameMenu, UIPauseMenu, UISkillScreen,
+/// Pause, skill screen, tutorials and popups: GameMenu, UIPauseMenu, UISkillScreen,
 /// UITutorials, UI_TutorialsMenu, TutorialPanel.
 /// </summary>
 public class PauseMenuTests

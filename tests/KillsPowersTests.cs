@@ -146,7 +146,7 @@ static class PowersScene
 }
 
 /// <summary>
-/// Job 10: shadow powers and skills (unlock trigger, skill tree, power wheel, skill screen icons, shadow orbs, skill scrolls, Shinen).
+/// Shadow powers and skills (unlock trigger, skill tree, power wheel, skill screen icons, shadow orbs, skill scrolls, Shinen).
 /// </summary>
 public class ShadowPowersTests
 {
@@ -568,7 +568,7 @@ public class ShadowPowersTests
 }
 
 /// <summary>
-/// Job 9: stealth kills (AssassinationSystemsController, StealthKillDatabase, CheckSilentKillBehaviour, SilentKillBehaviour) count in score and stats.
+/// Stealth kills (AssassinationSystemsController, StealthKillDatabase, CheckSilentKillBehaviour, SilentKillBehaviour) count in score and stats.
 /// </summary>
 public class StealthKillTests
 {
@@ -802,7 +802,7 @@ public class StealthKillTests
 }
 
 /// <summary>
-/// Job 15: boss fights; Hikaru's fight moves on a phase per hit taken, Yami's counts hits by technique.
+/// Boss fights; Hikaru's fight moves on a phase per hit taken, Yami's counts hits by technique.
 /// </summary>
 public class BossFightTests
 {

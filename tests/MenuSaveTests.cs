@@ -147,7 +147,7 @@ static class MenuSaveStart
 }
 
 /// <summary>
-/// Job 4: save, continue and checkpoints.
+/// Save, continue and checkpoints.
 /// </summary>
 public class SaveCheckpointTests
 {
@@ -200,7 +200,7 @@ public class SaveCheckpointTests
 }
 
 /// <summary>
-/// Job 3: options (UIOptions, AudioMixerManager, CameraSettings) saved to the settings file and loaded
+/// Options (UIOptions, AudioMixerManager, CameraSettings) saved to the settings file and loaded
 /// by the next start.
 /// </summary>
 public class OptionsTests
@@ -393,7 +393,7 @@ public class OptionsTests
 }
 
 /// <summary>
-/// Job 2: main menu, chapter select and event popup.
+/// Main menu, chapter select and event popup.
 /// </summary>
 public class MainMenuTests
 {
@@ -562,7 +562,7 @@ public class MainMenuTests
 }
 
 /// <summary>
-/// Job 14: the score screen (ScoreScreen, ScorePanel) and the level stats written to the save.
+/// The score screen (ScoreScreen, ScorePanel) and the level stats written to the save.
 /// </summary>
 public class ScoreScreenTests
 {

@@ -5,7 +5,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Job 1: the host builds the first scene and runs frames; GameManager boots its singletons and the
+/// The host builds the first scene and runs frames; GameManager boots its singletons and the
 /// Steam start check asks the game to quit at the end of the first frame.
 /// </summary>
 public class StartTests

@@ -200,7 +200,7 @@ static class StoryScene
 }
 
 /// <summary>
-/// Job 11: objectives and level triggers (ObjectiveManager, ObjectiveUI, the SafeTrigger family,
+/// Objectives and level triggers (ObjectiveManager, ObjectiveUI, the SafeTrigger family,
 /// TriggerEndLevel to the score screen).
 /// </summary>
 public class StoryObjectiveTests
@@ -392,7 +392,7 @@ public class StoryObjectiveTests
 }
 
 /// <summary>
-/// Job 12: dialogue, subtitles and language (SubtitleScript, ConversationsDatabase, ConversationSet
+/// Dialogue, subtitles and language (SubtitleScript, ConversationsDatabase, ConversationSet
 /// export/import, CinematicDialogUI and its segment, I2 translations, the language setting).
 /// </summary>
 public class StoryDialogueTests
@@ -566,7 +566,7 @@ public class StoryDialogueTests
 }
 
 /// <summary>
-/// Job 13: cinematics (GARRINO_Cinematic2, CinematicSegment and the CinematicScript_* steps,
+/// Cinematics (GARRINO_Cinematic2, CinematicSegment and the CinematicScript_* steps,
 /// CinematicEventManager, CinematicManager, skipping, the next level, movies, credits).
 /// </summary>
 public class StoryCinematicTests

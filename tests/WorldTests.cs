@@ -85,7 +85,7 @@ static class WorldScene
 
 }
 
-/// <summary>Job 16: light puzzles and hazards (generators, orbs, runes, barriers, the light destroyer, falling platforms, enemy lights).</summary>
+/// <summary>Light puzzles and hazards (generators, orbs, runes, barriers, the light destroyer, falling platforms, enemy lights).</summary>
 public class LightPuzzleTests
 {
     static RuneScript Rune(Transform parent)
@@ -380,7 +380,7 @@ public class LightPuzzleTests
     }
 }
 
-/// <summary>Job 17: audio and music (AudioManager on Fabric, MusicManager's alert layers, AudioMixerManager volumes and snapshots).</summary>
+/// <summary>Audio and music (AudioManager on Fabric, MusicManager's alert layers, AudioMixerManager volumes and snapshots).</summary>
 public class AudioMusicTests
 {
     [Fact]
@@ -459,7 +459,7 @@ public class AudioMusicTests
     }
 }
 
-/// <summary>Job 24: camera and photo mode (CameraSettings camera types, photo mode, shakes, steadicam and effects).</summary>
+/// <summary>Camera and photo mode (CameraSettings camera types, photo mode, shakes, steadicam and effects).</summary>
 public class CameraPhotoModeTests
 {
     [Fact]
@@ -611,7 +611,7 @@ public class CameraPhotoModeTests
     }
 }
 
-/// <summary>Job 25: companion and character visuals (Yamiko, the blend-shape scripts, IK controllers).</summary>
+/// <summary>Companion and character visuals (Yamiko, the blend-shape scripts, IK controllers).</summary>
 public class CompanionVisualsTests
 {
     [Fact]

@@ -272,14 +272,14 @@ public class ArcherController : EnemyController
 		}
 		if (GARRINO.IsDebug() && gm.data.global.AI_DEBUG.DRAW_ARCHER_LINES && gm.MultiAndNonMaster())
 		{
-			Vector3 vector = currentTarget - eds.transform.position;
-			vector.y = 0f;
-			vector.Normalize();
-			Vector3 vector2 = eds.transform.forward;
+			Vector3 targetDir = currentTarget - eds.transform.position;
+			targetDir.y = 0f;
+			targetDir.Normalize();
+			Vector3 forward = eds.transform.forward;
 			Debug.DrawRay(aimT.position, aimT.forward * 30f, Color.red);
 			Debug.DrawRay(attackPivot.transform.position, attackPivot.transform.forward * 30f, Color.black);
-			Debug.DrawRay(eds.transform.position, vector2 * 30f, Color.blue);
-			Debug.DrawRay(eds.transform.position, vector * 30f, Color.cyan);
+			Debug.DrawRay(eds.transform.position, forward * 30f, Color.blue);
+			Debug.DrawRay(eds.transform.position, targetDir * 30f, Color.cyan);
 		}
 	}
 
@@ -355,7 +355,7 @@ public class ArcherController : EnemyController
 		if (target != currentTarget || pitchYaw.y == 0f)
 		{
 			Vector3 eulerAngles = attackPivot.eulerAngles;
-			Vector3 vector = eulerAngles;
+			Vector3 aimAngles = eulerAngles;
 			// Root speed ramps up at 4 per second, capped at 1, while the target moves. It decays
 			// as the remaining angle drops below 2°.
 			aimMovementRootSpeed += 4f * Time.deltaTime;
@@ -363,20 +363,20 @@ public class ArcherController : EnemyController
 			{
 				aimMovementRootSpeed = 1f;
 			}
-			if (vector.x > 180f)
+			if (aimAngles.x > 180f)
 			{
-				vector.x -= 360f;
+				aimAngles.x -= 360f;
 			}
-			if (vector.y > 180f)
+			if (aimAngles.y > 180f)
 			{
-				vector.y -= 360f;
+				aimAngles.y -= 360f;
 			}
 			// After wrapping, ±1 means ±90°. For example, an x of 330 wraps to -30 and becomes
 			// -0.333, so pitchYaw.x is 0.333. Pitch is negated to match the animator's AimPitch
 			// sign.
-			vector /= 90f;
-			pitchYaw.x = 0f - vector.x;
-			pitchYaw.y = vector.y;
+			aimAngles /= 90f;
+			pitchYaw.x = 0f - aimAngles.x;
+			pitchYaw.y = aimAngles.y;
 			currentTarget = target;
 			// A pitch of 90° or more can't be aimed, so this returns before the body is turned at
 			// all.
@@ -386,26 +386,26 @@ public class ArcherController : EnemyController
 			}
 		}
 		Vector3 forward = eds.transform.forward;
-		Vector3 vector2 = currentTarget - eds.transform.position;
-		float magnitude = vector2.magnitude;
-		vector2.y = 0f;
-		vector2.Normalize();
-		currentAngleY = Vector3.Angle(forward, vector2);
+		Vector3 targetDir = currentTarget - eds.transform.position;
+		float targetDistance = targetDir.magnitude;
+		targetDir.y = 0f;
+		targetDir.Normalize();
+		currentAngleY = Vector3.Angle(forward, targetDir);
 		// The sign of the cross product's y gives the side of the target, so Rotate always turns
 		// toward it.
-		currentAngleY *= Mathf.Sign(Vector3.Cross(forward, vector2).y);
+		currentAngleY *= Mathf.Sign(Vector3.Cross(forward, targetDir).y);
 		// Turn speed in degrees per second. At 12.5 units with maxAttackDist 25, this gives
 		// (1-0.5)² + 0.25 = 0.5, times 75 = 37.5. ALERT makes it 56.25, and ALERT under 2 units
 		// adds a further ×10. Half of the remaining angle is then added, and the total is scaled
 		// by deltaTime.
-		currentAimRotationSpeed = 1f - Mathf.Clamp(magnitude / maxAttackDist, 0f, 1f);
+		currentAimRotationSpeed = 1f - Mathf.Clamp(targetDistance / maxAttackDist, 0f, 1f);
 		currentAimRotationSpeed *= currentAimRotationSpeed;
 		currentAimRotationSpeed += 0.25f;
 		currentAimRotationSpeed *= 75f;
 		if (eds.attentionDegree == EnemyDataScript.AttentionDegrees.ALERT)
 		{
 			currentAimRotationSpeed *= 1.5f;
-			if (magnitude < 2f)
+			if (targetDistance < 2f)
 			{
 				currentAimRotationSpeed *= 10f;
 			}
@@ -417,7 +417,7 @@ public class ArcherController : EnemyController
 		if (currentAimRotationSpeed >= Mathf.Abs(currentAngleY))
 		{
 			currentAimRotationSpeed = currentAngleY;
-			if (magnitude > 5f)
+			if (targetDistance > 5f)
 			{
 				doAimTLookAt = true;
 			}
@@ -433,16 +433,16 @@ public class ArcherController : EnemyController
 		// LateUpdateManually re-applies this yaw while aiming, overriding any other rotation set
 		// during the frame.
 		eulerCheto = eds.transform.eulerAngles;
-		float num = Mathf.Abs(currentAngleY);
-		if (num < 0.1f)
+		float absAngleY = Mathf.Abs(currentAngleY);
+		if (absAngleY < 0.1f)
 		{
 			aimMovementRootSpeed = 0f;
 		}
-		else if (num < 1f)
+		else if (absAngleY < 1f)
 		{
 			aimMovementRootSpeed -= 4f * Time.deltaTime;
 		}
-		else if (num < 2f)
+		else if (absAngleY < 2f)
 		{
 			aimMovementRootSpeed -= 2f * Time.deltaTime;
 		}
@@ -455,7 +455,7 @@ public class ArcherController : EnemyController
 			Debug.DrawRay(aimT.position, aimT.forward * 30f, Color.red);
 			Debug.DrawRay(attackPivot.transform.position, attackPivot.transform.forward * 30f, Color.black);
 			Debug.DrawRay(eds.transform.position, forward * 30f, Color.blue);
-			Debug.DrawRay(eds.transform.position, vector2 * 30f, Color.white);
+			Debug.DrawRay(eds.transform.position, targetDir * 30f, Color.white);
 		}
 		// While not aiming the body still turns, but the status stays AIMING.
 		if (!isAiming)
@@ -463,19 +463,19 @@ public class ArcherController : EnemyController
 			return aimStatus;
 		}
 		currentAnimatorPitch = animator.GetFloat("AimPitch");
-		float num2 = 0.1f;
-		float num3 = 2f;
+		float pitchTolerance = 0.1f;
+		float yawTolerance = 2f;
 		if (GARRINO.CloserThanDistance(eds.transform.position, target, 1.5f))
 		{
-			num2 = 0.25f;
-			num3 = 10f;
+			pitchTolerance = 0.25f;
+			yawTolerance = 10f;
 		}
 		// Near targets (under 1.5 units) get a wider tolerance and skip the 0.5 s settle time.
 		// Otherwise the aim must stay within tolerance for 0.5 s before it becomes READY.
-		if (Mathf.Abs(currentAnimatorPitch - pitchYaw.x) < num2 && num < num3)
+		if (Mathf.Abs(currentAnimatorPitch - pitchYaw.x) < pitchTolerance && absAngleY < yawTolerance)
 		{
-			// num2 doubles as the flag for the near-target case.
-			if (num2 == 0.25f)
+			// pitchTolerance doubles as the flag for the near-target case.
+			if (pitchTolerance == 0.25f)
 			{
 				inScopeTimer = -1f;
 			}
@@ -610,9 +610,9 @@ public class ArcherController : EnemyController
 			eds.pView.RPC("LSARPC", PhotonTargets.Others);
 		}
 		// Rotation is the bow's orientation, rolled 90°, then the prefab's own rotation.
-		GameObject gameObject = Object.Instantiate(LightSignalPrefab, aimT.position, bow.transform.rotation * Quaternion.Euler(new Vector3(0f, 0f, 90f)) * LightSignalPrefab.transform.rotation) as GameObject;
+		GameObject lightSignal = Object.Instantiate(LightSignalPrefab, aimT.position, bow.transform.rotation * Quaternion.Euler(new Vector3(0f, 0f, 90f)) * LightSignalPrefab.transform.rotation) as GameObject;
 		// Parented under the level's temporary folder, not the archer.
-		gameObject.transform.parent = MonoSingleton<LevelState>.instance.GetTemporaryFolder().transform;
+		lightSignal.transform.parent = MonoSingleton<LevelState>.instance.GetTemporaryFolder().transform;
 		MonoSingleton<AudioManager>.instance.PostEvent("Enemies/Archer/Attacks/LightArrow/Attack", base.gameObject);
 		FadeLightArrow();
 		eds.SendAlertPosDelayed(1f);

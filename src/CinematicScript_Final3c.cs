@@ -104,10 +104,10 @@ public class CinematicScript_Final3c : CinematicScript
 		raven.SetActive(value: false);
 		Object.Destroy(blackHole);
 		Object.Destroy(lightSeal);
-		GameObject[] array = talismans;
-		foreach (GameObject original in array)
+		GameObject[] allTalismans = talismans;
+		foreach (GameObject talisman in allTalismans)
 		{
-			Object.Destroy(original);
+			Object.Destroy(talisman);
 		}
 		cinematicScript_Final3b.DestroyClones();
 		// yamiTitle may be unassigned or already destroyed.
@@ -123,33 +123,33 @@ public class CinematicScript_Final3c : CinematicScript
 		aragamiSword.transform.position = new Vector3(6.29f, 0.05f, -0.72f);
 		aragamiSword.transform.rotation = Quaternion.Euler(359.9228f, 231.7217f, 0.06097879f);
 		ryoSword.SetActive(value: true);
-		RyoSwordController component = ryoSword.GetComponent<RyoSwordController>();
-		component.DeactivateAura();
-		PlayerController component2 = MonoSingleton<GameManager>.instance.GetPlayer().GetComponent<PlayerController>();
+		RyoSwordController ryoSwordController = ryoSword.GetComponent<RyoSwordController>();
+		ryoSwordController.DeactivateAura();
+		PlayerController playerController = MonoSingleton<GameManager>.instance.GetPlayer().GetComponent<PlayerController>();
 		// Each stored local value is written to the transform as well, so both hold the same
 		// numbers.
-		component2.sword = ryoSword.transform;
-		component2.sword.SetParent(component2.boneSheathe);
-		component2.swordLocalRotation = Quaternion.Euler(0f, 2.664436f, 0f);
-		component2.sword.transform.localRotation = Quaternion.Euler(0f, 2.664436f, 0f);
-		component2.swordLocalPosition = new Vector3(-0.0006f, 0f, -0.0318f);
-		component2.sword.transform.localPosition = new Vector3(-0.0006f, 0f, -0.0318f);
-		component2.swordLocalScale = Vector3.one * 0.8332338f;
-		component2.sword.transform.localScale = Vector3.one * 0.8332338f;
+		playerController.sword = ryoSword.transform;
+		playerController.sword.SetParent(playerController.boneSheathe);
+		playerController.swordLocalRotation = Quaternion.Euler(0f, 2.664436f, 0f);
+		playerController.sword.transform.localRotation = Quaternion.Euler(0f, 2.664436f, 0f);
+		playerController.swordLocalPosition = new Vector3(-0.0006f, 0f, -0.0318f);
+		playerController.sword.transform.localPosition = new Vector3(-0.0006f, 0f, -0.0318f);
+		playerController.swordLocalScale = Vector3.one * 0.8332338f;
+		playerController.sword.transform.localScale = Vector3.one * 0.8332338f;
 		// The Contains checks keep the sword and cloth materials from being added twice if
 		// SetBossFight runs more than once.
-		foreach (Material material in component.swordRenderer.materials)
+		foreach (Material swordMaterial in ryoSwordController.swordRenderer.materials)
 		{
-			if (!component2.extraMaterials.Contains(material))
+			if (!playerController.extraMaterials.Contains(swordMaterial))
 			{
-				component2.extraMaterials.Add(material);
+				playerController.extraMaterials.Add(swordMaterial);
 			}
 		}
-		foreach (Material material2 in component.clothRenderer.materials)
+		foreach (Material clothMaterial in ryoSwordController.clothRenderer.materials)
 		{
-			if (!component2.extraMaterials.Contains(material2))
+			if (!playerController.extraMaterials.Contains(clothMaterial))
 			{
-				component2.extraMaterials.Add(material2);
+				playerController.extraMaterials.Add(clothMaterial);
 			}
 		}
 		// false: the checkpoint is taken without saving the game. The scene is not reset, so the staging above is kept.

@@ -121,27 +121,27 @@ public class LevelState : MonoSingleton<LevelState>
                     lastCheckpoint = i;
                 }
             }
-            List<int> list = new List<int>();
+            List<int> triggeredCheckpoints = new List<int>();
             for (int i = 0; i < state.checkpoints.Count; i++)
             {
                 Checkpoint checkpoint = state.checkpoints[i];
                 if (checkpoint.hasTriggered)
                 {
-                    list.Add(i);
+                    triggeredCheckpoints.Add(i);
                 }
             }
-            m_checkpoints = list.ToArray();
-            List<int> list2 = new List<int>();
-            List<int> list3 = new List<int>();
+            m_checkpoints = triggeredCheckpoints.ToArray();
+            List<int> safeTriggerIds = new List<int>();
+            List<int> enemyLightIds = new List<int>();
             foreach (IReseteable resetteable in state.resetteableList)
             {
-                if (resetteable is SafeTrigger && !list2.Contains(resetteable.GetReseteableID()))
+                if (resetteable is SafeTrigger && !safeTriggerIds.Contains(resetteable.GetReseteableID()))
                 {
-                    list2.Add(resetteable.GetReseteableID());
+                    safeTriggerIds.Add(resetteable.GetReseteableID());
                 }
-                if (resetteable is EnemyLight && !list3.Contains(resetteable.GetReseteableID()))
+                if (resetteable is EnemyLight && !enemyLightIds.Contains(resetteable.GetReseteableID()))
                 {
-                    list3.Add(resetteable.GetReseteableID());
+                    enemyLightIds.Add(resetteable.GetReseteableID());
                 }
             }
             // SaveLevelState and ApplyData clear resetteableList, so the current set only covers
@@ -155,12 +155,12 @@ public class LevelState : MonoSingleton<LevelState>
                 }
                 else
                 {
-                    int[] array = lastSaveLevelData.triggeredSafeTriggers;
-                    foreach (int item in array)
+                    int[] previousSafeTriggerIds = lastSaveLevelData.triggeredSafeTriggers;
+                    foreach (int safeTriggerId in previousSafeTriggerIds)
                     {
-                        if (!list2.Contains(item))
+                        if (!safeTriggerIds.Contains(safeTriggerId))
                         {
-                            list2.Add(item);
+                            safeTriggerIds.Add(safeTriggerId);
                         }
                     }
                 }
@@ -170,18 +170,18 @@ public class LevelState : MonoSingleton<LevelState>
                 }
                 else
                 {
-                    int[] array = lastSaveLevelData.triggeredEnemyLights;
-                    foreach (int item2 in array)
+                    int[] previousEnemyLightIds = lastSaveLevelData.triggeredEnemyLights;
+                    foreach (int enemyLightId in previousEnemyLightIds)
                     {
-                        if (!list3.Contains(item2))
+                        if (!enemyLightIds.Contains(enemyLightId))
                         {
-                            list3.Add(item2);
+                            enemyLightIds.Add(enemyLightId);
                         }
                     }
                 }
             }
-            triggeredSafeTriggers = list2.ToArray();
-            triggeredEnemyLights = list3.ToArray();
+            triggeredSafeTriggers = safeTriggerIds.ToArray();
+            triggeredEnemyLights = enemyLightIds.ToArray();
             currentMusic = MonoSingleton<MusicManager>.instance.m_currentPlayingEventName;
             currentSwitchInMusic = MonoSingleton<MusicManager>.instance.m_currentSwitchInMusic;
             currentEventMusicNumber = MonoSingleton<MusicManager>.instance.m_eventNumber;
@@ -397,9 +397,9 @@ public class LevelState : MonoSingleton<LevelState>
     private void ClearSingleton()
     {
         shadowTechniqueUses = new int[6] { 2, 2, 2, 2, 2, 2 };
-        foreach (IReseteable item in resetteableList)
+        foreach (IReseteable resetteable in resetteableList)
         {
-            item.DestroyThis();
+            resetteable.DestroyThis();
         }
         resetteableList.Clear();
         foreach (Light levelLight in levelLights)
@@ -425,9 +425,9 @@ public class LevelState : MonoSingleton<LevelState>
         aliveEnemies.Clear();
         deadEnemiesTemp.Clear();
         deadEnemies.Clear();
-        foreach (PlaygroundInfo value in levelPlaygrounds.Values)
+        foreach (PlaygroundInfo playground in levelPlaygrounds.Values)
         {
-            value.DestroyThis();
+            playground.DestroyThis();
         }
         levelPlaygrounds.Clear();
         currentLevelStats = null;
@@ -524,9 +524,9 @@ public class LevelState : MonoSingleton<LevelState>
         // Level time and alert timers stop while a menu that stops gameplay, a cinematic, a dialog
         // or a movie is active.
         levelTime += Time.deltaTime;
-        foreach (PlaygroundInfo value in levelPlaygrounds.Values)
+        foreach (PlaygroundInfo playground in levelPlaygrounds.Values)
         {
-            value.UpdatePlayground();
+            playground.UpdatePlayground();
         }
     }
 
@@ -577,10 +577,10 @@ public class LevelState : MonoSingleton<LevelState>
         {
             return lastReached;
         }
-        int num = checkpoints.IndexOf(result);
-        if (num + 1 < checkpoints.Count)
+        int lastIndex = checkpoints.IndexOf(result);
+        if (lastIndex + 1 < checkpoints.Count)
         {
-            return checkpoints[num + 1];
+            return checkpoints[lastIndex + 1];
         }
         return result;
     }
@@ -626,10 +626,10 @@ public class LevelState : MonoSingleton<LevelState>
 
     public void CheckpointReached(Checkpoint cp, bool saveGameData = true)
     {
-        // flag is true only for the first checkpoint reached since lastReached was cleared. In
-        // that case Ki is reset, and SerializeDelayed writes the save without calling
+        // firstCheckpoint is true only for the first checkpoint reached since lastReached was
+        // cleared. In that case Ki is reset, and SerializeDelayed writes the save without calling
         // SaveLevelState.
-        bool flag = lastReached == null;
+        bool firstCheckpoint = lastReached == null;
         if (GARRINO.IsDebug())
         {
             Debug.Log("Checkpoint reached: " + cp.transform.parent.name);
@@ -640,13 +640,13 @@ public class LevelState : MonoSingleton<LevelState>
         lastCheckpointLevelStats.levelScore += lastCheckpointLevelStats.tempScore;
         lastCheckpointLevelStats.tempScore = 0;
         lastReached = cp;
-        if (flag)
+        if (firstCheckpoint)
         {
             MonoSingleton<GameManager>.instance.GetPlayer().GetComponent<ShadowSystemsController>().ResetKi();
         }
         if (saveGameData)
         {
-            StartCoroutine(SerializeDelayed(cp, flag, 0.3f));
+            StartCoroutine(SerializeDelayed(cp, firstCheckpoint, 0.3f));
         }
     }
 
@@ -737,14 +737,14 @@ public class LevelState : MonoSingleton<LevelState>
     {
         for (int i = 0; i < MonoSingleton<GameManager>.instance.players.Length; i++)
         {
-            GameObject gameObject = MonoSingleton<GameManager>.instance.players[i];
-            if ((bool)gameObject)
+            GameObject playerObject = MonoSingleton<GameManager>.instance.players[i];
+            if ((bool)playerObject)
             {
                 if (MonoSingleton<GameManager>.instance.MultiAndMaster())
                 {
-                    gameObject.GetComponent<NetworkCharacter>().DisableTransformSync();
+                    playerObject.GetComponent<NetworkCharacter>().DisableTransformSync();
                 }
-                gameObject.GetComponent<PlayerController>().RespawnMulti();
+                playerObject.GetComponent<PlayerController>().RespawnMulti();
             }
         }
         // Only the master positions the other player. The fallbacks are the first checkpoint, then
@@ -823,11 +823,11 @@ public class LevelState : MonoSingleton<LevelState>
     {
         if (restoreShadowTechniques)
         {
-            ShadowSystemsController component = MonoSingleton<GameManager>.instance.GetPlayer().GetComponent<ShadowSystemsController>();
+            ShadowSystemsController shadowSystems = MonoSingleton<GameManager>.instance.GetPlayer().GetComponent<ShadowSystemsController>();
             // Assumes powerWheel is no longer than shadowTechniqueUses, which holds six entries.
-            for (int i = 0; i < component.powerWheel.Length; i++)
+            for (int i = 0; i < shadowSystems.powerWheel.Length; i++)
             {
-                component.powerWheel[i].uses = shadowTechniqueUses[i];
+                shadowSystems.powerWheel[i].uses = shadowTechniqueUses[i];
             }
         }
         // A copy, so RestartState can restore the same snapshot more than once. Zeroing tempScore
@@ -963,9 +963,9 @@ public class LevelState : MonoSingleton<LevelState>
 
     public void RestorePlaygroundAlerts()
     {
-        foreach (PlaygroundInfo value in levelPlaygrounds.Values)
+        foreach (PlaygroundInfo playground in levelPlaygrounds.Values)
         {
-            value.SetAlertState(PlaygroundInfo.ALERT_STATE.NORMAL);
+            playground.SetAlertState(PlaygroundInfo.ALERT_STATE.NORMAL);
         }
     }
 
@@ -1027,11 +1027,11 @@ public class LevelState : MonoSingleton<LevelState>
 
     public void UpdateDeadEnemies()
     {
-        foreach (EnemyDataScript item in deadEnemiesTemp)
+        foreach (EnemyDataScript enemy in deadEnemiesTemp)
         {
-            if (!deadEnemies.Contains(item))
+            if (!deadEnemies.Contains(enemy))
             {
-                deadEnemies.Add(item);
+                deadEnemies.Add(enemy);
             }
         }
         deadEnemiesTemp.Clear();
@@ -1145,10 +1145,10 @@ public class LevelState : MonoSingleton<LevelState>
             UnityEngine.Object.Destroy(temporaryFolder);
         }
         temporaryFolder = new GameObject("Temp");
-        GameObject[] array = GameObject.FindGameObjectsWithTag("Temp");
-        foreach (GameObject obj in array)
+        GameObject[] tempObjects = GameObject.FindGameObjectsWithTag("Temp");
+        foreach (GameObject tempObject in tempObjects)
         {
-            UnityEngine.Object.Destroy(obj);
+            UnityEngine.Object.Destroy(tempObject);
         }
     }
 
@@ -1162,10 +1162,10 @@ public class LevelState : MonoSingleton<LevelState>
         UpdateDeadEnemies();
         currentLevelStats.levelScore += currentLevelStats.tempScore;
         currentLevelStats.tempScore = 0;
-        ShadowSystemsController component = gm.GetPlayer().GetComponent<ShadowSystemsController>();
-        for (int i = 0; i < component.powerWheel.Length; i++)
+        ShadowSystemsController shadowSystems = gm.GetPlayer().GetComponent<ShadowSystemsController>();
+        for (int i = 0; i < shadowSystems.powerWheel.Length; i++)
         {
-            shadowTechniqueUses[i] = component.powerWheel[i].uses;
+            shadowTechniqueUses[i] = shadowSystems.powerWheel[i].uses;
         }
     }
 
@@ -1276,17 +1276,17 @@ public class LevelState : MonoSingleton<LevelState>
             // + 125 per non-boss hostile. Example: 8 hostiles gives 2250. A final score of 1250
             // gives 0.56 and rank 2. With no hostiles the divisor is 1250, so it is never zero. A
             // negative score gives rank 0, and a ratio above 1 gives rank 3.
-            int num = currentLevelStats.totalHostiles * 125 + 500 + 750;
-            float num2 = (float)currentLevelStats.levelScore / (float)num;
-            if (num2 < 0.25f)
+            int maxBonus = currentLevelStats.totalHostiles * 125 + 500 + 750;
+            float scoreRatio = (float)currentLevelStats.levelScore / (float)maxBonus;
+            if (scoreRatio < 0.25f)
             {
                 currentLevelStats.rank = 0;
             }
-            else if (num2 < 0.5f)
+            else if (scoreRatio < 0.5f)
             {
                 currentLevelStats.rank = 1;
             }
-            else if (num2 < 0.75f)
+            else if (scoreRatio < 0.75f)
             {
                 currentLevelStats.rank = 2;
             }
@@ -1307,22 +1307,22 @@ public class LevelState : MonoSingleton<LevelState>
 
     public int GetScrollsObtainedThisLevel()
     {
-        int num = 0;
+        int obtainedCount = 0;
         for (int i = 0; i < levelScrolls.Count; i++)
         {
             if (levelScrolls[i].scData.obtained)
             {
-                num++;
+                obtainedCount++;
             }
         }
-        return num;
+        return obtainedCount;
     }
 
     public void Serialize()
     {
         // The previous save is passed in so its triggered IDs are merged into the new one.
-        SaveLevelData value = new SaveLevelData(MonoSingleton<LevelState>.instance, gm.data.save.gameStats.continueLevel);
-        gm.data.save.gameStats.continueLevel = value;
+        SaveLevelData saveData = new SaveLevelData(MonoSingleton<LevelState>.instance, gm.data.save.gameStats.continueLevel);
+        gm.data.save.gameStats.continueLevel = saveData;
         gm.data.SaveGameData();
     }
 
@@ -1374,12 +1374,12 @@ public class LevelState : MonoSingleton<LevelState>
         {
             InstantiateCinematicWarrior13();
         }
-        string[] deadEnemies = data.m_deadEnemies;
-        for (int i = 0; i < deadEnemies.Length; i++)
+        string[] deadEnemyIds = data.m_deadEnemies;
+        for (int i = 0; i < deadEnemyIds.Length; i++)
         {
             // Dead enemies are matched by enemy_id. IDs with no loaded enemy are skipped, and the
             // parallel arrays are still read at the same index.
-            EnemyDataScript enemyDataScript = FindEnemyByID(deadEnemies[i]);
+            EnemyDataScript enemyDataScript = FindEnemyByID(deadEnemyIds[i]);
             if ((bool)enemyDataScript)
             {
                 enemyDataScript.isDeadOnContinuelevel = true;
@@ -1392,28 +1392,28 @@ public class LevelState : MonoSingleton<LevelState>
         {
             for (int i = 0; i < data.triggeredSafeTriggers.Length; i++)
             {
-                int num = data.triggeredSafeTriggers[i];
+                int safeTriggerId = data.triggeredSafeTriggers[i];
                 // Out-of-range IDs are logged and skipped, so the other triggers are still
                 // started.
-                if (num < 0 || num >= reseteableFix.safeTriggerManager.Length)
+                if (safeTriggerId < 0 || safeTriggerId >= reseteableFix.safeTriggerManager.Length)
                 {
                     Debug.LogError("Error: Please update ReseteableManager GameObejct with his FillManagers button.");
                 }
                 else
                 {
-                    reseteableFix.safeTriggerManager[num].TriggerStart();
+                    reseteableFix.safeTriggerManager[safeTriggerId].TriggerStart();
                 }
             }
             for (int i = 0; i < data.triggeredEnemyLights.Length; i++)
             {
-                int num2 = data.triggeredEnemyLights[i];
-                if (num2 < 0 || num2 >= reseteableFix.enemyLightManager.Length)
+                int enemyLightId = data.triggeredEnemyLights[i];
+                if (enemyLightId < 0 || enemyLightId >= reseteableFix.enemyLightManager.Length)
                 {
                     Debug.LogError("Error: Please update ReseteableManager GameObejct with his FillManagers button.");
                 }
                 else
                 {
-                    reseteableFix.enemyLightManager[num2].TriggerStart();
+                    reseteableFix.enemyLightManager[enemyLightId].TriggerStart();
                 }
             }
         }
@@ -1422,8 +1422,8 @@ public class LevelState : MonoSingleton<LevelState>
         resetteableList.Clear();
         for (int i = 0; i < data.m_checkpoints.Length; i++)
         {
-            int num3 = data.m_checkpoints[i];
-            checkpoints[num3].hasTriggered = true;
+            int checkpointIndex = data.m_checkpoints[i];
+            checkpoints[checkpointIndex].hasTriggered = true;
         }
         MonoSingleton<AudioManager>.instance.m_startFromContinue = true;
         // Music events whose name contains "Cutscene" are not resumed on continue.
@@ -1493,12 +1493,12 @@ public class LevelState : MonoSingleton<LevelState>
         catch (Exception ex)
         {
             Debug.LogError(ex + "Catched");
-            EnemyDataScript[] array = UnityEngine.Object.FindObjectsOfType<EnemyDataScript>();
-            for (int j = 0; j < array.Length; j++)
+            EnemyDataScript[] loadedEnemies = UnityEngine.Object.FindObjectsOfType<EnemyDataScript>();
+            for (int j = 0; j < loadedEnemies.Length; j++)
             {
-                if (id.Equals(array[j].enemy_id))
+                if (id.Equals(loadedEnemies[j].enemy_id))
                 {
-                    return array[j];
+                    return loadedEnemies[j];
                 }
             }
         }

@@ -160,31 +160,31 @@ public class ObjectiveUI : MonoBehaviour
 		// anchoredPosition expects here.
 		this.screenPos.x = this.screenPos.x - this.sw2;
 		this.screenPos.y = this.screenPos.y - this.sh2;
-		Vector2 vector = this.screenPos;
+		Vector2 direction = this.screenPos;
 		// Behind the camera the projection is mirrored, so the direction is flipped to point
 		// toward the target's real side.
 		if (this.screenPos.z < 0f)
 		{
-			vector *= -1f;
+			direction *= -1f;
 		}
-		vector.Normalize();
-		float num = Vector2.Angle(Vector2.up, vector);
-		Vector3 normalized = this.target.position - this.cam.transform.position;
-		normalized.y = 0f;
-		normalized.Normalize();
-		Vector3 normalized2 = this.cam.transform.right;
-		normalized2.y = 0f;
-		normalized2.Normalize();
-		if (Vector3.Dot(normalized, normalized2) > 0f)
+		direction.Normalize();
+		float angle = Vector2.Angle(Vector2.up, direction);
+		Vector3 toTarget = this.target.position - this.cam.transform.position;
+		toTarget.y = 0f;
+		toTarget.Normalize();
+		Vector3 camRight = this.cam.transform.right;
+		camRight.y = 0f;
+		camRight.Normalize();
+		if (Vector3.Dot(toTarget, camRight) > 0f)
 		{
-			num *= -1f;
+			angle *= -1f;
 		}
 		// The edge radius blends from half-height straight up or down to half-width at the sides
 		// via sin³. At 1920x1080 and 45°, sin³ ≈ 0.354, so the radius ≈ 540 + 0.354 × 420 ≈ 689
 		// px.
-		float num2 = Mathf.Abs(Mathf.Sin(num * 0.017453292f));
-		num2 = num2 * num2 * num2;
-		float num3 = this.sh2 + num2 * (this.sw2 - this.sh2);
+		float sideBlend = Mathf.Abs(Mathf.Sin(angle * 0.017453292f));
+		sideBlend = sideBlend * sideBlend * sideBlend;
+		float edgeRadius = this.sh2 + sideBlend * (this.sw2 - this.sh2);
 		this.distanceText.text = string.Concat((int)this.distTarget, " m");
 		if (this.visible)
 		{
@@ -205,11 +205,11 @@ public class ObjectiveUI : MonoBehaviour
 			{
 				// Other markers fade with distance: 10 m or less gives 1, 50 m gives 0.1, and 30 m
 				// gives 1 − 20/40 = 0.5.
-				float num4 = 10f;
-				float num5 = 50f;
-				float num6 = this.distTarget - num4;
-				num6 = Mathf.Clamp(num6, 0f, num5 - num4);
-				this.desiredAlpha = 1f - num6 / (num5 - num4);
+				float nearDistance = 10f;
+				float farDistance = 50f;
+				float distanceBeyondNear = this.distTarget - nearDistance;
+				distanceBeyondNear = Mathf.Clamp(distanceBeyondNear, 0f, farDistance - nearDistance);
+				this.desiredAlpha = 1f - distanceBeyondNear / (farDistance - nearDistance);
 				this.desiredAlpha = Mathf.Clamp(this.desiredAlpha, 0.1f, 1f);
 			}
 		}
@@ -219,14 +219,14 @@ public class ObjectiveUI : MonoBehaviour
 		}
 		// The target is in front and inside the edge curve, so the icon sits on its projected
 		// point. Otherwise it is clamped to the curve along the target's direction.
-		if (this.screenPos.z > 0f && ((Vector2)this.screenPos).sqrMagnitude < (num3 - this.ir * this.distFromEdgeFactor) * (num3 - this.ir * this.distFromEdgeFactor))
+		if (this.screenPos.z > 0f && ((Vector2)this.screenPos).sqrMagnitude < (edgeRadius - this.ir * this.distFromEdgeFactor) * (edgeRadius - this.ir * this.distFromEdgeFactor))
 		{
 			this.rectT.anchoredPosition = this.screenPos;
 			this.canvasGroupTools.SetDesiredAlpha(this.desiredAlpha, false, false, 1f);
 		}
 		else
 		{
-			this.rectT.anchoredPosition = vector * (num3 - this.ir * this.distFromEdgeFactor);
+			this.rectT.anchoredPosition = direction * (edgeRadius - this.ir * this.distFromEdgeFactor);
 		}
 	}
 

@@ -19,21 +19,21 @@ public class RaycastMask : MonoBehaviour, ICanvasRaycastFilter
 	{
 		this._sprite = this._image.sprite;
 		RectTransform rectTransform = base.transform as RectTransform;
-		Vector2 vector;
+		Vector2 localPoint;
 		// The local point is relative to the pivot. Adding pivot × size moves the origin to the
 		// rect's bottom-left corner, matching texture coordinates.
-		RectTransformUtility.ScreenPointToLocalPointInRectangle(base.transform as RectTransform, sp, eventCamera, out vector);
-		Vector2 point = new Vector2(vector.x + rectTransform.pivot.x * rectTransform.rect.width, vector.y + rectTransform.pivot.y * rectTransform.rect.height);
+		RectTransformUtility.ScreenPointToLocalPointInRectangle(base.transform as RectTransform, sp, eventCamera, out localPoint);
+		Vector2 point = new Vector2(localPoint.x + rectTransform.pivot.x * rectTransform.rect.width, localPoint.y + rectTransform.pivot.y * rectTransform.rect.height);
 		Rect textureRect = this._sprite.textureRect;
 		Rect rect = rectTransform.rect;
-		int num = 0;
-		int num2 = 0;
+		int texelX = 0;
+		int texelY = 0;
 		// Non-sliced images map proportionally. With a rect 200 wide and a textureRect 100 wide
 		// starting at 0, point.x 50 maps to texel 25.
 		if (this._image.type != Image.Type.Sliced)
 		{
-			num = Mathf.FloorToInt((float)textureRect.x + (float)textureRect.width * point.x / rect.width);
-			num2 = Mathf.FloorToInt((float)textureRect.y + (float)textureRect.height * point.y / rect.height);
+			texelX = Mathf.FloorToInt((float)textureRect.x + (float)textureRect.width * point.x / rect.width);
+			texelY = Mathf.FloorToInt((float)textureRect.y + (float)textureRect.height * point.y / rect.height);
 		}
 		else
 		{
@@ -42,34 +42,34 @@ public class RaycastMask : MonoBehaviour, ICanvasRaycastFilter
 			Vector4 border = this._sprite.border;
 			if (point.x < border.x)
 			{
-				num = Mathf.FloorToInt((float)textureRect.x + point.x);
+				texelX = Mathf.FloorToInt((float)textureRect.x + point.x);
 			}
 			else if (point.x > rect.width - border.z)
 			{
-				num = Mathf.FloorToInt((float)textureRect.x + (float)textureRect.width - (rect.width - point.x));
+				texelX = Mathf.FloorToInt((float)textureRect.x + (float)textureRect.width - (rect.width - point.x));
 			}
 			else
 			{
-				num = Mathf.FloorToInt((float)textureRect.x + border.x + (point.x - border.x) / (rect.width - border.x - border.z) * ((float)textureRect.width - border.x - border.z));
+				texelX = Mathf.FloorToInt((float)textureRect.x + border.x + (point.x - border.x) / (rect.width - border.x - border.z) * ((float)textureRect.width - border.x - border.z));
 			}
 			if (point.y < border.y)
 			{
-				num2 = Mathf.FloorToInt((float)textureRect.y + point.y);
+				texelY = Mathf.FloorToInt((float)textureRect.y + point.y);
 			}
 			else if (point.y > rect.height - border.w)
 			{
-				num2 = Mathf.FloorToInt((float)textureRect.y + (float)textureRect.height - (rect.height - point.y));
+				texelY = Mathf.FloorToInt((float)textureRect.y + (float)textureRect.height - (rect.height - point.y));
 			}
 			else
 			{
-				num2 = Mathf.FloorToInt((float)textureRect.y + border.y + (point.y - border.y) / (rect.height - border.y - border.w) * ((float)textureRect.height - border.y - border.w));
+				texelY = Mathf.FloorToInt((float)textureRect.y + border.y + (point.y - border.y) / (rect.height - border.y - border.w) * ((float)textureRect.height - border.y - border.w));
 			}
 		}
 		try
 		{
 			// GetPixel throws on a texture that is not readable. The component then destroys
 			// itself, after which this filter no longer runs.
-			Color pixel = this._sprite.texture.GetPixel(num, num2);
+			Color pixel = this._sprite.texture.GetPixel(texelX, texelY);
 			// Only texels with alpha above zero count as hits.
 			return pixel.a > 0f;
 		}

@@ -26,54 +26,54 @@ public class TutorialPanel : MonoBehaviour
 		{
 			number = "0" + number;
 		}
-		string translation = LocalizationManager.GetTranslation("TUTORIALS/", number + "_Title", string.Empty, true, 0, false, null, null, false);
-		translation = translation.ToUpper();
-		string translation2 = LocalizationManager.GetTranslation("TUTORIALS/", number + "_Description", string.Empty, true, 0, false, null, null, false);
-		bool flag = false;
-		string text = "x1";
+		string title = LocalizationManager.GetTranslation("TUTORIALS/", number + "_Title", string.Empty, true, 0, false, null, null, false);
+		title = title.ToUpper();
+		string description = LocalizationManager.GetTranslation("TUTORIALS/", number + "_Description", string.Empty, true, 0, false, null, null, false);
+		bool useKeyNames = false;
+		string platformName = "x1";
 		// A PlayStation platform or pad wins over Xbox. Any other input uses text key names.
 		if (Application.platform == RuntimePlatform.PS4 || MonoSingleton<GameManager>.instance.controllerType == GameManager.CONTROLLER_TYPE.PS)
 		{
-			text = "ps4";
+			platformName = "ps4";
 		}
 		else if (Application.platform == RuntimePlatform.XboxOne || MonoSingleton<GameManager>.instance.controllerType == GameManager.CONTROLLER_TYPE.XBOX)
 		{
-			text = "x1";
+			platformName = "x1";
 		}
 		else
 		{
-			flag = true;
+			useKeyNames = true;
 		}
 		// Each "<...>" span, from the first '<' to the first '>', is replaced in turn. The first
 		// gets inputAction and all later ones get inputAction2.
-		if (flag)
+		if (useKeyNames)
 		{
-			int num = 0;
-			while (translation2.Contains("<"))
+			int spanIndex = 0;
+			while (description.Contains("<"))
 			{
-				StringBuilder stringBuilder = new StringBuilder(translation2);
-				int num2 = translation2.IndexOf('<');
-				int num3 = translation2.IndexOf('>');
-				int length = num3 - num2 + 1;
-				stringBuilder.Remove(num2, length);
-				if (num == 0)
+				StringBuilder stringBuilder = new StringBuilder(description);
+				int openIndex = description.IndexOf('<');
+				int closeIndex = description.IndexOf('>');
+				int length = closeIndex - openIndex + 1;
+				stringBuilder.Remove(openIndex, length);
+				if (spanIndex == 0)
 				{
-					stringBuilder.Insert(num2, MonoSingleton<GameManager>.instance.GetStringForInput(inputAction));
+					stringBuilder.Insert(openIndex, MonoSingleton<GameManager>.instance.GetStringForInput(inputAction));
 				}
 				else
 				{
-					stringBuilder.Insert(num2, MonoSingleton<GameManager>.instance.GetStringForInput(inputAction2));
+					stringBuilder.Insert(openIndex, MonoSingleton<GameManager>.instance.GetStringForInput(inputAction2));
 				}
-				translation2 = stringBuilder.ToString();
-				num++;
+				description = stringBuilder.ToString();
+				spanIndex++;
 			}
 		}
-		else if (translation2.Contains("$"))
+		else if (description.Contains("$"))
 		{
 			// For pads, every "$" becomes the platform name in double quotes, such as "ps4".
-			translation2 = translation2.Replace("$", "\"" + text + "\"");
+			description = description.Replace("$", "\"" + platformName + "\"");
 		}
-		this.textTitle.text = translation;
-		this.textMesh.text = translation2;
+		this.textTitle.text = title;
+		this.textMesh.text = description;
 	}
 }

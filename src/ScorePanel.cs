@@ -79,38 +79,38 @@ public class ScorePanel : MonoBehaviour
 			this.gm = MonoSingleton<GameManager>.instance;
 		}
 		GameData.LevelStats levelStats = sceneData.levelStats;
-		GameData.LevelStats levelStats2 = this.gm.data.save.gameStats.GetLevelStats(levelStats.levelName);
-		bool flag = false;
-		bool flag2 = false;
-		bool flag3 = false;
+		GameData.LevelStats savedStats = this.gm.data.save.gameStats.GetLevelStats(levelStats.levelName);
+		bool newYurei = false;
+		bool newKami = false;
+		bool newShinigami = false;
 		// A seal counts as new when this run earned it and the saved stats either do not exist or
 		// lack it.
-		if ((levelStats2 == null && levelStats.seal_yurei) || (levelStats2 != null && !levelStats2.seal_yurei && levelStats.seal_yurei))
+		if ((savedStats == null && levelStats.seal_yurei) || (savedStats != null && !savedStats.seal_yurei && levelStats.seal_yurei))
 		{
-			flag = true;
+			newYurei = true;
 		}
-		if ((levelStats2 == null && levelStats.seal_kami) || (levelStats2 != null && !levelStats2.seal_kami && levelStats.seal_kami))
+		if ((savedStats == null && levelStats.seal_kami) || (savedStats != null && !savedStats.seal_kami && levelStats.seal_kami))
 		{
-			flag2 = true;
+			newKami = true;
 		}
 		// seal_oni drives the shinigami widgets.
-		if ((levelStats2 == null && levelStats.seal_oni) || (levelStats2 != null && !levelStats2.seal_oni && levelStats.seal_oni))
+		if ((savedStats == null && levelStats.seal_oni) || (savedStats != null && !savedStats.seal_oni && levelStats.seal_oni))
 		{
-			flag3 = true;
+			newShinigami = true;
 		}
-		if (flag)
+		if (newYurei)
 		{
 			this.yurei_new.text = "!";
 			this.yurei_new.DOFade(1f, 1f);
 			this.yurei_new.transform.DOScale(1.5f, 1f).SetLoops(-1, LoopType.Yoyo);
 		}
-		if (flag2)
+		if (newKami)
 		{
 			this.kami_new.text = "!";
 			this.kami_new.DOFade(1f, 1f);
 			this.kami_new.transform.DOScale(1.5f, 1f).SetLoops(-1, LoopType.Yoyo);
 		}
-		if (flag3)
+		if (newShinigami)
 		{
 			this.shinigami_new.text = "!";
 			this.shinigami_new.DOFade(1f, 1f);
@@ -118,33 +118,33 @@ public class ScorePanel : MonoBehaviour
 		}
 		// Keeps the saved best when it beats this run: a lower time, a higher rank or a higher
 		// score.
-		if (levelStats2 != null && levelStats2.bestCompletionTime < levelStats.bestCompletionTime)
+		if (savedStats != null && savedStats.bestCompletionTime < levelStats.bestCompletionTime)
 		{
-			levelStats.bestCompletionTime = levelStats2.bestCompletionTime;
+			levelStats.bestCompletionTime = savedStats.bestCompletionTime;
 		}
-		if (levelStats2 != null && levelStats2.bestRank > levelStats.bestRank)
+		if (savedStats != null && savedStats.bestRank > levelStats.bestRank)
 		{
-			levelStats.bestRank = levelStats2.bestRank;
+			levelStats.bestRank = savedStats.bestRank;
 		}
-		if (levelStats2 != null && levelStats2.bestScore > levelStats.bestScore)
+		if (savedStats != null && savedStats.bestScore > levelStats.bestScore)
 		{
-			levelStats.bestScore = levelStats2.bestScore;
+			levelStats.bestScore = savedStats.bestScore;
 		}
 		this.levelTitle.text = sceneData.GetTranslatedName();
 		// Shows this run's values (showBest false). The seal merge below runs after this, so only
 		// seals earned this run light up.
 		this.ShowStats(levelStats, false);
-		if (levelStats2 != null)
+		if (savedStats != null)
 		{
-			if (levelStats2.seal_kami)
+			if (savedStats.seal_kami)
 			{
 				levelStats.seal_kami = true;
 			}
-			if (levelStats2.seal_oni)
+			if (savedStats.seal_oni)
 			{
 				levelStats.seal_oni = true;
 			}
-			if (levelStats2.seal_yurei)
+			if (savedStats.seal_yurei)
 			{
 				levelStats.seal_yurei = true;
 			}

@@ -94,8 +94,8 @@ public class CinematicDialogSegment : CinematicSegment
 
 	public override void InjectAragami()
 	{
-		Actor_Properties[] array = actorProperties;
-		foreach (Actor_Properties actor_Properties in array)
+		Actor_Properties[] actors = actorProperties;
+		foreach (Actor_Properties actor_Properties in actors)
 		{
 			if (actor_Properties.isAragami)
 			{
@@ -151,8 +151,8 @@ public class CinematicDialogSegment : CinematicSegment
 	{
 		StartSegmentPre();
 		timeElapsed = 0f;
-		Actor_Properties[] array = actorProperties;
-		foreach (Actor_Properties actor_Properties in array)
+		Actor_Properties[] actors = actorProperties;
+		foreach (Actor_Properties actor_Properties in actors)
 		{
 			// Only actors with both a desiredTransform and an object are saved, and EndSegment
 			// restores exactly that same set.
@@ -222,8 +222,8 @@ public class CinematicDialogSegment : CinematicSegment
 	{
 		EndSegmentPre();
 		camSettings.StopSteadicam();
-		Actor_Properties[] array = actorProperties;
-		foreach (Actor_Properties actor_Properties in array)
+		Actor_Properties[] actors = actorProperties;
+		foreach (Actor_Properties actor_Properties in actors)
 		{
 			if (actor_Properties.desiredTransform != null && actor_Properties.gameObject != null)
 			{

@@ -29,10 +29,10 @@ public class AimToPoint : RAINAction
 
 	public override ActionResult Execute(AI ai)
 	{
-		Vector3 item = ai.WorkingMemory.GetItem<Vector3>("ArcherTarget");
+		Vector3 aimTarget = ai.WorkingMemory.GetItem<Vector3>("ArcherTarget");
 		// Vector3.zero is read as an unset target. It is only logged and the aim still runs toward
 		// it.
-		if (item == Vector3.zero)
+		if (aimTarget == Vector3.zero)
 		{
 			Debug.LogError("LightArrowAim: target==Vector3.zero !!");
 		}
@@ -41,12 +41,12 @@ public class AimToPoint : RAINAction
 		// keeps an empty list from being indexed.
 		if (eds.attentionDegree == EnemyDataScript.AttentionDegrees.CAUTION && eds.cautionInputs.Count > 0 && eds.cautionInputs[eds.cautionInputs.Count - 1].cautionSource != EnemyDataScript.CautionSources.SAKKAKU_SEEN)
 		{
-			item += Vector3.up;
+			aimTarget += Vector3.up;
 		}
 		// The aim is updated on every tick before isAiming is tested, so the bow keeps tracking
 		// while the draw is still in progress. The returned status only decides the result once
 		// aiming.
-		ArcherController.AIM_STATUS aimStatus = ac.AimPointUpdate_3(item);
+		ArcherController.AIM_STATUS aimStatus = ac.AimPointUpdate_3(aimTarget);
 		if (!ac.isAiming)
 		{
 			return ActionResult.RUNNING;
@@ -259,16 +259,16 @@ public class AssureNavigation : RAINAction
 
 	public override ActionResult Execute(AI ai)
 	{
-		Vector3 item = ai.WorkingMemory.GetItem<Vector3>("moveTarget");
-		eds.CheckWalkableFloor(ref item, 3f, 4f, true);
+		Vector3 moveTarget = ai.WorkingMemory.GetItem<Vector3>("moveTarget");
+		eds.CheckWalkableFloor(ref moveTarget, 3f, 4f, true);
 		// CheckWalkableFloor may move the target before this comparison. A cached nav target is
 		// reused while the snapped point is within 2 units of its tested point, so small target
 		// jitter issues no new request.
-		if (cachedNT != null && GARRINO.CloserThanDistance(item, cachedNT.testPoint, 2f))
+		if (cachedNT != null && GARRINO.CloserThanDistance(moveTarget, cachedNT.testPoint, 2f))
 		{
 			return eds.AssurePathTarget(ref cachedNT);
 		}
-		cachedNT = eds.GetNavTargetIfAlreadyChecked(item, 2f);
+		cachedNT = eds.GetNavTargetIfAlreadyChecked(moveTarget, 2f);
 		return eds.AssurePathTarget(ref cachedNT);
 	}
 
@@ -620,12 +620,12 @@ public class CheckLightSlash : RAINAction
 				RaycastHit hitInfo;
 				// The target is 1.4 units above the player's root. The cast starts 0.2 behind the
 				// attack pivot, and its length is the player distance.
-				Vector3 position = eds.closestPlayerSeen.player.transform.position + Vector3.up * 1.4f;
-				Vector3 normalized = (position - eds.enemyController.attackPivot.position).normalized;
-				Vector3 position2 = eds.enemyController.attackPivot.position - eds.enemyController.attackPivot.forward * 0.2f;
+				Vector3 targetPosition = eds.closestPlayerSeen.player.transform.position + Vector3.up * 1.4f;
+				Vector3 direction = (targetPosition - eds.enemyController.attackPivot.position).normalized;
+				Vector3 castOrigin = eds.enemyController.attackPivot.position - eds.enemyController.attackPivot.forward * 0.2f;
 				int collisionLayerMask = GARRINO.GetCollisionLayerMask(Constants.COL_LAYER_MASKS.AI_VISION);
 				// Success only when the cast hits nothing on the AI_VISION mask.
-				if (!Physics.SphereCast(position2, 0.2f, normalized, out hitInfo, eds.closestPlayerSeen.distanceToPlayer, collisionLayerMask))
+				if (!Physics.SphereCast(castOrigin, 0.2f, direction, out hitInfo, eds.closestPlayerSeen.distanceToPlayer, collisionLayerMask))
 				{
 					return ActionResult.SUCCESS;
 				}
@@ -741,13 +741,13 @@ public class CheckNotInGKPos : RAINAction
 
 	public override ActionResult Execute(AI ai)
 	{
-		float num = 0.5f;
+		float homeTolerance = 0.5f;
 		// An aiming archer gets a wider 0.75 tolerance before counting as away from initPos.
 		if (eds.IsArcher() && (eds.enemyController as ArcherController).isAiming)
 		{
-			num = 0.75f;
+			homeTolerance = 0.75f;
 		}
-		if (!GARRINO.CloserThanDistance(eds.initPos, eds.transform.position, num))
+		if (!GARRINO.CloserThanDistance(eds.initPos, eds.transform.position, homeTolerance))
 		{
 			return ActionResult.SUCCESS;
 		}
@@ -1057,17 +1057,17 @@ public class FinishAnimatorBlinded : RAINAction
 
 	public override ActionResult Execute(AI ai)
 	{
-		// value mirrors the BlindedEnd integer: ALERT gives 3, NORMAL gives 1, and any other
+		// blindedEnd mirrors the BlindedEnd integer: ALERT gives 3, NORMAL gives 1, and any other
 		// degree gives 2 and also requests a look around.
-		int value = 2;
+		int blindedEnd = 2;
 		if (eds.attentionDegree == EnemyDataScript.AttentionDegrees.ALERT)
 		{
-			value = 3;
+			blindedEnd = 3;
 			eds.animator.SetInteger("BlindedEnd", 3);
 		}
 		else if (eds.attentionDegree == EnemyDataScript.AttentionDegrees.NORMAL)
 		{
-			value = 1;
+			blindedEnd = 1;
 			eds.animator.SetInteger("BlindedEnd", 1);
 		}
 		else
@@ -1079,7 +1079,7 @@ public class FinishAnimatorBlinded : RAINAction
 		// gets the same BlindedEnd.
 		if (MonoSingleton<GameManager>.instance.GetIsMultiplayer())
 		{
-			eds.pView.RPC("SetEFastIntegerRPC", PhotonTargets.Others, new object[2] { "BlindedEnd", value });
+			eds.pView.RPC("SetEFastIntegerRPC", PhotonTargets.Others, new object[2] { "BlindedEnd", blindedEnd });
 		}
 		// Triggers are reset after BlindedEnd is set, so no trigger queued while blinded fires
 		// afterwards.

@@ -750,10 +750,10 @@ public class CameraSettings : MonoBehaviour
         // stays null.
         if (sunShafts.sunTransform == null)
         {
-            GameObject obj = GameObject.Find("MoonQuad");
-            if (obj != null)
+            GameObject moonQuad = GameObject.Find("MoonQuad");
+            if (moonQuad != null)
             {
-                sunShafts.sunTransform = obj.transform;
+                sunShafts.sunTransform = moonQuad.transform;
             }
         }
     }

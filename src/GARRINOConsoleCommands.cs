@@ -847,11 +847,11 @@ public class GARRINOConsoleCommands : MonoBehaviour {
             return "Invalid number of arguments.";
         }
 
-        float value = Convert.ToInt32(args[0]);
+        float gamma = Convert.ToInt32(args[0]);
 
         var camSettings = Camera.main.GetComponent<CameraSettings>();
 
-        camSettings.SetGamma(value);
+        camSettings.SetGamma(gamma);
 
         return "Command executed.";
     }
@@ -863,11 +863,11 @@ public class GARRINOConsoleCommands : MonoBehaviour {
             return "Invalid number of arguments.";
         }
 
-        float value = Convert.ToInt32(args[0]);
+        float fov = Convert.ToInt32(args[0]);
 
         var camSettings = GameManager.instance.GetMainCamera().GetComponent<CameraSettings>();
 
-        camSettings.SetFovGameplay(value);
+        camSettings.SetFovGameplay(fov);
 
         return "Command executed.";
     }
@@ -879,11 +879,11 @@ public class GARRINOConsoleCommands : MonoBehaviour {
             return "Invalid number of arguments.";
         }
 
-        float value = Convert.ToInt32(args[0]);
+        float fov = Convert.ToInt32(args[0]);
 
         var camSettings = GameManager.instance.GetMainCamera().GetComponent<CameraSettings>();
 
-        camSettings.SetFovCinematic(value);
+        camSettings.SetFovCinematic(fov);
 
         return "Command executed.";
     }
@@ -925,8 +925,8 @@ public class GARRINOConsoleCommands : MonoBehaviour {
         else
         {
             
-            int flag = OnOff(args[0]);
-            if(flag == 1)
+            int onOff = OnOff(args[0]);
+            if(onOff == 1)
             {
                 GameData.instance.save.bellsObtained = true;
                 GameData.instance.gameSkillTree.UnlockEverything();            
@@ -948,8 +948,8 @@ public class GARRINOConsoleCommands : MonoBehaviour {
         }
 
         // An unrecognised word counts as off and locks the Shadow Techniques.
-        int flag = OnOff(args[0]);
-        if (flag == 1)
+        int onOff = OnOff(args[0]);
+        if (onOff == 1)
         {
             GameData.instance.gameSkillTree.UnlockAllST(true);
         }
@@ -1415,10 +1415,10 @@ public class GARRINOConsoleCommands : MonoBehaviour {
             return "Invalid number of arguments.";
         }
 
-        int temp = 0;
+        int achievementId = 0;
         try
         {
-            temp = int.Parse(args[0]);
+            achievementId = int.Parse(args[0]);
         }
         catch
         {
@@ -1426,7 +1426,7 @@ public class GARRINOConsoleCommands : MonoBehaviour {
         }
         
         // Any parsed integer is cast to ACHIEVEMENTS, whether or not it names a member.
-        GameManager.instance.TriggerAchievement((GameManager.ACHIEVEMENTS)temp);
+        GameManager.instance.TriggerAchievement((GameManager.ACHIEVEMENTS)achievementId);
 
         return "Done.";
     }
@@ -1438,10 +1438,10 @@ public class GARRINOConsoleCommands : MonoBehaviour {
             return "Invalid number of arguments.";
         }
 
-        int temp = 0;
+        int achievementId = 0;
         try
         {
-            temp = int.Parse(args[0]);
+            achievementId = int.Parse(args[0]);
         }
         catch
         {
@@ -1449,7 +1449,7 @@ public class GARRINOConsoleCommands : MonoBehaviour {
         }
 
         // Enum.GetName returns null when the number has no named ACHIEVEMENTS member.
-        string stateName = Enum.GetName(typeof(GameManager.ACHIEVEMENTS), (GameManager.ACHIEVEMENTS)temp);
+        string stateName = Enum.GetName(typeof(GameManager.ACHIEVEMENTS), (GameManager.ACHIEVEMENTS)achievementId);
         SteamManagerRenravia.Instance.ClearAchievement(stateName);
 
         return "Done.";

@@ -2097,24 +2097,24 @@ public class YamiController : EnemyController
             if (Mathf.Abs(desiredY - transform.position.y) > 1f)
             {
                 Vector3 desiredPos = Vector3.zero;
-                Vector3 aux;
+                Vector3 anchorPos;
                 if (desiredY < transform.position.y)
                 {
                     if (transform.position.y > minY)
                     {
                         if (transform.position.y <= midY)
                         {
-                            aux = MonoSingleton<YamiBossFight>.instance.lastHitPosLowGO.transform.position;
-                            aux.y = desiredY; //horizontal position is irrelevant
+                            anchorPos = MonoSingleton<YamiBossFight>.instance.lastHitPosLowGO.transform.position;
+                            anchorPos.y = desiredY; //horizontal position is irrelevant
                             // The vector also carries the anchor's horizontal offset, so the enemy
                             // drifts toward that anchor sideways as well.
-                            desiredPos = aux - transform.position;
+                            desiredPos = anchorPos - transform.position;
                         }
                         else
                         {
-                            aux = MonoSingleton<YamiBossFight>.instance.lastHitPosMidGO.transform.position;
-                            aux.y = desiredY; //horizontal position is irrelevant
-                            desiredPos = aux - transform.position;
+                            anchorPos = MonoSingleton<YamiBossFight>.instance.lastHitPosMidGO.transform.position;
+                            anchorPos.y = desiredY; //horizontal position is irrelevant
+                            desiredPos = anchorPos - transform.position;
                         }
                     }
                 }
@@ -2125,15 +2125,15 @@ public class YamiController : EnemyController
                     {
                         if (transform.position.y < midY)
                         {
-                            aux = MonoSingleton<YamiBossFight>.instance.lastHitPosMidGO.transform.position;
-                            aux.y = desiredY; //horizontal position is irrelevant
-                            desiredPos = aux - transform.position;
+                            anchorPos = MonoSingleton<YamiBossFight>.instance.lastHitPosMidGO.transform.position;
+                            anchorPos.y = desiredY; //horizontal position is irrelevant
+                            desiredPos = anchorPos - transform.position;
                         }
                         else
                         {
-                            aux = MonoSingleton<YamiBossFight>.instance.lastHitPosHighGO.transform.position;
-                            aux.y = desiredY; //horizontal position is irrelevant
-                            desiredPos = aux - transform.position;
+                            anchorPos = MonoSingleton<YamiBossFight>.instance.lastHitPosHighGO.transform.position;
+                            anchorPos.y = desiredY; //horizontal position is irrelevant
+                            desiredPos = anchorPos - transform.position;
                         }
                     }
                 }
@@ -3119,16 +3119,16 @@ public class YamiController : EnemyController
 
     public void YamiHandCharge_2()
     {
-        GameObject go = Instantiate(HandCharge, boneArmLeftHand.position, boneArmLeftHand.rotation) as GameObject;
-        go.tag = "Temp";
-        go.transform.localScale *= 0.5f;
-        go.transform.parent = boneArmLeftHand;
+        GameObject goLeft = Instantiate(HandCharge, boneArmLeftHand.position, boneArmLeftHand.rotation) as GameObject;
+        goLeft.tag = "Temp";
+        goLeft.transform.localScale *= 0.5f;
+        goLeft.transform.parent = boneArmLeftHand;
 
-        GameObject go2 = Instantiate(HandCharge, boneArmRightHand.position, Quaternion.Euler(24.0f, 95.0f, 319.0f)) as GameObject;
-        go2.tag = "Temp";
-        go2.transform.localScale *= 0.5f;
-        go2.transform.parent = boneArmRightHand;
-        go2.transform.localRotation = Quaternion.Euler(332.3f, 125.0f, 96.0f);
+        GameObject goRight = Instantiate(HandCharge, boneArmRightHand.position, Quaternion.Euler(24.0f, 95.0f, 319.0f)) as GameObject;
+        goRight.tag = "Temp";
+        goRight.transform.localScale *= 0.5f;
+        goRight.transform.parent = boneArmRightHand;
+        goRight.transform.localRotation = Quaternion.Euler(332.3f, 125.0f, 96.0f);
     }
 
     public void YamiHandCharge_small()
@@ -3188,14 +3188,14 @@ public class YamiController : EnemyController
             go.tag = "Temp";
             go.transform.localScale *= 0.2f;
 
-            GameObject temp = new GameObject();
+            GameObject shotTarget = new GameObject();
             Transform tpos = null; //player position
             MonoSingleton<GameManager>.instance.GetPlayer().transform.FindChildRecursive("aragami:spine2", ref tpos);
 
             // The target sits 10 times the hand-to-spine distance away, so the shot flies on past
             // the player.
-            temp.transform.position = hand.position + 10f * (tpos.position - hand.position);
-            go.GetComponent<DestroySmallAttack>().target = temp.transform;
+            shotTarget.transform.position = hand.position + 10f * (tpos.position - hand.position);
+            go.GetComponent<DestroySmallAttack>().target = shotTarget.transform;
 
             if (speed > 0f)
                 go.GetComponent<DestroySmallAttack>().speed = speed;
@@ -3239,15 +3239,15 @@ public class YamiController : EnemyController
     }
     public void Powersyami()
     {
-        GameObject go = Instantiate(powersYami, boneArmLeftHand.position, boneArmLeftHand.rotation) as GameObject;
-        go.tag = "Temp";
-        go.transform.localScale *= 0.5f;
-        go.transform.parent = boneArmLeftHand;
+        GameObject goLeft = Instantiate(powersYami, boneArmLeftHand.position, boneArmLeftHand.rotation) as GameObject;
+        goLeft.tag = "Temp";
+        goLeft.transform.localScale *= 0.5f;
+        goLeft.transform.parent = boneArmLeftHand;
 
-        GameObject go2 = Instantiate(powersYami, boneArmRightHand.position, boneArmRightHand.rotation) as GameObject;
-        go2.tag = "Temp";
-        go2.transform.localScale *= 0.5f;
-        go2.transform.parent = boneArmRightHand;
+        GameObject goRight = Instantiate(powersYami, boneArmRightHand.position, boneArmRightHand.rotation) as GameObject;
+        goRight.tag = "Temp";
+        goRight.transform.localScale *= 0.5f;
+        goRight.transform.parent = boneArmRightHand;
     }
     public void ChargeKunaiYami()
     {
@@ -3468,15 +3468,15 @@ public class YamiController : EnemyController
     //check if the capsules that define the player and the shadows are inside an area
     private bool CheckCapsulesLocation(Vector3 killPosition)
     {
-        Vector3 bounds1 = killPosition + characterController.radius * Vector3.up;
-        Vector3 bounds2 = killPosition + (characterController.height - characterController.radius) * Vector3.up;
+        Vector3 capsuleBottom = killPosition + characterController.radius * Vector3.up;
+        Vector3 capsuleTop = killPosition + (characterController.height - characterController.radius) * Vector3.up;
 
         // CheckCapsule returns true on overlap, so the spot is valid only when the capsule fits.
-        if (!Physics.CheckCapsule(bounds1, bounds2, characterController.radius, GARRINO.GetCollisionLayerMask(COL_LAYER_MASKS.ARAGAMI_MOVEMENT))) //returns false if it's ok
+        if (!Physics.CheckCapsule(capsuleBottom, capsuleTop, characterController.radius, GARRINO.GetCollisionLayerMask(COL_LAYER_MASKS.ARAGAMI_MOVEMENT))) //returns false if it's ok
         {
             if (GARRINO.IsDebug())
             {
-                Debug.DrawLine(bounds1, bounds2, Color.green);
+                Debug.DrawLine(capsuleBottom, capsuleTop, Color.green);
             }
             return true;
         }
@@ -3484,7 +3484,7 @@ public class YamiController : EnemyController
         {
             if (GARRINO.IsDebug())
             {
-                Debug.DrawLine(bounds1, bounds2, Color.yellow);
+                Debug.DrawLine(capsuleBottom, capsuleTop, Color.yellow);
             }
             return false;
         }

@@ -2077,9 +2077,9 @@ public partial class VRManager : MonoSingleton<VRManager> {
 
             int neighboursNum = 0;
             bool up = false, down = false, left = false, right = false, rHeight = false;
-            // The tile is reshaped only when it holds the selected item itself (p1). Other tiles
-            // still pass the recursion on to their neighbours.
-            bool p1 = tile.vrItem.id == itemSelected.id;
+            // The tile is reshaped only when it holds the selected item itself (isSelectedItem).
+            // Other tiles still pass the recursion on to their neighbours.
+            bool isSelectedItem = tile.vrItem.id == itemSelected.id;
             if (tile_0_0_1 != null) {
                 if (tile_0_0_1.gObject != null && tile_0_0_1.vrItem != null) {
                     // A neighbour counts only if it is modular, has the selected item's id and
@@ -2123,14 +2123,14 @@ public partial class VRManager : MonoSingleton<VRManager> {
                     }
                 }
             }
-            if(neighboursNum == 4 && p1) {
+            if(neighboursNum == 4 && isSelectedItem) {
                 tile.gObject.GetComponent<VR_WallGetter>().ShowXWall();
             }
 
             // With three neighbours exactly one side is open. The single false test sets the
             // rotation: open +x gives 180, open -x gives 0, open +z gives 90 and open -z gives
             // 270.
-            if(neighboursNum == 3 && p1) {
+            if(neighboursNum == 3 && isSelectedItem) {
                 tile.gObject.GetComponent<VR_WallGetter>().ShowTWall();
                 if (right == false) {
                     tile.gObject.transform.rotation = Quaternion.Euler(0, 180, 0);
@@ -2146,9 +2146,9 @@ public partial class VRManager : MonoSingleton<VRManager> {
                 }
             }
 
-            if(neighboursNum == 2 && p1) {
+            if(neighboursNum == 2 && isSelectedItem) {
                 // Corner piece rotations: up+left 180, up+right 270, down+left 90, down+right 0.
-                if(rHeight && p1) {
+                if(rHeight && isSelectedItem) {
                     tile.gObject.GetComponent<VR_WallGetter>().ShowLWall();
                     if (up) {
                         if (left) {
@@ -2166,7 +2166,7 @@ public partial class VRManager : MonoSingleton<VRManager> {
                             tile.gObject.transform.rotation = Quaternion.Euler(0f, 0, 0);
                         }
                     }
-                } else if (p1) {
+                } else if (isSelectedItem) {
                     tile.gObject.GetComponent<VR_WallGetter>().ShowIWall();
 
                     if (up && down) {
@@ -2182,7 +2182,7 @@ public partial class VRManager : MonoSingleton<VRManager> {
             // A single neighbour shows a straight piece: 0 degrees when it runs along z, 90 when
             // it runs along x. A tile with no matching neighbour keeps its current piece and
             // rotation.
-            if (neighboursNum == 1 && p1) {
+            if (neighboursNum == 1 && isSelectedItem) {
                 tile.gObject.GetComponent<VR_WallGetter>().ShowIWall();
                 if (up || down) {
                     tile.gObject.transform.rotation = Quaternion.Euler(0, 0, 0);
@@ -2391,9 +2391,9 @@ public partial class VRManager : MonoSingleton<VRManager> {
         if (tiles == null) {
             Debug.LogError("Error, no se ha podido obtener el vector de tiles relativos del objeto deseado.");
         }
-        List<TILE_INFO> tiles_2 = GetTilesFromList(tiles);
+        List<TILE_INFO> footprintTiles = GetTilesFromList(tiles);
 
-        foreach (TILE_INFO t in tiles_2) {
+        foreach (TILE_INFO t in footprintTiles) {
             if (t != null && t.vrItem != null && t.vrItem == item) {
                 return t;
             }
@@ -2439,20 +2439,20 @@ public partial class VRManager : MonoSingleton<VRManager> {
             //The item can't be builded on the air in unity editor
             if ((int)v.y == targetTile.y && item.canBuildOnAir == false && (int)v.y !=0) {
 
-                TILE_INFO tile_0 = GetTile((int)v.x, (int)v.y - 1, (int)v.z);
+                TILE_INFO tileBelow = GetTile((int)v.x, (int)v.y - 1, (int)v.z);
 
                 // The support check is skipped when the tile below is the ground row, so ground
                 // always counts as support.
-                if (tile_0.y != 0) {
-                    if (tile_0 == null) {
+                if (tileBelow.y != 0) {
+                    if (tileBelow == null) {
                         //no esta ni dentro del array
                         return false;
                     }
 
-                    if (tile_0.vrItem == null) {
+                    if (tileBelow.vrItem == null) {
                         return false;
                     }
-                    if (tile_0.vrItem.canBuildOnTop == false) {
+                    if (tileBelow.vrItem.canBuildOnTop == false) {
                         return false;
                     }
                 }
@@ -3123,10 +3123,10 @@ public partial class VRManager : MonoSingleton<VRManager> {
             Debug.LogError("arr must have the same number of dimensions " +
                             "as there are elements in newSizes" + newSizes);
 
-        var temp = Array.CreateInstance(arr.GetType().GetElementType(), newSizes);
-        int length = arr.Length <= temp.Length ? arr.Length : temp.Length;
-        Array.ConstrainedCopy(arr, 0, temp, 0, length);
-        return temp;
+        var resized = Array.CreateInstance(arr.GetType().GetElementType(), newSizes);
+        int length = arr.Length <= resized.Length ? arr.Length : resized.Length;
+        Array.ConstrainedCopy(arr, 0, resized, 0, length);
+        return resized;
     }
     /// <summary>
     /// To resize the array on X dimension

@@ -918,16 +918,16 @@ public class GameManager : MonoSingleton<GameManager> {
 				if (cs != null) 
 				{
 					if (cs.gameObjectsToEnable != null) {
-						foreach (GameObject obj in cs.gameObjectsToEnable) {
-							if (obj != null) {
-								obj.SetActive(true);
+						foreach (GameObject objectToEnable in cs.gameObjectsToEnable) {
+							if (objectToEnable != null) {
+								objectToEnable.SetActive(true);
 							}
 						}
 					}
 					if (cs.gameObjectsToDisable != null) {
-						foreach (GameObject obj in cs.gameObjectsToDisable) {
-							if (obj != null) {
-								obj.SetActive(false);
+						foreach (GameObject objectToDisable in cs.gameObjectsToDisable) {
+							if (objectToDisable != null) {
+								objectToDisable.SetActive(false);
 							}
 						}
 					}

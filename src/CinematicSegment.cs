@@ -268,13 +268,13 @@ public class CinematicSegment : MonoBehaviour {
     public virtual void EndSegment()
     {
         EndSegmentPre();
-        EndSegmentPost();
-        // This runs after EndSegmentPost, so it also stops any music that EndSegmentPost started,
-        // including play-on-end music.
+        // This runs before EndSegmentPost, so the play-on-end music and the next segment's music
+        // that it starts keep playing.
         if (_stopMusic)
         {
             AudioManager.instance.StopMusic();
         }
+        EndSegmentPost();
     }
 
     public virtual void EndSegmentPre()

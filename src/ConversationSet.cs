@@ -186,7 +186,8 @@ public class ConversationSet {
   
   /// <summary>
   /// Enums are stored as their integer values, so reordering an enum's members changes what saved
-  /// files mean. lineId, the durations and the subtitle string are not written.
+  /// files mean. lineId, the durations and the subtitle string are not written. Each set writes
+  /// its own file, named after its category.
   /// </summary>
   public void Export() {
     JSONClass j = new JSONClass();
@@ -216,16 +217,17 @@ public class ConversationSet {
       j["data"][i] = j2;
     }
         
-    File.WriteAllText(Application.dataPath+"/Saves/Conversations.json", j.ToString(""));
+    File.WriteAllText(Application.dataPath+"/Saves/Conversations_" + level + ".json", j.ToString(""));
   }
 
   /// <summary>
-  /// A missing file leaves the current list untouched. Otherwise the list is cleared and rebuilt in
-  /// file order, keeping the stored ids without re-sorting.
+  /// Reads the file that Export wrote for this set's category. A missing file leaves the current
+  /// list untouched. Otherwise the list is cleared and rebuilt in file order, keeping the stored
+  /// ids without re-sorting.
   /// </summary>
   public void Import()
   {
-    string fileName = Application.dataPath + "/Saves/Conversations.json";
+    string fileName = Application.dataPath + "/Saves/Conversations_" + level + ".json";
     if (!File.Exists(fileName))
       return;
     conversations.Clear();

@@ -1761,11 +1761,11 @@ public class EnemyDataScript : MonoBehaviour
         }
         else if (seenType == PosInCone.SUSPECT)
         {
-            percent = 1f - ((distCheck) / (mainConeDistance * coneDistFactor * alertZoneFactor + 1.0f));
+            percent = 1f - ((distCheck) / (mainConeDistance * coneDistFactor * suspectZoneFactor + 1.0f));
         }
         else if (seenType == PosInCone.NOTICE)
         {
-            percent = 1f - ((distCheck) / (mainConeDistance * coneDistFactor * suspectZoneFactor + 1.0f));
+            percent = 1f - ((distCheck) / (mainConeDistance * coneDistFactor * noticeZoneFactor + 1.0f));
         }
 
         return seenType;

@@ -131,9 +131,8 @@ public class EnemyHeadController : MonoBehaviour
         // ends.
         if (!debugMode && headState != HEAD_STATES.DISABLED && headState != HEAD_STATES.LOOK_TARGET)
         {
-            // POITimer starts at 0, and 0 is not below 0, so the first SetPOI is ignored unless
-            // overridePoint is set.
-            if (overridePoint || POITimer < 0.0f)
+            // A running POI (timer above 0) blocks new ones unless overridePoint is set.
+            if (overridePoint || POITimer <= 0.0f)
             {
                 IKC.headIKActive = true;
                 headState = HEAD_STATES.LOOK_POI;

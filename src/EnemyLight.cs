@@ -218,8 +218,7 @@ public class EnemyLight : MonoBehaviour, IReseteable
                 targetPosLight.x = targetPos.x;
                 targetPosLight.z = targetPos.z;
                 targetPosLight.y = targetPos.y + idleSpiralRadiusVertical * Mathf.Sin(timeAliveRandom * idleSpeedFactorVertical);
-                // Only summoned lights leave GATEKEEP. timerGatekeep is reset only in Init, so it
-                // keeps accumulating across later GATEKEEP phases.
+                // Only summoned lights leave GATEKEEP. timerGatekeep restarts on each entry to it.
                 if (summoner != null)
                 {
                     timerGatekeep += Time.deltaTime;
@@ -325,6 +324,7 @@ public class EnemyLight : MonoBehaviour, IReseteable
             case ENEMY_LIGHT_STATE.GATEKEEP:
                 TurnOn();
                 _disableStartChaseAudio = false;
+                timerGatekeep = 0.0f;
                 break;
         }
     }

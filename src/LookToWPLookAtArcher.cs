@@ -54,13 +54,13 @@ public class LookToWPLookAtArcher : RAINAction
 
         var result = ac.AimPointUpdate_3(lookTarget);
 
-        // Still aiming keeps the node running, OUT_OF_SCOPE ends it as SUCCESS, and any other status ends
+        // Still aiming keeps the node running, READY ends it as SUCCESS, and any other status ends
         // it as FAILURE.
         if (result == ArcherController.AIM_STATUS.AIMING)
         {
             return ActionResult.RUNNING;
         }
-        else if (result == ArcherController.AIM_STATUS.OUT_OF_SCOPE)
+        else if (result == ArcherController.AIM_STATUS.READY)
         {
             return ActionResult.SUCCESS;
         }

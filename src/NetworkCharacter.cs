@@ -220,9 +220,9 @@ public class NetworkCharacter : MonoBehaviour {
 	{
 		if (this is NetworkEnemy)
 		{
-			return false;
+			return true;
 		}
-		return true;
+		return false;
 		
 	}
 

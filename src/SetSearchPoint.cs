@@ -67,8 +67,9 @@ public class SetSearchPoint : RAINAction
         /* reachable search point, check watch points, set move target */
         if (cachedNT.isReachable)
         {
-            // Only a reachable point advances the index.
-            eds.CurrentSearchPointId++;
+            // The snapped point is stored back, so SetWatchPoint finds its watch points under it
+            // and advances the index once they are looked at.
+            eds.searchPoints[eds.CurrentSearchPointId] = currentSP;
 
             GetWatchPointsFromSearchPoint(currentSP, 5.0f * Constants.GEN_SPEED_MULTIPLIER);
 

@@ -931,9 +931,9 @@ public partial class VRManager : MonoSingleton<VRManager> {
     void DoInputKeyBoard() {
         isHittingUI = eventSystem.IsPointerOverGameObject();
         #region Reset
-        // The Delete key clears the whole level and rebuilds the ground; deleting single props
-        // uses Left Ctrl with the mouse.
-        if (Input.GetKeyDown(KeyCode.Delete)) {
+        // In the default editing state the Delete key clears the whole level and rebuilds the
+        // ground; deleting single props uses Left Ctrl with the mouse.
+        if (Input.GetKeyDown(KeyCode.Delete) && PAD_State == INPUT_PAD_STATE.Default_State) {
             Reset(true);
         }
         #endregion

@@ -911,7 +911,7 @@ public class EditorEraseTests : IDisposable
     }
 
     [Fact]
-    public void ErasingTheSpawnStopsPlayAndErasingAPropKeepsTheNavMeshRebuild()
+    public void ErasingTheSpawnStopsPlayErasingAPropKeepsTheNavMeshRebuildAndDeleteClearsTheLevelOutsideTheNameEdit()
     {
         EditorScene.FreshRun(GameProcess.NewFolder());
         EditorScene.Info();
@@ -945,6 +945,19 @@ public class EditorEraseTests : IDisposable
         // Erasing a wall changes the terrain too.
         Erase(vr, "Terrain", EditorScene.WallId, 9, 1, 9);
         Assert.True(Rebuilt(vr));
+
+        // The Delete key typed in the level's name keeps the level; in the default state it
+        // clears it.
+        vr.EditSettingsButton();
+        foreach (bool editing in new[] { true, false })
+        {
+            Input.SetKey(KeyCode.Delete, true);
+            PlayerLoopDriver.Frame();
+            Input.SetKey(KeyCode.Delete, false);
+            PlayerLoopDriver.Frame();
+            Assert.Equal(editing, vr.GetTile(5, 1, 5).gObject != null);
+            vr.changePADState(VRManager.INPUT_PAD_STATE.Default_State, true);
+        }
     }
 }
 

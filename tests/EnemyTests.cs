@@ -517,6 +517,43 @@ public class EnemyActionTests
     }
 
     [Fact]
+    public void AReachableSearchPointIsSnappedToItsFloorAndTheWatchPointsBelowItAreLookedAtBeforeTheNext()
+    {
+        EnemyScene.FreshRun();
+        EnemyScene.Player(new Vector3(0f, 0f, -40f));
+        EnemyDataScript eds = EnemyScene.Enemy<WarriorController>("Warrior_1", Vector3.zero, null);
+        PowersScene.Floor(Vector3.zero, 2f);                    // a roof, with the yard 2.5 m below
+        PowersScene.Floor(new Vector3(0f, -2.5f, 0f), 40f);
+        PlayerLoopDriver.Frame();
+        eds.searchPoints.AddRange(new[] { new Vector3(0f, 0.5f, 0f), new Vector3(0f, -2.5f, 12f) });
+        eds.CurrentSearchPointId = 0;
+        var mem = eds.AI.WorkingMemory;
+
+        SetSearchPoint pick = new SetSearchPoint();
+        pick.Start(eds.AI);
+        RAINAction.ActionResult result = RAINAction.ActionResult.RUNNING;
+        for (int i = 0; i < 10 && result == RAINAction.ActionResult.RUNNING; i++)
+        {
+            PlayerLoopDriver.Frame();
+            result = pick.Execute(eds.AI);
+        }
+        Assert.Equal(RAINAction.ActionResult.SUCCESS, result);
+        Assert.Equal(Vector3.zero, mem.GetItem<Vector3>("moveTarget"));
+        List<Vector3> below = eds.watchPoints[Vector3.zero];
+        Assert.Equal(2, below.Count);
+
+        mem.SetItem<bool>("firstWatchPoint", true);
+        mem.SetItem<bool>("looked", false);
+        SetWatchPoint watch = new SetWatchPoint();
+        Assert.Equal(RAINAction.ActionResult.SUCCESS, Run(watch, eds));
+        Assert.Equal(below[0], mem.GetItem<Vector3>("watchPoint"));
+        Assert.Equal(0, eds.CurrentSearchPointId);
+        Assert.Equal(RAINAction.ActionResult.SUCCESS, watch.Execute(eds.AI));
+        Assert.Equal(below[1], mem.GetItem<Vector3>("watchPoint"));
+        Assert.Equal(1, eds.CurrentSearchPointId);
+    }
+
+    [Fact]
     public void ChaseRunsUntilArrivedAndTheSuspectPhaseHandsOverToAnInvestigationThatStopClears()
     {
         EnemyScene.FreshRun();
@@ -731,6 +768,36 @@ public class ArcherTests
         Assert.Equal(RAINAction.ActionResult.SUCCESS, Run(new StopAim(), eds));
         Assert.Equal(0, eds.animator.GetInteger("Aim"));
         Assert.False(ac.isAiming);
+    }
+
+    [Fact]
+    public void AtAWaypointWithAWaitTheArcherAimsAtItsLookPointAndSucceedsOnceSettled()
+    {
+        EnemyScene.FreshRun();
+        EnemyScene.Player(new Vector3(0f, 0f, -40f));
+        EnemyDataScript eds = EnemyScene.Archer("Archer_1", Vector3.zero, null);
+        ArcherController ac = (ArcherController)eds.enemyController;
+        eds.we = EnemyScene.Route("WR_Archer", false, Vector3.zero, new Vector3(0f, 0f, 10f));
+        eds.we.extras.Add(new WaypointExtension.Waypoint_Extras { waitTime = 2f, customLookAt = true, lookAtRotation = Quaternion.Euler(0f, 45f, 0f) });
+        eds.we.extras.Add(new WaypointExtension.Waypoint_Extras());
+        PlayerLoopDriver.Frame();
+        eds.waypointRoute = "WR_Archer";
+        ac.isAiming = true;                     // the Aim state holds the bow drawn
+
+        LookToWPLookAtArcher look = new LookToWPLookAtArcher();
+        look.Start(eds.AI);
+        RAINAction.ActionResult result = RAINAction.ActionResult.RUNNING;
+        int frames = 0;
+        for (; frames < 300 && result == RAINAction.ActionResult.RUNNING; frames++)
+        {
+            PlayerLoopDriver.Frame();
+            result = look.Execute(eds.AI);
+        }
+
+        Assert.Equal(RAINAction.ActionResult.SUCCESS, result);
+        Assert.InRange(frames, 30, 299);
+        Assert.InRange(eds.transform.eulerAngles.y, 44f, 46f);
+        Assert.Equal(2f, eds.AI.WorkingMemory.GetItem<float>("customTimer"));
     }
 
     static void Collide(LightArrowController arrow, Collider other)

@@ -455,22 +455,27 @@ public class StoryDialogueTests
     }
 
     [Fact]
-    public void ConversationSetExportIsReadBackByImport()
+    public void ConversationSetExportIsReadBackByImportIntoTheSetOfItsCategory()
     {
         string dir = GameProcess.NewFolder();
         StoryScene.FreshRun(dir);
         Directory.CreateDirectory(Path.Combine(dir, "Saves"));
-        ConversationSet set = Database().Data[0];
+        ConversationsDatabase db = Database();
+        ConversationSet set = db.Data[0];
         set.conversations[0].lines[0].yamikoPose = (Yamiko.YAMIKO_POSE)1;
         set.conversations[0].lines[1].speaker = 1;
         set.conversations[0].lines[1].audioLength = AudioVODatabase.DIALOG_AUDIO_LENGTH.BOTH;
 
         set.Export();
-        SimpleJSON.JSONNode json = SimpleJSON.JSON.Parse(File.ReadAllText(Path.Combine(dir, "Saves", "Conversations.json")));
+        SimpleJSON.JSONNode json = SimpleJSON.JSON.Parse(File.ReadAllText(Path.Combine(dir, "Saves", "Conversations_Level11.json")));
         Assert.Equal("03", json["data"][0]["name"].Value);
         Assert.Equal(2, json["data"][0]["lines"].Count);
+        // Exporting another set keeps the first one's file.
+        ConversationSet other = db.AddNewItem(ConversationSet.Conversation_Category.Enemies);
+        other.AddNewItem().name = "07";
+        other.Export();
 
-        ConversationSet read = new ConversationSet();
+        ConversationSet read = new ConversationSet { level = ConversationSet.Conversation_Category.Level11 };
         read.Import();
         ConversationData conv = Assert.Single(read.conversations);
         Assert.Equal("03", conv.name);
@@ -617,6 +622,8 @@ public class StoryCinematicTests
         GameManager gm = StoryScene.FreshRun(GameProcess.NewFolder());
         GameObject player;
         GARRINO_Cinematic2 cine = LoadLevelWithCinematic(out player, typeof(CinematicScript_122), typeof(CinematicScript_421c));
+        cine.segments[0]._stopMusic = true;
+        cine.segments[1].musicFabricEventName = "Music/Cinematic/Theme";
 
         GameProcess.Raise(cine, "OnTriggerStay", player.GetComponent<Collider>());
         GameProcess.Frames(2);
@@ -633,6 +640,9 @@ public class StoryCinematicTests
         CinematicEventManager events = Camera.main.GetComponent<CinematicEventManager>();
         events.EndSegment();
         Assert.Same(cine.segments[1], cine.currentSegment);
+        // The first segment stops the music, the second starts its own: the hand-off keeps it.
+        GameProcess.Frames(1);
+        Assert.Equal("Music/Cinematic/Theme", MonoSingleton<MusicManager>.instance.m_currentPlayingEventName);
         events.EndSegment();
         GameProcess.Frames(40);
 

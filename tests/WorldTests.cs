@@ -202,6 +202,27 @@ public class LightPuzzleTests
     }
 
     [Fact]
+    public void ASummonedLightKeepsItsPostForItsWholeGatekeepTimeEachTimeItArrives()
+    {
+        WorldScene.Boot();
+        EnemyLight light = Light();
+        GameObject warrior = new GameObject("Warrior");
+        warrior.SetActive(false);
+        light.summoner = warrior.AddComponent<EnemyDataScript>();
+        light.gatekeepTime = 1f;
+        for (int chase = 0; chase < 2; chase++)
+        {
+            light.SetTargetPos(light.transform.position + Vector3.right * 0.1f);
+            GameProcess.Frames(2);
+            Assert.Equal(EnemyLight.ENEMY_LIGHT_STATE.GATEKEEP, light.currentState);
+            GameProcess.Frames(40);
+            Assert.Equal(EnemyLight.ENEMY_LIGHT_STATE.GATEKEEP, light.currentState);
+            GameProcess.Frames(30);
+            Assert.Equal(EnemyLight.ENEMY_LIGHT_STATE.IDLE, light.currentState);
+        }
+    }
+
+    [Fact]
     public void AnExploderLightChecksItsSightEachQuarterSecondAndArmsWhenThePlayerLeavesCover()
     {
         WorldScene.Boot();
